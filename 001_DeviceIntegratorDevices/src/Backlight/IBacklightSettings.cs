@@ -1,0 +1,38 @@
+using System;
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.Backlight
+{
+    /// <summary>
+    /// Key names the selected backlight implementation.
+    /// </summary>
+    [Settings("Backlight.", ConfigurationSource.Local, DeviceKind.Backlight)]
+    public interface IBacklightSettings
+    {
+        [RenameDeviceKey("IBacklight")]
+        [DeviceKey(value: "", ConfigValueType.String, IsManualSetting = false)]
+        string SelectedBacklight { get; }
+    }
+
+    /// <summary>
+    /// Serial settings used only by the F1SelTool backlight, read under their own key prefix.
+    /// </summary>
+    [Settings("Backlight.F1SelToolBacklight.", ConfigurationSource.Local, DeviceKind.Backlight)]
+    public interface IF1SelToolBacklightSettings
+    {
+        /// <summary>
+        /// Defaults to 9600 baud, stored as a Long and read as an int.
+        /// </summary>
+        [DeviceKey(value: "9600", ConfigValueType.Long, DisplayName = "Baud rate")]
+        int BaudRate { get; }
+
+        /// <summary>
+        /// Defaults to port 1.
+        /// </summary>
+        [DeviceKey(value: "1", ConfigValueType.Long, DisplayName = "Port number")]
+        int PortNumber { get; }
+    }
+}

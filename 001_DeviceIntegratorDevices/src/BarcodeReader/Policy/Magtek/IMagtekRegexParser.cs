@@ -1,0 +1,14 @@
+namespace DeviceIntegrator.Devices.BarcodeReader.Policy.Magtek;
+
+/// <summary>
+/// Holds one input and one pattern; each Parse call reads a different field.
+/// </summary>
+public interface IMagtekRegexParser
+{
+    string Input { get; }
+    MagtekRegexPattern Pattern { get; }
+
+    string ParseCardNumber();
+    (string Name, string Surname) ParseCardHolder();
+    (int? Month, int? Year) ParseValidTo();
+}

@@ -1,0 +1,23 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect;
+
+/// <summary>
+/// Defaults are used when no external settings are present; read only from the default config.
+/// </summary>
+[CanBeDefaultedIfNoExternalSettings]
+[Settings("DirectConnect.", ConfigurationSource.DefaultConfig, DeviceKind.CardReader)]
+public interface IDirectConnectServiceControllerSettings
+{
+    [DeviceKey("GATDirect.Connect", ConfigValueType.String, IsManualSetting = false)]
+    string ServiceName { get; }
+
+    /// <summary>
+    /// Timeout for waiting on a service status change; default 5000.
+    /// </summary>
+    [DeviceKey("5000", ConfigValueType.Int, IsManualSetting = false)]
+    int WaitForStatusTimeout { get; }
+}

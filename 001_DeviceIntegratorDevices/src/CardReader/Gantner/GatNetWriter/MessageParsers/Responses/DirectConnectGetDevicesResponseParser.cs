@@ -1,0 +1,18 @@
+using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.Messagaes.Responses;
+using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.MessageParsers.Responses;
+
+[Dependency]
+public sealed class DirectConnectGetDevicesResponseParser : IResponseMessageParser
+{
+    /// <summary>
+    /// Picks this parser when the message Caption is "DC_GetDevicesResponse"; a missing Caption
+    /// makes this throw.
+    /// </summary>
+    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "DC_GetDevicesResponse";
+
+    public object Parse(string message) => JsonConvert.DeserializeObject<DirectConnectGetDevicesResponse>(message);
+}

@@ -1,0 +1,18 @@
+using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.Messagaes.Responses;
+using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.MessageParsers.Responses;
+
+[Dependency]
+public sealed class ReadLockerInfoResponseParser : IResponseMessageParser
+{
+    /// <summary>
+    /// Picks this parser when the message Caption is "NW_ReadLockerInfoResponse"; a missing Caption
+    /// makes this throw.
+    /// </summary>
+    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "NW_ReadLockerInfoResponse";
+
+    public object Parse(string message) => JsonConvert.DeserializeObject<ReadLockerInfoResponse>(message);
+}

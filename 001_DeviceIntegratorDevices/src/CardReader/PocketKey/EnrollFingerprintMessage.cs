@@ -1,0 +1,22 @@
+using System;
+using DeviceIntegrator.Devices.CardReader.PocketKey;
+
+namespace DeviceIntegrator.Devices.CardReader.PocketKey;
+
+/// <summary>
+/// Payload[0] holds the card number length and the next bytes hold the number; a length below 4
+/// makes ToInt32 throw.
+/// </summary>
+public class EnrollFingerprintMessage:PocketKeyMessage
+{
+    public bool IsSuccess => Payload?.Length > 0;
+
+    public string CardNumber => ReadCardNumber();
+
+    private string ReadCardNumber()
+    {
+        byte[] Buffor = new byte[Payload[0]];
+        Array.Copy(Payload, 1, Buffor, 0, Payload[0]);
+        return BitConverter.ToInt32(Buffor, 0).ToString();
+    }
+}

@@ -1,0 +1,17 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.DocumentScanner;
+
+/// <summary>
+/// Empty by default, so no scanner is selected unless one is configured.
+/// </summary>
+[Settings("DocumentScanner.", kind: DeviceKind.DocumentScanner)]
+public interface IDocumentScannerSettings
+{
+    [RenameDeviceKey("IDocumentScanner")]
+    [DeviceKey(defaultValue: "", ConfigValueType.Value, IsManualSetting = false)]
+    string SelectedDocumentScanner { get; }
+}

@@ -1,0 +1,17 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol;
+
+/// <summary>
+/// Empty by default, so no protocol is selected.
+/// </summary>
+[Settings("LockerProtocol.", kind: DeviceKind.LockerManager)]
+public interface ILockerProtocolSettings
+{
+    [RenameDeviceKey("ILockerProtocol")]
+    [DeviceKey(defaultValue: "", ConfigValueType.Value, IsManualSetting = false)]
+    string SelectedLockerProtocol { get; }
+}

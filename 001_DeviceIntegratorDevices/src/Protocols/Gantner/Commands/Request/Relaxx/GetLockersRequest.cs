@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Devices.Protocols.Gantner.Commands.Request.Relaxx
+{
+    public class GetLockersRequest : GenericRequestEx
+    {
+    }
+}

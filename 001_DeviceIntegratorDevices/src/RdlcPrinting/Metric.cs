@@ -1,0 +1,10 @@
+namespace DeviceIntegrator.Devices.RdlcPrinting;
+
+/// <summary>
+/// Unit used for page measurements.
+/// </summary>
+public enum Metric
+{
+    Inch,
+    Cm
+}

@@ -1,0 +1,11 @@
+namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
+{
+    /// <summary>
+    /// Selects the regional protocol variant.
+    /// </summary>
+    public enum CHDProtocol
+    {
+        CHDLatvia,
+        FPrintBulgaria
+    }
+}

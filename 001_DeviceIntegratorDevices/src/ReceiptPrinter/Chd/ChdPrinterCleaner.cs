@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.IO.Abstractions;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Collections.Generic;
+using ICSharpCode.SharpZipLib.Zip;
+using NLog;
+
+namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd;
+
+/// <summary>
+/// Archives finished command/result pairs under ExecPath and zips older archive files into one file
+/// per day.
+/// </summary>
+public class ChdPrinterCleaner
+{
+    private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+
+    private readonly ChdPrinterSettings _chdPrinterSettings;
+    private readonly IFileSystem _fileSystem;
+
+    private string ChdPrinterPath => _chdPrinterSettings.ExecPath;
+    private string ArchiveFile => _chdPrinterSettings.ArchiveFile;
+
+    public ChdPrinterCleaner(ChdPrinterSettings chdPrinterSettings, IFileSystem fileSystem)
+    {
+        Logger.Debug("CHdPrinter: cleaner initialization");
+        _chdPrinterSettings = chdPrinterSettings;
+        _fileSystem = fileSystem;
+    }
+
+    public void MoveFilesToArchive()
+    {
+        var files = _fileSystem.Directory.GetFiles(ChdPrinterPath, "result_*");
+        var regex = new Regex(@"result_(.*?)\.tmp");
+
+        //prepare archive directory
+        if (!_fileSystem.Directory.Exists($@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile)}"))
+            _fileSystem.Directory.CreateDirectory($@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile)}");
+
+        Logger.Info("Przeniesienie pozostałych plików komand do katalogu archiwum.");
+        foreach (var f in files)
+        {
+            // The regex takes the first "result_X.tmp" in the full path; the paired command file
+            // is "command_X.txt" in ExecPath. A result file with no ".tmp" match is left in place.
+            var m = regex.Matches(f);
+            if (m.Count > 0)
+            {
+                var commandFile = m[0].Value.Replace("result_", "command_").Replace(".tmp", ".txt");
+                // A result without its command file is kept, so a pair is only archived once both
+                // files exist.
+                if (_fileSystem.File.Exists(_fileSystem.Path.Combine(ChdPrinterPath, commandFile)))
+                {
+                    Logger.Info("Przenoszenie " + commandFile + " i " + _fileSystem.Path.GetFileName(f) + " do archiwum");
+                    // File.Copy without overwrite throws IOException when the name already exists
+                    // in the archive; both sources are still deleted below.
+                    try
+                    {
+                        _fileSystem.File.Copy($@"{_fileSystem.Path.Combine(ChdPrinterPath, commandFile)}",
+                            $@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, commandFile)}");
+                        _fileSystem.File.Copy($@"{f}",
+                            _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, _fileSystem.Path.GetFileName(f)));
+                    }
+                    catch (IOException)
+                    {
+                        //fallthrough - it's most possibly duplicated file in archive
+                        // we're not going to do anything about it
+                    }
+                   
+                    // Deletion runs even when a copy failed, so a pair is removed from ExecPath
+                    // once it is seen.
+                    _fileSystem.File.Delete($@"{_fileSystem.Path.Combine(ChdPrinterPath, commandFile)}");
+                    _fileSystem.File.Delete(f);
+                }
+            }
+        }
+    }
+
+    public void CompressFiles()
+    {
+        var files = _fileSystem.Directory.GetFiles($@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile)}");
+        var dic1 = new Dictionary<DateTime, List<string>>();
+        foreach (var f1 in files)
+        {
+            // Existing zip files are skipped so archives are never nested.
+            if (!f1.EndsWith(".zip"))
+            {
+                var dt = _fileSystem.File.GetLastWriteTime(f1);
+                // Only files last written before today are grouped; today's files stay loose until
+                // a later run.
+                if (dt < DateTime.Today)
+                {
+                    if (!dic1.ContainsKey(dt.Date))
+                        dic1.Add(dt.Date, new List<string>());
+                    dic1[dt.Date].Add(f1);
+                }
+            }
+        }
+
+        foreach (var pair in dic1)
+        {
+            if (pair.Value.Any())
+            {
+                // The zip name uses the current culture's short date, so its format depends on
+                // machine settings. If it contains path separators, Combine treats them as
+                // folders.
+                var archivePath = _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, pair.Key.ToShortDateString() + ".zip");
+                Logger.Info("Tworzenie archiwum paragonów: " + archivePath);
+                var i = 1;
+                // Never overwrites a zip: with "d.zip" present it tries "d_1.zip", then "d_2.zip",
+                // and so on.
+                while (_fileSystem.File.Exists(archivePath))
+                {
+                    archivePath = _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, pair.Key.ToShortDateString() + "_" + i + ".zip");
+                    i++;
+                }
+
+                using (var zip = ZipFile.Create(archivePath))
+                {
+                    zip.BeginUpdate();
+
+                    foreach (var f1 in pair.Value)
+                        zip.Add(f1, _fileSystem.Path.GetFileName(f1));
+
+                    zip.CommitUpdate();
+                    zip.Close();
+                }
+
+                // Source files are deleted only after CommitUpdate has written the zip; if zipping
+                // throws, they stay.
+                foreach (var f1 in pair.Value)
+                    _fileSystem.File.Delete($@"{f1}");
+
+                Logger.Info("Grupa plików z dnia: " + pair.Key.ToShortDateString() + " została zarchiwizowana.");
+            }
+        }
+    }
+
+}

@@ -1,0 +1,17 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+
+namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd3050
+{
+    /// <summary>
+    /// Reads the same renamed exec path key as the CHD printer settings.
+    /// </summary>
+    [Settings("Chd3050Printer.", ConfigurationSource.File, DeviceKind.ReceiptPrinter)]
+    public interface IChd3050PrinterSettings
+    {
+        [DeviceKey("", DeviceConfig.ConfigValueType.String, IsManualSetting = true)]
+        [RenameDeviceKey("CHDPRINTER Exec path")]
+        string ExecPath { get; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Requests.Logout
+{
+    public class AydenLogoutRequest : IAdyenRequest
+    {
+    }
+}

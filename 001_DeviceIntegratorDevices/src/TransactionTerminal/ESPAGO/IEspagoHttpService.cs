@@ -1,0 +1,9 @@
+using DeviceIntegrator.Infrastructure.Abstractions;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
+{
+    public interface IEspagoHttpService
+    {
+        EspagoPaymentResponse GeneratePaymentUrl(IEspagoRequest request);
+    }
+}

@@ -1,0 +1,10 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewTerminal
+{
+    /// <summary>
+    /// Returns only success or failure.
+    /// </summary>
+    public interface IElavonSettlementHandler
+    {
+        bool Handle();
+    }
+}

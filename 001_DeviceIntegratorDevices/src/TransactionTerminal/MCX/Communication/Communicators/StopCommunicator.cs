@@ -1,0 +1,33 @@
+using DeviceIntegrator.Devices.TransactionTerminal.MCX.Messages.Requests;
+using DeviceIntegrator.Devices.TransactionTerminal.MCX.Messages.Responses;
+using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
+using DeviceIntegrator.Infrastructure.TcpIp;
+using System.Linq;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication.Communicators
+{
+    /// <summary>
+    /// Sends the stop request. The reply is parsed into the same response type that the OK request
+    /// uses.
+    /// </summary>
+    [Dependency]
+    public class StopCommunicator : ICommunicator<TransactionDataInputResponse, StopRequest>
+    {
+        private readonly ITerminalCommunicator _communicator;
+        private readonly IRequestBuilderFactory _builderFactory;
+
+        public StopCommunicator(ITerminalCommunicator communicator, IRequestBuilderFactory builderFactory)
+        {
+            _communicator = communicator;
+            _builderFactory = builderFactory;
+        }
+
+        /// <summary>
+        /// One request and one reply per call, with no retry, so a failed read reaches the caller.
+        /// </summary>
+        public TransactionDataInputResponse Handle(ITcpIpConnector connector, StopRequest request)
+        {
+            return new(_communicator.MakeRequestAndGetResponse(connector.GetStream(), request.GetBytes(_builderFactory)).ToArray());
+        }
+    }
+}

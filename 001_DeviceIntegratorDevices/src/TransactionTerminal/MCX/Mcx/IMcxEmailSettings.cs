@@ -1,0 +1,25 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
+{
+    /// <summary>
+    /// Sender details for e-mailed reports, read from the file. They are shared notification
+    /// settings, not specific to one terminal.
+    /// </summary>
+    [Settings("AutomationCenter.Notifications.Email.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    public interface IMcxEmailSettings
+    {
+        /// <summary>
+        /// These are not manual settings and default to empty, so both must be configured before
+        /// any mail can be sent.
+        /// </summary>
+        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "Sender's name")]
+        string FromName { get; }
+
+        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "Sender's email")]
+        string FromEmail { get; }
+    }
+}

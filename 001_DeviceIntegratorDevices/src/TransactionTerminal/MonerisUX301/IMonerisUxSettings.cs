@@ -1,0 +1,20 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
+{
+    /// <summary>
+    /// Settings for a Moneris UX terminal, read from the file.
+    /// </summary>
+    [Settings("Terminal.Moneris.UX.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    public interface IMonerisUxSettings
+    {
+        /// <summary>
+        /// Entered by hand; it defaults to empty.
+        /// </summary>
+        [DeviceKey("", ConfigValueType.String, DisplayName = "Merchant ID", IsManualSetting = true)]
+        string MerchantId { get; }
+    }
+}

@@ -1,0 +1,26 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
+{
+    /// <summary>
+    /// Settings for a Nets Baxi terminal, read from the file.
+    /// </summary>
+    [Settings("Terminal.Nets.Baxi.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    public interface IBaxiNetsTerminalSettings
+    {
+        /// <summary>
+        /// Comes with a preset host address; it can be changed by hand.
+        /// </summary>
+        [DeviceKey("91.102.24.111", ConfigValueType.Ipv4Address, IsManualSetting = true, DisplayName = "Host ip address")]
+        string HostIpAddress { get; }
+
+        /// <summary>
+        /// Entered by hand; empty by default.
+        /// </summary>
+        [DeviceKey("", ConfigValueType.Null, IsManualSetting = true, DisplayName = "Printer name")]
+        string PrinterName { get; }
+    }
+}

@@ -1,0 +1,8 @@
+using DeviceIntegrator.Infrastructure.BaseTypes.Monads;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.ActionHandlers;
+
+public interface IInitializeTerminalActionHandler
+{
+    IResult Handle();
+}

@@ -1,0 +1,9 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.Printing.NewPrinting;
+
+public interface IPrinterSelector
+{
+    /// <summary>
+    /// The name from settings selects the printer.
+    /// </summary>
+    Printer Current(string settingsPrinterName);
+}

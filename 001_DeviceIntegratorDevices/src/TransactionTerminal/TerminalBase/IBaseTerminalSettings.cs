@@ -1,0 +1,21 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Devices.TransactionTerminal.ElavonVirtualMerchant;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
+
+/// <summary>
+/// The "Terminal." prefix is shared by every transaction terminal, whatever its provider.
+/// </summary>
+[Settings("Terminal.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+public interface IBaseTerminalSettings
+{
+    /// <summary>
+    /// RenameDeviceKey keeps the value stored under the older key name in use.
+    /// </summary>
+    [RenameDeviceKey(nameof(IElavonTerminalIpProvider))]
+    [DeviceKey("VirtualTransactionTerminal",
+        DeviceConfig.ConfigValueType.String, IsManualSetting = false)]
+    string ImplementationProvider { get; }
+}

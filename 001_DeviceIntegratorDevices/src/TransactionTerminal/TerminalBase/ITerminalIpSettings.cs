@@ -1,0 +1,21 @@
+using Quaratro.Common.Devices;
+using DeviceIntegrator.Infrastructure.Configuration;
+using DeviceIntegrator.Infrastructure.Configuration.Attributes;
+using DeviceIntegrator.Devices.TransactionTerminal.ElavonVirtualMerchant;
+
+namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
+
+/// <summary>
+/// Shared IP setting for network terminals, under the "TerminalIp." prefix.
+/// </summary>
+[Settings("TerminalIp.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+public interface ITerminalIpSettings
+{
+    /// <summary>
+    /// Maps the old Elavon key name onto this one, so existing configurations keep their address.
+    /// </summary>
+    [RenameDeviceKey(nameof(IElavonTerminalIpProvider.CreditCardTerminalIpAddress))]
+    [DeviceKey("", DeviceConfig.ConfigValueType.IpAddress,
+        IsManualSetting = true, DisplayName = "Terminal IP Address")]
+    string IPAddress { get; }
+}

@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.WorldPay.ActionsHanlders;
+
+public interface IWorldpayDailySettlementHandler
+{
+    void Handle();
+}

@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.WorldPay.ActionsHanlders;
+
+public interface IWorldpayTransactionHandler
+{
+    ITransactionResult Handle(TransactionDto transactionDto);
+}

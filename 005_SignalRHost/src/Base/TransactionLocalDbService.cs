@@ -1,0 +1,102 @@
+namespace SignalRHost.Base;
+
+using System;
+using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
+using DeviceIntegrator.Infrastructure.LocalDB;
+using DeviceIntegrator.Infrastructure.LocalDB.Structure;
+using NLog;
+
+[Dependency]
+public class TransactionLocalDbService : ITransactionLocalDbService
+{
+    private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+    private readonly IRepository<Operation> _operationRepository;
+
+    public TransactionLocalDbService(IRepository<Operation> operationRepository)
+    {
+        _operationRepository = operationRepository;
+    }
+
+    public void SaveNewOperationIntoLocalDb(TransactionTerminalResponse toReturn, CardPaymentDtoEx cardPaymentDto)
+    {
+        try
+        {
+            var operation = new Operation
+            {
+                ExValue0 = toReturn.PaymentNumber,
+                ExValue1 = cardPaymentDto.TransactionId,
+                ExValue2 = toReturn.CollectedAmount.ToString(),
+                ExValue3 = toReturn.TransactionStatus.ToString(),
+                Status = (short)OperationStatusEnum.Pending,
+                Kind = (short)OperationTypeEnum.Payment,
+                CreatorId = cardPaymentDto.UserId,
+                Created = DateTime.Now
+            };
+
+            _operationRepository.Insert(operation);
+            _operationRepository.Save();
+        }
+        catch (Exception e)
+        {
+            Logger.Error(e, e.Message);
+        }
+    }
+
+    public void MarkOperationAsProceed(ConfirmPaymentDto confirmPaymentDto)
+    {
+        MarkOperationAsProcessedByPaymentNumber(confirmPaymentDto);
+        MarkOperationAsProcessedByReceiptNumber(confirmPaymentDto);
+        MarkOperationAsProcessedForCashRegister(confirmPaymentDto);
+        _operationRepository.Save();
+    }
+
+    private void MarkOperationAsProcessedByPaymentNumber(ConfirmPaymentDto confirmPaymentDto)
+    {
+        if (string.IsNullOrWhiteSpace(confirmPaymentDto.PaymentNumber))
+        {
+            return;
+        }
+
+        var operation = _operationRepository.Find(o => confirmPaymentDto.PaymentNumber.Equals(o.ExValue0)
+                                                       && confirmPaymentDto.TransactionId.Equals(o.ExValue1)
+                                                       && o.Kind == (short)OperationTypeEnum.Payment);
+        if (operation != null)
+        {
+            operation.Status = (short)OperationStatusEnum.Acepted;
+        }
+    }
+
+    private void MarkOperationAsProcessedByReceiptNumber(ConfirmPaymentDto confirmPaymentDto)
+    {
+        if (string.IsNullOrWhiteSpace(confirmPaymentDto.ReceiptNumber))
+        {
+            return;
+        }
+
+        var operation = _operationRepository.Find(o => confirmPaymentDto.ReceiptNumber.Equals(o.ExValue0)
+                                                       && confirmPaymentDto.TransactionId.Equals(o.ExValue1)
+                                                       && o.Kind == (short)OperationTypeEnum.PrintReceipt);
+        if (operation != null)
+        {
+            operation.Status = (short)OperationStatusEnum.Acepted;
+        }
+    }
+
+    private void MarkOperationAsProcessedForCashRegister
+        (ConfirmPaymentDto confirmPaymentDto)
+    {
+        if (string.IsNullOrWhiteSpace(confirmPaymentDto.TransactionId)
+            || !string.IsNullOrWhiteSpace(confirmPaymentDto.PaymentNumber)
+            || !string.IsNullOrWhiteSpace(confirmPaymentDto.ReceiptNumber))
+        {
+            return;
+        }
+
+        var operation = _operationRepository.Find(o => confirmPaymentDto.TransactionId.Equals(o.ExValue1)
+                                                       && o.Kind ==  (short)OperationTypeEnum.CashRegister);
+        if (operation != null)
+        {
+            operation.Status = (short)OperationStatusEnum.Acepted;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
+using DeviceIntegrator.Infrastructure.FeatureFind;
+
+namespace SignalRHost.Configuration.FeatureChecker;
+
+[Dependency]
+public sealed class PaymentsForManyChecker : IFeatureChecker
+{
+    public (Feature feature, bool isEnabled) CheckFeature()
+    {
+        var type = typeof(SignalRHost.TransactionTerminal.TransactionTerminalHub);
+        var onlyOnePosMultiCardPaympent = type.GetMethod(nameof(SignalRHost.TransactionTerminal.TransactionTerminalHub.MultiPay)) != null;
+
+        return (Feature.PaymentsForMany, onlyOnePosMultiCardPaympent);
+    }
+}

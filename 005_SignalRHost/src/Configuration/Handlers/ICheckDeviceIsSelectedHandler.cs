@@ -1,0 +1,8 @@
+namespace SignalRHost.Configuration.Handlers;
+
+using Request;
+
+public interface ICheckDeviceIsSelectedHandler
+{
+    bool Handle(CheckIfDeviceIsSelectedRequest request);
+}

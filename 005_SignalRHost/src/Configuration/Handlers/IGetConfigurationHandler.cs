@@ -1,0 +1,8 @@
+namespace SignalRHost.Configuration.Handlers;
+
+using DeviceIntegrator.Infrastructure.Configuration.DeviceConfiguration;
+
+public interface IGetConfigurationHandler
+{
+    DeviceConfigurations Handle();
+}

@@ -1,0 +1,9 @@
+namespace SignalRHost.Configuration.Handlers;
+
+using System.Collections.Generic;
+using DeviceIntegrator.Infrastructure.FeatureFind;
+
+public interface IGetEnabledFeaturesHandler
+{
+    Dictionary<Feature, bool> Handle();
+}

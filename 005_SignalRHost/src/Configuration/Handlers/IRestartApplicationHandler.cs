@@ -1,0 +1,6 @@
+namespace SignalRHost.Configuration.Handlers;
+
+public interface IRestartApplicationHandler
+{
+    void Handle();
+}

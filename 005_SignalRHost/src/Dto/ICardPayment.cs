@@ -1,0 +1,8 @@
+namespace SignalRHost.Dto;
+
+public interface ICardPayment
+{
+    string PaymentDescription { get; }
+
+    string UserNumber { get; }
+}

@@ -1,0 +1,6 @@
+namespace SignalRHost.FingerprintScanner.Handlers;
+
+public interface ICheckHandler
+{
+    bool Handle();
+}

@@ -1,0 +1,8 @@
+namespace SignalRHost.FingerprintScanner.Handlers;
+
+using DeviceIntegrator.Devices.Biometric;
+
+public interface IScanHandler
+{
+    FingerprintDto Handle();
+}

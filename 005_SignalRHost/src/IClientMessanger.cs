@@ -1,0 +1,6 @@
+namespace SignalRHost;
+
+public interface IClientMessanger
+{
+    void Alert(string message);
+}

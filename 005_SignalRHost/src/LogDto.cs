@@ -1,0 +1,10 @@
+namespace SignalRHost
+{
+    /// <summary>
+    /// Carries one log message text.
+    /// </summary>
+    public class LogDto
+    {
+        public string Message { set; get; }
+    }
+}

@@ -1,0 +1,11 @@
+using SignalRHost.Dto;
+
+namespace SignalRHost.TransactionTerminal.Handlers;
+
+/// <summary>
+/// Returns refund types the terminal supports.
+/// </summary>
+public interface IGetSupportedRefundTypeHandler
+{
+    TransactionTerminalSupportedRefundResponse Handle();
+}

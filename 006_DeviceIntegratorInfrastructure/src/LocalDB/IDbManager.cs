@@ -1,0 +1,10 @@
+namespace DeviceIntegrator.Infrastructure.LocalDB
+{
+    /// <summary>
+    /// Initialize prepares the local database.
+    /// </summary>
+    public interface IDbManager
+    {
+        void Initialize();
+    }
+}
