@@ -6,7 +6,6 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using Quaratro.Common.Logs;
-using Quaratro.Common.Simple;
 using DeviceIntegrator.Devices;
 using DeviceIntegrator.Devices.AccessServer;
 using DeviceIntegrator.Devices.AccessServer.Dto;

@@ -1,4 +1,3 @@
-using Quaratro.Common.Biometrics;
 using DeviceIntegrator.Devices.Biometric;
 using DeviceIntegrator.Infrastructure.Devices;
 

@@ -1,4 +1,3 @@
-using Quaratro.Common.Simple;
 using NLog;
 
 namespace DeviceIntegrator.Devices.CardSupplier.CRT591.Communication

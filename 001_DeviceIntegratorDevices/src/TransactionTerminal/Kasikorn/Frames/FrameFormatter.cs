@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Quaratro.Common.Simple.Helper;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Kasikorn.Frames;
