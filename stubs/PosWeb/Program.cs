@@ -31,6 +31,8 @@ api.MapGet("DI/GetRdlcFile", (string name) => data.RdlcFiles.TryGetValue(name ??
 // EnvironmentInformationSender: kept per endpoint.
 api.MapPost("DI/StoreDiEnvironmentInformation", (JsonElement information) =>
 {
+    if (information.ValueKind != JsonValueKind.Object)
+        return Results.BadRequest();
     var endpointId = information.TryGetProperty("EndpointId", out var id) && id.TryGetGuid(out var guid) ? guid : Guid.Empty;
     data.StoreEnvironmentInformation(endpointId, information);
     return Results.Ok();
