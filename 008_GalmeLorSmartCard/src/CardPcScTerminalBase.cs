@@ -59,7 +59,7 @@ namespace GalmeLor.SmartCard
             {
                 throw new ArgumentNullException("aCommandAPDU", SCardResourceRetriever.GetResourceString(this.ResourceManager, "CardCommand"));
             }
-            if (this.ActiveProtocol == SCardProtocol.T0)
+            if (this.ActiveProtocol == SCardProtocolIdentifiers.T0)
                 commandResult = ForceISOCommand(aCommandAPDU);
             else
                 commandResult = BuildCompleteResponse(aCommandAPDU);

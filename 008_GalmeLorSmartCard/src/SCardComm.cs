@@ -146,12 +146,12 @@ namespace GalmeLor.SmartCard
 					if (m_fInTransaction)
 					{
 						// ends the in process transaction
-						NativeCardAttributes.SCardEndTransaction(m_Handle, (uint)SCardDisposition.Leave);
+						NativeCardAttributes.SCardEndTransaction(m_Handle, (uint)SCardDisposition.LeaveCard);
 						m_fInTransaction = false;
 					}
 
 					// disconnect, ejecting the card in the process
-					NativeCardAttributes.SCardDisconnect(m_Handle, (uint)SCardDisposition.Eject);
+					NativeCardAttributes.SCardDisconnect(m_Handle, (uint)SCardDisposition.EjectCard);
 					m_Handle = IntPtr.Zero;
 					m_nActiveProtocol = (uint)SCardProtocolIdentifiers.Undefined;
 					m_sConnectedReader = null;
@@ -357,7 +357,7 @@ namespace GalmeLor.SmartCard
 			// sanity check
 			if ((m_Handle == IntPtr.Zero) || (m_sConnectedReader == null))
 				throw new InvalidOperationException();
-			if (nInitialization == SCardDisposition.Eject)
+			if (nInitialization == SCardDisposition.EjectCard)
 				throw new ArgumentException();
 
 			m_nActiveProtocol = (uint) SCardProtocolIdentifiers.Undefined;

@@ -9,4 +9,7 @@ internal static class SettingsStore
     public static string FirstValue { get; set; }
 
     public static string SecondValue { get; set; }
+
+    /// <summary>Why the last CardTerminalConfig.Create returned no terminal; empty after a success.</summary>
+    public static string LastStatus { get; set; }
 }
