@@ -33,12 +33,12 @@ namespace GalmeLor.SmartCard.SecurityModule
             this.Fill();
             if (this._bufferBytes < 8)
             {
-                throw new IOException(ResourceDecoder.Resolve("͕\uf82c઼㊃ㅍ㌤窳貕䓛歑躣瞵"));
+                throw new IOException(StringDecryptor.Resolve("͕\uf82c઼㊃ㅍ㌤窳貕䓛歑躣瞵"));
             }
             if ((this._buffer[0] != 'S') || (this._buffer[1] != 'u') || (this._buffer[2] != 'b') || (this._buffer[3] != 'C')
                 || (this._buffer[4] != 'r') || (this._buffer[5] != 'y') || (this._buffer[6] != 'p') || (this._buffer[7] != 't'))
             {
-                throw new IOException(ResourceDecoder.Resolve("͆\uf8ac઻㊂ㅌ㌤窳貕䓛歑躣瞵"));
+                throw new IOException(StringDecryptor.Resolve("͆\uf8ac઻㊂ㅌ㌤窳貕䓛歑躣瞵"));
             }
             this._position = 8;
         }
@@ -175,7 +175,7 @@ namespace GalmeLor.SmartCard.SecurityModule
             }
             if ((this._bufferBytes & 7) != 0)
             {
-                throw new IOException(ResourceDecoder.Resolve("BoDeRef6+9w="));
+                throw new IOException(StringDecryptor.Resolve("BoDeRef6+9w="));
             }
             for (int i = start; i < this._bufferBytes; i += 8)
             {
@@ -186,7 +186,7 @@ namespace GalmeLor.SmartCard.SecurityModule
                 int padding = this._buffer[this._bufferBytes - 1];
                 if ((padding < 1) || (padding > 8))
                 {
-                    throw new EndOfStreamException(ResourceDecoder.Resolve("B4DeRef6+9w=") + this._bufferBytes + StringDecoder.DecodeString("\u071f\ua8db碝觯讼䥽歍趦", -377749083) + padding);
+                    throw new EndOfStreamException(StringDecryptor.Resolve("B4DeRef6+9w=") + this._bufferBytes + StringDecoder.DecodeString("\u071f\ua8db碝觯讼䥽歍趦", -377749083) + padding);
                 }
                 this._bufferBytes -= padding;
             }

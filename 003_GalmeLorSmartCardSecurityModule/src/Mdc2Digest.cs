@@ -4,7 +4,7 @@ namespace GalmeLor.SmartCard.SecurityModule
     {
         private const int BLOCK_SIZE = 8;
         private const int DIGEST_SIZE = 0x10;
-        private DesEngine _cipher;
+        private CryDES _cipher;
         private byte[] _H0;
         private byte[] _H1;
         private byte[] K1;
@@ -28,7 +28,7 @@ namespace GalmeLor.SmartCard.SecurityModule
 
         protected override byte[] OnHashFinal()
         {
-            if ((this._padType == CryHashPadType.None) || (this._padType == CryHashPadType.PadZeroWithLeadingBit))
+            if ((this._padType == CryHashPadType.PadZero) || (this._padType == CryHashPadType.PadZeroWithLeadingBit))
             {
                 if (this._padType == CryHashPadType.PadZeroWithLeadingBit)
                 {
@@ -75,7 +75,7 @@ namespace GalmeLor.SmartCard.SecurityModule
         {
             if (this._cipher == null)
             {
-                this._cipher = new DesEngine();
+                this._cipher = new CryDES();
                 this._H0 = new byte [8];
                 this._H1 = new byte [8];
                 this.K1 = new byte [8];
@@ -107,8 +107,8 @@ namespace GalmeLor.SmartCard.SecurityModule
             }
             this.K1[0] = (byte) ((this.K1[0] & 0x9f) | 0x40);
             this.K2[0] = (byte) ((this.K2[0] & 0x9f) | 0x20);
-            DesEngine.MakeOddParity(this.K1);
-            DesEngine.MakeOddParity(this.K2);
+            CryDES.MakeOddParity(this.K1);
+            CryDES.MakeOddParity(this.K2);
             this._cipher.Initialize(this.K1, true);
             this._cipher.CryptBlock(this.X, 0, this._L1, 0);
             this._cipher.Initialize(this.K2, true);

@@ -332,19 +332,19 @@ namespace GalmeLor.SmartCard
             switch (_encoding)
             {
                 case PinEncodingIdentifier.BCD:
-                    result.Attributes = SCardPinAttributes.SCARD_PIN_ENCODING_BCD;
+                    result.Attributes = SCardPinAttributes.BCD;
                     break;
                 case PinEncodingIdentifier.Ascii:
-                    result.Attributes = SCardPinAttributes.SCARD_PIN_ENCODING_ASCII;
+                    result.Attributes = SCardPinAttributes.Ascii;
                     break;
                 case PinEncodingIdentifier.Format2PinBlock:
-                    result.Attributes = SCardPinAttributes.SCARD_PIN_ENCODING_FORMAT2;
+                    result.Attributes = SCardPinAttributes.BCD;
                     result.NbCharBitOffset = result.PINBitOffset + 4;
                     result.NbCharBitLength = 8;
                     result.PINBitOffset += 16;
                     break;
                 case PinEncodingIdentifier.Unicode:
-                    result.Attributes = SCardPinAttributes.SCARD_PIN_ENCODING_UTF16;
+                    result.Attributes = SCardPinAttributes.Unicode;
                     break;
                 default:
                     throw new NotSupportedException();

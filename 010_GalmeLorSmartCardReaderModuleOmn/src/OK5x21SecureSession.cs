@@ -140,9 +140,9 @@ namespace GalmeLor.SmartCard.ReaderModule.Omnikey
             var comm = (CardPcScTerminal)secureSessionParameter.cardHandle.Slot.CardTerminal;
             byte[] sendBuf = secureCApdu.GenerateBytes();
             byte[] rcvBuffer = new byte[0x206];
-            int ret = Scardsyn.SCardCLICCTransmit(comm.CardComm.NativePcscCardHandle, sendBuf, ref rcvBuffer);
+            int ret = UnsafeNativeMethods.SCardCLICCTransmit(comm.CardComm.NativePcscCardHandle, sendBuf, ref rcvBuffer);
 
-            if (ret != (int)PcscRcode.ScardSuccess)
+            if (ret != (int)PcscError.Success)
             {
                 return new CardResponseAPDU(0x6800);
             }

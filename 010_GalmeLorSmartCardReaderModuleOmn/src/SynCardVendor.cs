@@ -28,7 +28,7 @@ namespace GalmeLor.SmartCard.ReaderModule.Omnikey
             I2cPageSize = cardParameters[1];
             I2cEepromSizeHs = cardParameters[2];
             I2cEepromSize1Addr = cardParameters[3];
-            return (int)PcscRcode.ScardSuccess;
+            return (int)PcscError.Success;
         }
 
         public static byte[] SCardI2CReadData(CardHandle memoryCard, int address, int bytesToRead)

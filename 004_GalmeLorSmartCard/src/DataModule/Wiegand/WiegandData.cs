@@ -135,7 +135,7 @@ namespace GalmeLor.SmartCard.DataModule.Wiegand
         [MethodImpl(MethodImplOptions.NoOptimization | MethodImplOptions.NoInlining)]
         public string GetVersion()
         {
-            return global::StringResolver.DecodeString("AXUC30AZwjI=");
+            return global::StringDecryptor.Resolve("AXUC30AZwjI=");
         }
     }
 }
