@@ -16,7 +16,7 @@ namespace GalmeLor.SmartCard.SecurityModule
 		{
 		}
 
-        Encoding pwdEncoding = Encoding.GetEncoding(1252); // ANSI / ISO Latin 1
+        Encoding pwdEncoding = CodePagesEncodingProvider.Instance.GetEncoding(1252); // ANSI / ISO Latin 1 (.NET serves code pages through this provider)
 
 		// Properties
 

@@ -24,7 +24,7 @@ namespace GalmeLor.SmartCard
 		internal static extern uint SCardReleaseContext(IntPtr hContext);
 
 		[DllImport(WinSCard, EntryPoint = "SCardListReadersW", CharSet = CharSet.Unicode)]
-		internal static extern uint SCardListReaders(IntPtr hContext, string mszGroups, char[] mszReaders, ref uint pcchReaders);
+		internal static extern uint SCardListReaders(IntPtr hContext, string mszGroups, [Out] char[] mszReaders, ref uint pcchReaders);
 
 		[DllImport(WinSCard, EntryPoint = "SCardConnectW", CharSet = CharSet.Unicode)]
 		internal static extern uint SCardConnect(IntPtr hContext, string szReader, uint dwShareMode, uint dwPreferredProtocols, out IntPtr phCard, out uint pdwActiveProtocol);

@@ -50,6 +50,17 @@ namespace DeviceIntegrator.Tests.GalmeLor
             Assert.Equal(Hex(sMac), aHmac.HashFinal());
         }
 
+        [Theory]
+        [InlineData(1, "0c60c80f961f0e71f3a9b524af6012062fe037a6")]
+        [InlineData(2, "ea6c014dc72d6f8ccd1ed92ace1d41f0d8de8957")]
+        [InlineData(4096, "4b007901b765489abead49d926f721d065a429c1")]
+        public void Password_key_derivation_matches_rfc6070(int nIterations, string sKey)
+        {
+            byte[] vbKey = new CryPasswordPKCS().DeriveKey("password", Encoding.ASCII.GetBytes("salt"), nIterations, CryDigestAlgorithm.SHA1, 20);
+
+            Assert.Equal(Hex(sKey), vbKey);
+        }
+
         public static TheoryData<Func<CryBlockCipher>, string, string, string> BlockVectors => new()
         {
             { () => new CryDES(), "133457799BBCDFF1", "0123456789ABCDEF", "85E813540F0AB405" },
