@@ -12,10 +12,10 @@ namespace BBS.BAXI
         private const int Succeeded = 1;
 
         /// <summary>Error code of the error event when nothing answers at Open.</summary>
-        public const int NoResponseFromTerminal = 7009;
+        private const int NoResponseFromTerminal = 7009;
 
         /// <summary>Method reject code of a call made while the control is not open.</summary>
-        public const int NotActive = 7103;
+        private const int NotActive = 7103;
 
         public event DisplayTextEventHandler OnDisplayText;
         public event TerminalReadyEventHandler OnTerminalReady;
