@@ -1,0 +1,8 @@
+// Stand-in for the Calrenix.Data library: EpsonPrinterProvider imports the namespace and uses no
+// member of it, so the namespace is all there is (an internal type is what makes it exist).
+namespace Calrenix.Data
+{
+    internal static class Namespace
+    {
+    }
+}
