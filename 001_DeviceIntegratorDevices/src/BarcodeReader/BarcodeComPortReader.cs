@@ -156,7 +156,7 @@ namespace DeviceIntegrator.Devices.BarcodeReader
             }
         }
     }
-    [Device(DeviceKind.VirtualBarcodeReader, "VirtualBarcodeComPortReader", "Virtual Barcode Com Port Reader", typeof(IBarcodeReaderSettings))]
+    [Device(DeviceKind.BarcodeComReader, "VirtualBarcodeComPortReader", "Virtual Barcode Com Port Reader", typeof(IBarcodeReaderSettings))]
     public class VirtualBarcodeComPortReader : IBarcodeReader, IVirtualDevice
     {
         private readonly IHubContext _hubContext;

@@ -1,5 +1,4 @@
 using DeviceIntegrator.Infrastructure.Devices;
-using DeviceIntegrator.Infrastructure.Logging;
 
 namespace DeviceIntegrator.Devices.CardReader;
 

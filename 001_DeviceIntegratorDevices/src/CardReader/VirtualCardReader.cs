@@ -14,7 +14,7 @@ namespace DeviceIntegrator.Devices.CardReader
     /// <summary>
     /// Card reader that can be used for system testing and debugging purposes
     /// </summary>
-    [Device(DeviceKind.CardReaderVirtual, "VirtualCardReader", "Virtual card reader")]
+    [Device(DeviceKind.CardReader, "VirtualCardReader", "Virtual card reader")]
     public class VirtualCardReader : ICardReader, IGantnerCardReader, IVirtualDevice
     {
         private readonly IHubContext _hubContext;
@@ -27,7 +27,7 @@ namespace DeviceIntegrator.Devices.CardReader
             _lockerInfo = new VirtualLockerInfo { LockerOneNumber = 0, LockerOneInUse = false, ExpiryDate = DateTime.Now.Date };
 
         }
-        public DeviceKind Kind => DeviceKind.CardReaderVirtual;
+        public DeviceKind Kind => DeviceKind.CardReader;
         public string Name => nameof(VirtualCardReader);
 
         public bool Initialize()

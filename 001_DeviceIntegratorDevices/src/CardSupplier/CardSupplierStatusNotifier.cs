@@ -34,7 +34,7 @@ namespace DeviceIntegrator.Devices.CardSupplier
             var json = new CardSupplierStatusDto
             {
                 EndpointId = ctx.EndpointId,
-                DeviceKind = Quaratro.Common.Devices.DeviceKind.CardSupplierInternalCrt591.ToString(),
+                DeviceKind = Quaratro.Common.Devices.DeviceKind.CardSupplier.ToString(),
                 DeviceModel = deviceModel,
                 DeviceStatus = deviceStatus,
                 DeviceErrorMessage = errorMessage

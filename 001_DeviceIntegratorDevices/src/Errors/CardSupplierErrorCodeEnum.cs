@@ -1,7 +1,7 @@
 namespace DeviceIntegrator.Devices.Errors;
 
 /// <summary>
-/// Device error codes 1 to 9, in the order the device reports them.
+/// Device error codes 1 to 9, in the order the device reports them; Unknown is the generic 100.
 /// </summary>
 public enum CardSupplierErrorCodeEnum
 {
@@ -13,5 +13,6 @@ public enum CardSupplierErrorCodeEnum
     StackerError2 = 0x06,
     PlateJam = 0x07,
     PlateEncoderError = 0x08,
-    RfCommunicationError = 0x09
+    RfCommunicationError = 0x09,
+    Unknown = 100
 }

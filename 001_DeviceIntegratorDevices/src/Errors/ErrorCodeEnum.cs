@@ -9,6 +9,7 @@ namespace DeviceIntegrator.Devices.Errors
         InvalidArgument = 99,
         DeviceNotConnected = 98,
         DeviceNotAvailable = 97,
-        InternalValidationError = 96
+        InternalValidationError = 96,
+        OperationIsNotSupported = 95
     }
 }

@@ -21,5 +21,6 @@ namespace DeviceIntegrator.Devices.Errors
         LockerManager = 13,
         FiscalizationControl = 14,
         BarcodeReader = 15,
+        SignalR = 16,
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using CleanCash_1_1;
 using NLog;
 
 namespace DeviceIntegrator.Devices.FiscalizationControl

@@ -5,7 +5,7 @@ using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.Lockers
 {
-    [Device(DeviceKind.LockerManagers, "DefaultLockerManager", "Default locker manager", new[] { typeof(ILockerManagerSettings) })]
+    [Device(DeviceKind.LockerManager, "DefaultLockerManager", "Default locker manager", new[] { typeof(ILockerManagerSettings) })]
     public class DefaultLockerManager : BaseLockerManager
     {
         private static readonly Logger Logger = NLog.LogManager.GetCurrentClassLogger();

@@ -1,5 +1,4 @@
 using DeviceIntegrator.Devices.SignatureReader.Dto;
-using DeviceIntegrator.Devices.TRING;
 using DeviceIntegrator.Infrastructure.Devices;
 using System;
 

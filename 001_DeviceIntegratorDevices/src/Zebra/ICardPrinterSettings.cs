@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.Zebra;
 /// <summary>
 /// Card printer keys share the "CardPrinter." prefix.
 /// </summary>
-[Settings("CardPrinter.", ConfigurationSource.DeviceConfig, DeviceKind.CardPrinter)]
+[Settings("CardPrinter.", ConfigurationSource.ConfigurationProvider, DeviceKind.CardPrinter)]
 public interface ICardPrinterSettings
 {
     /// <summary>

@@ -10,7 +10,7 @@ using NLog;
 /// Card reader device built on IDynamagDriverWrapper; each swipe is forwarded to the reader
 /// notification handler.
 /// </summary>
-[Device(Quaratro.Common.Devices.DeviceKind.Reader, "DynamagReader", "Dynamag Reader", typeof(IBarcodeReaderSettings))]
+[Device(Quaratro.Common.Devices.DeviceKind.BarcodeComReader, "DynamagReader", "Dynamag Reader", typeof(IBarcodeReaderSettings))]
 public sealed class DynamagReader : IDevice, IBarcodeReader
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Devices.BarcodeReader.Keyboard
     /// Registered as a barcode reader device. The keyboard-style reader itself needs no setup here;
     /// only the helper utility process is managed.
     /// </summary>
-    [Device(DeviceKind.BarcodeReader, "BarcodeKeyboardReader", "Keyboard scanner", typeof(IBarcodeReaderSettings), typeof(IKeyboardBarcodeReaderSettings))]
+    [Device(DeviceKind.BarcodeComReader, "BarcodeKeyboardReader", "Keyboard scanner", typeof(IBarcodeReaderSettings), typeof(IKeyboardBarcodeReaderSettings))]
     public class BarcodeKeyboardReader : IBarcodeReader, IKeyboardReader
     {
         private static readonly ILogger Logger = LogManager.GetCurrentClassLogger();

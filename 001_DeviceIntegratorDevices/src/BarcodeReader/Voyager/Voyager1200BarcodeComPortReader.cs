@@ -12,7 +12,7 @@ using NLog;
 
 namespace DeviceIntegrator.Devices.BarcodeReader.Voyager
 {
-    [Device(DeviceKind.Voyager1200BarcodeComPortReader, "Voyager1200BarcodeComPortReader", "Voyager",
+    [Device(DeviceKind.BarcodeComReader, "Voyager1200BarcodeComPortReader", "Voyager",
         typeof(IBarcodeReaderSettings), typeof(IComBarcodeReaderSettings))]
     public class Voyager1200BarcodeComPortReader : BarcodeComPortReader
     {

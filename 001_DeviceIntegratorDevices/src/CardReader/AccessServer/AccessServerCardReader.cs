@@ -10,7 +10,7 @@ using NLog;
 
 namespace DeviceIntegrator.Devices.CardReader.AccessServer
 {
-    [DeviceAttribute(DeviceKind.AccessServerCardReader, "AccessServerCardReader", "Access Server Card Reader",
+    [DeviceAttribute(DeviceKind.CardReader, "AccessServerCardReader", "Access Server Card Reader",
         typeof(ICardReaderSettings), typeof(IAccessServerCardReaderSettings))]
     public class AccessServerCardReader : BaseCardReader
     {

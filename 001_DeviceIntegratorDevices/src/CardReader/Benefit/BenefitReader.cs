@@ -13,7 +13,7 @@ using NLog;
 
 namespace DeviceIntegrator.Devices.CardReader.Benefit
 {
-    [Device(DeviceKind.BenefitReader, "BenefitReader", "Benefit reader", typeof(IBenefitCardReaderSettings))]
+    [Device(DeviceKind.BenefitCardReader, "BenefitReader", "Benefit reader", typeof(IBenefitCardReaderSettings))]
     public class BenefitReader : IPushDevice, IBenefitCardReader
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

@@ -19,7 +19,7 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic
     /// Polls a LEGIC reader once a second through a 32-bit wrapper process and broadcasts each new
     /// card over SignalR.
     /// </summary>
-    [Device(DeviceKind.Reader, nameof(EvoLegicReader), "Reader EVO LEGIC", typeof(ICardReaderSettings), typeof(IEvoLegicReaderSettings))]
+    [Device(DeviceKind.CardReader, nameof(EvoLegicReader), "Reader EVO LEGIC", typeof(ICardReaderSettings), typeof(IEvoLegicReaderSettings))]
     public class EvoLegicReader : BaseCardReader
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

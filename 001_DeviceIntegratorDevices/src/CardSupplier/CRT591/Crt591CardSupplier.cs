@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591
     /// <summary>
     /// Thin adapter that maps the generic card supplier interface onto the CRT-591 executor.
     /// </summary>
-    [Device(Quaratro.Common.Devices.DeviceKind.CardSupplierInternalCrt591, "Crt591CardSupplier", "CRT-591 Card Supplier", typeof(ICardSupplierSettings), typeof(ICrt591Settings))]
+    [Device(Quaratro.Common.Devices.DeviceKind.CardSupplier, "Crt591CardSupplier", "CRT-591 Card Supplier", typeof(ICardSupplierSettings), typeof(ICrt591Settings))]
     public class Crt591CardSupplier : ICardSupplier
     {
         private readonly ICrt591Executor _executor;

@@ -25,7 +25,7 @@ using NLog;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
 {
-    [Device(DeviceKind.ChdPrinter, "ChdPrinter", "Chd printer", typeof(IReceiptPrinterSettings), typeof(IChdPrinterSettings))]
+    [Device(DeviceKind.ReceiptPrinter, "ChdPrinter", "Chd printer", typeof(IReceiptPrinterSettings), typeof(IChdPrinterSettings))]
     public class ChdPrinter : IChdPrinter
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

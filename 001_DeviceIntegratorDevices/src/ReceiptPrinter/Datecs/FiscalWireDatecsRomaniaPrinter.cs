@@ -19,7 +19,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs;
 /// Represents a printer for Fiscal Wire Datecs Romania.
 /// </summary>
 [Device(
-    DeviceKind.FiscalWireDatecsRomaniaPrinter,
+    DeviceKind.ReceiptPrinter,
     "FiscalWireDatecsRomaniaPrinter",
     "Fiscalwire Datecs Romania printer",
     typeof(IReceiptPrinterSettings),

@@ -1,5 +1,3 @@
-using Gma.QrCodeNet.Encoding;
-
 namespace DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 
 /// <summary>

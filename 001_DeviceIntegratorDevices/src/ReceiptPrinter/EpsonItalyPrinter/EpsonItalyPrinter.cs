@@ -12,7 +12,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
     /// Registered as a printer that takes both the generic receipt printer settings and the Epson
     /// Italy settings.
     /// </summary>
-    [Device(DeviceKind.Printer, "EpsonItalyPrinter", "EPSON Italy Printer", new[]
+    [Device(DeviceKind.ReceiptPrinter, "EpsonItalyPrinter", "EPSON Italy Printer", new[]
     {
         typeof(IReceiptPrinterSettings),
         typeof(IEpsonItalyPrinterSettings)

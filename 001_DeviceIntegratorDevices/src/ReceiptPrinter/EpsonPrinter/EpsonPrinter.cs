@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
     /// <summary>
     /// Windows receipt printer; every call goes to the provider with device index 0.
     /// </summary>
-    [Device(DeviceKind.Printer, "EpsonPrinter", "Windows Printer", typeof(IReceiptPrinterSettings), typeof(IEpsonPrinterSettings), typeof(IWindowsPrinterPortugalSettings), typeof(ISaleServiceSettings))]
+    [Device(DeviceKind.ReceiptPrinter, "EpsonPrinter", "Windows Printer", typeof(IReceiptPrinterSettings), typeof(IEpsonPrinterSettings), typeof(IWindowsPrinterPortugalSettings), typeof(ISaleServiceSettings))]
     public class EpsonPrinter : IEpsonPrinter
     {
         private readonly IEpsonPrinterSettings _epsonPrinterSettings;

@@ -13,7 +13,7 @@ using NLog;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal;
 
-[Device(Quaratro.Common.Devices.DeviceKind.Printer, DeviceKey, "POSNET Thermal", typeof(IReceiptPrinterSettings), typeof(IPosnetThermalPrinterSettings))]
+[Device(Quaratro.Common.Devices.DeviceKind.ReceiptPrinter, DeviceKey, "POSNET Thermal", typeof(IReceiptPrinterSettings), typeof(IPosnetThermalPrinterSettings))]
 public class PosnetThermalPrinter(
     IReceiptPrinterSettings receiptPrinterSettings,
     IPosnetThermalPrinterSettings posnetThermalPrinterSettings,

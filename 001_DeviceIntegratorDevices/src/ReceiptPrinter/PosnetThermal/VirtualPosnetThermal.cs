@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
     /// <summary>
     /// Simulated fiscal printer for testing: every operation succeeds without any device I/O.
     /// </summary>
-    [Device(DeviceKind.Printer, "VirtualPosnetThermal", "Virtual Posnet Thermal")]
+    [Device(DeviceKind.ReceiptPrinter, "VirtualPosnetThermal", "Virtual Posnet Thermal")]
     public class VirtualPosnetThermal : IPosnetThermalPrinter
     {
         private readonly ITime _time;

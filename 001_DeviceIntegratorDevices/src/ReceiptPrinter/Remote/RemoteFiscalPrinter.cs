@@ -6,7 +6,7 @@ using DeviceIntegrator.Infrastructure.Devices;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.Remote;
 
-[Device(DeviceKind.Printer, "RemoteFiscalPrinter", "Remote fiscal printer",
+[Device(DeviceKind.ReceiptPrinter, "RemoteFiscalPrinter", "Remote fiscal printer",
     typeof(IReceiptPrinterSettings), typeof(IRemoteFiscalPrinterSettings))]
 public sealed class RemoteFiscalPrinter : IRemoteFiscalPrinter
 {

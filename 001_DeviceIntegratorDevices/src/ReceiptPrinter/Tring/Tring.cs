@@ -15,7 +15,7 @@ using Tring.Fiscal.Driver;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
 {
-    [DeviceAttribute(Quaratro.Common.Devices.DeviceKind.Tring, "Tring", "Tring", typeof(IReceiptPrinterSettings))]
+    [DeviceAttribute(Quaratro.Common.Devices.DeviceKind.ReceiptPrinter, "Tring", "Tring", typeof(IReceiptPrinterSettings))]
     public class Tring : IReceiptPrinter
     {
         private readonly TringFiskalniPrinter _printer;

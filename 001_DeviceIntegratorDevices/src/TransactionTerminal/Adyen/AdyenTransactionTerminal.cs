@@ -16,7 +16,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen;
 /// Registers this as a POS device that needs both the base terminal settings and the Adyen
 /// settings.
 /// </summary>
-[Device(DeviceKind.Pos, "AdyenTransactionTerminal", "Adyen middleware", new[] { typeof(IBaseTerminalSettings), typeof(IAdyenSettings) })]
+[Device(DeviceKind.TransactionTerminal, "AdyenTransactionTerminal", "Adyen middleware", new[] { typeof(IBaseTerminalSettings), typeof(IAdyenSettings) })]
 public class AdyenTransactionTerminal : BaseTerminal, IRefundable, IManualSettlementExecutor
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.CmDotCom
     /// Registers this as a POS device that needs both the base terminal settings and the cm.com
     /// settings.
     /// </summary>
-    [Device(DeviceKind.Pos, "CmDotComTransactionTerminal", "cm.com", new[] { typeof(TerminalBase.IBaseTerminalSettings), typeof(ICmDotComSettings) })]
+    [Device(DeviceKind.TransactionTerminal, "CmDotComTransactionTerminal", "cm.com", new[] { typeof(TerminalBase.IBaseTerminalSettings), typeof(ICmDotComSettings) })]
     public class CmDotComTransactionTerminal : TerminalBase.BaseTerminal, IRefundable
     {
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

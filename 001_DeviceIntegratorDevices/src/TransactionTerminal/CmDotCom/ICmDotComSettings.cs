@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.CmDotCom;
 /// Every key is read under the "Terminal.CmDotCom." prefix from the device configuration of a
 /// transaction terminal.
 /// </summary>
-[Settings("Terminal.CmDotCom.", ConfigurationSource.Device, DeviceKind.TransactionTerminal)]
+[Settings("Terminal.CmDotCom.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface ICmDotComSettings
 {
     [DeviceKey("", DeviceConfig.ConfigValueType.Text,

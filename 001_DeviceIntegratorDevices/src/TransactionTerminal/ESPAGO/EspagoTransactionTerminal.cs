@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
   /// <summary>
   /// The attribute registers this device with both the base and the Espago-specific settings types.
   /// </summary>
-  [Device( DeviceKind.EspagoTransactionTerminal, "EspagoTransactionTerminal", "Espago terminal",
+  [Device( DeviceKind.TransactionTerminal, "EspagoTransactionTerminal", "Espago terminal",
     typeof( IBaseTerminalSettings ), typeof( IEspagoSettings ) )]
   public class EspagoTransactionTerminal : TerminalWithTransactionStatus
   {

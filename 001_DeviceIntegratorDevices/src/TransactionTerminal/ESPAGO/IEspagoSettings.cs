@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
     /// <summary>
     /// The values are read from the database under the "Terminal.Espago." prefix.
     /// </summary>
-    [Settings("Terminal.Espago.", ConfigurationSource.FromDatabase, DeviceKind.TransactionTerminal)]
+    [Settings("Terminal.Espago.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IEspagoSettings
     {
         [DeviceKey("", ConfigValueType.String, DisplayName = "Defines basic authentication username", IsManualSetting = false)]

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea
     /// <summary>
     /// Serial settings read from the database under the "Terminal.Geidea." prefix.
     /// </summary>
-    [Settings("Terminal.Geidea.", ConfigurationSource.FromDatabase, DeviceKind.TransactionTerminal)]
+    [Settings("Terminal.Geidea.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IGeideaComTerminalSettings
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea
     /// <summary>
     /// Holds only the print flag; the connection details are not part of these settings.
     /// </summary>
-    [Settings("Terminal.GeideaTcpIp.", ConfigurationSource.FromDatabase, DeviceKind.TransactionTerminal)]
+    [Settings("Terminal.GeideaTcpIp.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IGeideaTcpIpTerminalSettings
     {
         [DeviceKey("true", ConfigValueType.Bool, IsManualSetting = false, DisplayName = "Print on terminal")]

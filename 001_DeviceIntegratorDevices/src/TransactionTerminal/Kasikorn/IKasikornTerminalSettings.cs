@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Kasikorn
     /// Kasikorn settings are read from the file under the given key prefix. They are grouped under
     /// the same device kind as the other terminals.
     /// </summary>
-    [Settings("IElavonTerminalIpProvider.Kasikorn.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    [Settings("IElavonTerminalIpProvider.Kasikorn.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IKasikornTerminalSettings
     {
         /// <summary>

@@ -8,7 +8,7 @@ using DeviceIntegrator.Infrastructure.Configuration.Attributes;
 /// <summary>
 /// This is a Kasikorn transaction terminal.
 /// </summary>
-[Device(DeviceKind.KasikornTransactionTerminal,
+[Device(DeviceKind.TransactionTerminal,
     "KasikornTransactionTerminal",
     "Kasikorn transaction terminal",
     typeof(IBaseTransactionTerminalSettings),

@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore
     /// Settings for a Moneris Core terminal, read from the file; all four values are entered by
     /// hand.
     /// </summary>
-    [Settings("Terminal.Moneris.Core.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    [Settings("Terminal.Moneris.Core.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IMonerisCoreSettings
     {
         /// <summary>

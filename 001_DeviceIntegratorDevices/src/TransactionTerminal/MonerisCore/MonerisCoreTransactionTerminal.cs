@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore
     /// <summary>
     /// Semi-integrated terminal. All payment work goes through the executor over TCP.
     /// </summary>
-    [Device(DeviceKind.MonerisCoreTransactionTerminal, "MonerisCoreTransactionTerminal", "Moneris Core Semi-Integrated", typeof(IBaseTerminalSettings), typeof(IMonerisCoreSettings))]
+    [Device(DeviceKind.TransactionTerminal, "MonerisCoreTransactionTerminal", "Moneris Core Semi-Integrated", typeof(IBaseTerminalSettings), typeof(IMonerisCoreSettings))]
     public class MonerisCoreTransactionTerminal : BaseTerminal
     {
         private readonly IMonerisCoreSettings _monerisCoreSettings;

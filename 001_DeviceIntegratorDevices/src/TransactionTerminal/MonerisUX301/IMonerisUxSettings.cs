@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
     /// <summary>
     /// Settings for a Moneris UX terminal, read from the file.
     /// </summary>
-    [Settings("Terminal.Moneris.UX.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    [Settings("Terminal.Moneris.UX.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IMonerisUxSettings
     {
         /// <summary>

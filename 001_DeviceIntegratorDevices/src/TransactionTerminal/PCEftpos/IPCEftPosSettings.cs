@@ -10,7 +10,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos
     /// The keys are read under the prefix "Terminal.PcPosEft."; each DeviceKey gives the default
     /// used when no value is set.
     /// </summary>
-    [SettingsAttribute("Terminal.PcPosEft.", ConfigurationSource.DeviceApi, DeviceKind.TransactionTerminal)]
+    [SettingsAttribute("Terminal.PcPosEft.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IPCEftPosSettings
     {
         [DeviceKey("127.0.0.1", type: DeviceConfig.ConfigValueType.String, DisplayName = "Terminal service ip", IsManualSetting = true)]

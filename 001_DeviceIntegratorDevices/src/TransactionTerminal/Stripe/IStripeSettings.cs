@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Stripe;
 /// Every key in this group shares the "Terminal.Stripe." prefix and is read from device
 /// configuration.
 /// </summary>
-[Settings("Terminal.Stripe.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+[Settings("Terminal.Stripe.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface IStripeSettings
 {
     /// <summary>

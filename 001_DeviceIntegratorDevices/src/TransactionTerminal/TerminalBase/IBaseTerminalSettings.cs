@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
 /// <summary>
 /// The "Terminal." prefix is shared by every transaction terminal, whatever its provider.
 /// </summary>
-[Settings("Terminal.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+[Settings("Terminal.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface IBaseTerminalSettings
 {
     /// <summary>

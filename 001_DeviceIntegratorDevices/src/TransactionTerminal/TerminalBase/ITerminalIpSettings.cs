@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
 /// <summary>
 /// Shared IP setting for network terminals, under the "TerminalIp." prefix.
 /// </summary>
-[Settings("TerminalIp.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+[Settings("TerminalIp.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface ITerminalIpSettings
 {
     /// <summary>

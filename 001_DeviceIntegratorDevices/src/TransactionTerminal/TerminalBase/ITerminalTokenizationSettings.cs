@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
 /// The prefix is "Terminal.Elavon.", so the key sits with the Elavon settings even though the
 /// interface is in TerminalBase.
 /// </summary>
-[Settings("Terminal.Elavon.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+[Settings("Terminal.Elavon.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface ITerminalTokenizationSettings
 {
     [DeviceKey("", DeviceConfig.ConfigValueType.Boolean, IsManualSetting = true,

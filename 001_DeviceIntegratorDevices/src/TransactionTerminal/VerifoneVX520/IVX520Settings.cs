@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520;
 /// <summary>
 /// Serial connection and currency for the VX520, under the "Terminal.VX520." prefix.
 /// </summary>
-[Settings("Terminal.VX520.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+[Settings("Terminal.VX520.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface IVX520Settings
 {
     [DeviceKey("", DeviceConfig.ConfigValueType.String, DisplayName = "COM Port",

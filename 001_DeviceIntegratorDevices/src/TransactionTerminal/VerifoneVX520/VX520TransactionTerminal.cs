@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
     /// <summary>
     /// Device entry for the serial counter terminal. Line settings come from IVX520Settings.
     /// </summary>
-    [Device(DeviceKind.VX520TransactionTerminal, "VX520TransactionTerminal", "Verifone VX520 Transaction Terminal",
+    [Device(DeviceKind.TransactionTerminal, "VX520TransactionTerminal", "Verifone VX520 Transaction Terminal",
         typeof(IVX520Settings))]
     public class VX520TransactionTerminal : BaseTerminal
     {

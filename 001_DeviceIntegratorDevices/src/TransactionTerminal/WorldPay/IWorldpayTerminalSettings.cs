@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.WorldPay;
 /// <summary>
 /// Address and port of the Worldpay service this layer connects to.
 /// </summary>
-[Settings("Terminal.Worldpay.", ConfigurationSource.DeviceConfig, DeviceKind.TransactionTerminal)]
+[Settings("Terminal.Worldpay.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface IWorldpayTerminalSettings
 {
     /// <summary>

@@ -10,7 +10,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.WorldPay;
 /// <summary>
 /// Registers the device kind together with the settings types it needs.
 /// </summary>
-[DeviceAttribute(DeviceKind.WorldpayTransactionTerminal, "WorldpayTransactionTerminal", "Worldpay Transaction Terminal",
+[DeviceAttribute(DeviceKind.TransactionTerminal, "WorldpayTransactionTerminal", "Worldpay Transaction Terminal",
                          typeof(IBaseTerminalSettings),
                          typeof(IWorldpayTerminalSettings))]
 public sealed class WorldpayTransactionTerminal : BaseTerminal, IRefundable, IManualSettlementExecutor

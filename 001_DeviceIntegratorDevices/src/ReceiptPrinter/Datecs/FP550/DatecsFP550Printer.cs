@@ -9,7 +9,7 @@ using Quaratro.Common.Devices;
 namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FP550;
 
 [Device(
-    DeviceKind.DatecsFp550Printer,
+    DeviceKind.ReceiptPrinter,
     "DatecsFP550Printer",
     "Datecs FP550 printer",
     typeof(IReceiptPrinterSettings),

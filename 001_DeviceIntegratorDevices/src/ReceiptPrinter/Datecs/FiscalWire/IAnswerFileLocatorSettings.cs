@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire;
 /// <summary>
 /// Controls where answer files are looked for and how their names are built.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.File, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
 public interface IAnswerFileLocatorSettings
 {
     [DeviceKey(@"C:\FiscalWireAnswers", DeviceConfig.ConfigValueType.String, DisplayName = "FiscalWire printer answer file directory")]

@@ -12,7 +12,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFisc
     /// Registers this class as the additional non-fiscal receipt printer. Every call goes to the
     /// shared Epson provider with device index 0.
     /// </summary>
-    [Device(DeviceKind.AdditionalNonFiscalReceiptPrinter,
+    [Device(DeviceKind.NonFiscalReceiptPrinter,
         "AdditionalNonFiscalReceiptPrinter", "Additional non-fiscal receipt printer",
         typeof(IAdditionalNonFiscalReceiptPrinterSettings))]
     public class AdditionalNonFiscalReceiptPrinter : IAdditionalNonFiscalReceiptPrinter

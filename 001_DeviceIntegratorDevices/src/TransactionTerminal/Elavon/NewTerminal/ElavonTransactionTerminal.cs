@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewTerminal;
 /// <summary>
 /// Device registration: settings are read through both the base terminal and IP settings types.
 /// </summary>
-[Device(DeviceKind.Elavon, "ElavonTransactionTerminal", "Elavon Transaction Terminal [V2.0]",
+[Device(DeviceKind.TransactionTerminal, "ElavonTransactionTerminal", "Elavon Transaction Terminal [V2.0]",
     typeof(IBaseTerminalSettings), typeof(ITerminalIpSettings))]
 public sealed class ElavonTransactionTerminal : BaseTerminal, IManualSettlementExecutor
 {

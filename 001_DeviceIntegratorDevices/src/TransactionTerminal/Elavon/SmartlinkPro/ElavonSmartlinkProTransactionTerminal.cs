@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.SmartlinkPro;
 /// Registers the device with base, IP and tokenization settings. The tokenization settings are
 /// consumed by the transaction handler, not by this class.
 /// </summary>
-[Device(DeviceKind.ElavonSmartlinkProTransactionTerminal, "ElavonSmartlinkProTransactionTerminal",
+[Device(DeviceKind.TransactionTerminal, "ElavonSmartlinkProTransactionTerminal",
     "Elavon Smartlink Pro Transaction Terminal", typeof(IBaseTerminalSettings), typeof(ITerminalIpSettings), typeof(ITerminalTokenizationSettings))]
 public sealed class ElavonSmartlinkProTransactionTerminal : BaseTerminal, IManualSettlementExecutor
 {

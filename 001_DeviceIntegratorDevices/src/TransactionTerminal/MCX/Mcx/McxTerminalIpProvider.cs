@@ -18,7 +18,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
     /// Registered as the provider for the MCX TCP/IP terminal kind; it takes both the base terminal
     /// settings and the MCX-specific settings.
     /// </summary>
-    [Device(DeviceKind.TransactionTerminal_McxIp, "McxTerminalIpProvider",
+    [Device(DeviceKind.TransactionTerminal, "McxTerminalIpProvider",
         "MCX TCP/IP transaction terminal",
         typeof(IBaseTransactionTerminalSettings), typeof(IMcxTerminalSettings))]
     public class McxTerminalIpProvider

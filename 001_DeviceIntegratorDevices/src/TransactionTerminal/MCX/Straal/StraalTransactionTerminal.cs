@@ -3,7 +3,7 @@ using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Straal;
 
-[Device(DeviceKind.StraalTransactionTerminal, "StraalTransactionTerminal",
+[Device(DeviceKind.TransactionTerminal, "StraalTransactionTerminal",
     "Straal TCP/IP transaction terminal", typeof(IBaseTransactionTerminalSettings))]
 public sealed class StraalTransactionTerminal : TransactionTerminal<IStraalTransactionExecutor,
     VirtualDailySettlementProvider>

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
     /// <summary>
     /// Settings for a Nets Baxi terminal, read from the file.
     /// </summary>
-    [Settings("Terminal.Nets.Baxi.", ConfigurationSource.File, DeviceKind.IElavonTerminalIpProvider)]
+    [Settings("Terminal.Nets.Baxi.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IBaxiNetsTerminalSettings
     {
         /// <summary>

@@ -13,7 +13,7 @@ using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
 {
-    [Device(DeviceKind.NetsTransactionTerminal, "NetsTransactionTerminal", "Nets Transaction Terminal",
+    [Device(DeviceKind.TransactionTerminal, "NetsTransactionTerminal", "Nets Transaction Terminal",
         typeof(IBaseTerminalSettings),
         typeof(IBaxiNetsTerminalSettings))]
     public sealed class NetsTransactionTerminal : BaseTerminal, IManualSettlementExecutor, IPaymentSignatureHandler,

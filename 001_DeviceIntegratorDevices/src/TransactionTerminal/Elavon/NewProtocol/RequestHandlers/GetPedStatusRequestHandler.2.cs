@@ -23,7 +23,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Reques
     /// The values are read from the file under the "GetPedStatusRequestHandler." prefix, like the
     /// other handler settings.
     /// </summary>
-    [Settings("GetPedStatusRequestHandler.", ConfigurationSource.FromFile, DeviceKind.TransactionTerminal)]
+    [Settings("GetPedStatusRequestHandler.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IGetPedStatusRequestHandlerSettings 
     {
         /// <summary>

@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Reques
     /// <summary>
     /// The values are read from the file under the "DoSettlementRequestHandler." prefix.
     /// </summary>
-    [Settings("DoSettlementRequestHandler.", ConfigurationSource.FromFile, DeviceKind.TransactionTerminal)]
+    [Settings("DoSettlementRequestHandler.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IDoSettlementRequestHandlerSettings
     {
         /// <summary>

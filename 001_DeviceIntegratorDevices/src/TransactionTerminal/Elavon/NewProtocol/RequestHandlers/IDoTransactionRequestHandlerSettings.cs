@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Reques
     /// <summary>
     /// The values are read from the file under the "DoTransactionRequestHandler." prefix.
     /// </summary>
-    [Settings("DoTransactionRequestHandler.", ConfigurationSource.FromFile, DeviceKind.TransactionTerminal)]
+    [Settings("DoTransactionRequestHandler.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IDoTransactionRequestHandlerSettings
     {
         /// <summary>

@@ -1,0 +1,8 @@
+namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter;
+
+/// <summary>
+/// The Epson Italy receipt printer.
+/// </summary>
+public interface IEpsonItalyPrinter : IReceiptPrinter
+{
+}
