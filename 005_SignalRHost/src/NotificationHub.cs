@@ -8,10 +8,8 @@ using System.Threading.Tasks;
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices;
 using DeviceIntegrator.Devices.AccessServer;
-using DeviceIntegrator.Devices.AccessServer.Dto;
 using DeviceIntegrator.Devices.Backlight;
 using DeviceIntegrator.Devices.Biometric;
-using DeviceIntegrator.Devices.Biometric.Dto;
 using DeviceIntegrator.Devices.CardReader;
 using DeviceIntegrator.Devices.CardReader.Gantner;
 using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter;
@@ -25,11 +23,6 @@ using DeviceIntegrator.Devices.Lockers;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Chd;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
-using DeviceIntegrator.Devices.ReceiptPrinter.Exceptions;
-using DeviceIntegrator.Devices.ReceiptPrinter.Operations;
-using DeviceIntegrator.Devices.ReceiptPrinter.Operations.Base;
-using DeviceIntegrator.Devices.RenewPass;
-using DeviceIntegrator.Devices.RenewPass.Dto;
 using DeviceIntegrator.Devices.SignatureReader;
 using DeviceIntegrator.Devices.SignatureReader.Dto;
 using DeviceIntegrator.Devices.SignatureReader.Wacom;
@@ -115,7 +108,7 @@ namespace SignalRHost
                             {
                                 Status = false,
                                 FailureReason =
-                                    $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Know)}",
+                                    $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Unknown)}",
                             }
                         });
                 }
@@ -178,7 +171,7 @@ namespace SignalRHost
                         {
                             Status = false,
                             FailureReason =
-                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Know)}",
+                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -209,7 +202,7 @@ namespace SignalRHost
                         {
                             Status = false,
                             FailureReason =
-                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Know)}",
+                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -238,7 +231,7 @@ namespace SignalRHost
                         {
                             Status = false,
                             FailureReason =
-                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Know)}",
+                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -282,7 +275,7 @@ namespace SignalRHost
                         {
                             Status = false,
                             FailureReason =
-                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Know)}",
+                                $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignalR, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -404,7 +397,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.Error99)}"
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.InvalidArgument)}"
                         });
                 }
                 return Task.Factory.StartNew(() =>
@@ -419,7 +412,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.Error98)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.DeviceNotConnected)}"
                             });
                         return;
                     }
@@ -481,7 +474,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -491,7 +484,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -514,7 +507,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Error99)}"
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.InvalidArgument)}"
                         });
                 }
                 return Task.Factory.StartNew(() =>
@@ -529,7 +522,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Error98)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.DeviceNotConnected)}"
                             });
                             return;
                         }
@@ -588,7 +581,7 @@ namespace SignalRHost
                                             new
                                             {
                                                 Status = false,
-                                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Know)}"
+                                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Unknown)}"
                                             });
                                         break;
                                     }
@@ -625,7 +618,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -635,7 +628,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardPrinter, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -663,7 +656,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error98)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotConnected)}"
                                 });
                             return;
                         }
@@ -679,7 +672,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -707,7 +700,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error98)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotConnected)}"
                                 });
                             return;
                         }
@@ -723,7 +716,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -747,7 +740,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error99)}"
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.InvalidArgument)}"
                         });
                 }
                 return Task.Factory.StartNew(() =>
@@ -762,7 +755,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error98)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotConnected)}"
                                 });
                             return;
                         }
@@ -780,7 +773,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (System.Runtime.InteropServices.COMException ex)
@@ -790,7 +783,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (IOException ex)
@@ -800,7 +793,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -810,7 +803,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -829,7 +822,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error99)}"
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.InvalidArgument)}"
                         });
                 }
                 return Task.Factory.StartNew(() =>
@@ -869,7 +862,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (UnauthorizedAccessException ex)
@@ -879,7 +872,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (System.Runtime.InteropServices.COMException ex)
@@ -889,7 +882,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (IOException ex)
@@ -899,7 +892,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -909,7 +902,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -930,7 +923,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error99)}"
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.InvalidArgument)}"
                         });
                 }
                 return Task.Factory.StartNew(() =>
@@ -970,7 +963,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                                 });
                         }
                         catch (UnauthorizedAccessException ex)
@@ -980,7 +973,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                                 });
                         }
                         catch (System.Runtime.InteropServices.COMException ex)
@@ -990,7 +983,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                                 });
                         }
                         catch (IOException ex)
@@ -1000,7 +993,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                                 });
                         }
                         catch (Exception ex)
@@ -1010,7 +1003,7 @@ namespace SignalRHost
                                 new
                                 {
                                     Status = false,
-                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Know)}"
+                                    FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Unknown)}"
                                 });
                         }
                     }
@@ -1063,7 +1056,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (UnauthorizedAccessException ex)
@@ -1073,7 +1066,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (System.Runtime.InteropServices.COMException ex)
@@ -1083,7 +1076,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (IOException ex)
@@ -1093,7 +1086,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -1103,7 +1096,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -1298,7 +1291,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.Operations, ErrorCodeEnum.Error99)}"
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LocalOperations, ErrorCodeEnum.InvalidArgument)}"
                         });
                 }
 
@@ -1349,7 +1342,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.Operations, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LocalOperations, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -1373,7 +1366,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Error98)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.DeviceNotConnected)}"
                             });
                         return;
                     }
@@ -1390,7 +1383,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (FileNotFoundException ex)
@@ -1400,7 +1393,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (IOException ex)
@@ -1410,7 +1403,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -1420,7 +1413,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -1467,7 +1460,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (System.Runtime.InteropServices.COMException ex)
@@ -1477,7 +1470,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -1487,7 +1480,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.DocumentScanner, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -1508,7 +1501,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Error98)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.DeviceNotConnected)}"
                             });
                         return;
                     }
@@ -1530,7 +1523,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -1540,7 +1533,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -1560,7 +1553,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Error98)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.DeviceNotConnected)}"
                             });
                         return;
                     }
@@ -1582,7 +1575,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -1592,7 +1585,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });
@@ -1623,7 +1616,7 @@ namespace SignalRHost
                     var lockerManager = _deviceFactory.Create<ILockerManager>(_selectedDevicesSettings.SelectedLockerManager);
                     if (lockerManager == null)
                     {
-                        sendError(ErrorCodeEnum.Error98);
+                        sendError(ErrorCodeEnum.DeviceNotConnected);
                         return;
                     }
                     try
@@ -1643,13 +1636,13 @@ namespace SignalRHost
                     {
                         Logger.Error(ex, "Failed to assign card, the device might not be available");
 
-                        sendError(ErrorCodeEnum.Error97);
+                        sendError(ErrorCodeEnum.DeviceNotAvailable);
                     }
                     catch (Exception ex)
                     {
                         Logger.Error(ex, "Failed to assign card, error occurred");
 
-                        sendError(ErrorCodeEnum.Know);
+                        sendError(ErrorCodeEnum.Unknown);
                     }
                 });
             }
@@ -1677,7 +1670,7 @@ namespace SignalRHost
                     var lockerManager = _deviceFactory.Create<ILockerManager>(_selectedDevicesSettings.SelectedLockerManager);
                     if (lockerManager == null)
                     {
-                        sendError(ErrorCodeEnum.Error98);
+                        sendError(ErrorCodeEnum.DeviceNotConnected);
                         return;
                     }
                     try
@@ -1702,13 +1695,13 @@ namespace SignalRHost
                     {
                         Logger.Error(ex, "Failed to assign card, the device might not be available");
 
-                        sendError(ErrorCodeEnum.Error97);
+                        sendError(ErrorCodeEnum.DeviceNotAvailable);
                     }
                     catch (Exception ex)
                     {
                         Logger.Error(ex, "Failed to assign card, error occurred");
 
-                        sendError(ErrorCodeEnum.Know);
+                        sendError(ErrorCodeEnum.Unknown);
                     }
                 });
             }
@@ -1753,7 +1746,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
@@ -1763,7 +1756,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (IOException ex)
@@ -1773,7 +1766,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (Exception ex)
@@ -1783,7 +1776,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Know)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -1808,7 +1801,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error98)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotConnected)}",
                         });
                     return;
                 }
@@ -1833,7 +1826,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
@@ -1843,7 +1836,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (IOException ex)
@@ -1853,7 +1846,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (Exception ex)
@@ -1863,7 +1856,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Know)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -1883,7 +1876,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error98)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotConnected)}",
                         });
                     return;
                 }
@@ -1906,7 +1899,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
@@ -1916,7 +1909,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (IOException ex)
@@ -1926,7 +1919,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Error97)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.DeviceNotAvailable)}",
                         });
                 }
                 catch (Exception ex)
@@ -1936,7 +1929,7 @@ namespace SignalRHost
                         new
                         {
                             Status = false,
-                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Know)}",
+                            FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SignatureReader, ErrorCodeEnum.Unknown)}",
                         });
                 }
             }
@@ -1955,7 +1948,7 @@ namespace SignalRHost
                     new
                     {
                         Status = false,
-                        FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.Error99)}"
+                        FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.InvalidArgument)}"
                     });
                 }
                 return Task.Factory.StartNew(() =>
@@ -1971,7 +1964,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.Error98)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotConnected)}"
                             });
                             return;
                         }
@@ -1996,7 +1989,7 @@ namespace SignalRHost
                                             {
                                                 Status = false,
                                                 FailureReason =
-                                                    $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, "1")}"
+                                                    $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, "1")}"
                                             });
                                         break;
                                     }
@@ -2006,7 +1999,7 @@ namespace SignalRHost
                                             new
                                             {
                                                 Status = false,
-                                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.Know)}"
+                                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.Unknown)}"
                                             });
                                         break;
                                     }
@@ -2022,7 +2015,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.Error97)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotAvailable)}"
                             });
                     }
                     catch (Exception ex)
@@ -2032,7 +2025,7 @@ namespace SignalRHost
                             new
                             {
                                 Status = false,
-                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.Know)}"
+                                FailureReason = $"{ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.Unknown)}"
                             });
                     }
                 });

@@ -11,7 +11,7 @@ using DeviceIntegrator.Infrastructure.LocalDB.Structure;
 using NLog;
 
 [DependencyAttribute]
-public class ReceiptLocalDbService : IReceiptLocalDbService, IReceiptDbService
+public class ReceiptLocalDbService : IReceiptDbService
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
     private readonly IRepository<Operation> _operationRepository;
@@ -51,7 +51,7 @@ public class ReceiptLocalDbService : IReceiptLocalDbService, IReceiptDbService
         if (operation != null && operation.Value > DateTime.MinValue)
         {
             Logger.Error("ReceiptLocalDbService.ValidateIfPrintReceiptOperationExistsInLocalDb:: The receipt for the transaction's ID has been already printed.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ThermalPrinterErrorCodeEnum.DuplicatedLocalDbInstance));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ThermalPrinterErrorCodeEnum.AlreadyPrinted));
         }
     }
 

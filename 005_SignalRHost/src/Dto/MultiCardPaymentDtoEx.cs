@@ -2,7 +2,6 @@ namespace SignalRHost.Dto;
 
 using System.Collections.Generic;
 using System.Linq;
-using DeviceIntegrator.Interface.Dto;
 
 public interface IMultipleTransactionPayment
 {

@@ -12,8 +12,8 @@ public sealed class TransactionTerminalSupportedRefundResponse
 
     public TransactionTerminalSupportedRefundResponse(RefundType supportedRefunds)
     {
-        IsTransactionRefundSupported = (supportedRefunds | RefundType.TransactionRequired) == RefundType.TransactionRequired;
-        IsAmountRefundSupported = (supportedRefunds | RefundType.AmountRequired) == RefundType.AmountRequired;
+        IsTransactionRefundSupported = (supportedRefunds | RefundType.Transaction) == RefundType.Transaction;
+        IsAmountRefundSupported = (supportedRefunds | RefundType.Amount) == RefundType.Amount;
     }
 
     public bool IsTransactionRefundSupported { get; }

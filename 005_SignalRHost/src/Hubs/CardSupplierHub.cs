@@ -138,7 +138,7 @@ namespace SignalRHost.Hubs
 
             Logger.Error("Card supplier is not connected.");
             // A null device is reported as a lost connection.
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardSupplier, ErrorCodeEnum.DiConnectionLost));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardSupplier, ErrorCodeEnum.DeviceNotConnected));
         }
     }
 }

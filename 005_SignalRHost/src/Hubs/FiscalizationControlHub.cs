@@ -1,3 +1,4 @@
+using SignalRHost.TransactionTerminal;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.FiscalizationControl;
 using DeviceIntegrator.Infrastructure.Devices;
@@ -36,7 +37,7 @@ namespace SignalRHost.Hubs
                     if (sendReceiptDto == null)
                     {
                         Logger.Error("FiscalizationControlHub.RegisterReceipt:: Argument sendReceiptDto is null.");
-                        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.FiscalizationControl, ErrorCodeEnum.GeneralException));
+                        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.FiscalizationControl, ErrorCodeEnum.Unknown));
                     }
 
                     return _deviceFactory.Create<IFiscalizationControl>(_fiscalizationControlSettings

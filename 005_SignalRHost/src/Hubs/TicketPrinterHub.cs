@@ -35,7 +35,7 @@ namespace SignalRHost.Hubs
                     if (ticketPrinter == null)
                     {
                         Logger.Error("Booking ticket printer is not connected.");
-                        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.DiConnectionLost));
+                        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotConnected));
                     }
 
                     Logger.Debug("TicketPrinterHub.PrintTicket TICKET PRINTER START PRINT");
@@ -46,17 +46,17 @@ namespace SignalRHost.Hubs
                     switch (result)
                     {
                         case PrintTicketStatus.DeviceOffline:
-                            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.DiDeviceOffline));
+                            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotAvailable));
                         case PrintTicketStatus.DeviceFail:
                             // Device failure uses the literal error code "1" rather than an enum
                             // value.
-                            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, "1"));
+                            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, "1"));
                     }
                 }
                 catch (IOException ex)
                 {
                     Logger.Error(ex, "Failed to print ticket, the device might not be available");
-                    throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TicketPrinter, ErrorCodeEnum.DiTimeoutExpired));
+                    throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotAvailable));
                 }
                 finally
                 {

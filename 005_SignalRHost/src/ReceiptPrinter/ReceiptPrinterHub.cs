@@ -1,3 +1,4 @@
+using SignalRHost.TransactionTerminal;
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Infrastructure;
@@ -87,7 +88,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (String.IsNullOrWhiteSpace(paymentKey))
         {
             Logger.Error("Argument paymentKey is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -111,7 +112,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "ReceiptPrinterHub.GetReceiptAdditionalData.");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -123,7 +124,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (dto == null)
         {
             Logger.Error("Argument dto is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
         try
         {
@@ -140,7 +141,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when trying to repair the receipt");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -153,7 +154,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (report == null)
         {
             Logger.Error("Argument report is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -169,7 +170,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when printing the fiscal state");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -181,7 +182,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (reportDto == null)
         {
             Logger.Error("Argument reportDto is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -197,7 +198,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when printing the confirmation");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -210,7 +211,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (receiptDto == null)
         {
             Logger.Error("Argument receiptDto is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -234,7 +235,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
             _clientMessanger.Alert("Unhandled exception occurred during printing the receipt. Please contact the VelvoLix's support.\n\n" +
                                    $"{exception.Message}");
 
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -257,7 +258,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when getting the identity");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -287,7 +288,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (report == null)
         {
             Logger.Error("Argument report is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -303,7 +304,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when printing the cach withdraw");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
     
@@ -315,7 +316,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (report == null)
         {
             Logger.Error("Argument report is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -331,7 +332,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when printing the cach deposit");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
     
@@ -343,7 +344,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (report == null)
         {
             Logger.Error("Argument report is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -359,7 +360,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when closing the fiscal shift. Report {0}", report.Dump());
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -381,7 +382,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when closing the fiscal shift");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
     
@@ -394,7 +395,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (report == null)
         {
             Logger.Error("Argument report is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -409,7 +410,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when closing the fiscal day. Report {0}", report.Dump());
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
     
@@ -422,7 +423,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (receiptDto == null)
         {
             Logger.Error("Argument receiptDto is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -438,7 +439,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when print the refund. Receipt {0}", receiptDto.Dump());
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
     
@@ -460,7 +461,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when checking if fiscalized.");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -482,7 +483,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occured when checking if can print copy.");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 
@@ -495,7 +496,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         if (String.IsNullOrWhiteSpace(paymentKey))
         {
             Logger.Error("Argument paymentKey is null.");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ReceiptPrinter, ErrorCodeEnum.NullArgumentPassed));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ErrorCodeEnum.InvalidArgument));
         }
 
         try
@@ -513,7 +514,7 @@ public class ReceiptPrinterHub : Hub, IReceiptPrinterFacade, IDisposable
         catch (Exception exception)
         {
             Logger.Error(exception, "Exception occurred when getting receipt info");
-            throw exception.CreateDeviceException(ErrorPrefixEnum.ReceiptPrinter);
+            throw exception.CreateDeviceException(ErrorPrefixEnum.ThermalPrinter);
         }
     }
 }

@@ -9,8 +9,8 @@ namespace SignalRHost.TransactionTerminal
     internal static class HubExtensions
     {
         /// <summary>
-        /// Exception types that map to DeviceConnection. The match is on the exact type, so
-        /// subclasses fall through to GeneralException.
+        /// Exception types that map to DeviceNotConnected. The match is on the exact type, so
+        /// subclasses fall through to Unknown.
         /// </summary>
         private static readonly Type[] KnownTypes = new[]
         {
@@ -26,7 +26,7 @@ namespace SignalRHost.TransactionTerminal
         /// <param name="ex">Original Exception</param>
         /// <param name="prefixEnum">Prefix Type</param>
         /// <returns></returns>
-        public static DeviceException CreateDeviceException(Exception ex, ErrorPrefixEnum prefixEnum)
+        public static DeviceException CreateDeviceException(this Exception ex, ErrorPrefixEnum prefixEnum)
         {
             // An existing DeviceException is passed back unchanged so that its own code and prefix
             // are kept.
@@ -35,7 +35,7 @@ namespace SignalRHost.TransactionTerminal
                 return deviceException;
             }
 
-            return KnownTypes.Contains(ex.GetType()) ? new DeviceException(ErrorCodes.CreateErrorCode(prefixEnum, ErrorCodeEnum.DeviceConnection), ex) : new DeviceException(ErrorCodes.CreateErrorCode(prefixEnum, ErrorCodeEnum.GeneralException), ex);
+            return KnownTypes.Contains(ex.GetType()) ? new DeviceException(ErrorCodes.CreateErrorCode(prefixEnum, ErrorCodeEnum.DeviceNotConnected), ex) : new DeviceException(ErrorCodes.CreateErrorCode(prefixEnum, ErrorCodeEnum.Unknown), ex);
         }
     }
 }

@@ -88,7 +88,7 @@ namespace SignalRHost.TransactionTerminal
                 Logger.Error(e, $"{nameof(TransactionTerminalHub)}.{nameof(ContinueWithCustomerConfirmation)}.");
                 // Every failure comes back to the client as a DeviceException carrying the hub
                 // prefix.
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -104,7 +104,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e);
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -120,7 +120,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"{nameof(TransactionTerminalHub)}.{nameof(CancelTransaction)}.");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -131,7 +131,7 @@ namespace SignalRHost.TransactionTerminal
             if (dto == null)
             {
                 Logger.Error($"{nameof(TransactionTerminalHub)}.{nameof(ContinueTransactionAfterSignatureVerification)}:: Argument {nameof(dto)} is null.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.HubMethodPrefix, ErrorCodeEnum.WrongArgumentsNull));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.InvalidArgument));
             }
             try
             {
@@ -141,7 +141,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"{nameof(TransactionTerminalHub)}.{nameof(ContinueTransactionAfterSignatureVerification)}.");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -155,7 +155,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"{nameof(TransactionTerminalHub)}.{nameof(GetSupportedRefundType)}.");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -164,7 +164,7 @@ namespace SignalRHost.TransactionTerminal
             if (param == null)
             {
                 Logger.Error($"{nameof(TransactionTerminalHub)}.{nameof(Refund)}:: Argument {nameof(param)} is null.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.HubMethodPrefix, ErrorCodeEnum.WrongArgumentsNull));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.InvalidArgument));
             }
             try
             {
@@ -178,7 +178,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"{nameof(TransactionTerminalHub)}.{nameof(Refund)}.");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
             finally
             {
@@ -198,7 +198,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"Failed to check terminal");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -216,7 +216,7 @@ namespace SignalRHost.TransactionTerminal
             if (confirmPaymentDto == null)
             {
                 Logger.Error($"{nameof(TransactionTerminalHub)}.{nameof(ConfirmPayment)}:: Argument {nameof(confirmPaymentDto)} is null.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.HubMethodPrefix, ErrorCodeEnum.WrongArgumentsNull));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.InvalidArgument));
             }
             try
             {
@@ -226,7 +226,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"{nameof(TransactionTerminalHub)}.{nameof(ConfirmPayment)}.");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
         }
 
@@ -235,7 +235,7 @@ namespace SignalRHost.TransactionTerminal
             if (cardPaymentDto == null)
             {
                 Logger.Error($"{nameof(TransactionTerminalHub)}.{nameof(Pay)}:: Argument {nameof(cardPaymentDto)} is null.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.HubMethodPrefix, ErrorCodeEnum.WrongArgumentsNull));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.InvalidArgument));
             }
             try
             {
@@ -248,7 +248,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"Failed to pay");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
             finally
             {
@@ -261,7 +261,7 @@ namespace SignalRHost.TransactionTerminal
             if (cardPaymentDto == null)
             {
                 Logger.Error($"Argument {nameof(cardPaymentDto)} is null.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.HubMethodPrefix, ErrorCodeEnum.WrongArgumentsNull));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.InvalidArgument));
             }
             try
             {
@@ -274,7 +274,7 @@ namespace SignalRHost.TransactionTerminal
             catch (Exception e)
             {
                 Logger.Error(e, $"Failed to multi pay");
-                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.HubMethodPrefix);
+                throw HubExtensions.CreateDeviceException(e, ErrorPrefixEnum.TransactionTerminal);
             }
             finally
             {

@@ -14,7 +14,7 @@ public sealed class BelveNixAdditionalFilesChecker : IFeatureChecker
         _receiptPrinterSettings = receiptPrinterSettings;
     }
 
-    public (Feature feature, bool isEnabled) CheckFeature()
+    public (Feature Feature, bool Exists) CheckFeature()
     {
         var isEnabled = _receiptPrinterSettings.FileSave;
         return (Feature.BelveNixAdditionalFile, isEnabled);

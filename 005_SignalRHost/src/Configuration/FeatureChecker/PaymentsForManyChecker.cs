@@ -6,7 +6,7 @@ namespace SignalRHost.Configuration.FeatureChecker;
 [Dependency]
 public sealed class PaymentsForManyChecker : IFeatureChecker
 {
-    public (Feature feature, bool isEnabled) CheckFeature()
+    public (Feature Feature, bool Exists) CheckFeature()
     {
         var type = typeof(SignalRHost.TransactionTerminal.TransactionTerminalHub);
         var onlyOnePosMultiCardPaympent = type.GetMethod(nameof(SignalRHost.TransactionTerminal.TransactionTerminalHub.MultiPay)) != null;

@@ -31,9 +31,8 @@ public sealed class CheckDeviceIsSelectedHandler : ICheckDeviceIsSelectedHandler
 
         switch (device)
         {
-            case DeviceKind.BarcodeReader: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.BarcodeReader.IBarcodeReader>(_selectedDevicesSettings.SelectedBarcodeReader).HasValue;
+            case DeviceKind.BarcodeComReader: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.BarcodeReader.IBarcodeReader>(_selectedDevicesSettings.SelectedBarcodeReader).HasValue;
             case DeviceKind.CardReader: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.CardReader.ICardReader>(_selectedDevicesSettings.SelectedCardReader).HasValue;
-            case DeviceKind.CardWriter: return false;
             case DeviceKind.SignatureReader: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.SignatureReader.ISignatureReader>(_selectedDevicesSettings.SelectedSignatureReader).HasValue;
             case DeviceKind.ReceiptPrinter: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.ReceiptPrinter.IReceiptPrinter>(_selectedDevicesSettings.SelectedPrinter).HasValue;
             case DeviceKind.DocumentScanner: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.DocumentScanner.IDocumentScanner>(_selectedDevicesSettings.SelectedDocumentScanner).HasValue;
@@ -42,12 +41,10 @@ public sealed class CheckDeviceIsSelectedHandler : ICheckDeviceIsSelectedHandler
             case DeviceKind.AccessServer: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.AccessServer.IAccessServer>(_selectedDevicesSettings.SelectedAccessServier).HasValue;
             case DeviceKind.TicketPrinter: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.TicketPrinter.ITicketPrinter>(_selectedDevicesSettings.SelectedTicketPrinter).HasValue;
             case DeviceKind.BenefitCardReader: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.CardReader.Benefit.IBenefitCardReader>(_selectedDevicesSettings.SelectedBenefitCardReader).HasValue;
-            case DeviceKind.AdditionalNonFiscalReceiptPrinter: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFiscal.IAdditionalNonFiscalReceiptPrinter>(_selectedDevicesSettings.SelectedAdditionalNonFiscalReceiptPrinter).HasValue;
+            case DeviceKind.NonFiscalReceiptPrinter: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFiscal.IAdditionalNonFiscalReceiptPrinter>(_selectedDevicesSettings.SelectedAdditionalNonFiscalReceiptPrinter).HasValue;
             case DeviceKind.CardSupplier: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.CardSupplier.ICardSupplier>(_selectedDevicesSettings.SelectedCardSupplier).HasValue;
-            case DeviceKind.InsertCoinsMachine: return false;
-            case DeviceKind.ReleaseNotePrinter: return false;
             case DeviceKind.FiscalizationControl: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.FiscalizationControl.IFiscalizationControl>(_selectedDevicesSettings.SelectedFiscalizationControl).HasValue;
-            case DeviceKind.FingerprintScanner: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.Suprema.IFingerprintReader>(_selectedDevicesSettings.SelectedFingerprintReader).HasValue;
+            case DeviceKind.FingerprintReader: return _deviceFactory.TryCreate<DeviceIntegrator.Devices.Suprema.IFingerprintReader>(_selectedDevicesSettings.SelectedFingerprintReader).HasValue;
             default:
                 ContractValidation.Fail($"Unknown device kind {request.Device} to check.");
                 return false;

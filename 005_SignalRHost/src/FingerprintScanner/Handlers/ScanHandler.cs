@@ -1,3 +1,4 @@
+using SignalRHost.TransactionTerminal;
 using DeviceIntegrator.Devices.AccessServer;
 using DeviceIntegrator.Devices.Biometric;
 using DeviceIntegrator.Devices.Errors;
@@ -48,7 +49,7 @@ namespace SignalRHost.FingerprintScanner.Handlers
                     if (!fingerprintScanner.HasValue)
                     {
                         Logger.Error("Fingerprint scanner is not connected.");
-                        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.FingerprintScanner, ErrorCodeEnum.DiConnectionLost));
+                        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.FingerprintScanner, ErrorCodeEnum.DeviceNotConnected));
                     }
 
                     result = fingerprintScanner.Value.GetFingerprint();

@@ -10,11 +10,6 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Reports whether the fiscal printer can print a receipt copy, asking the remote machine when the
 /// printer is remote.
 /// </summary>
-public interface ICheckIfCanPrintCopyHandler
-{
-    bool Handle();
-}
-
 [Dependency]
 public sealed class CheckIfCanPrintCopyHandler : ICheckIfCanPrintCopyHandler
 {

@@ -10,11 +10,6 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Reports whether the fiscal printer is fiscalized, asking the remote machine when the printer is
 /// remote.
 /// </summary>
-public interface ICheckIsFiscalizedHandler
-{
-    bool Handle();
-}
-
 [Dependency]
 public sealed class CheckIsFiscalizedHandler : ICheckIsFiscalizedHandler
 {

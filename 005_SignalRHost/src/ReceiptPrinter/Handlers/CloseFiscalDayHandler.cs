@@ -12,11 +12,6 @@ using SignalRHost.TransactionTerminal.Handlers;
 
 namespace SignalRHost.ReceiptPrinter.Handlers;
 
-public interface ICloseFiscalDayHandler
-{
-    CloseFiscalDayResultDto Handle(ReportDto input);
-}
-
 /// <summary>
 /// Closes the fiscal day: settles the card terminal, then prints the day report on a local
 /// fiscalized printer, or forwards the whole request when the printer is remote.

@@ -11,11 +11,6 @@ using SignalRHost.ReceiptPrinter.Factories;
 
 namespace SignalRHost.ReceiptPrinter.Handlers;
 
-public interface ICloseFiscalShiftHandler
-{
-    ReportResultDto Handle(ReportDto input);
-}
-
 /// <summary>
 /// Closes the fiscal shift by printing the shift report; unlike the day close, no terminal
 /// settlement is made.

@@ -3,11 +3,6 @@ using SignalRHost.ReceiptPrinter.Factories;
 
 namespace SignalRHost.ReceiptPrinter.Handlers;
 
-public interface IFiscalizationControlCheckStatusHandler
-{
-    void Handle();
-}
-
 /// <summary>
 /// Asks the fiscalization control unit for its status. When no unit is configured, nothing happens.
 /// </summary>

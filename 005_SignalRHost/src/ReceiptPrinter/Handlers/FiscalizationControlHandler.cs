@@ -1,6 +1,7 @@
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices.Errors;
-using DeviceIntegrator.Devices.FiscalizationControl.SendReceiptDto;
+using DeviceIntegrator.Devices.FiscalizationControl;
+using static DeviceIntegrator.Devices.FiscalizationControl.SendReceiptDto;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 using DeviceIntegrator.Infrastructure;
@@ -61,12 +62,6 @@ public sealed class FiscalizationControlResponse
 /// Registers receipts with the fiscalization control unit and undoes a registration when printing
 /// fails.
 /// </summary>
-public interface IFiscalizationControlHandler
-{
-    void Handle(ProcessPrintFailedRequest input, IReceiptPrinter printer = null);
-    FiscalizationControlResponse Register(FiscalizationControlRequest input);
-}
-
 [Dependency]
 public sealed class FiscalizationControlHandler : IFiscalizationControlHandler
 {
@@ -152,7 +147,7 @@ public sealed class FiscalizationControlHandler : IFiscalizationControlHandler
             {
                 ReceiptDate = receiptCreated,
                 ReceiptId = receiptId,
-                ReceiptType = input.PrintReceiptRequest.IsCopy() ? ReceiptType.Copy : ReceiptType.Invoice,
+                ReceiptType = input.PrintReceiptRequest.IsCopy() ? ReceiptType.Copy : ReceiptType.Normal,
                 Vat = taxes
             };
 

@@ -9,11 +9,6 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// <summary>
 /// Returns the identity of the fiscal printer, from the remote machine when the printer is remote.
 /// </summary>
-public interface IGetIdentityHandler
-{
-    string Handle();
-}
-
 [Dependency]
 public sealed class GetIdentityHandler : IGetIdentityHandler
 {

@@ -24,19 +24,14 @@ public sealed class GetReceiptAdditionalDataRequest
 /// Returns the additional receipt data stored for a payment key, from the local database or from
 /// the remote machine.
 /// </summary>
-public interface IGetReceiptAdditionalDataHandler
-{
-    ICollection<KeyValueStruct> Handle(GetReceiptAdditionalDataRequest request);
-}
-
 [Dependency]
 public sealed class GetReceiptAdditionalDataHandler : IGetReceiptAdditionalDataHandler
 {
-    private readonly IReceiptLocalDbService _receiptLocalDbService;
+    private readonly IReceiptDbService _receiptLocalDbService;
     private readonly IRemotePrinterCommandExecutor _remotePrinterCommandExecutor;
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;
 
-    public GetReceiptAdditionalDataHandler(IReceiptLocalDbService receiptLocalDbService, IRemotePrinterCommandExecutor remotePrinterCommandExecutor, IReceiptPrinterFactory receiptPrinterFactory)
+    public GetReceiptAdditionalDataHandler(IReceiptDbService receiptLocalDbService, IRemotePrinterCommandExecutor remotePrinterCommandExecutor, IReceiptPrinterFactory receiptPrinterFactory)
     {
         _receiptLocalDbService = receiptLocalDbService;
         _remotePrinterCommandExecutor = remotePrinterCommandExecutor;

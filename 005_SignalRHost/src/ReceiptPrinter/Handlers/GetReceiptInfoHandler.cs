@@ -20,19 +20,14 @@ public sealed class GetReceiptInfoRequest
 /// <summary>
 /// Returns the stored receipt information for a payment key.
 /// </summary>
-public interface IGetReceiptInfoHandler
-{
-    ReceiptInfoDto Handle(GetReceiptInfoRequest input);
-}
-
 [Dependency]
 public sealed class GetReceiptInfoHandler : IGetReceiptInfoHandler
 {
-    private readonly IReceiptLocalDbService _receiptLocalDbService;
+    private readonly IReceiptDbService _receiptLocalDbService;
     private readonly IRemotePrinterCommandExecutor _remotePrinterCommandExecutor;
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;
 
-    public GetReceiptInfoHandler(IReceiptLocalDbService receiptLocalDbService, IRemotePrinterCommandExecutor remotePrinterCommandExecutor, IReceiptPrinterFactory receiptPrinterFactory)
+    public GetReceiptInfoHandler(IReceiptDbService receiptLocalDbService, IRemotePrinterCommandExecutor remotePrinterCommandExecutor, IReceiptPrinterFactory receiptPrinterFactory)
     {
         _receiptLocalDbService = receiptLocalDbService;
         _remotePrinterCommandExecutor = remotePrinterCommandExecutor;

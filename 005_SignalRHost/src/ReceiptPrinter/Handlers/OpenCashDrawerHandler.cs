@@ -10,11 +10,6 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Opens the cash drawer attached to the fiscal printer, on the remote machine when the printer is
 /// remote.
 /// </summary>
-public interface IOpenCashDrawerHandler
-{
-    bool Handle();
-}
-
 [Dependency]
 public sealed class OpenCashDrawerHandler : IOpenCashDrawerHandler
 {

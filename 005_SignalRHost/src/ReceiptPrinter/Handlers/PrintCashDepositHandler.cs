@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.Common;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -19,14 +18,14 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 [Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
 public sealed class PrintCashDepositHandler : IPrintCashDepositHandler
 {
-    private readonly IReceiptLocalDbService _receiptLocalDbService;
+    private readonly IReceiptDbService _receiptLocalDbService;
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;
     private readonly ITime _time;
     private readonly IRemotePrinterCommandExecutor _remotePrinterCommandExecutor;
 
     public PrintCashDepositHandler(
         IReceiptPrinterFactory receiptPrinterFactory,
-        IReceiptLocalDbService receiptLocalDbService,
+        IReceiptDbService receiptLocalDbService,
         ITime time,
         IRemotePrinterCommandExecutor remotePrinterCommandExecutor)
     {

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.Common;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -20,13 +19,13 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 public sealed class PrintCashWithdrawHandler : IPrintCashWithdrawHandler
 {
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;
-    private readonly IReceiptLocalDbService _receiptLocalDbService;
+    private readonly IReceiptDbService _receiptLocalDbService;
     private readonly ITime _time;
     private readonly IRemotePrinterCommandExecutor _remotePrinterCommandExecutor;
 
     public PrintCashWithdrawHandler(
         IReceiptPrinterFactory receiptPrinterFactory,
-        IReceiptLocalDbService receiptLocalDbService,
+        IReceiptDbService receiptLocalDbService,
         ITime time,
         IRemotePrinterCommandExecutor remotePrinterCommandExecutor)
     {

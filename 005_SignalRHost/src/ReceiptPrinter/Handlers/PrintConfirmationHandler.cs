@@ -1,10 +1,8 @@
-using DeviceIntegrator.Devices.Common;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 using DeviceIntegrator.Devices.ReceiptPrinter.Remote;
 using DeviceIntegrator.Devices.ReceiptPrinter.Remote.Commands;
-using DeviceIntegrator.Infrastructure.BaseTypes.Exceptions;
 using DeviceIntegrator.Infrastructure.BaseTypes.Monads;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Extension;

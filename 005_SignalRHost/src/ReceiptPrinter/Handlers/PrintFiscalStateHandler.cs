@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.Common;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -47,8 +46,8 @@ public sealed class PrintFiscalStateHandler : IPrintFiscalStateHandler
         if (!printer.GetIsFiscalized())
         {
             Logger.Error("The reciept printer is marked as not fiscalized!");
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.Business,
-                ThermalPrinterErrorCodeEnum.FiskalizacijaNijeIzvrsena));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LocalOperations,
+                ThermalPrinterErrorCodeEnum.DeviceNotFiscalized));
         }
 
         var reportResult = printer.PrintCashState(input);

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.Common;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -28,7 +27,7 @@ public sealed class PrintReceiptHandler : IPrintReceiptHandler
     private readonly IFiscalizationControlHandler _fiscalizationControlHandler;
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;
     private readonly IReceiptFilePersistor _filePersistor;
-    private readonly IReceiptLocalDbService _receiptLocalDbService;
+    private readonly IReceiptDbService _receiptLocalDbService;
     private readonly ITime _time;
     private readonly IRemotePrinterCommandExecutor _remotePrinterCommandExecutor;
     private readonly IReceiptPrinterSettings _receiptPrinterSettings;
@@ -37,7 +36,7 @@ public sealed class PrintReceiptHandler : IPrintReceiptHandler
         IFiscalizationControlHandler fiscalizationControlHandler,
         IReceiptPrinterFactory receiptPrinterFactory,
         IReceiptFilePersistor filePersistor,
-        IReceiptLocalDbService receiptLocalDbService,
+        IReceiptDbService receiptLocalDbService,
         ITime time,
         IRemotePrinterCommandExecutor remotePrinterCommandExecutor,
         IReceiptPrinterSettings receiptPrinterSettings)
@@ -82,8 +81,8 @@ public sealed class PrintReceiptHandler : IPrintReceiptHandler
             if (!printer.GetIsFiscalized())
             {
                 Logger.Error("The reciept printer is marked as not fiscalized!");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.Business,
-                    ThermalPrinterErrorCodeEnum.FiskalizacijaNijeIzvrsena));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LocalOperations,
+                    ThermalPrinterErrorCodeEnum.DeviceNotFiscalized));
             }
 
             // Copies skip the duplicate check because they reprint a receipt that was already
@@ -106,8 +105,8 @@ public sealed class PrintReceiptHandler : IPrintReceiptHandler
             if (input.IsCopy() && !printer.CanPrintCopy)
             {
                 Logger.Error("The configured receipt printer can't print a copy!");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.Business,
-                    ThermalPrinterErrorCodeEnum.PrintingCopyIsNotSupported));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LocalOperations,
+                    ThermalPrinterErrorCodeEnum.PrintCopyNotAvailable));
             }
 
             var receiptResult = PrintReceipt(printer, input);

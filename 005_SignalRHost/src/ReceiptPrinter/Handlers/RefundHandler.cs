@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.Common;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -83,7 +82,7 @@ public sealed class RefundHandler : IRefundHandler
         }
 
         Logger.Info("Refund is not implemented on {0}", printer.GetType().Name);
-        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.Business,
+        throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LocalOperations,
             ErrorCodeEnum.OperationIsNotSupported));
     }
 

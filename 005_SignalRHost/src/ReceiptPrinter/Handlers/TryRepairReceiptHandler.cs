@@ -12,13 +12,13 @@ namespace SignalRHost.ReceiptPrinter.Handlers
     {
         private readonly IReceiptPrinterFactory _receiptPrinterFactory;
 
-        private readonly IReceiptLocalDbService _receiptLocalDbService;
+        private readonly IReceiptDbService _receiptLocalDbService;
 
         private readonly IRemotePrinterCommandExecutor _remotePrinterCommandExecutor;
 
         public TryRepairReceiptHandler(
             IReceiptPrinterFactory receiptPrinterFactory,
-            IReceiptLocalDbService receiptLocalDbService,
+            IReceiptDbService receiptLocalDbService,
             IRemotePrinterCommandExecutor remotePrinterCommandExecutor)
         {
             _receiptPrinterFactory = receiptPrinterFactory;

@@ -44,12 +44,12 @@ namespace SignalRHost.TransactionTerminal.Handlers
         private ITransactionTerminal GetTransactionTerminal()
         {
             // A null result from the factory means no connected terminal, which is reported with
-            // the CreateTransactionTerminal code.
+            // the DeviceNotConnected code.
             ITransactionTerminal transactionTerminal = _transactionTerminalFactory.CreateTerminal();
             if (transactionTerminal == null)
             {
                 Logger.Error("Transaction terminal is not connected.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CancelTransactionHandlerPrefix, ErrorCodeEnum.CreateTransactionTerminal));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotConnected));
             }
             return transactionTerminal;
         }

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.CreditCard.TerminalExtensions;
 using DeviceIntegrator.Infrastructure.BaseTypes.Monads;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Validation;

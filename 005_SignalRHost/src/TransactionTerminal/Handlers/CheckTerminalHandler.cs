@@ -58,7 +58,7 @@ namespace SignalRHost.TransactionTerminal.Handlers
                 Logger.Error("Transaction terminal is not connected.");
                 // A configured but disconnected terminal is an error, not a state, so the caller
                 // gets an exception.
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SendPayment, ErrorCodeEnum.Terminal_NotActive));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotAvailable));
             }
 
 

@@ -30,7 +30,7 @@ namespace SignalRHost.TransactionTerminal.Handlers
             {
                 Logger.Error("Transaction terminal is not connected.");
                 // A missing terminal throws. Configuration and connection are not checked here.
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SendPayment, ErrorCodeEnum.Terminal_NotConfigured));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotAvailable));
             }
 
             if (input.IsValid)

@@ -31,7 +31,7 @@ namespace SignalRHost.TransactionTerminal.Handlers
                 Logger.Error("Transaction terminal is not connected.");
                 // Only a null terminal is rejected. An unconfigured terminal still receives the
                 // call.
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SendPayment, ErrorCodeEnum.Terminal_NotConfigured));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotAvailable));
             }
 
             if (input.ShouldPrint)

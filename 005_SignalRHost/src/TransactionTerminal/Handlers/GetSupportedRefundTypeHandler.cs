@@ -28,7 +28,7 @@ namespace SignalRHost.TransactionTerminal.Handlers
             if (terminal == null)
             {
                 Logger.Error("Transaction terminal is not connected.");
-                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.SendPayment, ErrorCodeEnum.Terminal_NotConfigured));
+                throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotAvailable));
             }
 
             // Terminals that do not implement IRefundable report both refund options as

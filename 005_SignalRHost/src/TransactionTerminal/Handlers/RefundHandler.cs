@@ -8,7 +8,6 @@ using NLog;
 using SignalRHost.Base;
 using SignalRHost.ReceiptPrinter.Handlers;
 using SignalRHost.TransactionTerminal.Factories;
-using SignalRHost.TransactionTerminal.Mappers;
 
 namespace SignalRHost.TransactionTerminal.Handlers;
 
@@ -75,14 +74,14 @@ public sealed class RefundHandler : IRefundHandler
     {
       Logger.Error("Transaction terminal is not connected.");
       throw new DeviceException(
-        ErrorCodes.CreateErrorCode<ErrorCodeEnum>(default(ErrorPrefixEnum), ErrorCodeEnum.BankTerinalNotConnected));
+        ErrorCodes.CreateErrorCode<ErrorCodeEnum>(default(ErrorPrefixEnum), ErrorCodeEnum.DeviceNotConnected));
     }
 
     if (terminal is not IRefundable refundable)
     {
       Logger.Error("Transaction terminal device is not available.");
       throw new DeviceException(
-        ErrorCodes.CreateErrorCode<ErrorCodeEnum>(default(ErrorPrefixEnum), ErrorCodeEnum.BankTerinalNotEnable));
+        ErrorCodes.CreateErrorCode<ErrorCodeEnum>(default(ErrorPrefixEnum), ErrorCodeEnum.DeviceNotAvailable));
     }
     
     return ProcessCardRefund(refundable, input);
