@@ -79,7 +79,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration
         /// Never throws. Any failure, including a contract failure raised below, is caught and
         /// returned as (false, null).
         /// </summary>
-        public async Task<(bool isDownloaded, List<DeviceConfig> devicesConfigs)> TryFetchDevicesConfigsAsync()
+        public async Task<(bool isSuccess, List<DeviceConfig> cloudConfigs)> TryFetchDevicesConfigsAsync()
         {
             try
             {

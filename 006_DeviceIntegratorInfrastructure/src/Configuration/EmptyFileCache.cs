@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration
             return Task.FromResult(true);
         }
 
-        public Task<(bool success, T value)> TryGetAsync()
+        public Task<(bool isSuccess, T value)> TryGetAsync()
         {
             return Task.FromResult((false, default(T)));
         }

@@ -63,7 +63,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration
         /// Returns (false, default) when the file is missing or cannot be read or parsed. It does
         /// not throw for these.
         /// </summary>
-        public Task<(bool success, T value)> TryGetAsync()
+        public Task<(bool isSuccess, T value)> TryGetAsync()
         {
             Logger.Info("Reading cache data from file {0}", _fileCacheDataPath);
             if (_fileSystem.File.Exists(_fileCacheDataPath) == false)

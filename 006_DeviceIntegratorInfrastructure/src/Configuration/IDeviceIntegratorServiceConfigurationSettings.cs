@@ -6,7 +6,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration
     /// With CanBeDefaultedIfNoExternalSettings, both flags fall back to their "false" defaults when
     /// no external settings exist. Each full key is the prefix plus the property name.
     /// </summary>
-    [Settings(keyPrefix: "System.DeviceIntegrator.ServiceConfiguration.", ConfigurationSource.ConfigurationProvider)]
+    [Settings("System.DeviceIntegrator.ServiceConfiguration.", ConfigurationSource.ConfigurationProvider)]
     [CanBeDefaultedIfNoExternalSettings]
     public interface IDeviceIntegratorServiceConfigurationSettings
     {

@@ -20,7 +20,7 @@ namespace DeviceIntegrator.Infrastructure.DeviceState
     [Settings("PrinterState.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
     public interface IPrinterStateAppSettings
     {
-        [DefaultValue(nameof(IReceiptPrinter))]
+        [DefaultValue("IReceiptPrinter")]
         string Name { get; }
     }
 }

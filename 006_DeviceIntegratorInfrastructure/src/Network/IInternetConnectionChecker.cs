@@ -20,6 +20,6 @@ namespace DeviceIntegrator.Infrastructure.Network
     {
         Task<ConnectionState> CheckInternetConnectionAsync();
 
-        InternetCheckerConfiguration Configuration { get; }
+        IInternetConnectionCheckerSettings Configuration { get; }
     }
 }

@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration.DeviceConfiguration
     /// interface name string in the rename attribute matched to the device interface it refers to,
     /// or the pairing breaks.
     /// </summary>
-    [Settings(keyPrefix: "SelectedDevices.", ConfigurationSource.ConfigurationProvider)]
+    [Settings("SelectedDevices.", ConfigurationSource.ConfigurationProvider)]
     public interface ISelectedDevicesSettings
     {
         [DeviceKey("", DeviceConfig.ConfigValueType.Text)]
@@ -21,7 +21,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration.DeviceConfiguration
         string SelectedAccessServier { get; }
 
         [DeviceKey("", DeviceConfig.ConfigValueType.Text)]
-        [RenameDeviceKeyExtended("IElavonTerminalIpProvider", LogFile.ElavonTerminalIpProvider)]
+        [RenameDeviceKeyExtended("IElavonTerminalIpProvider", LogFile.TransactionTerminal)]
         string SelectedTerminal { get; }
 
         [DeviceKey("", DeviceConfig.ConfigValueType.Text)]

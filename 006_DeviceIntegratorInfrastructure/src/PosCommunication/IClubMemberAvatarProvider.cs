@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Infrastructure.PosCommunication
+{
+    public interface IClubMemberAvatarProvider : IBaseProviderWithInput<ClubMemberAvatarRequest, ClubMemberAvatar>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.SerialPort
+{
+    public interface ISerialPortChecker
+    {
+        bool IsPresent(string name);
+    }
+}

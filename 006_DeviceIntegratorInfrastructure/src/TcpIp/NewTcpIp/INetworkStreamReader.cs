@@ -1,0 +1,9 @@
+using System.Net.Sockets;
+
+namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
+{
+    public interface INetworkStreamReader
+    {
+        byte[] Read(NetworkStream stream);
+    }
+}

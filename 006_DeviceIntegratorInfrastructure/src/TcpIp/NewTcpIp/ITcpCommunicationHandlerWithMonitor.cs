@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
+{
+    public interface ITcpCommunicationHandlerWithMonitor
+    {
+    }
+}

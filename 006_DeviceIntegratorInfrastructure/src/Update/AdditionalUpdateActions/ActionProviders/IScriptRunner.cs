@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.Update.AdditionalUpdateActions.ActionProviders
+{
+    public interface IScriptRunner
+    {
+        void Run(string scriptName);
+    }
+}

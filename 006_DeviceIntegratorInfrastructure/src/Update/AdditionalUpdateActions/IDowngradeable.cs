@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.Update.AdditionalUpdateActions
+{
+    public interface IDowngradeable
+    {
+        void Down();
+    }
+}

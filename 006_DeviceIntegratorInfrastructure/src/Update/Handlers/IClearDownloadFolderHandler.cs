@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.Update.Handlers
+{
+    public interface IClearDownloadFolderHandler
+    {
+        void Handle(string updateDirectory, string newVersion);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace DeviceIntegrator.Infrastructure.Update.Handlers
+{
+    public interface IStartUpdateHandler
+    {
+        void Handle(Uri input, string updateDirectory);
+    }
+}

@@ -1,0 +1,9 @@
+namespace DeviceIntegrator.Infrastructure.Update
+{
+    public interface IUpdateCheckGuardian
+    {
+        void StartChecking();
+    
+        void StopChecking();
+    }
+}

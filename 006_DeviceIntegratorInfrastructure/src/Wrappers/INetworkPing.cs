@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.Wrappers
+{
+    public interface INetworkPing
+    {
+        bool Ping(string ip);
+    }
+}

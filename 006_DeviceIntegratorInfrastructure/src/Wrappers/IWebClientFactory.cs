@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.Wrappers
+{
+    public interface IWebClientFactory
+    {
+        IWebClient Create();
+    }
+}

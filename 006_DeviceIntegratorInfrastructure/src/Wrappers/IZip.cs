@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.Wrappers
+{
+    public interface IZip
+    {
+        void ExtractZip(string source, string destination);
+    }
+}
