@@ -64,7 +64,7 @@ public class MagneticCardUtilityProcessManager : IMagneticCardUtilityProcessMana
     /// </summary>
     public Task StartAsync(CancellationToken applicationExitCancellationToken)
     {
-        using var logContext = LoggingManager.SetLogFileScope(LogFile.TerminalDiagnostics, "MagneticCardUtilityProcessManager::Starting");
+        using var logContext = LoggingManager.SetLogFileScope(LogFile.MagneticCardUtility, "MagneticCardUtilityProcessManager::Starting");
 
         return Task.Factory.StartNew(() => StartInternal(applicationExitCancellationToken));
     }
@@ -135,7 +135,7 @@ public class MagneticCardUtilityProcessManager : IMagneticCardUtilityProcessMana
     /// </summary>
     public async ValueTask DisposeAsync()
     {
-        using var logContext = LoggingManager.SetLogFileScope(LogFile.TerminalDiagnostics, "MagneticCardUtilityProcessManager::Disabling");
+        using var logContext = LoggingManager.SetLogFileScope(LogFile.MagneticCardUtility, "MagneticCardUtilityProcessManager::Disabling");
 
         try
         {

@@ -31,7 +31,7 @@ public sealed class TerminalPaymentService : ITerminalPaymentService
         var request = new RestRequest(subResource).AddHeader("Club", stationContext.ClubNumber);
         request.RequestFormat = DataFormat.Json;
         request.AddQueryParameter("paymentKey", paymentKey);
-        RestResponse response = restClient.Execute(request, CancellationToken.None);
+        RestResponse response = restClient.Execute(request);
         ContractValidation.Validate(() => response.IsSuccessful, "Error occurred during GetTransactionAmount from PosWeb");
 
         // The body is a plain number; a non-numeric body makes decimal.Parse throw.
@@ -47,7 +47,7 @@ public sealed class TerminalPaymentService : ITerminalPaymentService
         var request = new RestRequest(subResource).AddHeader("Club", stationContext.ClubNumber);
         request.RequestFormat = DataFormat.Json;
         request.AddQueryParameter("paymentKey", paymentKey);
-        RestResponse response = restClient.Execute(request, CancellationToken.None);
+        RestResponse response = restClient.Execute(request);
         ContractValidation.Validate(() => response.IsSuccessful, "Error occurred during GetTransactionAmount from PosWeb");
 
         return decimal.Parse(ReplaceToCorrectSeparator(response.Content!));
@@ -67,7 +67,7 @@ public sealed class TerminalPaymentService : ITerminalPaymentService
         var request = new RestRequest(notifyRequest.IsRefund ? $"Refund/{subResource}" : $"Sale/{subResource}", Method.Post);
         request.RequestFormat = DataFormat.Json;
         request.AddBody(notifyRequest); //default format of json now
-        RestResponse response = restClient.Execute(request, CancellationToken.None);
+        RestResponse response = restClient.Execute(request);
         ContractValidation.Validate(() => response.IsSuccessful, "Error occurred during NotifyCreditCardPayment from PosWeb");
         // A failed call throws in Validate first, so this returns true whenever it returns at all.
         return response.IsSuccessful;

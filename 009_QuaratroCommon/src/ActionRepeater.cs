@@ -15,6 +15,11 @@ namespace Quaratro.Common
 
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
+        public static void RepeatOnError(Action action)
+        {
+            RepeatOnError(ToFunc(action), null, DefaultAttemptsToRepeat, DefaultDelayMiliseconds, null, null);
+        }
+
         public static void RepeatOnError(Action action, int attemptsToRepeat, int delayMiliseconds)
         {
             RepeatOnError(ToFunc(action), null, attemptsToRepeat, delayMiliseconds, null, null);

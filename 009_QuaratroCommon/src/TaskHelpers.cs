@@ -9,7 +9,7 @@ namespace Quaratro.Common
         /// True for a cancellation, also when it comes wrapped in an AggregateException whose every
         /// inner exception is a cancellation.
         /// </summary>
-        public static bool IsTaskCancelledException(Exception exception)
+        public static bool IsTaskCancelledException(this Exception exception)
         {
             if (exception is AggregateException aggregateException)
             {

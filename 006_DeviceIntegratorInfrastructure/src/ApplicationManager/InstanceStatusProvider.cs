@@ -42,7 +42,7 @@ namespace DeviceIntegrator.Infrastructure.ApplicationManager
             // instance counts as Active.
             if (_registry.TryGetNumberOfFailedAttemptsDueToInactiveEndpoint(out var attempts) && attempts > allowedAttempts)
             {
-                Logger.ForErrorEvent().Message("The current DI status is 'Dead', because the max failed update attempts was reached ({0} from allowed {1}).", attempts, allowedAttempts).SetLogFileScope(LogFile.ApplicationManager).Log();
+                Logger.ForErrorEvent().Message("The current DI status is 'Dead', because the max failed update attempts was reached ({0} from allowed {1}).", attempts, allowedAttempts).SetLogFileScope(LogFile.Application).Log();
                 return new Result<InstanceStatus>(InstanceStatus.Dead);
             }
             

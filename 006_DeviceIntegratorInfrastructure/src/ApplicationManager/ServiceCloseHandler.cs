@@ -29,7 +29,7 @@ namespace DeviceIntegrator.Infrastructure.ApplicationManager
 
         public void Handle()
         {
-            using var fileScope = LoggingManager.SetLogFileScope(LogFile.ApplicationManager);
+            using var fileScope = LoggingManager.SetLogFileScope(LogFile.Application);
 
             // The warning is written before anything changes, so the log records the way back even
             // if the disable or stop step fails.

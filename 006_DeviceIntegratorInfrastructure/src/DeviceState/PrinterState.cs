@@ -20,7 +20,7 @@ namespace DeviceIntegrator.Infrastructure.DeviceState
         
         public bool IsConnected(string name)
         {
-            var printer = _configurationCache.GetValueOrDefault(_printerStateAppSettings.Name, "PosnetThermalPrinter");
+            var printer = _configurationCache.GetValueOrDefault(_printerStateAppSettings.Name, "PosnetThermalPrinter", DeviceConfig.ConfigValueType.Text, null);
             return printer != null && name == printer.Value;
         }
     }

@@ -24,7 +24,7 @@ namespace DeviceIntegrator.Infrastructure.Devices
 
         public void Dispose()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.GeneralLog, nameof(Dispose)))
+            using (LoggingManager.SetLogFileScope(LogFile.Devices, nameof(Dispose)))
             {
                 Logger.Debug("Disposing devices");
                 foreach (var device in _resolvedDevices)
@@ -47,7 +47,7 @@ namespace DeviceIntegrator.Infrastructure.Devices
 
         public void HandleStop()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.GeneralLog, nameof(HandleStop)))
+            using (LoggingManager.SetLogFileScope(LogFile.Devices, nameof(HandleStop)))
             {
                 Logger.Debug("Stopping services");
                 foreach (var device in _resolvedDevices)
@@ -73,7 +73,7 @@ namespace DeviceIntegrator.Infrastructure.Devices
 
         public void InitializeConfiguredDevices()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.GeneralLog, "Initialize"))
+            using (LoggingManager.SetLogFileScope(LogFile.Devices, "Initialize"))
             {
                 var devices = _selectedDevices.GetAll();
                 

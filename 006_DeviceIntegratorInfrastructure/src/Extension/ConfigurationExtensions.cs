@@ -54,13 +54,13 @@ public static class ConfigurationExtensions
     public static IList<DeviceConfig> GetConfigsForDevice(this IConfigurationCache configurationCache, Assembly assembly,
         params string[] settingsPrefixes)
     {
-        // Only types marked with a Device-source SettingsAttribute whose prefix is among
+        // Only types marked with a ConfigurationProvider-source SettingsAttribute whose prefix is among
         // settingsPrefixes.
         var types = assembly.SafeGetTypes()
             .Where(type =>
             {
                 var settingsAttribute = type.GetCustomAttribute<SettingsAttribute>();
-                return settingsAttribute is { Source: ConfigurationSource.Device } && settingsPrefixes.Contains(settingsAttribute.Prefix);
+                return settingsAttribute is { Source: ConfigurationSource.ConfigurationProvider } && settingsPrefixes.Contains(settingsAttribute.Prefix);
             });
 
         var deviceConfigs = new List<DeviceConfig>();

@@ -43,7 +43,7 @@ public class LogsMaintenanceService
     public Task StartAsync()
     {
         var applicationExitCancellationToken = _applicationExitCancellationTokenManager.GetCancellationToken();
-        using var __ = LoggingManager.SetLogFileScope(LogFile.WindowsService, "LogsMaintenanceService::Initializing");
+        using var __ = LoggingManager.SetLogFileScope(LogFile.LogsMaintenance, "LogsMaintenanceService::Initializing");
         // StartNew with an async lambda yields a Task<Task>, so the returned task completes at the
         // first await, not when the worker has started.
         return Task.Factory.StartNew(async () => await StartBackgroundWorkerAsync(applicationExitCancellationToken));
@@ -364,7 +364,7 @@ public class LogsMaintenanceService
     /// </summary>
     public async Task DisposeAsync()
     {
-        using var _ = LoggingManager.SetLogFileScope(LogFile.WindowsService, "LogsMaintenanceService::Disabling");
+        using var _ = LoggingManager.SetLogFileScope(LogFile.LogsMaintenance, "LogsMaintenanceService::Disabling");
         try
         {
             Logger.Debug("Disabling LogsMaintenanceService if running");

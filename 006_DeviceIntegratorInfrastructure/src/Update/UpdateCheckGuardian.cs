@@ -43,7 +43,7 @@ namespace DeviceIntegrator.Infrastructure.Update
 
         public void StartChecking()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Update, "StartChecking"))
+            using (LoggingManager.SetLogFileScope(LogFile.Updater, "StartChecking"))
             {
                 try
                 {
@@ -67,7 +67,7 @@ namespace DeviceIntegrator.Infrastructure.Update
 
         public void StopChecking()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Update, "StopChecking"))
+            using (LoggingManager.SetLogFileScope(LogFile.Updater, "StopChecking"))
             {
                 Logger.Info("Triggering update checker stop");
                 _checkingCancellationTokenSource?.Cancel();
@@ -76,7 +76,7 @@ namespace DeviceIntegrator.Infrastructure.Update
 
         private async Task CheckAsync(CancellationToken checkCancellationToken)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Update, "NewVersionCheck"))
+            using (LoggingManager.SetLogFileScope(LogFile.Updater, "NewVersionCheck"))
             {
                 try
                 {   

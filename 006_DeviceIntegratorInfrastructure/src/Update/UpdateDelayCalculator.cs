@@ -48,7 +48,7 @@ namespace DeviceIntegrator.Infrastructure.Update
 
         private void LogConfiguration(IUpdateCheckerSettings settings)
         {
-            using var _ = LoggingManager.SetLogFileScope(LogFile.Update, "UpdateChecker::Init");
+            using var _ = LoggingManager.SetLogFileScope(LogFile.Updater, "UpdateChecker::Init");
 
             Logger.Info("DeviceIntegrator.UpdateChecker.CheckInterval => {0} [ms].", settings.CheckInterval);
             Logger.Info("Check interval set to {0} [ms].", _checkInterval);

@@ -37,5 +37,9 @@ namespace Quaratro.Common.Logs
         CardReader,
         ReceiptPrinter,
         DeadInstance,
+        ConfigurationsProvider,
+        DataProcessing,
+        SqliteDatabase,
+        TcpIpListener,
     }
 }

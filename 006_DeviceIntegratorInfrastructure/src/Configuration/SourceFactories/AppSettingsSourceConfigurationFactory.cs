@@ -77,11 +77,11 @@ namespace DeviceIntegrator.Infrastructure.Configuration.SourceFactories
             {
                 // Device-specific settings go to the components log under their device kind.
                 // Settings with no kind go to the main log.
-                logEventBuilder.SetLogFileScope(LogFile.Components, $"Configuration::{deviceKind.Value:G}");
+                logEventBuilder.SetLogFileScope(LogFile.Devices, $"Configuration::{deviceKind.Value:G}");
             }
             else
             {
-                logEventBuilder.SetLogFileScope(LogFile.Main, "Configuration");
+                logEventBuilder.SetLogFileScope(LogFile.Application, "Configuration");
             }
 
             logEventBuilder.Log();

@@ -136,11 +136,11 @@ namespace DeviceIntegrator.Infrastructure.Configuration.SourceFactories
             var logEventBuilder = Logger.ForDebugEvent().Message("Settings from {0} are registered:\r\n{1}", source, configurationDump);
             if (deviceKind != null)
             {
-                logEventBuilder.SetLogFileScope(LogFile.Components, $"Configuration::{deviceKind.Value:G}");
+                logEventBuilder.SetLogFileScope(LogFile.Devices, $"Configuration::{deviceKind.Value:G}");
             }
             else
             {
-                logEventBuilder.SetLogFileScope(LogFile.Main, "Configuration");
+                logEventBuilder.SetLogFileScope(LogFile.Application, "Configuration");
             }
 
             logEventBuilder.Log();

@@ -40,7 +40,7 @@ namespace DeviceIntegrator.Infrastructure.Update.Handlers
 
         public bool TryGetAvailableUpdate(out AvailableUpdate? availableUpdate)
         {
-            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Update, "TryToUpdate");
+            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Updater, "TryToUpdate");
 
             try
             {
@@ -132,7 +132,7 @@ namespace DeviceIntegrator.Infrastructure.Update.Handlers
 
         private void UpdateSuccessfulResponsesCounter(bool isSuccessful, HttpStatusCode statusCode)
         {
-            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Registry, "RegistryUpdate");
+            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Updater, "RegistryUpdate");
             if (isSuccessful)
             {
                 _registry.ResetFailedUpdateDueToInactiveEndpoint();

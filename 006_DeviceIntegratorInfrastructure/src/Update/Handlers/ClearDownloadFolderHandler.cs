@@ -25,7 +25,7 @@ namespace DeviceIntegrator.Infrastructure.Update.Handlers
         
         public void Handle(string updateDirectory, string newVersion)
         {
-            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Update, "ClearDownloadFolder");
+            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Updater, "ClearDownloadFolder");
 
             try
             {

@@ -45,7 +45,7 @@ namespace DeviceIntegrator.Infrastructure.Update.Handlers
 
         public IOptional<Uri> Handle(Uri? downloadUri, string updateDirectory, string newVersion)
         {
-            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Update, "DownloadPackage");
+            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Updater, "DownloadPackage");
 
             var downloadFolder = _fileSystem.Path.Combine(_contextDataFilesProvider.StationContextFolder, updateDirectory);
             var packageZipFullPath = _fileSystem.Path.Combine(downloadFolder, $"{newVersion}.zip");

@@ -40,7 +40,7 @@ namespace DeviceIntegrator.Infrastructure.Update.Handlers
         
         public void Handle(Uri input, string updateDirectory)
         {
-            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Update, "StartUpdate");
+            using var loggingScope = LoggingManager.SetLogFileScope(LogFile.Updater, "StartUpdate");
 
             var zipFile = input.ToString();
             Logger.Info("Unzipping package start {0}", zipFile);

@@ -115,7 +115,7 @@ public sealed class UpdateRegistryHelper : IUpdateRegistryHelper
             using (registryKey)
             {
                 // A missing value reads as the int default, 0, and still counts as success.
-                counterValue = registryKey.GetValueOrDefault<int>(_name);
+                counterValue = registryKey.GetValueOrDefault<int>(_name, default);
                 return true;
             }
         }
@@ -132,7 +132,7 @@ public sealed class UpdateRegistryHelper : IUpdateRegistryHelper
 
             using (registryKey)
             {
-                int counterValue = registryKey.GetValueOrDefault<int>(_name);
+                int counterValue = registryKey.GetValueOrDefault<int>(_name, default);
 
                 // Read, then write, with no lock, so two concurrent increases can both write the
                 // same value.
