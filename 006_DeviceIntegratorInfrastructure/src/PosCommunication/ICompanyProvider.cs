@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Infrastructure.PosCommunication
+{
+    public interface ICompanyProvider : IBaseProvider<CompanyData>
+    {
+    }
+}

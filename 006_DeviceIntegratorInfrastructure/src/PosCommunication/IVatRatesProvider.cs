@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace DeviceIntegrator.Infrastructure.PosCommunication
+{
+    public interface IVatRatesProvider : IBaseProvider<ICollection<VatRate>>
+    {
+    }
+}
