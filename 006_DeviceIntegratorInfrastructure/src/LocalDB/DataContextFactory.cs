@@ -24,6 +24,8 @@ public class DataContextFactory : IDataContextFactory
 
     public DiLocalDbContext Create()
     {
+        // SQLite creates the file but not its folder, which a fresh station does not have yet.
+        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_contextDataFilesProvider.DatabaseFilePath));
         // The connection string is read on every call, so the provider's current value is used.
         return new DiLocalDbContext(_contextDataFilesProvider.DatabaseConnectionString);
     }
