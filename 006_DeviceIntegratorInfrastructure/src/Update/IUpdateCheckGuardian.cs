@@ -3,7 +3,7 @@ namespace DeviceIntegrator.Infrastructure.Update
     public interface IUpdateCheckGuardian
     {
         void StartChecking();
-    
+
         void StopChecking();
     }
 }

@@ -5,9 +5,9 @@ namespace DeviceIntegrator.Infrastructure.Update
     public interface IUpdateDelayCalculator
     {
         void Increment();
-    
+
         void Reset();
-    
+
         TimeSpan Calculate();
     }
 }

@@ -5,7 +5,7 @@ namespace DeviceIntegrator.Infrastructure.Wrappers
     public interface IRegistryKeyProxy : IDisposable
     {
         bool TryGetValue<T>(string name, out T value);
-    
+
         void SetValue(string name, object value);
     }
 }

@@ -5,9 +5,9 @@ namespace DeviceIntegrator.Infrastructure.Wrappers
     public interface ITime
     {
         DateTime Now();
-    
+
         DateTime NowUtc();
-    
+
         TimeSpan DiffFromNow(DateTime date);
     }
 }

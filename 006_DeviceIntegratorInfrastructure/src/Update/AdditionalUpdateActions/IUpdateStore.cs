@@ -5,9 +5,9 @@ namespace DeviceIntegrator.Infrastructure.Update.AdditionalUpdateActions
     public interface IUpdateStore
     {
         bool Exist(int id);
-    
+
         Result Save(int id, string name);
-    
+
         Result Remove(int id);
     }
 }
