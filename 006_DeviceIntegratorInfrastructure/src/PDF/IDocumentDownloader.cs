@@ -1,0 +1,7 @@
+namespace DeviceIntegrator.Infrastructure.PDF
+{
+    public interface IDocumentDownloader
+    {
+        byte[] Get(long documentId);
+    }
+}
