@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.AccessServer;
 
@@ -16,7 +16,7 @@ public interface IAccessServerSettings
 	/// are still found.
 	/// </summary>
 	[RenameDeviceKey("IAccessServer")]
-	[DeviceKey(value: "", ConfigValueType.String, IsManualSetting = false)]
+	[DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = false)]
 	string SelectedAccessServer { get; }
 
 	/// <summary>
@@ -24,13 +24,13 @@ public interface IAccessServerSettings
 	/// is not manual.
 	/// </summary>
 	[RenameDeviceKey("Access server address")]
-	[DeviceKey(value: "", ConfigValueType.String, IsManualSetting = true, DisplayName = "Access server address")]
+	[DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Access server address")]
 	string Address { get; }
 
 	/// <summary>
 	/// An empty default means no enrollment device is configured.
 	/// </summary>
 	[RenameDeviceKey("Fingerprint enrollment deviceId")]
-	[DeviceKey(value: "", ConfigValueType.String, IsManualSetting = true, DisplayName = "Fingerprint enrollment deviceId")]
+	[DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Fingerprint enrollment deviceId")]
 	string FingerprintEnrollmentDeviceId { get; }
 }

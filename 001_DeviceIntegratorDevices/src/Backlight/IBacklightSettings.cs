@@ -2,7 +2,7 @@ using System;
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.Backlight
 {
@@ -13,7 +13,7 @@ namespace DeviceIntegrator.Devices.Backlight
     public interface IBacklightSettings
     {
         [RenameDeviceKey("IBacklight")]
-        [DeviceKey(value: "", ConfigValueType.String, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = false)]
         string SelectedBacklight { get; }
     }
 
@@ -26,13 +26,13 @@ namespace DeviceIntegrator.Devices.Backlight
         /// <summary>
         /// Defaults to 9600 baud, stored as a Long and read as an int.
         /// </summary>
-        [DeviceKey(value: "9600", ConfigValueType.Long, DisplayName = "Baud rate")]
+        [DeviceKey(defaultValue: "9600", ConfigValueType.Integer, DisplayName = "Baud rate")]
         int BaudRate { get; }
 
         /// <summary>
         /// Defaults to port 1.
         /// </summary>
-        [DeviceKey(value: "1", ConfigValueType.Long, DisplayName = "Port number")]
+        [DeviceKey(defaultValue: "1", ConfigValueType.Integer, DisplayName = "Port number")]
         int PortNumber { get; }
     }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.BarcodeReader
 {
@@ -12,7 +12,7 @@ namespace DeviceIntegrator.Devices.BarcodeReader
 	public interface IBarcodeReaderSettings
 	{
 		[RenameDeviceKey("IBarcodeReader")]
-		[DeviceKey(value: "", ConfigValueType.String, IsManualSetting = false)]
+		[DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = false)]
 		string BarcodeReaderSelected { get; }
 	}
 
@@ -26,7 +26,7 @@ namespace DeviceIntegrator.Devices.BarcodeReader
 		/// Defaults to "false", so a fixed port number is not used unless this is turned on.
 		/// </summary>
 		[RenameDeviceKey("Barcode use fixed port")]
-		[DeviceKey("false", ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Barcode Use Fixed Port")]
+		[DeviceKey("false", ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Barcode Use Fixed Port")]
 		bool BarcodeUseFixedPort { get; }
 
 		/// <summary>
@@ -34,14 +34,14 @@ namespace DeviceIntegrator.Devices.BarcodeReader
 		/// must parse as a whole number.
 		/// </summary>
 		[RenameDeviceKey("Barcode COM Port Number")]
-		[DeviceKey("0", ConfigValueType.String, IsManualSetting = true, DisplayName = "Barcode COM Port Number")]
+		[DeviceKey("0", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Barcode COM Port Number")]
 		int BarcodeCOMPortNumber { get; }
 
 		/// <summary>
 		/// Defaults to 9600 baud.
 		/// </summary>
 		[RenameDeviceKey("Barcode COM baud Rate")]
-		[DeviceKey("9600", ConfigValueType.Long, IsManualSetting = true, DisplayName = "Barcode COM baud Rate")]
+		[DeviceKey("9600", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Barcode COM baud Rate")]
 		int BarcodeCOMBaudRate { get; }
 	}
 }

@@ -1,13 +1,13 @@
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.BarcodeReader;
 
 /// <summary>
 /// Keys under this prefix can come from either configuration source, per the Both flag.
 /// </summary>
-[Settings("BarcodeReader.Keyboard.", ConfigurationSource.Both)]
+[Settings("BarcodeReader.Keyboard.", ConfigurationSource.ConfigurationProvider)]
 public interface IKeyboardBarcodeReaderSettings
 {
     /// <summary>
@@ -15,22 +15,22 @@ public interface IKeyboardBarcodeReaderSettings
     /// map to this setting.
     /// </summary>
     [RenameDeviceKey("Keyboard card reader propagates barcode scans")]
-    [DeviceKey("false", ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Keyboard card reader propagates barcode scans")]
+    [DeviceKey("false", ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Keyboard card reader propagates barcode scans")]
     bool KeyboardCardReaderPropagatesBarcodeScans { get; }
 
     [RenameDeviceKey("Keyboard scanner Prefix")]
-    [DeviceKey("", ConfigValueType.String, IsManualSetting = true, DisplayName = "Keyboard scanner Prefix")]
+    [DeviceKey("", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Keyboard scanner Prefix")]
     string KeyboardScannerPrefix { get; }
 
     [RenameDeviceKey("Keyboard scanner Sufix")]
-    [DeviceKey("", ConfigValueType.String, IsManualSetting = true, DisplayName = "Keyboard scanner Sufix")]
+    [DeviceKey("", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Keyboard scanner Sufix")]
     string KeyboardScannerSufix { get; }
 
     /// <summary>
     /// Defaults to 0, the integer default given in the attribute.
     /// </summary>
     [RenameDeviceKey("KeyboardScannerLengthDecoded")]
-    [DeviceKey("0", ConfigValueType.Int, IsManualSetting = true, DisplayName = "Keyboard Scanner Length Decoded")]
+    [DeviceKey("0", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Keyboard Scanner Length Decoded")]
     int KeyboardScannerLengthDecoded { get; }
 
     /// <summary>
@@ -38,6 +38,6 @@ public interface IKeyboardBarcodeReaderSettings
     /// character.
     /// </summary>
     [RenameDeviceKey("KeyboardScanner.SingleCharacterReadDurationMs")]
-    [DeviceKey("250", ConfigValueType.Int, IsManualSetting = false, DisplayName = "Single character read duration in ms")]
+    [DeviceKey("250", ConfigValueType.Integer, IsManualSetting = false, DisplayName = "Single character read duration in ms")]
     int SingleCharacterReadDurationMs { get; }
 }

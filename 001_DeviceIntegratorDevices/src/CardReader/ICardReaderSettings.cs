@@ -1,20 +1,20 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardReader;
 
 /// <summary>
 /// Card reader settings, tied to the CardReader device kind.
 /// </summary>
-[Settings("CardReader.", ConfigurationSource.Both, DeviceKind.CardReader)]
+[Settings("CardReader.", ConfigurationSource.ConfigurationProvider, DeviceKind.CardReader)]
 public interface ICardReaderSettings
 {
     /// <summary>
     /// Not manually set; an empty default means no reader is selected.
     /// </summary>
     [RenameDeviceKey("ICardReader")]
-    [DeviceKey("", ConfigValueType.String, IsManualSetting = false)]
+    [DeviceKey("", ConfigValueType.Text, IsManualSetting = false)]
     string SelectedCardReader { get; }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardSupplier;
 
@@ -12,7 +12,7 @@ namespace DeviceIntegrator.Devices.CardSupplier;
 public interface ICardSupplierSettings
 {
     [RenameDeviceKey("ICardSupplier")]
-    [DeviceKey(defaultValue: "DispenserCardSupplier", ConfigValueType.Value, IsManualSetting = false)]
+    [DeviceKey(defaultValue: "DispenserCardSupplier", ConfigValueType.Text, IsManualSetting = false)]
     string SelectedCardSupplier { get; }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.FiscalizationControl;
 
@@ -12,6 +12,6 @@ namespace DeviceIntegrator.Devices.FiscalizationControl;
 public interface IFiscalizationControlSettings
 {
     [RenameDeviceKey("IFiscalizationControl")]
-    [DeviceKey(defaultValue: "", ConfigValueType.Value, IsManualSetting = false, DisplayName = "Fiscalization Control")]
+    [DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Fiscalization Control")]
     string FiscalizationControlSelected { get; }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.Lockers;
 
@@ -12,6 +12,6 @@ namespace DeviceIntegrator.Devices.Lockers;
 public interface ILockerManagerSettings
 {
     [RenameDeviceKey("ILockerManager")]
-    [DeviceKey(defaultValue: "DefaultLockerManager", ConfigValueType.Value, IsManualSetting = false, DisplayName = "Locker Manager Selected")]
+    [DeviceKey(defaultValue: "DefaultLockerManager", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Locker Manager Selected")]
     string ILockerManagerSelected { get; }
 }

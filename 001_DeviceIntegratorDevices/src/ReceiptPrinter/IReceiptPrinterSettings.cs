@@ -10,24 +10,24 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter;
 [Settings("ReceiptPrinter.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
 public interface IReceiptPrinterSettings
 {
-    [DeviceKey("VirtualPosnetThermal", DeviceConfig.ConfigValueType.String, IsManualSetting = false)]
+    [DeviceKey("VirtualPosnetThermal", DeviceConfig.ConfigValueType.Text, IsManualSetting = false)]
     [RenameDeviceKey(nameof(IReceiptPrinter))]
     string SelectedPrinter { get; }
 
     /// <summary>
     /// When enabled, a refund is still processed on a printer that cannot print refunds.
     /// </summary>
-    [DeviceKey("false", DeviceConfig.ConfigValueType.Bool, IsManualSetting = false)]
+    [DeviceKey("false", DeviceConfig.ConfigValueType.Boolean, IsManualSetting = false)]
     bool ProcessRefundWhenNotSupportedByPrinter { get; }
 
     /// <summary>
     /// Saves receipts to a file at ReceiptFilePath, whose default is empty.
     /// </summary>
-    [DeviceKey("false", DeviceConfig.ConfigValueType.Bool, IsManualSetting = false)]
+    [DeviceKey("false", DeviceConfig.ConfigValueType.Boolean, IsManualSetting = false)]
     [RenameDeviceKey("ReceiptPrint.FileSave")]
     bool FileSave { get; }
 
-    [DeviceKey("", DeviceConfig.ConfigValueType.String, IsManualSetting = false)]
+    [DeviceKey("", DeviceConfig.ConfigValueType.Text, IsManualSetting = false)]
     [RenameDeviceKey("ReceiptPrint.ReceiptFilePath")]
     string ReceiptFilePath { get; }
 }

@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Devices.SignatureReader
         /// Not a manual setting; an empty default means no reader is picked. RenameDeviceKey maps
         /// the old key "ISignatureReader" onto this one.
         /// </summary>
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, IsManualSetting = false)]
         [RenameDeviceKey("ISignatureReader")]
         public string SelectedSignatureReader { get; }
 

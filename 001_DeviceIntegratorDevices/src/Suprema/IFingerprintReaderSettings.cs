@@ -16,7 +16,7 @@ namespace DeviceIntegrator.Devices.Suprema
         /// Nullable, with an empty default, so callers must handle both null and empty as no reader
         /// set. The old key "IFingerprintReader" is mapped here.
         /// </summary>
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, IsManualSetting = false, DisplayName = "Selected Fingerprint Reader")]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, IsManualSetting = false, DisplayName = "Selected Fingerprint Reader")]
         [RenameDeviceKey("IFingerprintReader")]
         public string? SelectedFingerprintReader { get; }
     }

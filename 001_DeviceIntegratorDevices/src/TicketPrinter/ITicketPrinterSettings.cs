@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Devices.TicketPrinter
         /// Not manual; an empty default means no implementation is picked. It is mapped from the
         /// old key "ITicketPrinter".
         /// </summary>
-        [DeviceKey("", DeviceConfig.ConfigValueType.String, IsManualSetting = false, DisplayName = "Ticket printer")]
+        [DeviceKey("", DeviceConfig.ConfigValueType.Text, IsManualSetting = false, DisplayName = "Ticket printer")]
         [RenameDeviceKey("ITicketPrinter")]
         public string SelectedTicketPrinter { get; }
 
@@ -23,7 +23,7 @@ namespace DeviceIntegrator.Devices.TicketPrinter
         /// Printer-typed setting whose default names a Windows printer, so output goes there until
         /// it is changed.
         /// </summary>
-        [DeviceKey("Microsoft XPS Document Writer", DeviceConfig.ConfigValueType.Printer, IsManualSetting = true, DisplayName = "Ticket printer name")]
+        [DeviceKey("Microsoft XPS Document Writer", DeviceConfig.ConfigValueType.SystemPrinter, IsManualSetting = true, DisplayName = "Ticket printer name")]
         [RenameDeviceKey("Ticket printer name")]
         public string TicketPrinterName { get; }
     }

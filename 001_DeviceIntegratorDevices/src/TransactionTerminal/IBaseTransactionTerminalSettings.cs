@@ -17,14 +17,14 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
         /// The virtual terminal is the default, so no hardware is used until another implementation
         /// is chosen. The old key "IElavonTerminalIpProvider" is mapped here.
         /// </summary>
-        [DeviceKey(defaultValue: "VirtualTransactionTerminal", ConfigValueType.String, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "VirtualTransactionTerminal", ConfigValueType.Text, IsManualSetting = false)]
         [RenameDeviceKey("IElavonTerminalIpProvider")]
         string SelectedImplementation { get; }
 
         /// <summary>
         /// Holds either an IP or a serial port name despite the IP value type; empty by default.
         /// </summary>
-        [DeviceKey(defaultValue: "", ConfigValueType.IpAddress, IsManualSetting = true, DisplayName = "Terminal's address (IP / serial)")]
+        [DeviceKey(defaultValue: "", ConfigValueType.IP, IsManualSetting = true, DisplayName = "Terminal's address (IP / serial)")]
         [RenameDeviceKey("CreditCardTerminalIpAddress")]
         string Address { get; }
     }

@@ -15,17 +15,17 @@ public interface ICardPrinterSettings
     /// spaces, in use.
     /// </summary>
     [RenameDeviceKey("ICardPrinter")]
-    [DeviceKey("", DeviceConfig.ConfigValueType.String,
+    [DeviceKey("", DeviceConfig.ConfigValueType.Text,
         IsManualSetting = false, DisplayName = "Card printer")]
     string SelectedCardPrinter { get; }
 
     [RenameDeviceKey("CARD printer name")]
-    [DeviceKey("", DeviceConfig.ConfigValueType.LogPrinter,
+    [DeviceKey("", DeviceConfig.ConfigValueType.SystemPrinter,
         IsManualSetting = true, DisplayName = "CARD printer name")]
     string CardPrinterName { get; }
 
     [RenameDeviceKey("CardTemplate")]
-    [DeviceKey("", DeviceConfig.ConfigValueType.String,
+    [DeviceKey("", DeviceConfig.ConfigValueType.Text,
         IsManualSetting = true, DisplayName = "Card template")]
     string CardTemplate { get; }
 }

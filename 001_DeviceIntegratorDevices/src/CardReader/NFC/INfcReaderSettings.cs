@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardReader.NFC;
 
@@ -17,7 +17,7 @@ public interface INfcReaderSettings
     /// reader.
     /// </summary>
     [RenameDeviceKey("NfcReaderName")]
-    [DeviceKey(defaultValue: "ACS ACR122 0", ConfigValueType.Value, IsManualSetting = true, DisplayName = "Nfc Reader Name")]
+    [DeviceKey(defaultValue: "ACS ACR122 0", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Nfc Reader Name")]
     string SelectedNfcReader { get; }
 
     /// <summary>
@@ -25,6 +25,6 @@ public interface INfcReaderSettings
     /// breaks the default.
     /// </summary>
     [RenameDeviceKey("NfcCardNumberFormat")]
-    [DeviceKey(defaultValue: "Hex", ConfigValueType.Value, IsManualSetting = true, DisplayName = "Nfc Card Number Format")]
+    [DeviceKey(defaultValue: "Hex", ConfigValueType.Text, IsManualSetting = true, DisplayName = "Nfc Card Number Format")]
     CardNumberFormat CardNumberFormat { get; }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardReader.PocketKey;
 
@@ -16,13 +16,13 @@ public interface IPocketKeyReaderSettings
     /// The default is loopback, so the service is expected on the same machine unless this is set.
     /// </summary>
     [RenameDeviceKey("PocketKeyIpAddress")]
-    [DeviceKey(defaultValue: "127.0.0.1", ConfigValueType.IpAddress, IsManualSetting = true)]
+    [DeviceKey(defaultValue: "127.0.0.1", ConfigValueType.IP, IsManualSetting = true)]
     string IPAddress { get; }
 
     /// <summary>
     /// Default port 8080; it must match the port the local service listens on.
     /// </summary>
     [RenameDeviceKey("PocketKeyPort")]
-    [DeviceKey(defaultValue: "8080", ConfigValueType.Int, IsManualSetting = true)]
+    [DeviceKey(defaultValue: "8080", ConfigValueType.Integer, IsManualSetting = true)]
     int Port { get; }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardReader.Unicard;
 
@@ -15,35 +15,35 @@ public interface IUnicardReaderSettings
     /// Off by default, so the reader is not used until this is enabled.
     /// </summary>
     [RenameDeviceKey("UnicardAvailable")]
-    [DeviceKey("false", ConfigValueType.Bool, IsManualSetting = true, DisplayName = "UnicardAvailable")]
+    [DeviceKey("false", ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "UnicardAvailable")]
     bool IsUnicardAvailable { get; }
 
     /// <summary>
     /// 9600 baud by default; it must match the device.
     /// </summary>
     [RenameDeviceKey("UnicardBaudRate")]
-    [DeviceKey("9600", ConfigValueType.Int, IsManualSetting = true, DisplayName = "UnicardBaudRate")]
+    [DeviceKey("9600", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "UnicardBaudRate")]
     int UnicardBaudRate { get; }
 
     /// <summary>
     /// COM port number, 5 by default.
     /// </summary>
     [RenameDeviceKey("UnicardPortNumber")]
-    [DeviceKey("5", ConfigValueType.Int, IsManualSetting = true, DisplayName = "UnicardPortNumber")]
+    [DeviceKey("5", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "UnicardPortNumber")]
     int UnicardPortNumber { get; }
 
     /// <summary>
     /// Picks the parsing strategy; the value must name a CodingMode member.
     /// </summary>
     [RenameDeviceKey("UnicardMode")]
-    [DeviceKey("TextWithEOL", ConfigValueType.CodingMode, IsManualSetting = true, DisplayName = "UnicardMode")]
+    [DeviceKey("TextWithEOL", ConfigValueType.UnicardCodingMode, IsManualSetting = true, DisplayName = "UnicardMode")]
     CodingMode UnicardMode { get; }
 
     /// <summary>
     /// The raw length read from the port, 14 by default.
     /// </summary>
     [RenameDeviceKey("UnicardLength")]
-    [DeviceKey("14", ConfigValueType.Int, IsManualSetting = true, DisplayName = "UnicardLength")]
+    [DeviceKey("14", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "UnicardLength")]
     int UnicardLength { get; }
 
     /// <summary>
@@ -51,6 +51,6 @@ public interface IUnicardReaderSettings
     /// length unchanged.
     /// </summary>
     [RenameDeviceKey("UnicardLengthDecoded")]
-    [DeviceKey("14", ConfigValueType.Int, IsManualSetting = true, DisplayName = "UnicardLengthDecoded")]
+    [DeviceKey("14", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "UnicardLengthDecoded")]
     int UnicardLengthDecoded { get; }
 }

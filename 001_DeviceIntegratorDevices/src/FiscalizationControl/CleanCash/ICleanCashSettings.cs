@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.FiscalizationControl.CleanCash;
 
@@ -15,16 +15,16 @@ public interface ICleanCashSettings
     /// <summary>
     /// Held as a string even though the default is "0".
     /// </summary>
-    [DeviceKey(defaultValue: "0", ConfigValueType.Value, DisplayName = "Station ID")]
+    [DeviceKey(defaultValue: "0", ConfigValueType.Text, DisplayName = "Station ID")]
     public string PosId { get; }
 
-    [DeviceKey(defaultValue: "0", ConfigValueType.Value, DisplayName = "Organisation ID")]
+    [DeviceKey(defaultValue: "0", ConfigValueType.Text, DisplayName = "Organisation ID")]
     public string OrganizationId { get; }
 
     /// <summary>
     /// Training mode, off by default.
     /// </summary>
-    [DeviceKey(defaultValue: "false", ConfigValueType.Bool, DisplayName = "Training mode")]
+    [DeviceKey(defaultValue: "false", ConfigValueType.Boolean, DisplayName = "Training mode")]
     public bool TestMode { get; }
 
     /// <summary>
@@ -32,14 +32,14 @@ public interface ICleanCashSettings
     /// parse it.
     /// </summary>
     [KeyName("COM.Port")]
-    [DeviceKey(defaultValue: "0", ConfigValueType.Int)]
+    [DeviceKey(defaultValue: "0", ConfigValueType.Integer)]
     public string ComPort { get; }
 
     /// <summary>
     /// The baud rate as a string, 9600 by default.
     /// </summary>
     [KeyName("COM.BaudRate")]
-    [DeviceKey(defaultValue: "9600", ConfigValueType.Int)]
+    [DeviceKey(defaultValue: "9600", ConfigValueType.Integer)]
     public string ComBaudRate { get; }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.FiscalizationControl.CleanCash
 {
@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Devices.FiscalizationControl.CleanCash
     [Settings("Sales.Sweden.", kind: DeviceKind.FiscalizationControl)]
     public interface ISwedenFiscalizationOnSettings
     {
-        [DeviceKey(defaultValue: "false", ConfigValueType.Bool)]
+        [DeviceKey(defaultValue: "false", ConfigValueType.Boolean)]
         bool IsFiskalizationOn { get; }
     }
 }

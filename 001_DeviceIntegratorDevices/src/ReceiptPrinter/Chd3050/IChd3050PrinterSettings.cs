@@ -10,7 +10,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd3050
     [Settings("Chd3050Printer.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
     public interface IChd3050PrinterSettings
     {
-        [DeviceKey("", DeviceConfig.ConfigValueType.String, IsManualSetting = true)]
+        [DeviceKey("", DeviceConfig.ConfigValueType.Text, IsManualSetting = true)]
         [RenameDeviceKey("CHDPRINTER Exec path")]
         string ExecPath { get; }
     }

@@ -1,6 +1,6 @@
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
@@ -14,7 +14,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
         /// <summary>
         /// Stored as text and read as an Int; the default 5618 applies when the key has no value.
         /// </summary>
-        [DeviceKey(defaultValue: "5618", valueType: ConfigValueType.Int, IsManualSetting = true, DisplayName = "Localhost port")]
+        [DeviceKey(defaultValue: "5618", valueType: ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Localhost port")]
         public int LocalHostPort { get; }
     }
 }

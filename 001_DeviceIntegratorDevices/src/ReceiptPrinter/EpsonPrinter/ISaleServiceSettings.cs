@@ -1,6 +1,6 @@
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
@@ -17,18 +17,18 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
         /// as it stands to read existing values.
         /// </summary>
         [KeyName("Portugal.IsFiskalizationOn")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = false)]
         public bool IsPortugalFiscalizationOn { get; }
 
         [KeyName("Croatia.IsFiskalizationOn")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = false)]
         public bool IsCroatiaFiscalizationOn { get; }
 
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = false)]
         public bool UserReceiptNumberCustomGenerator { get; }
 
         [KeyName("SaudiArabia.IsFiskalizationOn")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = false)]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = false)]
         public bool IsSaudiFiscalisationOn { get; }
     }
 }

@@ -1,7 +1,7 @@
 using DeviceIntegrator.Devices.RdlcPrinting.PageSetup;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 using Quaratro.Common.Devices;
 
 
@@ -14,20 +14,20 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
     [Settings("ReceiptPrinter.WindowsPrinter.Portugal.")]
     public interface IWindowsPrinterPortugalSettings
     {
-        [DeviceKey(defaultValue: "ReceiptConfig", valueType: ConfigValueType.String, IsManualSetting = true, DisplayName = "Receipt's format [eg. A4 or ReceiptConfig]")]
+        [DeviceKey(defaultValue: "ReceiptConfig", valueType: ConfigValueType.Text, IsManualSetting = true, DisplayName = "Receipt's format [eg. A4 or ReceiptConfig]")]
         public Predefined ReceiptFormat { get; }
 
         /// <summary>
         /// Backslashes are escaped in these C# string literals; the stored default contains single
         /// backslashes.
         /// </summary>
-        [DeviceKey("C:\\Program Files (x86)\\Adobe\\Acrobat Reader DC\\Reader\\AcroRd32.exe", valueType: ConfigValueType.String, IsManualSetting = true, DisplayName = "Adobe Acrobat Reader's path")]
+        [DeviceKey("C:\\Program Files (x86)\\Adobe\\Acrobat Reader DC\\Reader\\AcroRd32.exe", valueType: ConfigValueType.Text, IsManualSetting = true, DisplayName = "Adobe Acrobat Reader's path")]
         public string AcrobatReaderPath { get; }
 
-        [DeviceKey(defaultValue: "C:\\", valueType: ConfigValueType.String, IsManualSetting = true, DisplayName = "PDF storage directory")]
+        [DeviceKey(defaultValue: "C:\\", valueType: ConfigValueType.Text, IsManualSetting = true, DisplayName = "PDF storage directory")]
         public string PdfStorageDir { get;}
 
-        [DeviceKey(defaultValue: "Microsoft Print to PDF", valueType: ConfigValueType.String, IsManualSetting = true, DisplayName = "PDF printer name")]
+        [DeviceKey(defaultValue: "Microsoft Print to PDF", valueType: ConfigValueType.Text, IsManualSetting = true, DisplayName = "PDF printer name")]
         public string PdfPrinterName { get;}
     }
 }

@@ -1,6 +1,6 @@
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
@@ -13,18 +13,18 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
     public interface IPosnetThermalPrinterSettings
     {
         [RenameDeviceKey("POSNET use fixed port")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "POSNET use fixed port")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "POSNET use fixed port")]
         public bool IsUsingFixedPort { get; }
 
         /// <summary>
         /// Port 0 is the default; it is read together with IsUsingFixedPort.
         /// </summary>
         [RenameDeviceKey("POSNET port")]
-        [DeviceKey(defaultValue: "0", valueType: ConfigValueType.Int, IsManualSetting = true, DisplayName = "POSNET port")]
+        [DeviceKey(defaultValue: "0", valueType: ConfigValueType.Integer, IsManualSetting = true, DisplayName = "POSNET port")]
         public int Port { get; }
 
         [RenameDeviceKey("Is Innova")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Is Innova")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Is Innova")]
         public bool IsInnova { get; }
 
         /// <summary>
@@ -32,21 +32,21 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
         /// once.
         /// </summary>
         [RenameDeviceKey("Is Elzab")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Is Elzab")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Is Elzab")]
         public bool IsElzab { get; }
 
         [RenameDeviceKey("innovaDecreaseCashState")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Innova decrease cash state")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Innova decrease cash state")]
         public bool InnovaDecreaseCashState { get; }
 
         [RenameDeviceKey("Is Novitus")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Is Novitus")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Is Novitus")]
         public bool IsNovitus { get; }
 
         /// <summary>
         /// Has no RenameDeviceKey, so its key is formed from the "PosnetThermalPrinter." prefix.
         /// </summary>
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Is EMAR")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Is EMAR")]
         public bool IsEmar { get; }
 
         /// <summary>
@@ -54,10 +54,10 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
         /// turned off.
         /// </summary>
         [RenameDeviceKey("POSNET check if fiscalized")]
-        [DeviceKey(defaultValue: "true", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "POSNET check if fiscalized")]
+        [DeviceKey(defaultValue: "true", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "POSNET check if fiscalized")]
         public bool IsFiscalized { get; }
 
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Is Online printer")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Is Online printer")]
         public bool IsOnlinePrinter { get; }
     }
 }

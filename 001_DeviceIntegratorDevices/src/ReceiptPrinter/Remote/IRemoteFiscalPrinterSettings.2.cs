@@ -14,7 +14,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Remote
         /// <summary>
         /// The default is empty, so no host is set until an address is configured.
         /// </summary>
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.IpAddress, DisplayName = "IP")]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.IP, DisplayName = "IP")]
         public string Ip { get; }
         /// <summary>
         /// Stored as text and read as an integer; 5556 applies when nothing is configured.

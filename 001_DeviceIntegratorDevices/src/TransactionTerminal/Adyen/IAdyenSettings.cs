@@ -14,19 +14,19 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen
         /// <summary>
         /// The service URL has an empty default, so requests have no target until it is set.
         /// </summary>
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, DisplayName = "Terminal service url", IsManualSetting = true)]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, DisplayName = "Terminal service url", IsManualSetting = true)]
         public string BaseUrl { get; }
 
         /// <summary>
         /// Not a manual setting and holds a secret; keep it out of logs and displays.
         /// </summary>
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, DisplayName = "Secret key for API", IsManualSetting = false)]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, DisplayName = "Secret key for API", IsManualSetting = false)]
         public string ApiKey { get; }
 
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, DisplayName = "Device model", IsManualSetting = true)]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, DisplayName = "Device model", IsManualSetting = true)]
         public string DeviceModel { get; }
 
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, DisplayName = "Serial number of the terminal", IsManualSetting = true)]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, DisplayName = "Serial number of the terminal", IsManualSetting = true)]
         public string SerialNumber { get; }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen
         /// <summary>
         /// Empty by default, so amounts carry no currency until this is set.
         /// </summary>
-        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.String, DisplayName = "Defines used currency for API integration", IsManualSetting = true)]
+        [DeviceKey(defaultValue: "", DeviceConfig.ConfigValueType.Text, DisplayName = "Defines used currency for API integration", IsManualSetting = true)]
         public string Currency { get; }
     }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea
 {
@@ -14,16 +14,16 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea
         /// <summary>
         /// Defaults to 0, so it must be set by hand before the port can be used.
         /// </summary>
-        [DeviceKey("0", ConfigValueType.Int, IsManualSetting = true, DisplayName = "Port")]
+        [DeviceKey("0", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Port")]
         int Port { get; }
         
         /// <summary>
         /// Defaults to 38400 baud.
         /// </summary>
-        [DeviceKey("38400", ConfigValueType.Int, IsManualSetting = true, DisplayName = "Baud rate")]
+        [DeviceKey("38400", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Baud rate")]
         int BaudRate { get; }
         
-        [DeviceKey("true", ConfigValueType.Bool, IsManualSetting = false, DisplayName = "Print on terminal")]
+        [DeviceKey("true", ConfigValueType.Boolean, IsManualSetting = false, DisplayName = "Print on terminal")]
         bool PrintOnTerminal { get; }
     }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea
 { 
@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea
     [Settings("Terminal.GeideaTcpIp.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IGeideaTcpIpTerminalSettings
     {
-        [DeviceKey("true", ConfigValueType.Bool, IsManualSetting = false, DisplayName = "Print on terminal")]
+        [DeviceKey("true", ConfigValueType.Boolean, IsManualSetting = false, DisplayName = "Print on terminal")]
         bool PrintOnTerminal { get; }
     }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Kasikorn
 {
@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Kasikorn
         /// <summary>
         /// Entered by hand; the default is 0 until the merchant ID is set.
         /// </summary>
-        [DeviceKey("0", ConfigValueType.Int, IsManualSetting = true, DisplayName = "Merchant's ID")]
+        [DeviceKey("0", ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Merchant's ID")]
         int MerchantId { get; }
     }
 }

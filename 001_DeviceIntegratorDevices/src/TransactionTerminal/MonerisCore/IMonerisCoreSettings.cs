@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore
 {
@@ -15,20 +15,20 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore
         /// <summary>
         /// The IP address and the port together in one value.
         /// </summary>
-        [DeviceKey("", ConfigValueType.Ipv4Address, IsManualSetting = true, DisplayName = "Terminal's address (IP and port)")]
+        [DeviceKey("", ConfigValueType.IP, IsManualSetting = true, DisplayName = "Terminal's address (IP and port)")]
         string Address { get; }
 
         /// <summary>
         /// The merchant code, terminal ID and configuration code all default to empty and must be
         /// entered before the terminal is used.
         /// </summary>
-        [DeviceKey("", ConfigValueType.String, DisplayName = "Merchant code", IsManualSetting = true)]
+        [DeviceKey("", ConfigValueType.Text, DisplayName = "Merchant code", IsManualSetting = true)]
         string MerchantCode { get; }
 
-        [DeviceKey("", ConfigValueType.String, DisplayName = "Terminal ID", IsManualSetting = true)]
+        [DeviceKey("", ConfigValueType.Text, DisplayName = "Terminal ID", IsManualSetting = true)]
         string TerminalId { get; }
 
-        [DeviceKey("", ConfigValueType.String, DisplayName = "Configuration code", IsManualSetting = true)]
+        [DeviceKey("", ConfigValueType.Text, DisplayName = "Configuration code", IsManualSetting = true)]
         string ConfigurationCode { get; }
     }
 }

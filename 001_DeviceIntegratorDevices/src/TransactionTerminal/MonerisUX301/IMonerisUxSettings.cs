@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
 {
@@ -14,7 +14,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
         /// <summary>
         /// Entered by hand; it defaults to empty.
         /// </summary>
-        [DeviceKey("", ConfigValueType.String, DisplayName = "Merchant ID", IsManualSetting = true)]
+        [DeviceKey("", ConfigValueType.Text, DisplayName = "Merchant ID", IsManualSetting = true)]
         string MerchantId { get; }
     }
 }

@@ -16,6 +16,6 @@ public interface IBaseTerminalSettings
     /// </summary>
     [RenameDeviceKey(nameof(IElavonTerminalIpProvider))]
     [DeviceKey("VirtualTransactionTerminal",
-        DeviceConfig.ConfigValueType.String, IsManualSetting = false)]
+        DeviceConfig.ConfigValueType.Text, IsManualSetting = false)]
     string ImplementationProvider { get; }
 }

@@ -15,7 +15,7 @@ public interface ITerminalIpSettings
     /// Maps the old Elavon key name onto this one, so existing configurations keep their address.
     /// </summary>
     [RenameDeviceKey(nameof(IElavonTerminalIpProvider.CreditCardTerminalIpAddress))]
-    [DeviceKey("", DeviceConfig.ConfigValueType.IpAddress,
+    [DeviceKey("", DeviceConfig.ConfigValueType.IP,
         IsManualSetting = true, DisplayName = "Terminal IP Address")]
     string IPAddress { get; }
 }

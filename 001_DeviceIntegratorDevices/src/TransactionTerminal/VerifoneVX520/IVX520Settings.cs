@@ -10,11 +10,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520;
 [Settings("Terminal.VX520.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
 public interface IVX520Settings
 {
-    [DeviceKey("", DeviceConfig.ConfigValueType.String, DisplayName = "COM Port",
+    [DeviceKey("", DeviceConfig.ConfigValueType.Text, DisplayName = "COM Port",
         IsManualSetting = true)]
     string ComPort { get; }
 
-    [DeviceKey("", DeviceConfig.ConfigValueType.String, DisplayName = "Currency",
+    [DeviceKey("", DeviceConfig.ConfigValueType.Text, DisplayName = "Currency",
         IsManualSetting = true)]
     string Currency { get; }
 }

@@ -14,14 +14,14 @@ public interface IWorldpayTerminalSettings
     /// Defaults to the local machine, so the service is expected to run on the same host unless
     /// configured.
     /// </summary>
-    [DeviceKey("127.0.0.1", DeviceConfig.ConfigValueType.IpAddress, IsManualSetting = true,
+    [DeviceKey("127.0.0.1", DeviceConfig.ConfigValueType.IP, IsManualSetting = true,
         DisplayName = "Worldpay service address")]
     string ServiceIpAddress { get; }
 
     /// <summary>
     /// The default is written as text, "10000", and read as an Int.
     /// </summary>
-    [DeviceKey("10000", DeviceConfig.ConfigValueType.Int, IsManualSetting = true,
+    [DeviceKey("10000", DeviceConfig.ConfigValueType.Integer, IsManualSetting = true,
         DisplayName = "Worldpay service port")]
     int ServicePort { get; }
 }

@@ -23,5 +23,9 @@ namespace DeviceIntegrator.Infrastructure.Configuration.Attributes
         {
             DeviceKind = deviceKind;
         }
+
+        public SettingsAttribute(string prefix, DeviceKind kind) : this(prefix, ConfigurationSource.ConfigurationProvider, kind)
+        {
+        }
     }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol;
 
@@ -12,6 +12,6 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol;
 public interface ILockerProtocolSettings
 {
     [RenameDeviceKey("ILockerProtocol")]
-    [DeviceKey(defaultValue: "", ConfigValueType.Value, IsManualSetting = false)]
+    [DeviceKey(defaultValue: "", ConfigValueType.Text, IsManualSetting = false)]
     string SelectedLockerProtocol { get; }
 }

@@ -14,14 +14,14 @@ public interface IDatecsFP550PrinterSettings
     /// <summary>
     /// Port number on which the printer is opened, entered by hand; defaults to 1.
     /// </summary>
-    [DeviceKey("1", DeviceConfig.ConfigValueType.Int, IsManualSetting = true, DisplayName = "Printer Port")]
+    [DeviceKey("1", DeviceConfig.ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Printer Port")]
     [RenameDeviceKey("receiptPort")]
     int Port { get; }
     
     /// <summary>
     /// Defaults to 115200 baud and must match the speed the printer is set to.
     /// </summary>
-    [DeviceKey("115200", DeviceConfig.ConfigValueType.Int, IsManualSetting = true, DisplayName = "Printer Baud Rate")]
+    [DeviceKey("115200", DeviceConfig.ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Printer Baud Rate")]
     [RenameDeviceKey("receiptBaudRate")]
     int BaudRate { get; }
 }

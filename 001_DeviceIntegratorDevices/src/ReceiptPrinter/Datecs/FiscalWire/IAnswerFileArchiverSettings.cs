@@ -13,6 +13,6 @@ public interface IAnswerFileArchiverSettings
     /// <summary>
     /// Answer files are moved into this directory once they have been handled.
     /// </summary>
-    [DeviceKey(@"C:\FiscalWireArchive", DeviceConfig.ConfigValueType.String, DisplayName = "FiscalWire printer answer file archive directory")]
+    [DeviceKey(@"C:\FiscalWireArchive", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire printer answer file archive directory")]
     string AnswerFileArchiveDirectory { get; }
 }

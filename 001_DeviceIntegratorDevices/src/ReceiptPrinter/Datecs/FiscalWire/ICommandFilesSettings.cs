@@ -11,15 +11,15 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire;
 [Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
 public interface ICommandFilesSettings
 {
-    [DeviceKey(@"C:\FiscalWireCommands", DeviceConfig.ConfigValueType.String, DisplayName = "FiscalWire command file directory")]
+    [DeviceKey(@"C:\FiscalWireCommands", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire command file directory")]
     string CommandFileDirectory { get; }
     
-    [DeviceKey("commands", DeviceConfig.ConfigValueType.String, DisplayName = "FiscalWire command file name")]
+    [DeviceKey("commands", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire command file name")]
     string CommandFileName { get; }
 
     /// <summary>
     /// Extension given without a leading dot, as in the default inp.
     /// </summary>
-    [DeviceKey("inp", DeviceConfig.ConfigValueType.String, DisplayName = "FiscalWire command file extension")]
+    [DeviceKey("inp", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire command file extension")]
     string CommandFileExtension { get; }
 }

@@ -15,6 +15,6 @@ public interface IPaymentMethodSettings
     /// Format is name:number pairs separated by semicolons; the default maps Cash to 0 and Card to
     /// 3.
     /// </summary>
-    [DeviceKey("Cash:0;Other:1;Check:2;Card:3", DeviceConfig.ConfigValueType.String, DisplayName = "Configuration string format: (enum_value1:mapping_int1;enum_value2:mapping_int2;..)")]
+    [DeviceKey("Cash:0;Other:1;Check:2;Card:3", DeviceConfig.ConfigValueType.Text, DisplayName = "Configuration string format: (enum_value1:mapping_int1;enum_value2:mapping_int2;..)")]
     string PaymentMethodConfiguration { get; }
 }

@@ -1,6 +1,6 @@
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 using Quaratro.Common.Devices;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFiscal
@@ -16,14 +16,14 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFisc
     public interface IAdditionalNonFiscalReceiptPrinterSettings
     {
         [RenameDeviceKey("IAdditionalNonFiscalReceiptPrinter")]
-        [DeviceKey(defaultValue: "", valueType: ConfigValueType.String)]
+        [DeviceKey(defaultValue: "", valueType: ConfigValueType.Text)]
         public string SelectedAdditionalNonFiscalReceiptPrinter { get; }
 
         /// <summary>
         /// All availability flags default to false, so nothing is printed on this printer until
         /// they are enabled.
         /// </summary>
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Is available")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Is available")]
         public bool IsAvailable { get; }
 
         /// <summary>
@@ -31,17 +31,17 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFisc
         /// "NonFiscalReceiptPrinter.IsAvailable.Receipt".
         /// </summary>
         [KeyName("IsAvailable.Receipt")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Can print receipt")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Can print receipt")]
         public bool IsAvailableForReceipt { get; }
 
         [KeyName("IsAvailable.UserConfirmation")]
-        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Bool, IsManualSetting = true, DisplayName = "Can print user confirmation")]
+        [DeviceKey(defaultValue: "false", valueType: ConfigValueType.Boolean, IsManualSetting = true, DisplayName = "Can print user confirmation")]
         public bool IsAvailableForUserConfirmation { get; }
 
-        [DeviceKey("Windows printer", valueType: ConfigValueType.Printer, IsManualSetting = true, DisplayName = "Printer Name")]
+        [DeviceKey("Windows printer", valueType: ConfigValueType.SystemPrinter, IsManualSetting = true, DisplayName = "Printer Name")]
         public string Name { get; }
 
-        [DeviceKey(defaultValue: "2", valueType: ConfigValueType.Int, IsManualSetting = true, DisplayName = "Number of copies")]
+        [DeviceKey(defaultValue: "2", valueType: ConfigValueType.Integer, IsManualSetting = true, DisplayName = "Number of copies")]
         public short NumberOfCopies { get; }
     }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
 {
@@ -16,10 +16,10 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
         /// These are not manual settings and default to empty, so both must be configured before
         /// any mail can be sent.
         /// </summary>
-        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "Sender's name")]
+        [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Sender's name")]
         string FromName { get; }
 
-        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "Sender's email")]
+        [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Sender's email")]
         string FromEmail { get; }
     }
 }

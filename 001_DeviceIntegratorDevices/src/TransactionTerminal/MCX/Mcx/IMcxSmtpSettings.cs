@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
 {
@@ -12,22 +12,22 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
     [Settings("AutomationCenter.Notifications.Email.Smtp.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
     public interface IMcxSmtpSettings
     {
-        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "SMTP host")]
+        [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "SMTP host")]
         string Host { get; }
         /// <summary>
         /// The port defaults to an empty value, so a value must be configured before it can be read
         /// as an int.
         /// </summary>
-        [DeviceKey("", ConfigValueType.Int, IsManualSetting = false, DisplayName = "SMTP port")]
+        [DeviceKey("", ConfigValueType.Integer, IsManualSetting = false, DisplayName = "SMTP port")]
         int Port { get; }
-        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "SMTP user")]
+        [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "SMTP user")]
         string User { get; }
-        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "SMTP password")]
+        [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "SMTP password")]
         string Password { get; }
         /// <summary>
         /// When enabled, the SMTP connection uses SSL.
         /// </summary>
-        [DeviceKey("", ConfigValueType.Bool, IsManualSetting = false, DisplayName = "SMTP use SSL")]
+        [DeviceKey("", ConfigValueType.Boolean, IsManualSetting = false, DisplayName = "SMTP use SSL")]
         bool Ssl { get; }
     }
 }

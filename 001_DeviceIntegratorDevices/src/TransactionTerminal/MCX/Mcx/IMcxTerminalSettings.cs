@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
 {
@@ -15,23 +15,23 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
         /// Set by hand; the default is only a placeholder label, not the name of an installed
         /// printer.
         /// </summary>
-        [DeviceKey("Windows printer", ConfigValueType.Null, IsManualSetting = true, DisplayName = "Windows printer")]
+        [DeviceKey("Windows printer", ConfigValueType.SystemPrinter, IsManualSetting = true, DisplayName = "Windows printer")]
         string PrinterName { get; }
 
         /// <summary>
         /// Off by default. When enabled, ToEmail and the SMTP and sender settings must also be
         /// filled in.
         /// </summary>
-        [DeviceKey("false", ConfigValueType.Bool, IsManualSetting = false, DisplayName = "Send end day report by email")]
+        [DeviceKey("false", ConfigValueType.Boolean, IsManualSetting = false, DisplayName = "Send end day report by email")]
         bool SendEndDayReport { get; }
-        [DeviceKey("MCX Ingenico daily report", ConfigValueType.String, IsManualSetting = false, DisplayName = "Subject")]
+        [DeviceKey("MCX Ingenico daily report", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Subject")]
         string MessageSubject { get; }
-        [DeviceKey("Please see the attached document for more details.", ConfigValueType.String, IsManualSetting = false, DisplayName = "Text")]
+        [DeviceKey("Please see the attached document for more details.", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Text")]
         string MessageBody { get; }
         /// <summary>
         /// Empty by default, so no receiver is set until one is configured.
         /// </summary>
-        [DeviceKey("", ConfigValueType.String, IsManualSetting = false, DisplayName = "Receiver's email")]
+        [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "Receiver's email")]
         string ToEmail { get; }
     }
 }

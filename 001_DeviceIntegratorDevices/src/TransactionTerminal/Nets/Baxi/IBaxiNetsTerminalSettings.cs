@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
 {
@@ -14,13 +14,13 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
         /// <summary>
         /// Comes with a preset host address; it can be changed by hand.
         /// </summary>
-        [DeviceKey("91.102.24.111", ConfigValueType.Ipv4Address, IsManualSetting = true, DisplayName = "Host ip address")]
+        [DeviceKey("91.102.24.111", ConfigValueType.IP, IsManualSetting = true, DisplayName = "Host ip address")]
         string HostIpAddress { get; }
 
         /// <summary>
         /// Entered by hand; empty by default.
         /// </summary>
-        [DeviceKey("", ConfigValueType.Null, IsManualSetting = true, DisplayName = "Printer name")]
+        [DeviceKey("", ConfigValueType.SystemPrinter, IsManualSetting = true, DisplayName = "Printer name")]
         string PrinterName { get; }
     }
 }

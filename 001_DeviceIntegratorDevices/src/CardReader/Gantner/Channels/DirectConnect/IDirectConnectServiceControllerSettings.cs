@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect;
 
@@ -12,12 +12,12 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect;
 [Settings("DirectConnect.", ConfigurationSource.AppSettings, DeviceKind.CardReader)]
 public interface IDirectConnectServiceControllerSettings
 {
-    [DeviceKey("GATDirect.Connect", ConfigValueType.String, IsManualSetting = false)]
+    [DeviceKey("GATDirect.Connect", ConfigValueType.Text, IsManualSetting = false)]
     string ServiceName { get; }
 
     /// <summary>
     /// Timeout for waiting on a service status change; default 5000.
     /// </summary>
-    [DeviceKey("5000", ConfigValueType.Int, IsManualSetting = false)]
+    [DeviceKey("5000", ConfigValueType.Integer, IsManualSetting = false)]
     int WaitForStatusTimeout { get; }
 }

@@ -1,7 +1,7 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
+using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 
 namespace DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.Lockers;
 
@@ -15,12 +15,12 @@ public interface IRelaxxLockerSystemSettings
     /// Depends on GAT.IsOnline and defaults to an empty string, so it must be set by hand when that
     /// flag is on.
     /// </summary>
-    [DeviceKey(defaultValue: "", ConfigValueType.IpAddress, DependsOnKey = "GAT.IsOnline", IsManualSetting = true, DisplayName = "Relaxx Ip Address")]
+    [DeviceKey(defaultValue: "", ConfigValueType.IP, DependsOnKey = "GAT.IsOnline", IsManualSetting = true, DisplayName = "Relaxx Ip Address")]
     string RelaxxIpAddress { get; }
 
     /// <summary>
     /// A default of 0 is not a usable port, so this must be set by hand alongside the address.
     /// </summary>
-    [DeviceKey(defaultValue: "0", ConfigValueType.Int, DependsOnKey = "GAT.IsOnline", IsManualSetting = true, DisplayName = "Relaxx Port")]
+    [DeviceKey(defaultValue: "0", ConfigValueType.Integer, DependsOnKey = "GAT.IsOnline", IsManualSetting = true, DisplayName = "Relaxx Port")]
     int RelaxxPort { get; }
 }

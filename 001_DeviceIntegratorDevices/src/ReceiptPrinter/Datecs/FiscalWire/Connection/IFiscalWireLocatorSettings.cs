@@ -13,13 +13,13 @@ public interface IFiscalWireNonResidentSettings
     /// <summary>
     /// Defaults to an empty path, so the executable location has to be configured.
     /// </summary>
-    [DeviceKey("", DeviceConfig.ConfigValueType.String, DisplayName = "FiscalWire executable location")]
+    [DeviceKey("", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire executable location")]
     string FiscalWireExecutable { get; }
     
     /// <summary>
     /// Defaults to zero, read from the same key as the resident settings.
     /// </summary>
-    [DeviceKey("0", DeviceConfig.ConfigValueType.Int, DisplayName = "FiscalWire printer answer timeout")]
+    [DeviceKey("0", DeviceConfig.ConfigValueType.Integer, DisplayName = "FiscalWire printer answer timeout")]
     int AnswerWaitTimeout { get; }
 }
 
@@ -29,6 +29,6 @@ public interface IFiscalWireNonResidentSettings
 [Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
 public interface IFiscalWireResidentSettings
 {
-    [DeviceKey("0", DeviceConfig.ConfigValueType.Int, DisplayName = "FiscalWire printer answer timeout")]
+    [DeviceKey("0", DeviceConfig.ConfigValueType.Integer, DisplayName = "FiscalWire printer answer timeout")]
     int AnswerWaitTimeout { get; }
 }
