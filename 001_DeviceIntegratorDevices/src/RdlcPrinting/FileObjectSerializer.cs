@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization;
+using Trinet.Core.IO.Ntfs;
 
 namespace DeviceIntegrator.Devices.RdlcPrinting
 {

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter;
 /// Keys sit under the factory class name; the printer key falls back to the older interface-named
 /// key.
 /// </summary>
-[Settings(nameof(ReceiptPrinterFactory), ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("ReceiptPrinterFactory", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IConfiguredPrinterSettings
 {
     /// <summary>

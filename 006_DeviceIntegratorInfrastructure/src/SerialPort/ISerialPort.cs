@@ -22,6 +22,8 @@ namespace DeviceIntegrator.Infrastructure.SerialPort
 
         int WriteTimeout { get; set; }
 
+        Handshake Handshake { get; set; }
+
         int ReadBufferSize { get; set; }
 
         int WriteBufferSize { get; set; }

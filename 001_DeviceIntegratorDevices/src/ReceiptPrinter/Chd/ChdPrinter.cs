@@ -896,7 +896,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
 
         private void CleanFiles()
         {
-            using var _ = LoggingManager.SetLogFileScope(LogFile.Printer, "ChdPrinterFileCleaner");
+            using var _ = LoggingManager.SetLogFileScope(LogFile.ReceiptPrinter, "ChdPrinterFileCleaner");
             if (_chdPrinterSettings.Protocol == CHDProtocol.FPrintBulgaria)
             {
                 return;

@@ -157,7 +157,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
             // X and Z reports carry no payment; only cash deposits and withdrawals do.
             if (payment != null)
             {
-                request.Transaction.SimpleReceipt.Payments = new() { payment };
+                request.Transaction.SimpleReceipt.Payments = new List<Payment> { payment };
             }
             
             var response = _apiClient.RegisterTransaction(request);

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
     /// <summary>
     /// The key prefix is joined with each property name to form the stored configuration key.
     /// </summary>
-    [Settings("ReceiptPrinter.EpsonItaly.")]
+    [Settings("ReceiptPrinter.EpsonItaly.", ConfigurationSource.ConfigurationProvider)]
     public interface IEpsonItalyPrinterSettings
     {
         /// <summary>

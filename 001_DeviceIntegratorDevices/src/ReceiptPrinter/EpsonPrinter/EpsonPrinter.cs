@@ -1,5 +1,5 @@
-using System.Drawing.Printing;
 using System.Linq;
+using DeviceIntegrator.Devices.RdlcPrinting;
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
 using DeviceIntegrator.Infrastructure.Wrappers;
@@ -107,7 +107,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
 
             // A copy must carry the original receipt number; a blank number throws before anything
             // is sent to the printer.
-            var isCopy = printReceipt.IsCopy(out var receiptNumber);
+            var isCopy = printReceipt.IsCopy(out string receiptNumber);
             ContractValidation.Validate(() => !isCopy || !string.IsNullOrWhiteSpace(receiptNumber), "Can't print receipt's copy, number is not provided.");
 
             // Prefix and copy count are re-read from settings on every receipt, so settings
@@ -169,7 +169,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
 
             if (!string.IsNullOrWhiteSpace(printerName)) return printerName;
 
-            var printerSetting = new PrinterSettings();
+            var printerSetting = new PrintFolderPrinterSettings();
             if (!printerSetting.IsDefaultPrinter || !printerSetting.IsValid) return printerName;
 
             printerName = printerSetting.PrinterName;

@@ -11,12 +11,17 @@ using DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.Strategies;
 using DeviceIntegrator.Devices.RdlcPrinting;
 using DeviceIntegrator.Infrastructure;
 using DeviceIntegrator.Infrastructure.BaseTypes;
+using DeviceIntegrator.Infrastructure.Configuration.AppConfigFile;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Extension;
+using DeviceIntegrator.Infrastructure.LocalDB;
+using DeviceIntegrator.Infrastructure.PosCommunication;
+using DeviceIntegrator.Infrastructure.Wrappers;
 using FluentAssertions;
 using NLog;
 using TinyMVVM;
 using ReceiptFiscalDto = DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.Dto.ReceiptInfo;
+using ClubData = DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.Dto.ClubData;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter;
 

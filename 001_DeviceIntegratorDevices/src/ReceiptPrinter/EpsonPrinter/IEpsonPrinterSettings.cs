@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
     /// The Settings prefix applies only to keys without RenameDeviceKey; renamed keys keep their
     /// older stored names.
     /// </summary>
-    [Settings("ReceiptPrinter.WindowsPrinter.")]
+    [Settings("ReceiptPrinter.WindowsPrinter.", ConfigurationSource.ConfigurationProvider)]
     public interface IEpsonPrinterSettings
     {
         /// <summary>

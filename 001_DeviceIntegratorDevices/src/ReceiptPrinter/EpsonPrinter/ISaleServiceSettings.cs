@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
     /// Key names from KeyName are appended to the "Sales." prefix, for example
     /// "Sales.Portugal.IsFiskalizationOn".
     /// </summary>
-    [Settings("Sales.")]
+    [Settings("Sales.", ConfigurationSource.ConfigurationProvider)]
     public interface ISaleServiceSettings
     {
         /// <summary>

@@ -1,4 +1,4 @@
-using DeviceIntegrator.Devices.RdlcPrinting.PageSetup;
+using static DeviceIntegrator.Devices.RdlcPrinting.PageSetup;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
 using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
     /// The string default "ReceiptConfig" is parsed into the Predefined type, so it must match one
     /// of that type's names.
     /// </summary>
-    [Settings("ReceiptPrinter.WindowsPrinter.Portugal.")]
+    [Settings("ReceiptPrinter.WindowsPrinter.Portugal.", ConfigurationSource.ConfigurationProvider)]
     public interface IWindowsPrinterPortugalSettings
     {
         [DeviceKey(defaultValue: "ReceiptConfig", valueType: ConfigValueType.Text, IsManualSetting = true, DisplayName = "Receipt's format [eg. A4 or ReceiptConfig]")]

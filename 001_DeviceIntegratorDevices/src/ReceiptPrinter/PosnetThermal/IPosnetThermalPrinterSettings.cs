@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
     /// Most keys below keep their older stored names through RenameDeviceKey, which overrides the
     /// "PosnetThermalPrinter." prefix.
     /// </summary>
-    [Settings("PosnetThermalPrinter.")]
+    [Settings("PosnetThermalPrinter.", ConfigurationSource.ConfigurationProvider)]
     public interface IPosnetThermalPrinterSettings
     {
         [RenameDeviceKey("POSNET use fixed port")]

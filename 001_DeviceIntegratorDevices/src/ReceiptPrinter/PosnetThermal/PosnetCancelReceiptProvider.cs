@@ -47,12 +47,10 @@ public class PosnetCancelReceiptProvider : ICancelReceiptProvider
             Logger.Error(e, "CancelPreviousReceipt error exception");
             // Any other failure is wrapped as a printer error with unknown status, so callers only
             // need to catch PrinterException.
-            throw new PrinterException(new PrinterStatusDto
+            throw new PrinterException("Problem with error PrinterException", e)
             {
-                ErrorOccurred = true,
-                MTFlag = MTFlag.Unknown,
-                DleStatus = DleStatus.Unknown
-            }, "Problem with error PrinterException");
+                PrinterStatusDto = new PrinterStatusDto { DleStatus = DleStatus.Unknown }
+            };
         }
     }
 }

@@ -3,6 +3,7 @@ using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 using DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal.Dto;
 using DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal.Exceptions;
+using DeviceIntegrator.Infrastructure;
 using DeviceIntegrator.Infrastructure.Configuration.AppConfigFile;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.LocalDB;

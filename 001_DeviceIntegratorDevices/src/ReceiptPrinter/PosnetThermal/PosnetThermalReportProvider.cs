@@ -1,4 +1,5 @@
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
+using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal.Exceptions;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.SerialPort;
@@ -537,7 +538,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
         }
 
         /// <summary>
-        /// Flags an absent field as NotRequired. Checked fields are Valid only when non-null and
+        /// Flags an absent field as NotRequired. Checked fields are Ok only when non-null and
         /// within the length limits: cashier 1 to 17, till and shift 1 to 8. Amount is always
         /// NotRequired here.
         /// </summary>
@@ -548,7 +549,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             if (checkCashier)
             {
                 result.Cashier = report.Cashier != null && report.Cashier.Length <= 17 && report.Cashier.Length >= 1
-                    ? ValidationResult.Valid
+                    ? ValidationResult.Ok
                     : ValidationResult.Invalid;
             }
             else
@@ -559,7 +560,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             if (checkTillName)
             {
                 result.TillName = report.TillName != null && report.TillName.Length <= 8 && report.TillName.Length >= 1
-                    ? ValidationResult.Valid
+                    ? ValidationResult.Ok
                     : ValidationResult.Invalid;
             }
             else
@@ -570,7 +571,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             if (checkShiftName)
             {
                 result.ShiftName = report.ShiftName != null && report.ShiftName.Length <= 8 && report.ShiftName.Length >= 1
-                    ? ValidationResult.Valid
+                    ? ValidationResult.Ok
                     : ValidationResult.Invalid;
             }
             else

@@ -23,7 +23,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
         /// checksum, then ESC '\'. Example: body "#n" without checksum gives 27, 80, 35, 110, 27,
         /// 92.
         /// </summary>
-        public static byte[] CreateCommand(string body, bool checksum)
+        public static byte[] CreateCommand(string body, bool checksum = true)
         {
             Logger.Debug("Creating Posnet thermal command for '{0}' {1} checksum", (object) body, (object) (checksum ? "with" : "without"));
             byte[] array;

@@ -7,9 +7,7 @@ using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Devices;
 using DeviceIntegrator.Infrastructure.Wrappers;
 using NLog;
-using DeviceIntegrator.Infrastructure.Configuration.Common;
 using DeviceIntegrator.Infrastructure.Extension;
-using DeviceIntegrator.Infrastructure.WrappedWindowsTypeExtensions;
 using DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal.Dto;
 using Tring.Fiscal.Driver;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Drawing.Printing;
 using System.IO.Abstractions;
 using System.Linq;
 using DeviceIntegrator.Devices.RdlcPrinting;
@@ -121,8 +120,8 @@ namespace DeviceIntegrator.Devices.TicketPrinter.Epson
             {
                 return displayName;
             }
-            // A freshly constructed PrinterSettings points at the system default printer.
-            var defaultPrinterSettings = new PrinterSettings();
+            // A freshly constructed PrintFolderPrinterSettings points at the default printer.
+            var defaultPrinterSettings = new PrintFolderPrinterSettings();
             if (defaultPrinterSettings.IsDefaultPrinter && defaultPrinterSettings.IsValid)
             {
                 displayName = defaultPrinterSettings.PrinterName;

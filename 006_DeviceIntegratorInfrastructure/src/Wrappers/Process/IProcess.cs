@@ -2,7 +2,7 @@ using System;
 
 namespace DeviceIntegrator.Infrastructure.Wrappers.Process
 {
-    public interface IProcess
+    public interface IProcess : IDisposable
     {
         int BasePriority { get; }
         int ExitCode { get; }

@@ -11,9 +11,9 @@ using TaskHelpers = Quaratro.Common.TaskHelpers;
 namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter.Connection
 {
     /// <summary>
-    /// Global lifetime, so one monitor and its enabled flag are shared across the application.
+    /// Singleton lifetime, so one monitor and its enabled flag are shared across the application.
     /// </summary>
-    [Dependency(LifetimeScope = LifetimeScope.Global)]
+    [Dependency(LifetimeScope = LifetimeScope.Singleton)]
     public class EpsonItalyConnectionMonitor : IEpsonItalyConnectionMonitor
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
@@ -37,7 +37,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter.Connection
 
         public void StartMonitoring()
         {
-            using var _ = LoggingManager.SetActionScope("EpsonItalyConnectionMonitor::Start");
+            using var scope = LoggingManager.SetActionScope("EpsonItalyConnectionMonitor::Start");
 
             Logger.Info("Starting Epson Italy printer connection monitoring");
 

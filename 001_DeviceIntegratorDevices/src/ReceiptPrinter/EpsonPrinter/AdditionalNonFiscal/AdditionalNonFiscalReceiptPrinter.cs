@@ -147,9 +147,9 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFisc
 
             if (string.IsNullOrWhiteSpace(printerName))
             {
-                // A new PrinterSettings starts out pointing at the default printer, so
+                // A new PrintFolderPrinterSettings starts out pointing at the default printer, so
                 // IsDefaultPrinter and IsValid check that default.
-                var settings = new System.Drawing.Printing.PrinterSettings();
+                var settings = new RdlcPrinting.PrintFolderPrinterSettings();
 
                 if (settings.IsDefaultPrinter && settings.IsValid)
                 {

@@ -8,6 +8,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal.Dto
         Ok,
         EndOfPaper,
         PrinterInOfflineMode,
-        DriverError
+        DriverError,
+        Unknown
     }
 }

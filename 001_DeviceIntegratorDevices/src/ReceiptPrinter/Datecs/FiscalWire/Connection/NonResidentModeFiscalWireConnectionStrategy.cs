@@ -64,7 +64,7 @@ public sealed class NonResidentModeFiscalWireConnectionStrategy : IFiscalWireCon
             $"I cannot find FiscalWire in current location: [{_fiscalWireNonResidentSettings.FiscalWireExecutable}] please set proper location in settings");
 
         var answerFilePath = answerLocation.BuildPath();
-        var result = new Result<FiscalWirePrintStatus>(null);
+        var result = new Result<FiscalWirePrintStatus>(outcome: null);
         try
         {
             // A wildcard answer name cannot be passed to the tool, so the asterisk is replaced

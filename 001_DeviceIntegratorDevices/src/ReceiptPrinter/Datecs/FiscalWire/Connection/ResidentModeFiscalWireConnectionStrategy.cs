@@ -60,7 +60,7 @@ public sealed class ResidentModeFiscalWireConnectionStrategy : IFiscalWireConnec
     public Result<FiscalWirePrintStatus> Use(string commandPath, AnswerFileLocation answerLocation)
     {
         Logger.Info(FormattableString.Invariant($"{nameof(ResidentModeFiscalWireConnectionStrategy)}.{nameof(Use)}:: Residental mode in use."));
-        var result = new Result<FiscalWirePrintStatus>(null);
+        var result = new Result<FiscalWirePrintStatus>(outcome: null);
         try
         {
             using var cancelTokenCheck = new CancellationTokenSource();

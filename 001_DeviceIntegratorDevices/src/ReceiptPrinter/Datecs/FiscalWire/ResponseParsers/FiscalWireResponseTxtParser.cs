@@ -24,7 +24,7 @@ public sealed class FiscalWireResponseTxtParser : IFiscalWireResponseTxtParser
     /// </summary>
     public Result<PrinterSerialNumber> Parse(string path)
     {
-        var result = new Result<PrinterSerialNumber>(null);
+        var result = new Result<PrinterSerialNumber>(outcome: null);
         
         if (_fileSystem.File.Exists(path))
         {

@@ -1,0 +1,7 @@
+using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
+
+namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire.CommandFactories;
+
+public interface IPrintDayReportCommandFactory : ICommandFactory<EcrGenerateZReportCommand, ReportDto>
+{
+}

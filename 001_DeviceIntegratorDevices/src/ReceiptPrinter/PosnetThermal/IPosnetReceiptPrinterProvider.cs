@@ -1,0 +1,5 @@
+namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal;
+
+public interface IPosnetReceiptPrinterProvider : IReceiptPrinterProvider
+{
+}
