@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire;
 /// <summary>
 /// Uses the same FiscalWire. prefix as the other answer and command file settings.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IAnswerFileArchiverSettings
 {
     /// <summary>

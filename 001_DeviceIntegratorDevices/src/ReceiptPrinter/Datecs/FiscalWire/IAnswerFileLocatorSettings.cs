@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire;
 /// <summary>
 /// Controls where answer files are looked for and how their names are built.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IAnswerFileLocatorSettings
 {
     [DeviceKey(@"C:\FiscalWireAnswers", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire printer answer file directory")]

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire;
 /// Together these three values give the command file location, for example
 /// C:\FiscalWireCommands\commands.inp.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface ICommandFilesSettings
 {
     [DeviceKey(@"C:\FiscalWireCommands", DeviceConfig.ConfigValueType.Text, DisplayName = "FiscalWire command file directory")]

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire;
 /// <summary>
 /// Maps payment method names to the payment numbers the printer uses.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IPaymentMethodSettings
 {
     /// <summary>

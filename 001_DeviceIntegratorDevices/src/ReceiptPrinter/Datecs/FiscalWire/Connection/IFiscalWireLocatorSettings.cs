@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire.Connection;
 /// <summary>
 /// Settings used when the FiscalWire program is started as a separate executable for each exchange.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IFiscalWireNonResidentSettings
 {
     /// <summary>
@@ -26,7 +26,7 @@ public interface IFiscalWireNonResidentSettings
 /// <summary>
 /// Settings used when the FiscalWire program is already running.
 /// </summary>
-[Settings("FiscalWire.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("FiscalWire.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IFiscalWireResidentSettings
 {
     [DeviceKey("0", DeviceConfig.ConfigValueType.Integer, DisplayName = "FiscalWire printer answer timeout")]
