@@ -1,4 +1,3 @@
-using DeviceIntegrator.Infrastructure.Abstractions;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
 {

@@ -1,6 +1,7 @@
 using DeviceIntegrator.Devices.TransactionTerminal.Geidea.Handlers;
 using DeviceIntegrator.Devices.TransactionTerminal.Refunds;
 using DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
+using DeviceIntegrator.Devices.TransactionTerminal.Events;
 using NLog;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Geidea;
@@ -76,11 +77,11 @@ public abstract class GeideaTransactionTerminal : BaseTerminal, IRefundable
         {
             // The Ready status is raised only after the handler returns. If it throws, no Ready
             // event is raised and the exception is rethrown.
-            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatusKind.TransactionProcessing, 0));
+            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatus.TransactionProcessing, 0));
             
             var result = _transactionHandler.Handle(transaction, GeideaImplementationType);
             
-            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatusKind.TransactionReady, 0));
+            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatus.TransactionReady, 0));
 
             return result;
         }
@@ -100,11 +101,11 @@ public abstract class GeideaTransactionTerminal : BaseTerminal, IRefundable
     {
         try
         {
-            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatusKind.TransactionProcessing, 0));
+            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatus.TransactionProcessing, 0));
             
             var result = _refundHandler.Handle(refund, GeideaImplementationType);
             
-            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatusKind.TransactionReady, 0));
+            OnTransactionStatusChanged(this, new TerminalStatusEventArgs((short)TerminalStatus.TransactionReady, 0));
 
             return result;
         }

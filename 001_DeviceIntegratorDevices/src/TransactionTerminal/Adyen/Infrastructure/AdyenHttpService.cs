@@ -40,7 +40,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen.Infrastructure
         /// </summary>
         public IAdyenResponse Execute(IAdyenRequest request)
         {
-            TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs(TerminalStatus.Pending));
+            TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)TerminalStatus.TransactionProcessing, 0));
 
             // The handler steps must run in this order: the web request is created first, the JSON
             // is built from the request, and only then is it written to the request stream.

@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Infrastructure
     /// <summary>
     /// Instance lifetime, so each consumer gets its own connection and its own TCP communicator.
     /// </summary>
-    [Dependency(LifetimeScope = DeviceIntegrator.Infrastructure.DependencyInjection.Attributes.LifetimeScope.Instance)]
+    [Dependency(LifetimeScope = DeviceIntegrator.Infrastructure.DependencyInjection.Attributes.LifetimeScope.AlwaysUnique)]
     public sealed class PCEftPosConnection : IPCEftPosConnection
     {
         private readonly ITcpCommunicatorWithListener _communicator;

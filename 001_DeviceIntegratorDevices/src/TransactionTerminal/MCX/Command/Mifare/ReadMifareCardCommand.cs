@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Net.Sockets;
 using System.Text;
-using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Echo;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Mifare;
 using NLog;
 

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Base.Attributes;
 using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Base.Converter;
 using Newtonsoft.Json;
 

@@ -1,6 +1,4 @@
-using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Base.Attributes;
 using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Base.Converter;
-using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Requests.Reconciliation;
 using DeviceIntegrator.Infrastructure.Extension;
 using Newtonsoft.Json;
 

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Serialization.Messages.Attributes;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Serialization.Messages.Request
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Serialization.Messages.Attributes;
 using StructureMap.TypeRules;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Serialization.Messages.Request 

@@ -1,5 +1,4 @@
 using System.Globalization;
-using DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Serialization.Messages.Attributes;
 using DeviceIntegrator.Devices.TransactionTerminal.Refunds;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Serialization.Messages.Request

@@ -3,7 +3,7 @@ using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Base.Wrappers;
 using DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Responses.EventNotification;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
-using DeviceIntegrator.Infrastructure.Validation.ContractValidation;
+using DeviceIntegrator.Infrastructure.Validation;
 using Newtonsoft.Json;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen.Messages.Responses.Deserialization.ResponseValidator;

@@ -1,0 +1,9 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
+{
+    /// <summary>
+    /// A request body posted to the Espago API as JSON.
+    /// </summary>
+    public interface IEspagoRequest
+    {
+    }
+}

@@ -1,0 +1,5 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Display;
+
+public interface IOpenDisplayResponseParser : IResponseParser<ModuleState>
+{
+}

@@ -1,0 +1,5 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Mifare;
+
+public interface ICloseReaderResponseParser : IResponseParser<ModuleState>
+{
+}
