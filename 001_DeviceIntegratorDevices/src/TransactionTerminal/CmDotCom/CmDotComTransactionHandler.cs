@@ -79,9 +79,9 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.CmDotCom
         /// </summary>
         private ITransactionResult ExecuteTransactionInternal(CmDotComInitiateTransactionRequest initRequest, bool isRefund)
         {
-            // Listeners see Verifying before the network call, so the UI updates even if the POST
+            // Listeners see Processing before the network call, so the UI updates even if the POST
             // is slow.
-            TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)PedState.Verifying));
+            TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)PedState.Processing, 0));
 
             var initResult = _apiClient.CallPost<CmDotComInitiateTransactionRequest, CmDotComTransactionResponse>(initRequest);
 
@@ -93,8 +93,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.CmDotCom
                 return new CmDotComTransactionResult(null);
             }
 
-            // AwaitingCustomer is raised only after the terminal accepted the transaction.
-            TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)PedState.AwaitingCustomer));
+            // StateWaitingCard is raised only after the terminal accepted the transaction.
+            TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)PedState.StateWaitingCard, 0));
 
             var txnData = initResult.Data;
             var transactionId = txnData.TransactionId;
@@ -129,7 +129,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.CmDotCom
                 // Events fire only on a status change, not on every poll.
                 if (status != transactionStatus)
                 {
-                    TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)GetPedStateFromStatus(transactionStatus)));
+                    TransactionStatusChanged?.Invoke(this, new TerminalStatusEventArgs((short)GetPedStateFromStatus(transactionStatus), 0));
                     status = transactionStatus;
                 }
 

@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
       _isValid = isValid;
       CollectedAmount = collectedAmount;
       // The status is derived only from isValid and never changes after construction.
-      TransactionStatusOut = isValid ? TransactionStatusOut.SALE_SUCCESS : TransactionStatusOut.SALE_FAILURE;
+      TransactionStatusOut = isValid ? TransactionStatusOut.Authorised : TransactionStatusOut.NotAuthorised;
     }
 
     public string GetPaymentNumber()

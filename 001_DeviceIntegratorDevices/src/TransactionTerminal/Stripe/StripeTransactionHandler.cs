@@ -34,7 +34,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Stripe
                     new PaymentIntentCreateOptions
                     {
                         Currency = _stripeSettings.Currency,
-                        PaymentMethodTypes = new() { "card_present" },
+                        AllowedPaymentMethodTypes = new() { "card_present" },
                         CaptureMethod = "automatic",
                         Amount = dto.Amount.CurrencyToLongByCulture(_stripeSettings.Currency),
                         Description = paymentKey

@@ -41,7 +41,7 @@ public class BatchSummaryReadCommand : BaseCommand
 
             try
             {
-                if (terminalId == ResponseCode.Ok)
+                if (terminalId == ResponseCode.Success)
                 {
                     var amount = ReadStringToNextSeparator(response, secondStepResult.NextPointer);
                     // The amount is sent in minor units, for example "12345" becomes 123.45.

@@ -42,13 +42,13 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command
                 var secondStepResult = ReadToNextSeparator(response, firstStepResult.NextPointer);
                 var terminalId = secondStepResult.ReturnedValue;
 
-                if (terminalId == (int) ResponseCode.Ok)
+                if (terminalId == (int) ResponseCode.Success)
                 {
                     var terminalVersion = ReadStringToNextSeparator(response, secondStepResult.NextPointer);
                     var transactionResultCode = ReadStringToNextSeparator(response, terminalVersion.NextPointer);
                     transactionResult.TransactionResultCode = (TransactionResultCode) int.Parse(transactionResultCode.StringValue);
                     // Every code above Timeout is reported as Rejected.
-                    if (transactionResult.TransactionResultCode > TransactionResultCode.Timeout)
+                    if (transactionResult.TransactionResultCode > TransactionResultCode.TimeoutExceeded)
                     {
                         transactionResult.TransactionResultCode = TransactionResultCode.Rejected;
                     }

@@ -9,7 +9,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command
         {
             Opened = 0,
             Closed = 1,
-            Error = 2
+            Error = 2,
+            Failed = 3
         }
 
         public ModuleState(State value)

@@ -255,7 +255,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
 
                 // Only successful reads enter the report; a failed index is logged and the loop
                 // moves to the next.
-                if (transactionRecord.McxFunctionStatus == ResponseCode.RequestSucceeded)
+                if (transactionRecord.McxFunctionStatus == ResponseCode.Success)
                 {
                     transactions.Add(transactionRecord);
                 }

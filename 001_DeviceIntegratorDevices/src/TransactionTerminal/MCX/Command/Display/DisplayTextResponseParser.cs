@@ -25,10 +25,10 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Display
             {
                 var successText = Encoding.ASCII.GetString(DisplayTextResponseSuccessPattern);
 
-                // A prefix match yields Completed, and any other decodable reply yields Failed
+                // A prefix match yields Success, and any other decodable reply yields Failed
                 // with no error attached.
                 return new Result<DisplayResult>(Encoding.ASCII.GetString(response).StartsWith(successText, StringComparison.InvariantCultureIgnoreCase)
-                    ? DisplayResult.Completed
+                    ? DisplayResult.Success
                     : DisplayResult.Failed);
             }
             catch (Exception exception)

@@ -142,7 +142,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Display
             {
                 _logger.Error($"{nameof(SetDisplayCommand)}.{nameof(DisplayText)}:: Failed to display a text: {parsedResponse}");
             }
-            else if (parsedResponse.Outcome == DisplayResult.Completed)
+            else if (parsedResponse.Outcome == DisplayResult.Success)
             {
                 _logger.Info($"{nameof(SetDisplayCommand)}.{nameof(DisplayText)}:: Text has been displayed.");
             }

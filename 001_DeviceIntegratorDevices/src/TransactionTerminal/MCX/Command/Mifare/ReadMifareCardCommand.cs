@@ -225,7 +225,7 @@ public sealed class ReadMifareCardCommand : BaseCommand
         {
             Logger.Error($"{nameof(ReadMifareCardCommand)}.{nameof(SignalReader)}:: Failed to signal the reader: {parsedResponse}.");
         }
-        else if (parsedResponse.Outcome == SignalResult.Completed)
+        else if (parsedResponse.Outcome == SignalResult.Success)
         {
             Logger.Info($"{nameof(ReadMifareCardCommand)}.{nameof(SignalReader)}:: The reader has been signaled.");
         }

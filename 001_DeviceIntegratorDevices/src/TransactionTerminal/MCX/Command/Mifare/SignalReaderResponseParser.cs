@@ -26,7 +26,7 @@ public sealed class SignalReaderResponseParser : IResponseParser<SignalResult>
             // The comparison ignores case and uses the invariant culture, so hex letters in either
             // case match.
             return new Result<SignalResult>(Encoding.ASCII.GetString(response).StartsWith(successText, StringComparison.InvariantCultureIgnoreCase)
-                ? SignalResult.Completed
+                ? SignalResult.Success
                 : SignalResult.Failed);
         }
         catch (Exception exception)

@@ -52,7 +52,7 @@ public class AdyenMessageConverter : JsonConverter
         {
             return JsonConvert.DeserializeObject<GetTotalsResponseMessage>(jObject, SpecifiedSubclassConversion);
         }
-        if (jObject.Contains(nameof(EventNotification)))
+        if (jObject.Contains("EventNotification"))
         {
             return JsonConvert.DeserializeObject<EventNotificationResponseMessage>(jObject, SpecifiedSubclassConversion);
         }
