@@ -46,14 +46,14 @@ namespace DeviceIntegrator.Tests.Terminals
         }
 
         [Fact]
-        public void Straal_SelectedByName_IsCreatedAndInitialized_AndReportsNotReady_WhenNoTerminalListens()
+        public void Straal_SelectedByName_IsCreatedAndInitialized_AndItsStatusCheckFails_WhenNoTerminalListens()
         {
             var container = TerminalHost.Start("StraalTransactionTerminal", ("CreditCardTerminalIpAddress", "127.0.0.1:1"));
 
             var terminal = container.GetInstance<IDeviceFactory>().Create<ITransactionTerminal>("StraalTransactionTerminal");
             Assert.IsType<StraalTransactionTerminal>(terminal);
             Assert.True(terminal.Initialize());
-            Assert.False(terminal.CheckTerminalStatus());
+            Assert.Throws<System.Net.Sockets.SocketException>(() => terminal.CheckTerminalStatus());
         }
     }
 }
