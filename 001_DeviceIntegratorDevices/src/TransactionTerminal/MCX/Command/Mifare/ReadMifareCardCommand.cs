@@ -1,7 +1,6 @@
 using System.Diagnostics;
 using System.Net.Sockets;
 using System.Text;
-using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Echo;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Mifare;
 using NLog;
 
@@ -226,7 +225,7 @@ public sealed class ReadMifareCardCommand : BaseCommand
         {
             Logger.Error($"{nameof(ReadMifareCardCommand)}.{nameof(SignalReader)}:: Failed to signal the reader: {parsedResponse}.");
         }
-        else if (parsedResponse.Outcome == SignalResult.Completed)
+        else if (parsedResponse.Outcome == SignalResult.Success)
         {
             Logger.Info($"{nameof(ReadMifareCardCommand)}.{nameof(SignalReader)}:: The reader has been signaled.");
         }
