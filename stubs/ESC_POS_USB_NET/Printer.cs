@@ -25,6 +25,9 @@ namespace ESC_POS_USB_NET.Printer
 
         public void OpenDrawer() => _buffer.AddRange(OpenDrawerCommand);
 
+        /// <summary>Adds a line of text to the document.</summary>
+        public void Append(string value) => _buffer.AddRange(System.Text.Encoding.UTF8.GetBytes(value + "\n"));
+
         /// <summary>
         /// Hands the document to the spooler (here: a file named after the printer) and starts a new one.
         /// </summary>

@@ -3,7 +3,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Kasikorn;
 /// <summary>
 /// Carries the base transaction fields unchanged and adds the merchant id.
 /// </summary>
-public sealed record KasikornTransactionDto : TransactionDto
+public sealed class KasikornTransactionDto : TransactionDto
 {
     public KasikornTransactionDto(int merchantId, TransactionDto baseTransactionDto)
         : base(baseTransactionDto.TransactionIds, baseTransactionDto.Amount, baseTransactionDto.Description, baseTransactionDto.UserNumber)

@@ -10,7 +10,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
         Quaratro.Common.Devices.DeviceKind.TransactionTerminal,
         nameof(MonerisUX301TransactionTerminal),
         "Moneris UX301 Direct Connect",
-        configurationSubTypes: new[] { typeof(IBaseTransactionTerminalSettings), typeof(IMonerisUxSettings) })]
+        settings: new[] { typeof(IBaseTransactionTerminalSettings), typeof(IMonerisUxSettings) })]
     public class MonerisUX301TransactionTerminal : TransactionTerminal<MonerisUxTransactionExecutor, VirtualDailySettlementProvider>
     {
         public MonerisUX301TransactionTerminal(IBaseTransactionTerminalSettings terminalSettings,

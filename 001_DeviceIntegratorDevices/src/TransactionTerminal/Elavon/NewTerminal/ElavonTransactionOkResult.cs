@@ -17,7 +17,7 @@ public sealed class ElavonTransactionOkResult : ITransactionResult
 
     public ElavonTransactionOkResult(TransactionStatusOutcome outcome)
     {
-        ContractValidation.IsNotNull(outcome);
+        ContractValidation.IsNotNull(outcome, "Transaction outcome is missing");
         _outcome = outcome;
         // Card info is present only when the terminal returned a non-blank scheme name.
         _creditCardInfo = !string.IsNullOrWhiteSpace(_outcome.CardInformation?.CardSchemeName ?? string.Empty)

@@ -16,7 +16,7 @@ public sealed class ElavonSmartlinkProTransactionResult : ITransactionResult
 
     public ElavonSmartlinkProTransactionResult(Transaction outcome)
     {
-        outcome.IsNotNull();
+        ContractValidation.IsNotNull(outcome, "Transaction outcome is missing");
         _outcome = outcome;
         // Card info is always Some here, even when the terminal returned no scheme or PAN.
         // Tokenization data is set only when the terminal reports tokenisation status 1.

@@ -6,7 +6,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communicatio
 /// One flag per DI scope. The provider and its idle-screen task must share the same instance for
 /// the guard to work.
 /// </summary>
-[Dependency(LifetimeScope = LifetimeScope.Scoped)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public class MonerixUxStateStorage : IMonerixUxStateStorage
 {
     private bool _transactionActive;

@@ -1,3 +1,5 @@
+using ESC_POS_USB_NET.Printer;
+
 namespace DeviceIntegrator.Devices.TransactionTerminal.Printing.NewPrinting;
 
 public interface IPrinterSelector

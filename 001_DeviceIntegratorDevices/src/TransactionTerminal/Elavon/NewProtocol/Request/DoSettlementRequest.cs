@@ -12,6 +12,6 @@ public class DoSettlementRequest : IRequest
     public TcpFrame GetTcpFrame(ITagsByteFactory factory)
     {
         var sales = factory.CreateWithCharTag(EFTTags.TAG_EFT_MESSAGE_NUMBER, '0', '1');
-        return TcpFrame.Create(2, MessageType.DoSettlementRequest, sales);
+        return TcpFrame.Create(2, Enums.MessageType.DoSettlementRequest, sales);
     }
 }

@@ -39,7 +39,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Reques
             var customLineBytes      = factory.CreateWithStringTag(EFTTags.TAG_EFT_CUSTOM_LINE1, _description, RangeOption.Max);
             var payload              = transactionId.Concat(amountBytes).Concat(descriptionBytes).Concat(transactionTypeBytes).Concat(customLineBytes).ToArray();
             // Tag order in the payload follows the order these pieces are concatenated.
-            return TcpFrame.Create(2, MessageType.DoTransactionRequest, payload);
+            return TcpFrame.Create(2, Enums.MessageType.DoTransactionRequest, payload);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Reques
         public TcpFrame GetTcpFrame(ITagsByteFactory factory)
         {
             // A status query has no tags, so the frame carries a null payload.
-            return TcpFrame.Create(2, MessageType.GetPedState, null);
+            return TcpFrame.Create(2, Enums.MessageType.GetPedState, null);
         }
     }
 }

@@ -49,7 +49,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Enums.
         /// <param name="tag">Tag to add at the beaginning of created array</param>
         /// <param name="content">Content to add at the end of array, length is specified in the spec</param>
         /// <returns>Created byte array</returns>
-        byte[] CreateWithCharTag(System.Enum tag, char[] content);
+        byte[] CreateWithCharTag(System.Enum tag, params char[] content);
     }
 
     /// <summary>

@@ -33,5 +33,36 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Enums.
             var result = tagBytes.Concat(tagContentLengthBytes).Concat(tagContent);
             return result.ToArray();
         }
+
+        public byte[] CreateWithStringTag(Enum tag, string content)
+            => Create(tag, ContentLengthEvaluator.EvaluateTagLength(tag, content.Length), Encoding.ASCII.GetBytes(content));
+
+        /// <summary>
+        /// A tag with a fixed length keeps it; a ranged tag takes the bound the option picks, so
+        /// Max pads the content with zero bytes up to the tag's maximum.
+        /// </summary>
+        public byte[] CreateWithStringTag(Enum tag, string content, RangeOption option, int customLength = 0)
+            => Create(tag, EvaluateLength(tag, content.Length, option, customLength), Encoding.ASCII.GetBytes(content));
+
+        /// <summary>
+        /// The number goes out as its little-endian bytes packed to the tag length, the form
+        /// IValueExtractor.GetInt reads back.
+        /// </summary>
+        public byte[] CreateWithIntTag(Enum tag, int content)
+            => Create(tag, ContentLengthEvaluator.EvaluateTagLength(tag, sizeof(int)), BitConverter.GetBytes(content));
+
+        public byte[] CreateWithIntTag(Enum tag, int content, RangeOption option, int customLength = 0)
+            => Create(tag, EvaluateLength(tag, sizeof(int), option, customLength), BitConverter.GetBytes(content));
+
+        private static int EvaluateLength(Enum tag, int contentLength, RangeOption option, int customLength)
+            => tag.MemberHasAttribute<RangeAttribute>() && !tag.MemberHasAttribute<LengthAttribute>()
+                ? ContentLengthEvaluator.EvaluateTagRange(option, customLength, tag.GetMemberAttribute<RangeAttribute>())
+                : ContentLengthEvaluator.EvaluateTagLength(tag, contentLength);
+
+        private static byte[] Create(Enum tag, int length, byte[] content)
+        {
+            ContractValidation.Validate(() => tag.GetType().HasCustomAttribute<TagAttribute>(), "Enum is not a tag");
+            return tag.HexToByteArray(TAG_FIELD_LENGTH).Concat(BitConverter.GetBytes(length)).Concat(content.Pack(length)).ToArray();
+        }
     }
 }

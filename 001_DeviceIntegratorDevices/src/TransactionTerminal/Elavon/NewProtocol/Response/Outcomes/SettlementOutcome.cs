@@ -3,6 +3,7 @@ using DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Enums;
 using DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.SettlementInformations;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes;
+using TerminalInformation = DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.SettlementInformations.TerminalInformation;
 
 /// <summary>
 /// Parsed settlement result; all information parts are expected non-null, since ToString and

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes;
+using TerminalInformation = DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.SettlementInformations.TerminalInformation;
 
 /// <summary>
 /// Assembles a settlement result from the terminal's tagged response fields, with each section

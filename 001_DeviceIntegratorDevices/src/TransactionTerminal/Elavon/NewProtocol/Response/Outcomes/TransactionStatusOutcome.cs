@@ -10,6 +10,8 @@ using System.Linq;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes
 {
+    using TerminalInformation = DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.TransactionInformations.TerminalInformation;
+
     /// <summary>
     /// Immutable view of a transaction status response. Every part is set once through the
     /// constructor.

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Infrastructure.DependencyInjection.Enums;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.TransactionInformations
 {
@@ -14,7 +13,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Respon
     /// Registered per request, so each request gets its own builder; it holds no state beyond the
     /// injected extractor.
     /// </summary>
-    [Attribute(Scope.PerRequest)]
+    [Attribute(LifetimeScope = LifetimeScope.Transient)]
     public sealed class CustomLinesOutcomePartBuilder : IOutcomePartBuilder<CustomLines>
     {
         private readonly IValueExtractor _valueExtractor;

@@ -1,4 +1,3 @@
-using DeviceIntegrator.Infrastructure.DependencyInjection.Enums;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.TransactionInformations
 {
@@ -44,7 +43,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Respon
     /// <summary>
     /// Registered per request, matching the other outcome part builders.
     /// </summary>
-    [Attribute(Scope.PerRequest)]
+    [Attribute(LifetimeScope = LifetimeScope.Transient)]
     public sealed class MerchantInformationOutcomePartBuilder : IOutcomePartBuilder<MerchantInformation>
     {
         private readonly IValueExtractor _valueExtractor;

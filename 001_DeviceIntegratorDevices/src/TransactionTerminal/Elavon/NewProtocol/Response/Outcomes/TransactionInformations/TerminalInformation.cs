@@ -1,4 +1,3 @@
-using DeviceIntegrator.Infrastructure.DependencyInjection.Enums;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.TransactionInformations
 {
@@ -38,7 +37,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Respon
     /// <summary>
     /// Registered per request, matching the other outcome part builders.
     /// </summary>
-    [Attribute(Scope.PerRequest)]
+    [Attribute(LifetimeScope = LifetimeScope.Transient)]
     public sealed class TerminalInformationOutcomePartBuilder : IOutcomePartBuilder<TerminalInformation>
     {
         private readonly IValueExtractor _valueExtractor;

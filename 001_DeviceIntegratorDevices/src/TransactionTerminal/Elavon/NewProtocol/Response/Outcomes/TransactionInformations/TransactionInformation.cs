@@ -1,4 +1,3 @@
-using DeviceIntegrator.Infrastructure.DependencyInjection.Enums;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Elavon.NewProtocol.Response.Outcomes.TransactionInformations
 {

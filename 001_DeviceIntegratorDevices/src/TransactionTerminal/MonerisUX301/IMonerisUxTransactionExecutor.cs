@@ -1,0 +1,6 @@
+namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
+{
+    public interface IMonerisUxTransactionExecutor : ITransactionExecutor
+    {
+    }
+}
