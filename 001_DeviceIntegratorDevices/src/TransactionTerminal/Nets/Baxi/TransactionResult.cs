@@ -10,7 +10,10 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
     {
         private readonly LocalModeArgs _status;
 
-        public decimal CollectedAmount => _status.TotalAmount;
+        /// <summary>
+        /// The terminal reports the total in minor units, so 1250 is 12.50.
+        /// </summary>
+        public decimal CollectedAmount => _status.TotalAmount * .01m;
 
         public IOptional<CreditCardInfo> CreditCardInfo => _creditCardInfo;
         private readonly IOptional<CreditCardInfo> _creditCardInfo;

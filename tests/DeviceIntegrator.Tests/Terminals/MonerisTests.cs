@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Text;
+using DeviceIntegrator.Devices.TransactionTerminal;
+using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301;
+using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication;
+using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication.Builders;
+using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication.Parsers;
+using Xunit;
+
+namespace DeviceIntegrator.Tests.Terminals
+{
+    public class MonerisTests
+    {
+        /// <summary>STX, big-endian length of the body, the body, ETX and the XOR of everything between STX and ETX.</summary>
+        private static byte[] Frame(params byte[] body)
+        {
+            var framed = new byte[] { 0x02, (byte)(body.Length >> 8), (byte)body.Length }.Concat(body).ToArray();
+            return framed.Append((byte)0x03).Append(framed.Skip(1).Aggregate((byte)0, (a, b) => (byte)(a ^ b))).ToArray();
+        }
+
+        private static byte[] PurchaseReply(byte ackNak, string data) =>
+            Frame(new byte[] { 0x02, 0x0D, 0x00, 0x00, ackNak }.Concat(Encoding.ASCII.GetBytes(data)).ToArray());
+
+        [Theory]
+        [InlineData(12.34, "001234")]
+        [InlineData(0.5, "000050")]
+        [InlineData(12345.67, "1234567")]
+        public void PurchaseCommand_SendsTheAmountInCents_PaddedToSixDigits(decimal amount, string digits)
+        {
+            var expected = Frame(new byte[] { 0x02, 0x0D, 0x00, 0x00, 0x50 }.Concat(Encoding.ASCII.GetBytes(digits)).ToArray());
+
+            Assert.Equal(expected, new MonerisCommandBuilder().CreatePurchaseTransaction(amount));
+        }
+
+        [Theory]
+        [InlineData(0x06, "P01", "A", true, TransactionStatusOut.Authorised)]
+        [InlineData(0x06, "P02", "D", false, TransactionStatusOut.NotAuthorised)]
+        [InlineData(0x06, "P05", "D", false, TransactionStatusOut.Cancelled)]
+        [InlineData(0x15, "P08", "A", false, TransactionStatusOut.ConnectionFailure)]
+        [InlineData(0x06, "P99", "A", true, TransactionStatusOut.Unknown)]
+        public void PurchaseReply_ApprovalAndStatusCode_MapToTheResult(byte ackNak, string status, string approval, bool success, TransactionStatusOut expected)
+        {
+            var reply = PurchaseReply(ackNak, $"{status}\u001C32{approval}\u001C031250\u001C09T-77\u001C05****1234\u001C13VISA");
+
+            var response = (MonerisTransactionResponse)new MonerisTransactionParser().Parse(reply.ToList());
+            var result = new MonerisUxTransactionResult(response);
+
+            Assert.Equal((success, expected, 12.50m, "T-77", "****1234"),
+                (result.VerifyIsSuccess(), result.TransactionStatusOut, result.CollectedAmount, result.GetPaymentNumber(), result.CreditCardInfo.Value.PublicNumber));
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void MalformedReply_BadLrcEtxOrAck_IsRejected(int corruption)
+        {
+            var reply = PurchaseReply(0x06, "P01\u001C32A");
+            var index = corruption switch { 1 => reply.Length - 1, 2 => reply.Length - 2, _ => 7 };
+            reply[index] ^= 0xFF;
+
+            Assert.ThrowsAny<Exception>(() => new MonerisTransactionParser().Parse(reply.ToList()));
+        }
+    }
+}
