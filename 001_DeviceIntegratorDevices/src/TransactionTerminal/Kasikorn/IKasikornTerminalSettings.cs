@@ -6,10 +6,10 @@ using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 namespace DeviceIntegrator.Devices.TransactionTerminal.Kasikorn
 {
     /// <summary>
-    /// Kasikorn settings are read from the file under the given key prefix. They are grouped under
+    /// Kasikorn settings are read from the device configuration under the given key prefix. They are grouped under
     /// the same device kind as the other terminals.
     /// </summary>
-    [Settings("IElavonTerminalIpProvider.Kasikorn.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("IElavonTerminalIpProvider.Kasikorn.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IKasikornTerminalSettings
     {
         /// <summary>

@@ -6,10 +6,10 @@ using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore
 {
     /// <summary>
-    /// Settings for a Moneris Core terminal, read from the file; all four values are entered by
+    /// Settings for a Moneris Core terminal, read from the device configuration; all four values are entered by
     /// hand.
     /// </summary>
-    [Settings("Terminal.Moneris.Core.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("Terminal.Moneris.Core.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IMonerisCoreSettings
     {
         /// <summary>

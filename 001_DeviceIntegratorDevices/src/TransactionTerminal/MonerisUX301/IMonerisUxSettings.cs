@@ -6,9 +6,9 @@ using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301
 {
     /// <summary>
-    /// Settings for a Moneris UX terminal, read from the file.
+    /// Settings for a Moneris UX terminal, read from the device configuration.
     /// </summary>
-    [Settings("Terminal.Moneris.UX.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("Terminal.Moneris.UX.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IMonerisUxSettings
     {
         /// <summary>

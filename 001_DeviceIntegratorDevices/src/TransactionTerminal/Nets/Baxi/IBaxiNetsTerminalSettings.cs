@@ -6,9 +6,9 @@ using static DeviceIntegrator.Infrastructure.Configuration.DeviceConfig;
 namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi
 {
     /// <summary>
-    /// Settings for a Nets Baxi terminal, read from the file.
+    /// Settings for a Nets Baxi terminal, read from the device configuration.
     /// </summary>
-    [Settings("Terminal.Nets.Baxi.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("Terminal.Nets.Baxi.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IBaxiNetsTerminalSettings
     {
         /// <summary>
