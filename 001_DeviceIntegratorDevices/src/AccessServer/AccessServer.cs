@@ -83,7 +83,7 @@ public class AccessServer : IAccessServer
             return new FingerprintDto { FingerprintOperationStatus = FingerprintOperationStatus.ReaderNotDetected };
         }
 
-        if (result.Status == EnrollFingerprintEnum.Success)
+        if (result.Status == EnrollFingerprintEnum.Ok)
         {
             if (result.Quality < QualityThreshold)
             {

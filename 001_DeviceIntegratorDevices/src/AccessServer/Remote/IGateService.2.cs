@@ -20,8 +20,7 @@ namespace DeviceIntegrator.Devices.AccessServer.Remote
     }
     
 
-    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="AccessServer.GateService")]
-    public interface IGateService
+    public partial interface IGateService
     {
         
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/GateService/ScanCard", ReplyAction="http://tempuri.org/GateService/ScanCardResponse")]
@@ -30,6 +29,7 @@ namespace DeviceIntegrator.Devices.AccessServer.Remote
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/GateService/OpenGate", ReplyAction="http://tempuri.org/GateService/OpenGateResponse")]
         bool OpenGate(string key, string gate, int fortime);
         
+        // AccessServer sends state 0 through this operation to close a gate.
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/GateService/SetGateState", ReplyAction="http://tempuri.org/GateService/SetGateStateResponse")]
         bool SetGateState(string key, string gate, int state);
         
@@ -66,6 +66,7 @@ namespace DeviceIntegrator.Devices.AccessServer.Remote
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/GateService/GetKeyStatus", ReplyAction="http://tempuri.org/GateService/GetKeyStatusResponse")]
         KeyStatus GetKeyStatus(string cardNumber);
         
+        // AccessServer reads a null result as no fingerprint reader being connected.
         [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/GateService/EnrollFingerprint", ReplyAction="http://tempuri.org/GateService/EnrollFingerprintResponse")]
         EnrollFingerprintResult EnrollFingerprint(string deviceId);
         

@@ -1,8 +1,6 @@
 using Quaratro.Common.Devices;
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.Service;
-using DeviceIntegrator.Infrastructure.Configuration.Service.Configuration;
 using DeviceIntegrator.Infrastructure.Devices;
 using DeviceIntegrator.Infrastructure.Extension;
 using DeviceIntegrator.Infrastructure.SerialPort;

@@ -4,8 +4,6 @@ using System.Threading;
 using Quaratro.Common.Devices;
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.Service;
-using DeviceIntegrator.Infrastructure.Configuration.Service.Configuration;
 using DeviceIntegrator.Infrastructure.Devices;
 using DeviceIntegrator.Infrastructure.SerialPort;
 using Microsoft.AspNetCore.SignalR;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Infrastructure.Configuration.Models;
 using DeviceIntegrator.Devices.AccessServer;
 using DeviceIntegrator.Devices.AccessServer.Remote;
 using Quaratro.Common.Devices;

@@ -9,6 +9,6 @@ public interface IMagtekRegexParser
     MagtekRegexPattern Pattern { get; }
 
     string ParseCardNumber();
-    (string Name, string Surname) ParseCardHolder();
-    (int? Month, int? Year) ParseValidTo();
+    (string cardHolderFirstName, string cardHolderLastName) ParseCardHolder();
+    (int? parsedValidToYear, int? parsedValidToMonth) ParseValidTo();
 }

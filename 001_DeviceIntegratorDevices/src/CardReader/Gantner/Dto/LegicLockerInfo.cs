@@ -8,5 +8,6 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Dto
     /// </summary>
     public partial class LegicLockerInfo : LockerInfo
     {
+        public override byte[] ToByteArray() => ToByteArray(_ => { });
     }
 }

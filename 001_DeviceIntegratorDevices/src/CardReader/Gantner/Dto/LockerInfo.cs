@@ -30,5 +30,27 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Dto
         /// </summary>
         /// <returns>Byte array containing locker information in binary format.</returns>
         public abstract byte[] ToByteArray();
+
+        /// <summary>
+        /// Writes the common fields in declaration order (little-endian, dates as DateTime.ToBinary),
+        /// followed by what the derived type writes.
+        /// </summary>
+        protected byte[] ToByteArray(Action<System.IO.BinaryWriter> writeOwnFields)
+        {
+            using var stream = new System.IO.MemoryStream();
+            using (var writer = new System.IO.BinaryWriter(stream))
+            {
+                writer.Write(BatteryStatus);
+                writer.Write(CRCInvalid);
+                writer.Write(ExpiryDate.ToBinary());
+                writer.Write(LockerOneInUse);
+                writer.Write(LockerOneNumber);
+                writer.Write(LockerTwoInUse);
+                writer.Write(LockerTwoNumber);
+                writer.Write(SegmentCertificateEnabled);
+                writeOwnFields(writer);
+            }
+            return stream.ToArray();
+        }
     }
 }

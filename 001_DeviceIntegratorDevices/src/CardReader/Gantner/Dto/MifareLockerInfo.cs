@@ -24,5 +24,14 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Dto
 
         /// <summary>Locker usage counter</summary>
         public Byte LockCounter { get; set; }
+
+        public override byte[] ToByteArray() => ToByteArray(writer =>
+        {
+            writer.Write(Index);
+            writer.Write(ValidFrom.ToBinary());
+            writer.Write(InvalidFID);
+            writer.Write(LockerWasUsed);
+            writer.Write(LockCounter);
+        });
     }
 }

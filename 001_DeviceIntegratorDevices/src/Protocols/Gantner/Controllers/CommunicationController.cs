@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using DeviceIntegrator.Devices.Protocols.Gantner.Commands;
 using DeviceIntegrator.Devices.Protocols.Gantner.Commands.Response;
 using DeviceIntegrator.Devices.Protocols.Gantner.Commands.Request;
-using DeviceIntegrator.Devices.Protocols.Gantner.Controllers.Interfaces;
 
 namespace DeviceIntegrator.Devices.Protocols.Gantner.Controllers
 {

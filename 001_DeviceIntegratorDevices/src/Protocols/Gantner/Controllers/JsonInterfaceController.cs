@@ -4,7 +4,6 @@ using System.Text;
 using NLog;
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Infrastructure.TcpIp;
-using DeviceIntegrator.Devices.Protocols.Gantner.Controllers.Interfaces;
 
 namespace DeviceIntegrator.Devices.Protocols.Gantner.Controllers
 {

@@ -5,7 +5,6 @@ using DeviceIntegrator.Devices.Protocols.Gantner.Entities;
 using DeviceIntegrator.Devices.Protocols.Gantner.Commands;
 using DeviceIntegrator.Devices.Protocols.Gantner.Commands.Response;
 using DeviceIntegrator.Devices.Protocols.Gantner.Commands.Request;
-using DeviceIntegrator.Devices.Protocols.Gantner.Controllers.Interfaces;
 
 namespace DeviceIntegrator.Devices.Protocols.Gantner.Controllers
 {
