@@ -38,6 +38,8 @@ namespace DeviceIntegrator.Infrastructure.SerialPort
 
         int Read(byte[] buffer, int offset, int count);
 
+        int Read(char[] buffer, int offset, int count);
+
         int ReadByte();
 
         string ReadExisting();

@@ -1,5 +1,6 @@
 using Quaratro.Common;
 using Quaratro.Common.Devices;
+using DeviceIntegrator.Devices.BarcodeReader.Policy;
 using DeviceIntegrator.Devices.CardReader.EvoLegic.LegicSdk;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
 using DeviceIntegrator.Infrastructure.Wrappers;
@@ -89,7 +90,7 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic
         {
             using (LoggingManager.SetActionScope("Broadcast"))
             {
-                ICardScanResult cardScanResult = new CardScanResult((string)data, string.Empty);
+                CardScanNotification cardScanResult = new UserCardScanNotification((string)data, string.Empty);
                 // Fire-and-forget: the broadcast is not awaited, so a failed send is not observed
                 // here.
                 _ = _hubContext.Clients.All.SendAsync(SendCardScanResultHubMethod, cardScanResult);
@@ -101,7 +102,7 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic
         {
             Logger.Info("New card reader task started");
 
-            using (LoggingManager.SetLogFileScope(LogFile.Evolegic, "ReadCardTask"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, "ReadCardTask"))
             {
                 try
                 {

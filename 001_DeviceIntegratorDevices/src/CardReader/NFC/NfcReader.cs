@@ -129,7 +129,7 @@ namespace DeviceIntegrator.Devices.CardReader.NFC
         private async Task CardScanListenerTaskAsync(string nfcReaderName, CardNumberFormat cardNumberFormat, CancellationToken cancellationToken)
         {
             Logger.Info("New card reader task started");
-            using (LoggingManager.SetLogFileScope(LogFile.NfcReader, "ReadCardTask"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, "ReadCardTask"))
             {
                 try
                 {

@@ -103,7 +103,7 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner
 
 			try
 			{
-				_channel = _channelFactory().GetGATChannelInstance(_gantnerCardReader(), ChannelType.DirectConnect);
+				_channel = _channelFactory().GetGATChannelInstance(_gantnerCardReader(), ChannelType.DirectConnect, null);
 
 				// The manager counts as initialized only when a channel exists and reports itself
 				// active.

@@ -34,19 +34,19 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic.LegicSdk
             Buffer.BlockCopy(baParam, 0, capsBuffer, 0, baParam.Length);
 
             LegicResultStatus status = (LegicResultStatus)_legicDllCaller.SetReaderCaps(mediaReaderHandle, 8, ref capsBuffer, (uint)(baParam.Length * 4));
-            if (status == LegicResultStatus.StatusOk)
+            if (status == LegicResultStatus.Ok)
             {
                 uint[] baParam1 = new uint[3];
                 baParam1[0] = 0; baParam1[1] = 64; baParam1[2] = 0;
                 Buffer.BlockCopy(baParam, 0, capsBuffer, 0, baParam.Length);
 
                 status = (LegicResultStatus)_legicDllCaller.SetReaderCaps(mediaReaderHandle, 9, ref capsBuffer, (uint)(baParam1.Length * 4));
-                if (status == LegicResultStatus.StatusOk)
+                if (status == LegicResultStatus.Ok)
                 {
                     uint slot = 0x1;
                     receivedBytes = 10;
                     var gettedData = _legicDllCaller.ReadData(mediaReaderHandle, slot, ref capsBuffer, ref receivedBytes);
-                    if (gettedData == (uint)LegicResultStatus.StatusOk)
+                    if (gettedData == (uint)LegicResultStatus.Ok)
                     {
                         readResult.Data = BitConverter.ToString(capsBuffer, 0, (int)receivedBytes);
                     }
@@ -63,7 +63,7 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic.LegicSdk
             uint bytesread = BufferSize;
             Buffer.BlockCopy(BitConverter.GetBytes(Convert.ToUInt32(LegicCardTypeEnum.Legic)), 0, data, 0, 4);
             var statusReadCapsData = (LegicResultStatus)_legicDllCaller.GetReaderCaps(mediaReaderHandle, 8, ref data, ref bytesread);
-            if (statusReadCapsData != LegicResultStatus.StatusOk)
+            if (statusReadCapsData != LegicResultStatus.Ok)
             {
                 Logger.Error("Error reading Legic card: {0}", statusReadCapsData);
                 _legicDllCaller.CloseReader(mediaReaderHandle);

@@ -49,7 +49,7 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591.Communication
 
             // Hex formats are returned as read. The decimal formats parse the hex first, so
             // "04A1B2C3" becomes "279032515".
-            if (cardFormat == CardNumberFormat.RawHex || cardFormat == CardNumberFormat.ReversedHex)
+            if (cardFormat == CardNumberFormat.Hex || cardFormat == CardNumberFormat.ReversedHex)
             {
                 Logger.Info("Card UID: {CardUid} activated", cardRawUid);
                 return cardRawUid;
@@ -94,7 +94,7 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591.Communication
 
             var cardRawUid = Convert.ToHexString(rawCardNumber, 0, cardNumberLength);
 
-            if (cardFormat == CardNumberFormat.RawHex || cardFormat == CardNumberFormat.DecimalFromRaw)
+            if (cardFormat == CardNumberFormat.Hex || cardFormat == CardNumberFormat.Decimal)
             {
                 return cardRawUid;
             }

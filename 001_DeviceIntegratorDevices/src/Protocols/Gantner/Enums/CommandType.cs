@@ -9,5 +9,7 @@ public enum CommandType
     ServerResponse,
     ServerNotification,
     ClientRequest,
-    ClientResponse
+    ClientResponse,
+    /// <summary>Sent by either side.</summary>
+    Both
 }

@@ -12,7 +12,7 @@ public sealed class AuthenticationResponseAParser : IResponseMessageParser
     /// Picks this parser when the message Caption is "AuthenticationResponseA"; a missing Caption
     /// makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "AuthenticationResponseA";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "AuthenticationResponseA";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<AuthenticationResponseA>(message);
 }

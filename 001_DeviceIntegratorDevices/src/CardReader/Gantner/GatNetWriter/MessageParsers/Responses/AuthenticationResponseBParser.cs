@@ -12,7 +12,7 @@ public sealed class AuthenticationResponseBParser : IResponseMessageParser
     /// Picks this parser when the message Caption is "AuthenticationResponseB"; a missing Caption
     /// makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "AuthenticationResponseB";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "AuthenticationResponseB";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<AuthenticationResponseB>(message);
 }

@@ -12,7 +12,7 @@ public sealed class DirectConnectGetAdapterVersionResponseParser : IResponseMess
     /// Picks this parser when the message Caption is "DC_GetAdapterVersionResponse"; a missing
     /// Caption makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "DC_GetAdapterVersionResponse";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "DC_GetAdapterVersionResponse";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<DirectConnectGetAdapterVersionResponse>(message);
 }

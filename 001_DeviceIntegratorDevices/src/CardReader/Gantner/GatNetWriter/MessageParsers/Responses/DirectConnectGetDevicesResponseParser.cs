@@ -12,7 +12,7 @@ public sealed class DirectConnectGetDevicesResponseParser : IResponseMessagePars
     /// Picks this parser when the message Caption is "DC_GetDevicesResponse"; a missing Caption
     /// makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "DC_GetDevicesResponse";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "DC_GetDevicesResponse";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<DirectConnectGetDevicesResponse>(message);
 }

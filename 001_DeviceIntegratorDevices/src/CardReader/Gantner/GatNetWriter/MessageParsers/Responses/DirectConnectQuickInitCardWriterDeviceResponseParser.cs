@@ -12,7 +12,7 @@ public sealed class DirectConnectQuickInitCardWriterDeviceResponseParser : IResp
     /// Picks this parser when the message Caption is "DC_QuickInitCardWriterDeviceResponse"; a
     /// missing Caption makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "DC_QuickInitCardWriterDeviceResponse";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "DC_QuickInitCardWriterDeviceResponse";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<DirectConnectQuickInitCardWriterDeviceResponse>(message);
 }

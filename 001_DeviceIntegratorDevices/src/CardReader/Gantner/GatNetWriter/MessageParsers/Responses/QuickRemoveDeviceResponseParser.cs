@@ -14,7 +14,7 @@ public sealed class QuickRemoveDeviceResponseParser : IResponseMessageParser
     /// </summary>
     public bool CanParse(JObject message)
     {
-        return message[nameof(IBaseMessage.Caption)].Value<string>() == "DC_QuickRemoveDeviceResponse";
+        return message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "DC_QuickRemoveDeviceResponse";
     }
 
     public object Parse(string message)

@@ -12,7 +12,7 @@ public sealed class ReadLockerInfoResponseParser : IResponseMessageParser
     /// Picks this parser when the message Caption is "NW_ReadLockerInfoResponse"; a missing Caption
     /// makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "NW_ReadLockerInfoResponse";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "NW_ReadLockerInfoResponse";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<ReadLockerInfoResponse>(message);
 }

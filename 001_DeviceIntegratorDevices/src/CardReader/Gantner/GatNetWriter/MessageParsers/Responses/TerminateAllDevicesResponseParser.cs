@@ -12,7 +12,7 @@ public sealed class TerminateAllDevicesResponseParser : IResponseMessageParser
     /// Picks this parser when the message Caption is "DC_TerminateAllDevicesResponse"; a missing
     /// Caption makes this throw.
     /// </summary>
-    public bool CanParse(JObject message) => message[nameof(IBaseMessage.Caption)].Value<string>() == "DC_TerminateAllDevicesResponse";
+    public bool CanParse(JObject message) => message[nameof(Messagaes.DirectConnectOutput.Caption)].Value<string>() == "DC_TerminateAllDevicesResponse";
 
     public object Parse(string message) => JsonConvert.DeserializeObject<TerminateAllDevicesResponse>(message);
 }
