@@ -118,6 +118,71 @@ namespace DemoButtons
 
 
         /// <summary>
+        /// Connects to the pad and shows the display text with the OK and Clear buttons on it.
+        /// When the pad does not connect, IsTabletConnected stays false and nothing is written.
+        /// </summary>
+        public SignatureForm(IUsbDevice usbDevice, string title, string displayText)
+        {
+            InitializeComponent();
+            Text = title;
+            m_penInk = new Pen(Color.DarkBlue, 2F);
+            m_penData = new List<IPenData>();
+
+            m_tablet = new Tablet();
+            int connectResult = m_tablet.usbConnect(usbDevice, true);
+            if (connectResult != 0)
+            {
+                Logger.Error("Failed to connect to the signature pad {0} (result {1})", usbDevice?.fileName, connectResult);
+                m_tablet = null;
+                return;
+            }
+
+            m_capability = m_tablet.getCapability();
+            m_information = m_tablet.getInformation();
+            m_encodingMode = 0; // monochrome, matching the images flattened without colour
+
+            // Buttons share the bottom fifth of the pad's screen: OK left (index 0), Clear right (index 1).
+            int buttonHeight = m_capability.screenHeight / 5;
+            int buttonWidth = m_capability.screenWidth / 2;
+            int buttonTop = m_capability.screenHeight - buttonHeight;
+            m_btns = new Button[2];
+            m_btns[0] = new Button { Bounds = new Rectangle(0, buttonTop, buttonWidth - 1, buttonHeight - 1), Text = "OK", Click = btnOk_Click };
+            m_btns[1] = new Button { Bounds = new Rectangle(buttonWidth, buttonTop, buttonWidth - 1, buttonHeight - 1), Text = "Clear", Click = btnClear_Click };
+
+            init_bitmap = new Bitmap(m_capability.screenWidth, m_capability.screenHeight, PixelFormat.Format32bppRgb);
+            using (Graphics g = Graphics.FromImage(init_bitmap))
+            using (Font textFont = new Font(FontFamily.GenericSansSerif, buttonHeight / 3f, GraphicsUnit.Pixel))
+            using (Font btnFont = new Font(FontFamily.GenericSansSerif, buttonHeight / 2f, GraphicsUnit.Pixel))
+            using (StringFormat sf = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
+            {
+                g.Clear(Color.White);
+                g.DrawString(displayText, textFont, Brushes.Black, new RectangleF(0, 0, m_capability.screenWidth, buttonHeight), sf);
+                foreach (Button btn in m_btns)
+                {
+                    g.DrawRectangle(Pens.Black, btn.Bounds);
+                    g.DrawString(btn.Text, btnFont, Brushes.Black, btn.Bounds, sf);
+                }
+            }
+
+            ProtocolHelper protocolHelper = new ProtocolHelperClass();
+            using (MemoryStream ms = new MemoryStream())
+            {
+                init_bitmap.Save(ms, ImageFormat.Png);
+                init_bitmapData = (byte[])protocolHelper.resizeAndFlatten(ms.ToArray(), 0, 0, (uint)init_bitmap.Width,
+                                                        (uint)init_bitmap.Height, m_capability.screenWidth,
+                                                        m_capability.screenHeight, false, wgssSTU.Scale.Scale_Fit);
+            }
+            m_bitmap = new Bitmap(init_bitmap);
+            m_bitmapData = (byte[])init_bitmapData.Clone();
+            m_tablet.writeImage(m_encodingMode, init_bitmapData);
+
+            m_tablet.onPenData += onPenData;
+            m_tablet.onGetReportException += onGetReportException;
+            m_tablet.setInkingMode(1);
+            IsTabletConnected = true;
+        }
+
+        /// <summary>
         /// Resets the tablet display and the local state to the initial image. A failed tablet
         /// write is logged, and the local reset still runs, so pen data is dropped either way.
         /// </summary>
@@ -204,7 +269,7 @@ namespace DemoButtons
                         // screen size.
                         m_bitmapData = (byte[])protocolHelper.resizeAndFlatten(ms.ToArray(), 0, 0, (uint)m_bitmap.Width,
                                                                 (uint)m_bitmap.Height, m_capability.screenWidth,
-                                                                m_capability.screenHeight, false, Scale.Scale_Fit);
+                                                                m_capability.screenHeight, false, wgssSTU.Scale.Scale_Fit);
                         protocolHelper = null; // force a garbage collection if our COM object is on the same thread
                         m_tablet.writeImage(m_encodingMode, m_bitmapData);
                     }
@@ -235,7 +300,7 @@ namespace DemoButtons
                         m_bitmap.Save(ms, ImageFormat.Png);
                         m_bitmapData = (byte[])protocolHelper.resizeAndFlatten(ms.ToArray(), 0, 0, (uint)m_bitmap.Width,
                                                                 (uint)m_bitmap.Height, m_capability.screenWidth,
-                                                                m_capability.screenHeight, false, Scale.Scale_Fit);
+                                                                m_capability.screenHeight, false, wgssSTU.Scale.Scale_Fit);
                         protocolHelper = null; // force a garbage collection if our COM object is on the same thread
                         m_tablet.writeImage(m_encodingMode, m_bitmapData);
                     }

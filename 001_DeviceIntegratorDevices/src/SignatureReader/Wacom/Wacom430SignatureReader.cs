@@ -116,7 +116,7 @@ namespace DeviceIntegrator.Devices.SignatureReader.Wacom
 
         public void ShowForm(ShowSignatureFormDto dto)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Wacom, "ShowForm"))
+            using (LoggingManager.SetLogFileScope(LogFile.SignatureReader, "ShowForm"))
             {
                 try
                 {
