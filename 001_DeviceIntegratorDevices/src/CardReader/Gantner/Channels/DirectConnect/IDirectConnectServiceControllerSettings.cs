@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect;
 /// Defaults are used when no external settings are present; read only from the default config.
 /// </summary>
 [CanBeDefaultedIfNoExternalSettings]
-[Settings("DirectConnect.", ConfigurationSource.AppSettings, DeviceKind.CardReader)]
+[Settings("DirectConnect.", ConfigurationSource.ConfigurationProvider, DeviceKind.CardReader)]
 public interface IDirectConnectServiceControllerSettings
 {
     [DeviceKey("GATDirect.Connect", ConfigValueType.Text, IsManualSetting = false)]
