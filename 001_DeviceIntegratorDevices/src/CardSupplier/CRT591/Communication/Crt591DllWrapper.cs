@@ -87,8 +87,9 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591.Communication
             // status.
             if (reType != Crt591Constants.StatusOk)
             {
-                var e1 = $"{(char)st1}: {GetErrorMessage(st1)}";
-                var e2 = $"{(char)st2}: {GetErrorMessage(st2)}";
+                // The two characters form one code, e.g. 'A' '0' is "A0" (stacker empty).
+                var e1 = $"{(char)st1}{(char)st2}";
+                var e2 = GetErrorMessage(e1);
                 throw new Crt591OperationFailedException(commandName, e1, e2);
             }
 
@@ -159,9 +160,8 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591.Communication
             }
         }
 
-        private static string GetErrorMessage(byte errorCode)
+        private static string GetErrorMessage(string errorCodeToSearch)
         {
-            var errorCodeToSearch = errorCode.ToString();
             return Crt591ErrorCodes.ErrorCodes.TryGetValue(errorCodeToSearch, out var message)
                 ? message
                 : "Unknown error, error code: " + errorCodeToSearch;
