@@ -14,10 +14,10 @@ namespace DeviceIntegrator.Devices.BarcodeReader.Policy.Magtek
             // Arguments in order are the holder group, the card number group, the validity group,
             // and a full-input pattern anchored at both ends.
             yield return new MagtekRegexPattern("\\^(.*)/(.*)\\^", "\\?;(.+)\\=", "\\=(\\d+)", @"^(.+)\^(.*)/(.*)\^(.+)\?;(\d+)\=(\d+)\?$");
-            yield return new MagtekRegexPattern("\\^(.*)/(.*)\\=", "\\?;(.+)\\=", "\\=(.+)", @"^(.+)\^(.*)/(.*)\=(.+)\?;(\d+)\=(\d+)\?$");
+            yield return new MagtekRegexPattern("\\^(.*)/(.*?)\\=", "\\?;(.+)\\=", "\\=(.+)", @"^(.+)\^(.*)/(.*)\=(.+)\?;(\d+)\=(\d+)\?$");
             yield return new MagtekRegexPattern("\\^(.*)/(.*)\\^", "^(\\D{1,})(\\d{15,16})\\^", "\\=(.+)", @"^(.+)\^(.*)/(.*)\^(.+)\?;(.+)\=(.+)\?$");
             yield return new MagtekRegexPattern("\\^(.*)/(.*)\\^", "\\?;(.+)\\=", "\\=(.+)", @"^(.+)\^(.*)/(.*)\^(.+)\?;(.+)\=(.+)\?$");
-            yield return new MagtekRegexPattern("\\^(.*)/(.*)\\=", "\\?;(.+)\\=", "\\=(.+)", @"^(.+)\^(.*)/(.*)\=(.+)\?;(.+)\=(.+)\?$");
+            yield return new MagtekRegexPattern("\\^(.*)/(.*?)\\=", "\\?;(.+)\\=", "\\=(.+)", @"^(.+)\^(.*)/(.*)\=(.+)\?;(.+)\=(.+)\?$");
             yield return new MagtekRegexPattern("\\^(.*)/(.*)\\^", "^(.+)\\^", "\\^(.+)\\?;", @"^(.+)\^(.*)/(.*)\^(.+)\?;(.+)\?$");
         }
     }
