@@ -670,7 +670,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
 
                     // The section marker is stripped first. Splitting on both CR and LF with
                     // RemoveEmptyEntries makes CRLF and LF endings give the same lines.
-                    var lines = resultFileContent.Replace("[CHD_FDRV]", string.Empty).Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                    var lines = resultFileContent.Replace("[CHD_FDRV]", string.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     // Both codes start at -1, so a file with no recognised lines counts as failed
                     // (ResultCode != 0). GetErrorMessage then skips it because ErrorCode is
                     // negative.
