@@ -31,7 +31,7 @@ namespace DeviceIntegrator
         /// </summary>
         protected override bool TryToUpdate(string[] args)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Updating))
+            using (LoggingManager.SetLogFileScope(LogFile.Updater))
             {
                 try
                 {

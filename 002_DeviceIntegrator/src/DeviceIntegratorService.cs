@@ -289,7 +289,7 @@ namespace DeviceIntegrator
             // returns without rethrowing.
             if (command == 222) // update application
             {
-                using var _ = LoggingManager.SetLogFileScope(LogFile.Updating, "UpdateApplicationCommand");
+                using var _ = LoggingManager.SetLogFileScope(LogFile.Updater, "UpdateApplicationCommand");
                 try
                 {
                     var updateExecutor = ServiceLocator.Current.GetInstance<IUpdateExecutor>();

@@ -301,8 +301,8 @@ namespace SignalRHost
                     await Clients.Caller.SendAsync("sendGetFingerprintResult",
                         new
                         {
-                            Status = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.ScannedSuccessfully,
-                            FailureReason = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.ScannedSuccessfully
+                            Status = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.Ok,
+                            FailureReason = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.Ok
                                 ? null
                                 : $"{ErrorCodes.FingerprintScanner.CreateFromStatus(fingerprintResult.FingerprintOperationStatus)}",
                             Result = fingerprintResult,
@@ -320,7 +320,7 @@ namespace SignalRHost
                             FailureReason = ex.Message,
                             Result = new FingerprintDto
                             {
-                                FingerprintOperationStatus = FingerprintOperationStatus.UnexpectedErrorOccured,
+                                FingerprintOperationStatus = FingerprintOperationStatus.UndefinedError,
                             }
                         });
                 }
@@ -332,10 +332,10 @@ namespace SignalRHost
                         {
                             Status = false,
                             FailureReason =
-                                $"{ErrorCodes.FingerprintScanner.CreateFromStatus(FingerprintOperationStatus.UnexpectedErrorOccured)}",
+                                $"{ErrorCodes.FingerprintScanner.CreateFromStatus(FingerprintOperationStatus.UndefinedError)}",
                             Result = new FingerprintDto
                             {
-                                FingerprintOperationStatus = FingerprintOperationStatus.UnexpectedErrorOccured,
+                                FingerprintOperationStatus = FingerprintOperationStatus.UndefinedError,
                             }
                         });
                 }
@@ -353,7 +353,7 @@ namespace SignalRHost
 
         public async Task McuCardScanned(string cardNumber)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.KeyboardReader, $"CardScanned::{cardNumber}"))
+            using (LoggingManager.SetLogFileScope(LogFile.MagneticCardUtility, $"CardScanned::{cardNumber}"))
             {
                 Logger.Debug("Scanned card data received.");
                 await _magneticCardUtilityHubFacade.NotificationReceived(new KeyboardReaderNotification(cardNumber));
@@ -362,7 +362,7 @@ namespace SignalRHost
 
         public async Task McuBarcodeScanned(string barcode)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.KeyboardReader, $"BarcodeScanned::{barcode}"))
+            using (LoggingManager.SetLogFileScope(LogFile.MagneticCardUtility, $"BarcodeScanned::{barcode}"))
             {
                 Logger.Debug("Scanned barcode received.");
                 await _magneticCardUtilityHubFacade.BarcodeReceived(new KeyboardReaderNotification(barcode));
@@ -385,7 +385,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoManageGate(ManageGateDto manageGateDto)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Gates, $"{manageGateDto?.Action}::{manageGateDto?.Gate}"))
+            using (LoggingManager.SetLogFileScope(LogFile.AccessServer, $"{manageGateDto?.Action}::{manageGateDto?.Gate}"))
             {
                 // The log scope above uses null-conditional access so a null DTO can still open a
                 // scope before this check.
@@ -585,8 +585,8 @@ namespace SignalRHost
                                             });
                                         break;
                                     }
-                                // SuccessRemoveCard is the only print status reported as success.
-                                case PrintCardStatus.SuccessRemoveCard:
+                                // OK is the only print status reported as success.
+                                case PrintCardStatus.OK:
                                     {
                                         Clients.Caller.SendAsync("sendPrintCardResult",
                                         new { Status = true });
@@ -594,7 +594,7 @@ namespace SignalRHost
                                     }
                                 // SuccessPrintedCard is reported with Status false and the card
                                 // printer code "1", so the client can tell it apart from
-                                // SuccessRemoveCard.
+                                // OK.
                                 case PrintCardStatus.SuccessPrintedCard:
                                     {
                                         Clients.Caller.SendAsync("sendPrintCardResult",
@@ -640,7 +640,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoSaveFingerprintOnCard()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Cards, "SaveFingerprintOnCard"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, "SaveFingerprintOnCard"))
             {
                 return Task.Factory.StartNew(() =>
                 {
@@ -684,7 +684,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoClearFingerprintOnCard()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Cards, "ClearFingerprintOnCard"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, "ClearFingerprintOnCard"))
             {
                 return Task.Factory.StartNew(() =>
                 {
@@ -730,7 +730,7 @@ namespace SignalRHost
         {
             // nameof is resolved at compile time, so only the value part needs the
             // null-conditional access.
-            using (LoggingManager.SetLogFileScope(LogFile.Cards, $"AferCardScan::{nameof(cardScanResultDto.IsSuccess)}={cardScanResultDto?.IsSuccess}"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, $"AferCardScan::{nameof(cardScanResultDto.IsSuccess)}={cardScanResultDto?.IsSuccess}"))
             {
                 if (cardScanResultDto == null)
                 {
@@ -812,7 +812,7 @@ namespace SignalRHost
 
         public Task DoGetLockerNumber(GetLockerNumberDto lockerNumberDto)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Cards, $"GetLockerNumber::{lockerNumberDto?.CardNumber}"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, $"GetLockerNumber::{lockerNumberDto?.CardNumber}"))
             {
                 if (lockerNumberDto == null)
                 {
@@ -914,7 +914,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoWriteUserCardDate(WriteUserCardDateDto dto)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Cards, $"WriteUserCardDate::{dto?.CardNumber}"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, $"WriteUserCardDate::{dto?.CardNumber}"))
             {
                 if (dto == null)
                 {
@@ -1022,7 +1022,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoClearLockerNumber()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Cards, "ClearLockerNumber"))
+            using (LoggingManager.SetLogFileScope(LogFile.CardReader, "ClearLockerNumber"))
             {
                 return Task.Factory.StartNew(() =>
                 {
@@ -1258,7 +1258,7 @@ namespace SignalRHost
 
         public void DoAcceptDiUpdate()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Update, "AcceptDiUpdate"))
+            using (LoggingManager.SetLogFileScope(LogFile.Updater, "AcceptDiUpdate"))
             {
                 Logger.Info("Client accepted DI update");
 
@@ -1489,7 +1489,7 @@ namespace SignalRHost
 
         public Task DoGetLockerInfo(string lockerNumber)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Locker, $"GetLockerInfo::{lockerNumber}"))
+            using (LoggingManager.SetLogFileScope(LogFile.LockerManager, $"GetLockerInfo::{lockerNumber}"))
             {
                 return Task.Factory.StartNew(() =>
                 {
@@ -1542,7 +1542,7 @@ namespace SignalRHost
 
         public Task DoGetUsedLockers()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Locker, "GetUsedLockers"))
+            using (LoggingManager.SetLogFileScope(LogFile.LockerManager, "GetUsedLockers"))
             {
                 return Task.Factory.StartNew(() =>
                 {
@@ -1597,7 +1597,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoAssignCard(LockerAssigmentDto dto)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Locker, $"AssignCard::{dto?.CardNumber}"))
+            using (LoggingManager.SetLogFileScope(LogFile.LockerManager, $"AssignCard::{dto?.CardNumber}"))
             {
                 // Local helper so each failure path sends the same event with a locker-manager
                 // code.
@@ -1622,7 +1622,7 @@ namespace SignalRHost
                     try
                     {
                         // Field order must match the AssignCardDto constructor parameters.
-                        var assignCardDto = new AssignCardDto(dto.CardNumber, dto.LockerId, dto.UserId, dto.UserFirstName,
+                        var assignCardDto = new DeviceIntegrator.Devices.Lockers.AssignCardDto(dto.CardNumber, dto.LockerId, dto.UserId, dto.UserFirstName,
                             dto.UserLastName, dto.LockerNumber, dto.StartDate, dto.ValidTo);
                         lockerManager.AssignCardEx(assignCardDto);
 
@@ -1653,7 +1653,7 @@ namespace SignalRHost
         /// </summary>
         public Task DoDetachCard(LockerAssigmentDto dto)
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Locker, $"DetachCard::{dto?.CardNumber}"))
+            using (LoggingManager.SetLogFileScope(LogFile.LockerManager, $"DetachCard::{dto?.CardNumber}"))
             {
                 void sendError(ErrorCodeEnum errCode)
                 {
@@ -1974,7 +1974,7 @@ namespace SignalRHost
                             var printStatus = ticketPrinter.PrintTicket(ticketDto);
                             switch (printStatus)
                             {
-                                case PrintTicketStatus.Success:
+                                case PrintTicketStatus.OK:
                                     {
                                         Clients.Caller.SendAsync("sendPrintTicketResult",
                                         new { Status = true });
@@ -2596,7 +2596,7 @@ namespace SignalRHost
                     await Clients.Caller.SendAsync("sendRefundResult", new
                     {
                         Status = false,
-                        DeviceResult = CardPaymentResponse.Empty(TransactionStatusOut.Error),
+                        DeviceResult = CardPaymentResponse.Empty(TransactionStatusOut.UnableToProcess),
                         FailureReason = ex.Message
                     });
                 }
@@ -2757,8 +2757,8 @@ namespace SignalRHost
                     catch (DeviceException ex)
                     {
                         // The client always receives a DeviceResult of the same type as on
-                        // success, here an empty response marked Error.
-                        var result = CardPaymentResponse.Empty(TransactionStatusOut.Error);
+                        // success, here an empty response marked UnableToProcess.
+                        var result = CardPaymentResponse.Empty(TransactionStatusOut.UnableToProcess);
 
                         Logger.Error(ex, "result: " + result.Dump());
                         await Clients.Caller.SendAsync("sendCardPaymentResult", new

@@ -15,7 +15,7 @@ namespace SignalRHost
         protected TransactionTerminalResponse(TransactionStatusOut status)
         {
             TransactionStatus = status;
-            IsSuccess = status == TransactionStatusOut.Approved;
+            IsSuccess = status == TransactionStatusOut.Authorised;
         }
 
         /// <summary>

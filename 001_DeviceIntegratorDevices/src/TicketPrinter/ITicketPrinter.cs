@@ -20,6 +20,8 @@ namespace DeviceIntegrator.Devices.TicketPrinter
     {
         OK,
         Error,
-        PrinterNotSelected
+        PrinterNotSelected,
+        SuccessOutOfTickets,
+        DeviceOffline
     }
 }

@@ -51,7 +51,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
             {
                 TransactionStatusOut = TransactionStatusOut.Authorised,
                 DiagRequestOut = 0,
-                TotalAmountOut = request.Amount.ToString(),
+                TotalAmountOut = ((int)Math.Round(request.Amount * 100)).ToString(),
                 RetrievalReferenceNumOut = (++_transactionReferenceNumber).ToString(),
                 InvoiceNumberOut = (_transactionReferenceNumber * 10).ToString()
             };
@@ -64,7 +64,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
             {
                 TransactionStatusOut = TransactionStatusOut.Authorised,
                 DiagRequestOut = 0,
-                TotalAmountOut = transactionDto.Amount.ToString(),
+                TotalAmountOut = ((int)Math.Round(transactionDto.Amount * 100)).ToString(),
                 RetrievalReferenceNumOut = (++_transactionReferenceNumber).ToString(),
                 InvoiceNumberOut = (_transactionReferenceNumber * 10).ToString()
             };

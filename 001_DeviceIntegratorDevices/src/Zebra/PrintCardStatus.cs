@@ -7,5 +7,6 @@ public enum PrintCardStatus
 {
     OK = 0,
     Error = 1,
-    PrinterNotSelected = 2
+    PrinterNotSelected = 2,
+    SuccessPrintedCard = 3
 }

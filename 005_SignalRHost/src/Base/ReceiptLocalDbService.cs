@@ -42,7 +42,7 @@ public class ReceiptLocalDbService : IReceiptDbService
     public ICollection<KeyValueStruct> GetAdditionalDataByTransactionId(string transactionId)
     {
         var receiptInfo = _receiptInfoRepository.Find(x => transactionId.Equals(x.TransactionId));
-        return receiptInfo?.GetAdditionalData() ?? new KeyValueStruct[]{};
+        return receiptInfo?.GetAdditionalData() ?? new List<KeyValueStruct>();
     }
 
     public void ValidateIfPrintReceiptOperationExistsInLocalDb(string transactionId)
@@ -65,8 +65,8 @@ public class ReceiptLocalDbService : IReceiptDbService
                 ExValue1 = receiptDto.TransactionId,
                 ExValue2 = result.DeviceIdentity,
                 ExValue3 = result.PrintTime.ToString("yyyy-MM-dd HH:mm:ss"),
-                Status = (short)OperationStatusEnum.Pending,
-                Kind = (short)OperationTypeEnum.PrintReceipt,
+                Status = (short)OperationStatus.Created,
+                Kind = (short)OperationKind.ReceiptPrint,
                 Created = DateTime.Now
             };
             _operationRepository.Insert(operation);
@@ -88,8 +88,8 @@ public class ReceiptLocalDbService : IReceiptDbService
                 ExValue1 = report.TransactionId,
                 ExValue2 = result.DeviceIdentity,
                 ExValue3 = result.PrintTime.ToString("yyyy-MM-dd HH:mm:ss"),
-                Status = (short)OperationStatusEnum.Pending,
-                Kind = (short)OperationTypeEnum.CashRegister,
+                Status = (short)OperationStatus.Created,
+                Kind = (short)OperationKind.CashRegister,
                 Created = DateTime.Now
             };
 

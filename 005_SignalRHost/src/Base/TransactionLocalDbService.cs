@@ -27,8 +27,8 @@ public class TransactionLocalDbService : ITransactionLocalDbService
                 ExValue1 = cardPaymentDto.TransactionId,
                 ExValue2 = toReturn.CollectedAmount.ToString(),
                 ExValue3 = toReturn.TransactionStatus.ToString(),
-                Status = (short)OperationStatusEnum.Pending,
-                Kind = (short)OperationTypeEnum.Payment,
+                Status = (short)OperationStatus.Created,
+                Kind = (short)OperationKind.CardPayment,
                 CreatorId = cardPaymentDto.UserId,
                 Created = DateTime.Now
             };
@@ -59,10 +59,10 @@ public class TransactionLocalDbService : ITransactionLocalDbService
 
         var operation = _operationRepository.Find(o => confirmPaymentDto.PaymentNumber.Equals(o.ExValue0)
                                                        && confirmPaymentDto.TransactionId.Equals(o.ExValue1)
-                                                       && o.Kind == (short)OperationTypeEnum.Payment);
+                                                       && o.Kind == (short)OperationKind.CardPayment);
         if (operation != null)
         {
-            operation.Status = (short)OperationStatusEnum.Acepted;
+            operation.Status = (short)OperationStatus.Processed;
         }
     }
 
@@ -75,10 +75,10 @@ public class TransactionLocalDbService : ITransactionLocalDbService
 
         var operation = _operationRepository.Find(o => confirmPaymentDto.ReceiptNumber.Equals(o.ExValue0)
                                                        && confirmPaymentDto.TransactionId.Equals(o.ExValue1)
-                                                       && o.Kind == (short)OperationTypeEnum.PrintReceipt);
+                                                       && o.Kind == (short)OperationKind.ReceiptPrint);
         if (operation != null)
         {
-            operation.Status = (short)OperationStatusEnum.Acepted;
+            operation.Status = (short)OperationStatus.Processed;
         }
     }
 
@@ -93,10 +93,10 @@ public class TransactionLocalDbService : ITransactionLocalDbService
         }
 
         var operation = _operationRepository.Find(o => confirmPaymentDto.TransactionId.Equals(o.ExValue1)
-                                                       && o.Kind ==  (short)OperationTypeEnum.CashRegister);
+                                                       && o.Kind ==  (short)OperationKind.CashRegister);
         if (operation != null)
         {
-            operation.Status = (short)OperationStatusEnum.Acepted;
+            operation.Status = (short)OperationStatus.Processed;
         }
     }
 }

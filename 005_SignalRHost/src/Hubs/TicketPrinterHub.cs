@@ -47,7 +47,7 @@ namespace SignalRHost.Hubs
                     {
                         case PrintTicketStatus.DeviceOffline:
                             throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotAvailable));
-                        case PrintTicketStatus.DeviceFail:
+                        case PrintTicketStatus.Error:
                             // Device failure uses the literal error code "1" rather than an enum
                             // value.
                             throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, "1"));

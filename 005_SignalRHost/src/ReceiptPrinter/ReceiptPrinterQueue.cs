@@ -7,10 +7,9 @@ using NLog;
 namespace SignalRHost.ReceiptPrinter;
 
 /// <summary>
-/// One queue exists per external id, so operations for the same id are serialised while different
-/// ids get separate monitors.
+/// One queue serves the whole program, so printer operations are serialised on one monitor.
 /// </summary>
-[Dependency(LifetimeScope = LifetimeScope.ScopedByExternalId)]
+[Dependency(LifetimeScope = LifetimeScope.Singleton)]
 public sealed class ReceiptPrinterQueue : IReceiptPrinterQueue, IAsyncDisposable
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

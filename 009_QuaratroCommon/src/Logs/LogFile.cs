@@ -41,5 +41,14 @@ namespace Quaratro.Common.Logs
         DataProcessing,
         SqliteDatabase,
         TcpIpListener,
+        Main,
+        Init,
+        General,
+        StatusChecking,
+        SysProcess,
+        Configuration,
+        Connection,
+        Log,
+        PrinterQueue,
     }
 }

@@ -1,6 +1,5 @@
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 using DeviceIntegrator.Infrastructure.BaseTypes;
-using DeviceIntegrator.Infrastructure.BaseTypes.Monads;
 
 namespace DeviceIntegrator.Devices.ReceiptPrinter.ReceiptFilePersistance
 {

@@ -1,7 +1,6 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Devices.TransactionTerminal.ElavonVirtualMerchant;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
 
@@ -14,7 +13,7 @@ public interface IBaseTerminalSettings
     /// <summary>
     /// RenameDeviceKey keeps the value stored under the older key name in use.
     /// </summary>
-    [RenameDeviceKey(nameof(IElavonTerminalIpProvider))]
+    [RenameDeviceKey("IElavonTerminalIpProvider")]
     [DeviceKey("VirtualTransactionTerminal",
         DeviceConfig.ConfigValueType.Text, IsManualSetting = false)]
     string ImplementationProvider { get; }

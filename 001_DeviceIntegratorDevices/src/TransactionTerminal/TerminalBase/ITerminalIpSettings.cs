@@ -1,7 +1,6 @@
 using Quaratro.Common.Devices;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
-using DeviceIntegrator.Devices.TransactionTerminal.ElavonVirtualMerchant;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
 
@@ -14,7 +13,7 @@ public interface ITerminalIpSettings
     /// <summary>
     /// Maps the old Elavon key name onto this one, so existing configurations keep their address.
     /// </summary>
-    [RenameDeviceKey(nameof(IElavonTerminalIpProvider.CreditCardTerminalIpAddress))]
+    [RenameDeviceKey("CreditCardTerminalIpAddress")]
     [DeviceKey("", DeviceConfig.ConfigValueType.IP,
         IsManualSetting = true, DisplayName = "Terminal IP Address")]
     string IPAddress { get; }

@@ -17,6 +17,6 @@ public sealed class BelveNixAdditionalFilesChecker : IFeatureChecker
     public (Feature Feature, bool Exists) CheckFeature()
     {
         var isEnabled = _receiptPrinterSettings.FileSave;
-        return (Feature.BelveNixAdditionalFile, isEnabled);
+        return (Feature.BelveNixFiles, isEnabled);
     }
 }

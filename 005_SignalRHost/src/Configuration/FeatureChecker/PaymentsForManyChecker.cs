@@ -11,6 +11,6 @@ public sealed class PaymentsForManyChecker : IFeatureChecker
         var type = typeof(SignalRHost.TransactionTerminal.TransactionTerminalHub);
         var onlyOnePosMultiCardPaympent = type.GetMethod(nameof(SignalRHost.TransactionTerminal.TransactionTerminalHub.MultiPay)) != null;
 
-        return (Feature.PaymentsForMany, onlyOnePosMultiCardPaympent);
+        return (Feature.Multipay, onlyOnePosMultiCardPaympent);
     }
 }

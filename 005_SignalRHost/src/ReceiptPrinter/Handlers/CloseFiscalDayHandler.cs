@@ -53,8 +53,8 @@ public sealed class CloseFiscalDayHandler : ICloseFiscalDayHandler
         {
             Logger.Error("The reciept printer is marked as not fiscalized!");
 
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.MemotecPrinter,
-                ThermalPrinterErrorCodeEnum.MemotecDeviceError));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter,
+                ThermalPrinterErrorCodeEnum.DeviceNotFiscalized));
         }
 
         // Settlement runs before the report and its result is carried in both the success and the

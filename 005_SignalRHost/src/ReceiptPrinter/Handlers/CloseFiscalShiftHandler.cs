@@ -48,8 +48,8 @@ public sealed class CloseFiscalShiftHandler : ICloseFiscalShiftHandler
         {
             Logger.Error("The reciept printer is marked as not fiscalized!");
 
-            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.MemotecPrinter,
-                ThermalPrinterErrorCodeEnum.MemotecDeviceError));
+            throw new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter,
+                ThermalPrinterErrorCodeEnum.DeviceNotFiscalized));
         }
 
         var result = receiptPrinter.PrintShiftReport(input);

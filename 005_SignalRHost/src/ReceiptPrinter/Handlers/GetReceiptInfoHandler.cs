@@ -40,7 +40,7 @@ public sealed class GetReceiptInfoHandler : IGetReceiptInfoHandler
         // Neither branch validates the input, so a null or empty key reaches the database or the
         // remote command unchanged, and a null input throws when PaymentKey is read.
         return receiptPrinter.IsRemote()
-            ? _remotePrinterCommandExecutor.Execute<string, ReceiptInfoDto>(new RemoteCommand<string>(input.PaymentKey, RemoteMethod.GetReceiptInfoByTransactionId))
+            ? _remotePrinterCommandExecutor.Execute<string, ReceiptInfoDto>(new RemoteCommand<string>(input.PaymentKey, RemoteMethod.GetReceiptInfo))
             : _receiptLocalDbService.GetReceiptInfo(input.PaymentKey);
     }
 }

@@ -15,7 +15,7 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Handles a cash deposit: remote printers get the request forwarded as is, local printers print it
 /// here and the operation is recorded in the local database.
 /// </summary>
-[Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public sealed class PrintCashDepositHandler : IPrintCashDepositHandler
 {
     private readonly IReceiptDbService _receiptLocalDbService;

@@ -15,7 +15,7 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Handles a cash withdrawal the same way as a deposit: forward to a remote printer, or print
 /// locally and record the operation.
 /// </summary>
-[Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public sealed class PrintCashWithdrawHandler : IPrintCashWithdrawHandler
 {
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;

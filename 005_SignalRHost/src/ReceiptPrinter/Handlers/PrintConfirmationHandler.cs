@@ -16,7 +16,7 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Prints a user confirmation; nothing is stored locally and no error flag on the result is
 /// checked.
 /// </summary>
-[Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public sealed class PrintConfirmationHandler : IPrintConfirmationHandler
 {
     private readonly IReceiptPrinterFactory _receiptPrinterFactory;
@@ -54,7 +54,7 @@ public sealed class PrintConfirmationHandler : IPrintConfirmationHandler
         if (printer.IsRemote())
         {
             return _remotePrinterCommandExecutor.Execute<ReportDto, ReportResultDto>(
-                new RemoteCommand<ReportDto>(input, RemoteMethod.PrintUserConfirmation));
+                new RemoteCommand<ReportDto>(input, RemoteMethod.PrintConfirmation));
         }
 
         var reportResult = printer.PrintUserConfirmation(input);

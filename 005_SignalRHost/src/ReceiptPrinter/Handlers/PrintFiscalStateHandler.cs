@@ -7,6 +7,7 @@ using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Extension;
 using DeviceIntegrator.Infrastructure.Wrappers;
 using NLog;
+using Quaratro.Common.Logs;
 using SignalRHost.ReceiptPrinter.Factories;
 
 namespace SignalRHost.ReceiptPrinter.Handlers;
@@ -14,7 +15,7 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// <summary>
 /// Prints the fiscal state report on the fiscal printer; the result is not saved locally.
 /// </summary>
-[Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public sealed class PrintFiscalStateHandler : IPrintFiscalStateHandler
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

@@ -10,6 +10,7 @@ using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Extension;
 using DeviceIntegrator.Infrastructure.Wrappers;
 using NLog;
+using Quaratro.Common.Logs;
 using SignalRHost.Base;
 using SignalRHost.ReceiptPrinter.Factories;
 using LoggingManager = Quaratro.Common.Logs.LoggingManager;
@@ -20,7 +21,7 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Prints a purchase receipt: picks the printer, checks fiscalization and duplicates, registers a
 /// control code, prints, records the receipt and can save it to a file.
 /// </summary>
-[Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public sealed class PrintReceiptHandler : IPrintReceiptHandler
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
@@ -53,7 +54,7 @@ public sealed class PrintReceiptHandler : IPrintReceiptHandler
     public ReceiptResultDto Handle(PrintReceiptDto input)
     {
         // Uses a null-conditional so the log scope can still be created when input is null.
-        using var scope = LoggingManager.SetLogFileScope(LogFile.FiscalPrinter, $"PrintReceipt::{input?.TransactionId}");
+        using var scope = LoggingManager.SetLogFileScope(LogFile.ReceiptPrinter, $"PrintReceipt::{input?.TransactionId}");
         try
         {
             Logger.Info("Starting printing purchase receipt: {0}", input.Dump());

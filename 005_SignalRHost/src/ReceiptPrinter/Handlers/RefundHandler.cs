@@ -10,6 +10,7 @@ using DeviceIntegrator.Infrastructure.Devices;
 using DeviceIntegrator.Infrastructure.Extension;
 using DeviceIntegrator.Infrastructure.Wrappers;
 using NLog;
+using Quaratro.Common.Logs;
 using SignalRHost.ReceiptPrinter.Factories;
 
 namespace SignalRHost.ReceiptPrinter.Handlers;
@@ -18,7 +19,7 @@ namespace SignalRHost.ReceiptPrinter.Handlers;
 /// Prints refund receipts on a refund-capable printer, or on a virtual one when settings allow
 /// refunds the printer cannot do.
 /// </summary>
-[Dependency(RegistrationLifetime.Scoped, RegistrationLifetime.InstancePerLifetimeScope)]
+[Dependency(LifetimeScope = LifetimeScope.ContainerScoped)]
 public sealed class RefundHandler : IRefundHandler
 {
     private static readonly Logger Logger = LogManager.GetCurrentClassLogger();

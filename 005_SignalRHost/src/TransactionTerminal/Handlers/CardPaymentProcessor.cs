@@ -71,7 +71,7 @@ namespace SignalRHost.TransactionTerminal.Handlers
             // success for every id.
             if (paymentRequest.Amount == 0m)
             {
-                var emptyPaymentResponse = CardPaymentResponse.Empty();
+                var emptyPaymentResponse = CardPaymentResponse.Empty(TransactionStatusOut.Authorised);
                 NotifyCardPayment(true, paymentRequest, emptyPaymentResponse);
                 return emptyPaymentResponse;
             }

@@ -10,8 +10,8 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFisc
     /// printer.
     /// </summary>
     [Settings(
-        key: "NonFiscalReceiptPrinter.",
-        deviceKind: DeviceKind.NonFiscalReceiptPrinter
+        prefix: "NonFiscalReceiptPrinter.",
+        kind: DeviceKind.NonFiscalReceiptPrinter
     )]
     public interface IAdditionalNonFiscalReceiptPrinterSettings
     {
