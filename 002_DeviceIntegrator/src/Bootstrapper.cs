@@ -130,9 +130,9 @@ namespace DeviceIntegrator
                 using (LoggingManager.SetLogFileScope(LogFile.StatusChecking, "StatusChecking"))
                 {
                     Logger.Info("Checking instance's status...");
-                    // Another running instance blocks this one; no endpoint or device is started
-                    // and Initialize returns normally.
-                    if (CheckInstanceStatus(args) == InstanceStatus.Running)
+                    // A dead instance does not start; no endpoint or device is started and
+                    // Initialize returns normally.
+                    if (CheckInstanceStatus(args) == InstanceStatus.Dead)
                     {
                         return;
                     }

@@ -69,8 +69,8 @@ namespace DeviceIntegrator
         }
 
         /// <summary>
-        /// An invalid or Missing status lets this instance start. Any other status is reported as
-        /// Running, even after a successful revive, so this process never starts itself and the
+        /// An invalid or Active status lets this instance start. Any other status is reported as
+        /// Dead, even after a successful revive, so this process never starts itself and the
         /// service must be run manually.
         /// </summary>
         protected override InstanceStatus CheckInstanceStatus(string[] args)
@@ -78,10 +78,10 @@ namespace DeviceIntegrator
             var statusResult = _container.GetInstance<IInstanceStatusProvider>()
                                          .Provide();
 
-            if (!statusResult.IsValid || statusResult.Outcome == InstanceStatus.Missing)
+            if (!statusResult.IsValid || statusResult.Outcome == InstanceStatus.Active)
             {
                 // wont block new instance
-                return InstanceStatus.Missing;
+                return InstanceStatus.Active;
             }
 
             if (args.Any(x => x == "revive"))
@@ -102,7 +102,7 @@ namespace DeviceIntegrator
                 }
             }            
 
-            return InstanceStatus.Running;
+            return InstanceStatus.Dead;
         }
 
         protected override void OnRegisterDependencies()
@@ -113,10 +113,10 @@ namespace DeviceIntegrator
                  .Use<DiApplicationHost>(() => new DiApplicationHost(ApplicationHostType.Console))
                  .Singleton();
             });
-            // The magnetic card manager is created with restoreState false in console mode.
+            // The magnetic card manager starts the utility without the UAC bypass in console mode.
             _container.Configure(x => { x.For<IMagneticCardUtilityProcessManager>()
                                           .Use<MagneticCardUtilityProcessManager>(
-                                              new MagneticCardUtilityProcessManager(restoreState: false))
+                                              new MagneticCardUtilityProcessManager(bypassUac: false))
                                           .Singleton(); });
         }
 

@@ -277,7 +277,7 @@ namespace DeviceIntegrator
             {
                 Logger.Info("Service is stopping");
                 // Blocks the service stop until asynchronous teardown finishes.
-                AsyncHelper.RunSync(OnStopAsync);
+                AsyncHelper.RunSync(() => OnStopAsync().AsTask());
                 base.OnStop();
             }
         }

@@ -76,14 +76,14 @@ namespace DeviceIntegrator
         {
             var availabilityResult = _container.GetInstance<IInstanceStatusProvider>().Provide();
 
-            if (availabilityResult.IsValid && availabilityResult.Outcome == InstanceStatus.Available)
+            if (availabilityResult.IsValid && availabilityResult.Outcome == InstanceStatus.Dead)
             {
                 _container.GetAllInstances<ICloseHandler>().FirstOrDefault(h => h.CanBeUsed())?.Handle();
 
                 return availabilityResult.Outcome;
             }
 
-            return InstanceStatus.Unexpected;
+            return InstanceStatus.Active;
         }
 
         protected override void OnRegisterDependencies()
@@ -93,7 +93,7 @@ namespace DeviceIntegrator
                 .Singleton());
 
             _container.Configure(x => x
-                .For<IMagneticCardUtilityProcessManager>().Use(new MagneticCardUtilityProcessManager(isServiceMode: true))
+                .For<IMagneticCardUtilityProcessManager>().Use(new MagneticCardUtilityProcessManager(bypassUac: true))
                 .Singleton()
             );
         }
