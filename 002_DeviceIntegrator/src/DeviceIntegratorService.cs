@@ -129,6 +129,9 @@ namespace DeviceIntegrator
                 .UseServiceProviderFactory(serviceProviderFactory)
                 .ConfigureServices((hostContext, services) =>
                 {
+                    // Kestrel takes TimeProvider as an optional argument, which StructureMap cannot
+                    // leave out, so the system clock is registered for it.
+                    services.AddSingleton(TimeProvider.System);
                     // Builds a separate provider from the collected services and exposes it
                     // through the container as IServiceProvider.
                     var serviceProvider = services.BuildServiceProvider();

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.AccessServer;
 /// <summary>
 /// Keys are read under the "AccessServer." prefix from local configuration.
 /// </summary>
-[Settings("AccessServer.", ConfigurationSource.AppSettings, DeviceKind.AccessServer)]
+[Settings("AccessServer.", ConfigurationSource.ConfigurationProvider, DeviceKind.AccessServer)]
 public interface IAccessServerSettings
 {
 	/// <summary>

@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.Backlight
     /// <summary>
     /// Key names the selected backlight implementation.
     /// </summary>
-    [Settings("Backlight.", ConfigurationSource.AppSettings, DeviceKind.Backlight)]
+    [Settings("Backlight.", ConfigurationSource.ConfigurationProvider, DeviceKind.Backlight)]
     public interface IBacklightSettings
     {
         [RenameDeviceKey("IBacklight")]
@@ -20,7 +20,7 @@ namespace DeviceIntegrator.Devices.Backlight
     /// <summary>
     /// Serial settings used only by the F1SelTool backlight, read under their own key prefix.
     /// </summary>
-    [Settings("Backlight.F1SelToolBacklight.", ConfigurationSource.AppSettings, DeviceKind.Backlight)]
+    [Settings("Backlight.F1SelToolBacklight.", ConfigurationSource.ConfigurationProvider, DeviceKind.Backlight)]
     public interface IF1SelToolBacklightSettings
     {
         /// <summary>

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.BarcodeReader
 	/// <summary>
 	/// Key names the selected barcode reader implementation.
 	/// </summary>
-	[Settings("BarcodeReader.", ConfigurationSource.AppSettings, DeviceKind.BarcodeComReader)]
+	[Settings("BarcodeReader.", ConfigurationSource.ConfigurationProvider, DeviceKind.BarcodeComReader)]
 	public interface IBarcodeReaderSettings
 	{
 		[RenameDeviceKey("IBarcodeReader")]
@@ -19,7 +19,7 @@ namespace DeviceIntegrator.Devices.BarcodeReader
 	/// <summary>
 	/// Serial port settings for a COM barcode reader.
 	/// </summary>
-	[Settings("BarcodeReader.Com.", ConfigurationSource.AppSettings, DeviceKind.BarcodeComReader)]
+	[Settings("BarcodeReader.Com.", ConfigurationSource.ConfigurationProvider, DeviceKind.BarcodeComReader)]
 	public interface IComBarcodeReaderSettings
 	{
 		/// <summary>

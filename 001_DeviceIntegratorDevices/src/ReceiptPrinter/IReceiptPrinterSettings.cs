@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter;
 /// <summary>
 /// Another SelectedPrinter key with the same default and rename, under the ReceiptPrinter. prefix.
 /// </summary>
-[Settings("ReceiptPrinter.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("ReceiptPrinter.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IReceiptPrinterSettings
 {
     [DeviceKey("VirtualPosnetThermal", DeviceConfig.ConfigValueType.Text, IsManualSetting = false)]

@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
     /// <summary>
     /// The rename attributes keep the older keys with spaces working.
     /// </summary>
-    [Settings("ChdPrinter.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+    [Settings("ChdPrinter.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
     public interface IChdPrinterSettings
     {
         /// <summary>

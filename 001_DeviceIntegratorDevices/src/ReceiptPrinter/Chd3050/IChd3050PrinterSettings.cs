@@ -7,7 +7,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd3050
     /// <summary>
     /// Reads the same renamed exec path key as the CHD printer settings.
     /// </summary>
-    [Settings("Chd3050Printer.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+    [Settings("Chd3050Printer.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
     public interface IChd3050PrinterSettings
     {
         [DeviceKey("", DeviceConfig.ConfigValueType.Text, IsManualSetting = true)]

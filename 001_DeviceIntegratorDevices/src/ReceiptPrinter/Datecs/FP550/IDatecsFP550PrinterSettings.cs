@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FP550;
 /// Keys are read from a file under the DatecsFP550Printer. prefix; the rename attributes map older
 /// key names onto these properties.
 /// </summary>
-[Settings("DatecsFP550Printer.", ConfigurationSource.AppSettings, DeviceKind.ReceiptPrinter)]
+[Settings("DatecsFP550Printer.", ConfigurationSource.ConfigurationProvider, DeviceKind.ReceiptPrinter)]
 public interface IDatecsFP550PrinterSettings
 {
     /// <summary>
