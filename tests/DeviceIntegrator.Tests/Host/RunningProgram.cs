@@ -1,0 +1,136 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace DeviceIntegrator.Tests.Host
+{
+    /// <summary>
+    /// The program started the way a user starts it (dotnet DeviceIntegrator.dll noservice), with the
+    /// PosWeb stand-in as its back office, both on free loopback ports. The station file in the
+    /// machine-wide folder points the program at them; whatever station file and cfg.data were there
+    /// before are put back at the end.
+    /// </summary>
+    public sealed class RunningProgram : IDisposable
+    {
+        private static readonly string[] StationFiles = { "app.cfg.json", "cfg.data" };
+        private readonly string _stationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaratro", "VelvoLix");
+        private readonly string _backupSuffix = ".bak-" + Guid.NewGuid().ToString("N");
+        private readonly StringBuilder _output = new();
+        private readonly Process _posWeb;
+        private readonly Process _program;
+
+        public RunningProgram()
+        {
+            // bin/<Configuration>/net10.0 of the tests; the program and the stand-in are built alike.
+            var binFolder = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var configuration = binFolder.Parent.Name;
+            var root = binFolder;
+            while (!File.Exists(Path.Combine(root.FullName, "DeviceIntegrator.sln")))
+            {
+                root = root.Parent;
+            }
+
+            PosWebUrl = "http://127.0.0.1:" + FreePort();
+            var port = FreePort();
+            ProgramUrl = "http://127.0.0.1:" + port;
+
+            Directory.CreateDirectory(_stationFolder);
+            foreach (var file in StationFiles)
+            {
+                var path = Path.Combine(_stationFolder, file);
+                if (File.Exists(path))
+                {
+                    File.Move(path, path + _backupSuffix);
+                }
+            }
+            File.WriteAllText(Path.Combine(_stationFolder, "app.cfg.json"),
+                $"{{\"EndpointId\":\"{Guid.NewGuid()}\",\"ClubNumber\":\"1\",\"Company\":\"tests\",\"Host\":\"{PosWebUrl}\",\"Port\":\"{port}\"}}");
+
+            var posWebFolder = Path.Combine(root.FullName, "stubs", "PosWeb");
+            _posWeb = Start(Path.Combine(posWebFolder, "bin", configuration, binFolder.Name, "PosWeb.dll"),
+                $"--urls {PosWebUrl} --data {Path.Combine(posWebFolder, "posweb.data.json")}");
+            _program = Start(Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", configuration, binFolder.Name, "DeviceIntegrator.dll"), "noservice");
+
+            // Main writes this line once the start is over and it waits for Enter.
+            var deadline = DateTime.UtcNow.AddSeconds(90);
+            while (!Output.Contains("Press Enter to stop program"))
+            {
+                Assert.False(_program.HasExited || DateTime.UtcNow > deadline, "The program did not start:\n" + Output);
+                Thread.Sleep(200);
+            }
+        }
+
+        public string PosWebUrl { get; }
+
+        public string ProgramUrl { get; }
+
+        /// <summary>
+        /// What the program has written to its console so far (its log included).
+        /// </summary>
+        public string Output
+        {
+            get { lock (_output) { return _output.ToString(); } }
+        }
+
+        private Process Start(string dll, string arguments)
+        {
+            var process = new Process
+            {
+                StartInfo = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
+                {
+                    WorkingDirectory = Path.GetDirectoryName(dll),
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    UseShellExecute = false,
+                },
+            };
+            process.OutputDataReceived += (_, e) => { lock (_output) { _output.AppendLine(e.Data); } };
+            process.Start();
+            process.BeginOutputReadLine();
+            return process;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        public void Dispose()
+        {
+            // Enter stops the program; the stand-in has no other way out.
+            _program.StandardInput.WriteLine();
+            if (!_program.WaitForExit(30000))
+            {
+                _program.Kill(true);
+            }
+            _posWeb.Kill(true);
+            _posWeb.WaitForExit(10000);
+
+            foreach (var file in StationFiles)
+            {
+                var path = Path.Combine(_stationFolder, file);
+                File.Delete(path);
+                if (File.Exists(path + _backupSuffix))
+                {
+                    File.Move(path + _backupSuffix, path);
+                }
+            }
+        }
+    }
+
+    [CollectionDefinition(Name)]
+    public sealed class RunningProgramCollection : ICollectionFixture<RunningProgram>
+    {
+        public const string Name = "Running program";
+    }
+}
