@@ -128,7 +128,8 @@ namespace DeviceIntegrator.Tests.Host
         }
     }
 
-    [CollectionDefinition(Name)]
+    // The station folder is machine-wide, so nothing else runs while the program has its station file there.
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public sealed class RunningProgramCollection : ICollectionFixture<RunningProgram>
     {
         public const string Name = "Running program";
