@@ -52,17 +52,26 @@ namespace DeviceIntegrator.Tests.Host
             File.WriteAllText(Path.Combine(_stationFolder, "app.cfg.json"),
                 $"{{\"EndpointId\":\"{Guid.NewGuid()}\",\"ClubNumber\":\"1\",\"Company\":\"tests\",\"Host\":\"{PosWebUrl}\",\"Port\":\"{port}\"}}");
 
-            var posWebFolder = Path.Combine(root.FullName, "stubs", "PosWeb");
-            _posWeb = Start(Path.Combine(posWebFolder, "bin", configuration, binFolder.Name, "PosWeb.dll"),
-                $"--urls {PosWebUrl} --data {Path.Combine(posWebFolder, "posweb.data.json")}");
-            _program = Start(Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", configuration, binFolder.Name, "DeviceIntegrator.dll"), "noservice");
-
-            // Main writes this line once the start is over and it waits for Enter.
-            var deadline = DateTime.UtcNow.AddSeconds(90);
-            while (!Output.Contains("Press Enter to stop program"))
+            // xunit does not dispose a fixture whose constructor fails, so a failed start cleans up here.
+            try
             {
-                Assert.False(_program.HasExited || DateTime.UtcNow > deadline, "The program did not start:\n" + Output);
-                Thread.Sleep(200);
+                var posWebFolder = Path.Combine(root.FullName, "stubs", "PosWeb");
+                _posWeb = Start(Path.Combine(posWebFolder, "bin", configuration, binFolder.Name, "PosWeb.dll"),
+                    $"--urls {PosWebUrl} --data {Path.Combine(posWebFolder, "posweb.data.json")}");
+                _program = Start(Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", configuration, binFolder.Name, "DeviceIntegrator.dll"), "noservice");
+
+                // Main writes this line once the start is over and it waits for Enter.
+                var deadline = DateTime.UtcNow.AddSeconds(90);
+                while (!Output.Contains("Press Enter to stop program"))
+                {
+                    Assert.False(_program.HasExited || DateTime.UtcNow > deadline, "The program did not start:\n" + Output);
+                    Thread.Sleep(200);
+                }
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 
@@ -108,13 +117,16 @@ namespace DeviceIntegrator.Tests.Host
         public void Dispose()
         {
             // Enter stops the program; the stand-in has no other way out.
-            _program.StandardInput.WriteLine();
-            if (!_program.WaitForExit(30000))
+            if (_program != null && !_program.HasExited)
             {
-                _program.Kill(true);
+                _program.StandardInput.WriteLine();
+                if (!_program.WaitForExit(30000))
+                {
+                    _program.Kill(true);
+                }
             }
-            _posWeb.Kill(true);
-            _posWeb.WaitForExit(10000);
+            _posWeb?.Kill(true);
+            _posWeb?.WaitForExit(10000);
 
             foreach (var file in StationFiles)
             {
