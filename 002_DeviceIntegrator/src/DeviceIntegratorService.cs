@@ -129,6 +129,9 @@ namespace DeviceIntegrator
                 .UseServiceProviderFactory(serviceProviderFactory)
                 .ConfigureServices((hostContext, services) =>
                 {
+                    // Kestrel takes TimeProvider as an optional argument, which StructureMap cannot
+                    // leave out, so the system clock is registered for it.
+                    services.AddSingleton(TimeProvider.System);
                     // Builds a separate provider from the collected services and exposes it
                     // through the container as IServiceProvider.
                     var serviceProvider = services.BuildServiceProvider();
@@ -277,7 +280,7 @@ namespace DeviceIntegrator
             {
                 Logger.Info("Service is stopping");
                 // Blocks the service stop until asynchronous teardown finishes.
-                AsyncHelper.RunSync(OnStopAsync);
+                AsyncHelper.RunSync(() => OnStopAsync().AsTask());
                 base.OnStop();
             }
         }
@@ -289,7 +292,7 @@ namespace DeviceIntegrator
             // returns without rethrowing.
             if (command == 222) // update application
             {
-                using var _ = LoggingManager.SetLogFileScope(LogFile.Updating, "UpdateApplicationCommand");
+                using var _ = LoggingManager.SetLogFileScope(LogFile.Updater, "UpdateApplicationCommand");
                 try
                 {
                     var updateExecutor = ServiceLocator.Current.GetInstance<IUpdateExecutor>();
