@@ -301,8 +301,8 @@ namespace SignalRHost
                     await Clients.Caller.SendAsync("sendGetFingerprintResult",
                         new
                         {
-                            Status = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.ScannedSuccessfully,
-                            FailureReason = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.ScannedSuccessfully
+                            Status = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.Ok,
+                            FailureReason = fingerprintResult.FingerprintOperationStatus == FingerprintOperationStatus.Ok
                                 ? null
                                 : $"{ErrorCodes.FingerprintScanner.CreateFromStatus(fingerprintResult.FingerprintOperationStatus)}",
                             Result = fingerprintResult,
@@ -320,7 +320,7 @@ namespace SignalRHost
                             FailureReason = ex.Message,
                             Result = new FingerprintDto
                             {
-                                FingerprintOperationStatus = FingerprintOperationStatus.UnexpectedErrorOccured,
+                                FingerprintOperationStatus = FingerprintOperationStatus.UndefinedError,
                             }
                         });
                 }
@@ -332,10 +332,10 @@ namespace SignalRHost
                         {
                             Status = false,
                             FailureReason =
-                                $"{ErrorCodes.FingerprintScanner.CreateFromStatus(FingerprintOperationStatus.UnexpectedErrorOccured)}",
+                                $"{ErrorCodes.FingerprintScanner.CreateFromStatus(FingerprintOperationStatus.UndefinedError)}",
                             Result = new FingerprintDto
                             {
-                                FingerprintOperationStatus = FingerprintOperationStatus.UnexpectedErrorOccured,
+                                FingerprintOperationStatus = FingerprintOperationStatus.UndefinedError,
                             }
                         });
                 }

@@ -55,9 +55,9 @@ namespace SignalRHost.FingerprintScanner.Handlers
                     result = fingerprintScanner.Value.GetFingerprint();
                 }
 
-                // Any status other than Authenticated becomes a device exception built from that
+                // Any status other than Ok becomes a device exception built from that
                 // status.
-                if (result.FingerprintOperationStatus != FingerprintOperationStatus.Authenticated)
+                if (result.FingerprintOperationStatus != FingerprintOperationStatus.Ok)
                 {
                     throw new DeviceException(ErrorCodes.FingerprintScanner.CreateFromStatus(result.FingerprintOperationStatus));
                 }
