@@ -433,9 +433,9 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
         }
 
         /// <summary>
-        /// Reads one frame after the start byte. Seven fixed bytes are followed by length + 10 ×
-        /// parameter count payload bytes. For example, length 6 with 1 parameter reads 16 more
-        /// bytes. End of stream (-1) is stored as 0xFF and not detected.
+        /// Reads one frame after the start byte. Seven fixed bytes are followed by the payload, whose
+        /// 16-bit length is the low byte plus 256 × the high byte (as PocketKeyMessageParser reads
+        /// it). End of stream (-1) is stored as 0xFF and not detected.
         /// </summary>
         private static void GetMessage(List<byte> message, System.IO.Stream stm)
         {
@@ -448,7 +448,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
             message.Add((byte)stm.ReadByte()); /* STATUS #1 */
             message.Add((byte)stm.ReadByte()); /* STATUS #2 */
             message.Add((byte)stm.ReadByte()); /* CRC */
-            for (var i = 0; i < (length + (10 * numberParameters)); i++)
+            for (var i = 0; i < (length + (256 * numberParameters)); i++)
             {
                 message.Add((byte)stm.ReadByte());
             }
