@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -16,7 +18,7 @@ namespace DeviceIntegrator.Tests.Host
     /// machine-wide folder points the program at them; whatever station file and cfg.data were there
     /// before are put back at the end.
     /// </summary>
-    public sealed class RunningProgram : IDisposable
+    public class RunningProgram : IDisposable
     {
         private static readonly string[] StationFiles = { "app.cfg.json", "cfg.data" };
         private readonly string _stationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaratro", "VelvoLix");
@@ -24,8 +26,17 @@ namespace DeviceIntegrator.Tests.Host
         private readonly StringBuilder _output = new();
         private readonly Process _posWeb;
         private readonly Process _program;
+        private readonly List<Process> _standIns = new();
 
-        public RunningProgram()
+        public RunningProgram() : this(null, new Dictionary<string, string>())
+        {
+        }
+
+        /// <summary>
+        /// posWebData: the PosWeb stand-in's data file (null: its sample); environment: variables for the
+        /// program; standIns: other stand-ins under stubs/ (project name, arguments), started first.
+        /// </summary>
+        protected RunningProgram(string posWebData, IDictionary<string, string> environment, params (string Project, string Arguments)[] standIns)
         {
             // bin/<Configuration>/net10.0 of the tests; the program and the stand-in are built alike.
             var binFolder = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
@@ -56,9 +67,13 @@ namespace DeviceIntegrator.Tests.Host
             try
             {
                 var posWebFolder = Path.Combine(root.FullName, "stubs", "PosWeb");
+                foreach (var (project, arguments) in standIns)
+                {
+                    _standIns.Add(Start(Path.Combine(root.FullName, "stubs", project, "bin", configuration, binFolder.Name, project + ".dll"), arguments));
+                }
                 _posWeb = Start(Path.Combine(posWebFolder, "bin", configuration, binFolder.Name, "PosWeb.dll"),
-                    $"--urls {PosWebUrl} --data {Path.Combine(posWebFolder, "posweb.data.json")}");
-                _program = Start(Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", configuration, binFolder.Name, "DeviceIntegrator.dll"), "noservice");
+                    $"--urls {PosWebUrl} --data {posWebData ?? Path.Combine(posWebFolder, "posweb.data.json")}");
+                _program = Start(Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", configuration, binFolder.Name, "DeviceIntegrator.dll"), "noservice", environment);
 
                 // Main writes this line once the start is over and it waits for Enter.
                 var deadline = DateTime.UtcNow.AddSeconds(90);
@@ -87,7 +102,9 @@ namespace DeviceIntegrator.Tests.Host
             get { lock (_output) { return _output.ToString(); } }
         }
 
-        private Process Start(string dll, string arguments)
+        protected static string TestDataFile(string name) => Path.Combine(AppContext.BaseDirectory, name);
+
+        private Process Start(string dll, string arguments, IDictionary<string, string> environment = null)
         {
             var process = new Process
             {
@@ -99,13 +116,17 @@ namespace DeviceIntegrator.Tests.Host
                     UseShellExecute = false,
                 },
             };
+            foreach (var variable in environment ?? new Dictionary<string, string>())
+            {
+                process.StartInfo.Environment[variable.Key] = variable.Value;
+            }
             process.OutputDataReceived += (_, e) => { lock (_output) { _output.AppendLine(e.Data); } };
             process.Start();
             process.BeginOutputReadLine();
             return process;
         }
 
-        private static int FreePort()
+        protected static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -125,8 +146,11 @@ namespace DeviceIntegrator.Tests.Host
                     _program.Kill(true);
                 }
             }
-            _posWeb?.Kill(true);
-            _posWeb?.WaitForExit(10000);
+            foreach (var process in _standIns.Append(_posWeb).Where(p => p != null))
+            {
+                process.Kill(true);
+                process.WaitForExit(10000);
+            }
 
             foreach (var file in StationFiles)
             {
