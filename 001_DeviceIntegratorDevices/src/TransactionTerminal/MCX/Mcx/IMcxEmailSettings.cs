@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
     /// Sender details for e-mailed reports, read from the file. They are shared notification
     /// settings, not specific to one terminal.
     /// </summary>
-    [Settings("AutomationCenter.Notifications.Email.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("AutomationCenter.Notifications.Email.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IMcxEmailSettings
     {
         /// <summary>

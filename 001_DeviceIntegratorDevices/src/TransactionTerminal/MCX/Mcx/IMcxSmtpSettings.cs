@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
     /// SMTP server settings for e-mailed reports, read from the file under the shared notification
     /// prefix.
     /// </summary>
-    [Settings("AutomationCenter.Notifications.Email.Smtp.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("AutomationCenter.Notifications.Email.Smtp.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IMcxSmtpSettings
     {
         [DeviceKey("", ConfigValueType.Text, IsManualSetting = false, DisplayName = "SMTP host")]

@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
     /// <summary>
     /// Settings for an MCX terminal: the receipt printer and e-mailing of the end-of-day report.
     /// </summary>
-    [Settings("IElavonTerminalIpProvider.Mcx.", ConfigurationSource.AppSettings, DeviceKind.TransactionTerminal)]
+    [Settings("IElavonTerminalIpProvider.Mcx.", ConfigurationSource.ConfigurationProvider, DeviceKind.TransactionTerminal)]
     public interface IMcxTerminalSettings
     {
         /// <summary>
