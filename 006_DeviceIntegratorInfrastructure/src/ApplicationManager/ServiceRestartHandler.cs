@@ -28,7 +28,7 @@ namespace DeviceIntegrator.Infrastructure.ApplicationManager
             Logger.Info("Trying to restart the app...");
             // The stop and start run in a separate cmd process because stopping the service ends
             // this process. The single & makes net start run whether or not net stop succeeded.
-            _processManager.Create(new ProcessStartInfo(){WindowStyle = ProcessWindowStyle.Hidden, FileName = "cmd.exe", Arguments = "/C net stop DeviceIntegrator & net start DeviceIntegrator"});
+            _processManager.Create(new ProcessStartInfo(){WindowStyle = ProcessWindowStyle.Hidden, FileName = "cmd.exe", Arguments = "/C net stop DeviceIntegratorService & net start DeviceIntegratorService"});
         }
     }
 }

@@ -21,7 +21,7 @@ namespace DeviceIntegrator.Infrastructure.ApplicationManager
             _processManager = processManager;
             // The start info is built once and reused on every Stop call. The command is hidden
             // and exits with /C once net stop finishes.
-            _stopServiceInfo = new ProcessStartInfo(){WindowStyle = ProcessWindowStyle.Hidden, FileName = "cmd.exe", Arguments = "/C net stop DeviceIntegrator"};
+            _stopServiceInfo = new ProcessStartInfo(){WindowStyle = ProcessWindowStyle.Hidden, FileName = "cmd.exe", Arguments = "/C net stop DeviceIntegratorService"};
         }
 
         public void Stop()

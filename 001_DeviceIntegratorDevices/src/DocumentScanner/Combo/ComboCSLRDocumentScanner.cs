@@ -8,6 +8,7 @@ using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
 using DeviceIntegrator.Infrastructure.Devices;
+using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json;
 using NLog;
 using System.Text;
@@ -131,7 +132,7 @@ namespace DeviceIntegrator.Devices.DocumentScanner.Combo
         {
             if (caller != null)
             {
-                caller.sendScanDocumentResult(result);
+                ((IClientProxy)caller).SendAsync("sendScanDocumentResult", result);
             }
         }
 

@@ -51,7 +51,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         }
 
         [Fact]
-        public async Task DoSaveConfig_WritesCompanyAndTrimmedClubNumber_KeepsTheConnection()
+        public async Task DoSaveConfig_WritesCompanyAndTrimmedClubNumber_KeepsTheConnection_AndBlankFieldsChangeNothing()
         {
             var before = StationFile();
             var host = new Uri(before.GetProperty("Host").GetString());
@@ -86,6 +86,10 @@ namespace DeviceIntegrator.Tests.Jobs.Station
                 var context = await client.Call("GetApplicationContext", "sendApplicationContext");
                 Assert.Equal("Station company", context.GetProperty("i").GetString());
                 Assert.Equal("42", context.GetProperty("p").GetString());
+
+                // Blank fields leave the station as it is.
+                Assert.True((await client.Call("DoSaveConfig", "sendSaveConfigResult", new { ClubNumber = " " })).GetProperty("Status").GetBoolean());
+                Assert.Equal(after.ToString(), StationFile().ToString());
             }
             finally
             {
