@@ -6,7 +6,8 @@ namespace PosWeb;
 
 public sealed record DeviceConfig(string Key, string Value, string Type, string Unit, string DependsOnKey, bool IsManualSetting, string DisplayName);
 
-public sealed record Payment(string PaymentKey, decimal Amount);
+// RejectsNotification: the amount is served, but its payment notification is answered 404 (as for a sale PosWeb no longer knows).
+public sealed record Payment(string PaymentKey, decimal Amount, bool RejectsNotification = false);
 
 public sealed record ClubMember(long Id, string MemberNo, string FullName, string Address, string Street, string StreetAdditionalLine,
     string PostalCode, string City, string PersonalId, string Ruc, string Phone, string Email, string Avatar);

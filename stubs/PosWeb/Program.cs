@@ -124,7 +124,7 @@ static IResult Amount(Payment payment) =>
 // Only a payment of a known sale or refund is accepted.
 IResult Notify(NotifyCreditCardPayment notification, Payment payment)
 {
-    if (payment == null)
+    if (payment == null || payment.RejectsNotification)
         return Results.NotFound();
     data.Add(notification);
     return Results.Ok();

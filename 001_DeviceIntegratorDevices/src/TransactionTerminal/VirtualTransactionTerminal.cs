@@ -7,6 +7,7 @@ using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
 using DeviceIntegrator.Infrastructure.Devices;
 using DeviceIntegrator.Devices.TransactionTerminal.ElavonProtocol.Dto;
+using DeviceIntegrator.Devices.TransactionTerminal.TerminalBase;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal
 {
@@ -14,7 +15,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
     /// Simulated terminal that authorises every payment and refund without any hardware.
     /// </summary>
     [Device(DeviceKind.TransactionTerminal, nameof(VirtualTransactionTerminal), "Virtual Transaction Terminal")]
-    public class VirtualTransactionTerminal : ITransactionTerminal, IVirtualDevice, IRefundable
+    public class VirtualTransactionTerminal : ITransactionTerminal, IVirtualDevice, IRefundable, IPreSettelementExecutor
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         /// <summary>
@@ -103,5 +104,10 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
         /// A new stub is created on each access.
         /// </summary>
         public IDailySettlementProvider DailySettlementProvider => new VirtualDailySettlementProvider();
+
+        /// <summary>
+        /// Pre-settles like the daily settlement of the virtual provider.
+        /// </summary>
+        public bool ExecutePreSettlement() => DailySettlementProvider.ProcessTransaction();
     }
 }

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using DeviceIntegrator.Devices.Errors;
+using DeviceIntegrator.Devices.TransactionTerminal;
+using DeviceIntegrator.Devices.TransactionTerminal.Refunds;
+using DeviceIntegrator.Tests.Host;
+using SignalRHost.ReceiptPrinter.Handlers;
+using SignalRHost.TransactionTerminal.Factories;
+using SignalRHost.TransactionTerminal.Handlers;
+using Xunit;
+
+namespace DeviceIntegrator.Tests.Jobs.Payment
+{
+    [Collection(RunningProgramCollection.Name)]
+    public sealed class PaymentRuleTests
+    {
+        private readonly RunningProgram _program;
+
+        public PaymentRuleTests(RunningProgram program) => _program = program;
+
+        private Task<HubClient> Nh() => HubClient.Connect(_program.ProgramUrl + "/notificationHub");
+
+        private static JsonElement[] Pending(JsonElement list, string transactionId) =>
+            list.GetProperty("Operations").EnumerateArray().Where(o => o.GetProperty("ExValue1").GetString() == transactionId).ToArray();
+
+        [Fact]
+        public async Task PaymentPosWebRejects_IsKeptPending_UntilConfirmed()
+        {
+            await using var nh = await Nh();
+            var payment = await nh.Answer("sendCardPaymentResult", "DoCardPayment", new { TransactionId = "Payment-S4" });
+            var paymentNumber = payment.GetProperty("DeviceResult").GetProperty("PaymentNumber").GetString();
+
+            // The card was charged: the client hears success, and the station keeps what PosWeb refused.
+            Assert.True(payment.GetProperty("Status").GetBoolean());
+            var pending = Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), "Payment-S4");
+            Assert.Contains(pending, o => o.GetProperty("ExValue0").GetString() == paymentNumber && decimal.Parse(o.GetProperty("ExValue2").GetString()) == 8.8m);
+
+            var confirm = await nh.Answer("sendConfirmPayment", "DoConfirmPayment", new { TransactionId = "Payment-S4", PaymentNumber = paymentNumber });
+            Assert.True(confirm.GetProperty("Status").GetBoolean());
+            Assert.Empty(Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), "Payment-S4"));
+        }
+
+        [Fact]
+        public async Task PaymentWithAnEmptyTransactionId_FailsWithoutCharging()
+        {
+            await using var nh = await Nh();
+            var answer = await nh.Answer("sendCardPaymentResult", "DoCardPayment", new { TransactionId = "", Amount = 5m });
+
+            Assert.False(answer.GetProperty("Status").GetBoolean());
+            Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.Unknown), answer.GetProperty("FailureReason").GetString());
+            Assert.Equal(0m, answer.GetProperty("DeviceResult").GetProperty("CollectedAmount").GetDecimal());
+        }
+
+        [Fact]
+        public void TerminalNotSelected_IsReportedPerCall()
+        {
+            var noTerminal = new NoTerminal();
+
+            Assert.False(new CheckTerminalHandler(noTerminal, null).Handle("Payment-S1").IsActive);
+            var refund = Assert.Throws<DeviceException>(() => new RefundHandler(noTerminal, null, null, new NoFiscalization()).Handle(new RefundRequest()));
+            Assert.EndsWith(((short)ErrorCodeEnum.DeviceNotConnected).ToString(), refund.Message);
+            var cancel = Assert.Throws<DeviceException>(() => new CancelTransactionHandler(noTerminal).IsCancellationSupported());
+            Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotConnected), cancel.Message);
+        }
+
+        private sealed class NoTerminal : ITransactionTerminalFactory
+        {
+            public ITransactionTerminal CreateTerminal() => null;
+        }
+
+        private sealed class NoFiscalization : IFiscalizationControlCheckStatusHandler
+        {
+            public void Handle()
+            {
+            }
+        }
+    }
+}
