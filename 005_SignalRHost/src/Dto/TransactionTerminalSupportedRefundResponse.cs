@@ -12,7 +12,7 @@ public sealed class TransactionTerminalSupportedRefundResponse
 
     public TransactionTerminalSupportedRefundResponse(RefundType supportedRefunds)
     {
-        IsTransactionRefundSupported = (supportedRefunds | RefundType.Transaction) == RefundType.Transaction;
+        IsTransactionRefundSupported = (supportedRefunds & RefundType.Transaction) == RefundType.Transaction;
         IsAmountRefundSupported = (supportedRefunds | RefundType.Amount) == RefundType.Amount;
     }
 

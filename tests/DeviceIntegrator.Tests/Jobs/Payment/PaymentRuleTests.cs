@@ -6,7 +6,7 @@ using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.TransactionTerminal;
 using DeviceIntegrator.Devices.TransactionTerminal.Refunds;
 using DeviceIntegrator.Tests.Host;
-using SignalRHost.ReceiptPrinter.Handlers;
+using IFiscalizationControlCheckStatusHandler = SignalRHost.ReceiptPrinter.Handlers.IFiscalizationControlCheckStatusHandler;
 using SignalRHost.TransactionTerminal.Factories;
 using SignalRHost.TransactionTerminal.Handlers;
 using Xunit;
@@ -29,16 +29,19 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         public async Task PaymentPosWebRejects_IsKeptPending_UntilConfirmed()
         {
             await using var nh = await Nh();
+            // The local database outlives the program, so the listing is narrowed to this payment's time.
+            var since = new { From = DateTime.Now.AddSeconds(-1) };
             var payment = await nh.Answer("sendCardPaymentResult", "DoCardPayment", new { TransactionId = "Payment-S4" });
             var paymentNumber = payment.GetProperty("DeviceResult").GetProperty("PaymentNumber").GetString();
 
             // The card was charged: the client hears success, and the station keeps what PosWeb refused.
             Assert.True(payment.GetProperty("Status").GetBoolean());
-            var pending = Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), "Payment-S4");
+            var pending = Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", since), "Payment-S4");
             Assert.Contains(pending, o => o.GetProperty("ExValue0").GetString() == paymentNumber && decimal.Parse(o.GetProperty("ExValue2").GetString()) == 8.8m);
 
             var confirm = await nh.Answer("sendConfirmPayment", "DoConfirmPayment", new { TransactionId = "Payment-S4", PaymentNumber = paymentNumber });
             Assert.True(confirm.GetProperty("Status").GetBoolean());
+            // A processed operation hides every pending one of the same sale.
             Assert.Empty(Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), "Payment-S4"));
         }
 
