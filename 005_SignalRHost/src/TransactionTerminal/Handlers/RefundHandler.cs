@@ -124,18 +124,26 @@ public sealed class RefundHandler : IRefundHandler
     RefundRequest input,
     RefundResponse output)
   {
-    var success = _paymentService.CreditCardPaymentSucceed(
-      new NotifyCreditCardPaymentRequestSuccess(
-        output.CollectedAmount,
-        input.TransactionId,
-        output.PaymentNumber,
-        output.CreditCardName,
-        output.CreditCardNumber,
-        true,
-        null));
+    var success = false;
+    try
+    {
+      success = _paymentService.CreditCardPaymentSucceed(
+        new NotifyCreditCardPaymentRequestSuccess(
+          output.CollectedAmount,
+          input.TransactionId,
+          output.PaymentNumber,
+          output.CreditCardName,
+          output.CreditCardNumber,
+          true,
+          null));
+    }
+    catch (Exception ex)
+    {
+      Logger.Error(ex, "Failed to notify the processed refund.");
+    }
     
-    // If the success report is not accepted, the operation is saved to the local database so the
-    // completed refund is kept.
+    // If the success report is not accepted (a refused call throws), the operation is saved to the
+    // local database so the completed refund is kept.
     if (!success)
     {
       var operation = new CardPaymentDtoEx().For(input.TransactionId);

@@ -25,24 +25,26 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         private static JsonElement[] Pending(JsonElement list, string transactionId) =>
             list.GetProperty("Operations").EnumerateArray().Where(o => o.GetProperty("ExValue1").GetString() == transactionId).ToArray();
 
-        [Fact]
-        public async Task PaymentPosWebRejects_IsKeptPending_UntilConfirmed()
+        [Theory]
+        [InlineData("DoCardPayment", "sendCardPaymentResult", "Payment-S4", 8.8)]
+        [InlineData("DoRefund", "sendRefundResult", "Payment-R2", 3.1)]
+        public async Task PaymentPosWebRejects_IsKeptPending_UntilConfirmed(string method, string eventName, string key, decimal amount)
         {
             await using var nh = await Nh();
             // The local database outlives the program, so the listing is narrowed to this payment's time.
             var since = new { From = DateTime.Now.AddSeconds(-1) };
-            var payment = await nh.Answer("sendCardPaymentResult", "DoCardPayment", new { TransactionId = "Payment-S4" });
+            var payment = await nh.Answer(eventName, method, new { TransactionId = key });
             var paymentNumber = payment.GetProperty("DeviceResult").GetProperty("PaymentNumber").GetString();
 
-            // The card was charged: the client hears success, and the station keeps what PosWeb refused.
+            // The card was charged (or refunded): the client hears success, and the station keeps what PosWeb refused.
             Assert.True(payment.GetProperty("Status").GetBoolean());
-            var pending = Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", since), "Payment-S4");
-            Assert.Contains(pending, o => o.GetProperty("ExValue0").GetString() == paymentNumber && decimal.Parse(o.GetProperty("ExValue2").GetString()) == 8.8m);
+            var pending = Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", since), key);
+            Assert.Contains(pending, o => o.GetProperty("ExValue0").GetString() == paymentNumber && decimal.Parse(o.GetProperty("ExValue2").GetString()) == amount);
 
-            var confirm = await nh.Answer("sendConfirmPayment", "DoConfirmPayment", new { TransactionId = "Payment-S4", PaymentNumber = paymentNumber });
+            var confirm = await nh.Answer("sendConfirmPayment", "DoConfirmPayment", new { TransactionId = key, PaymentNumber = paymentNumber });
             Assert.True(confirm.GetProperty("Status").GetBoolean());
             // A processed operation hides every pending one of the same sale.
-            Assert.Empty(Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), "Payment-S4"));
+            Assert.Empty(Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), key));
         }
 
         [Fact]
