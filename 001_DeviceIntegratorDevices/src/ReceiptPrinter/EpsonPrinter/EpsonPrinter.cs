@@ -12,7 +12,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
     /// Windows receipt printer; every call goes to the provider with device index 0.
     /// </summary>
     [Device(DeviceKind.ReceiptPrinter, "EpsonPrinter", "Windows Printer", typeof(IReceiptPrinterSettings), typeof(IEpsonPrinterSettings), typeof(IWindowsPrinterPortugalSettings), typeof(ISaleServiceSettings))]
-    public class EpsonPrinter : IEpsonPrinter
+    public class EpsonPrinter : IEpsonPrinter, IPrintableRefund
     {
         private readonly IEpsonPrinterSettings _epsonPrinterSettings;
         private readonly ISystemPrinterProvider _systemPrinterProvider;

@@ -14,7 +14,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
     /// Simulated fiscal printer for testing: every operation succeeds without any device I/O.
     /// </summary>
     [Device(DeviceKind.ReceiptPrinter, "VirtualPosnetThermal", "Virtual Posnet Thermal")]
-    public class VirtualPosnetThermal : IPosnetThermalPrinter
+    public class VirtualPosnetThermal : IPosnetThermalPrinter, IPrintableRefund
     {
         private readonly ITime _time;
 

@@ -33,7 +33,7 @@ public sealed class CheckIfCanPrintCopyHandler : ICheckIfCanPrintCopyHandler
         // For a remote printer the local CanPrintCopy is never read; the remote answer is returned
         // as it is.
         return receiptPrinter.IsRemote()
-            ? _remotePrinterCommandExecutor.Execute<bool>(new RemoteCommand(RemoteMethod.CheckIfCanPrintCopy))
+            ? _remotePrinterCommandExecutor.Execute<bool>(new RemoteCommand(RemoteMethod.CanPrintCopy))
             : receiptPrinter.CanPrintCopy;
     }
 }

@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter.AdditionalNonFisc
     [Device(DeviceKind.NonFiscalReceiptPrinter,
         "AdditionalNonFiscalReceiptPrinter", "Additional non-fiscal receipt printer",
         typeof(IAdditionalNonFiscalReceiptPrinterSettings))]
-    public class AdditionalNonFiscalReceiptPrinter : IAdditionalNonFiscalReceiptPrinter
+    public class AdditionalNonFiscalReceiptPrinter : IAdditionalNonFiscalReceiptPrinter, IPrintableRefund
     {
         private readonly IEpsonPrinterProvider _receiptPrinterProvider;
         private readonly ISystemPrinterProvider _systemPrinterProvider;

@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Remote.Commands
         /// Covers queries, fiscal day and shift closing, cash movements, printing and receipt
         /// repair.
         /// </summary>
-        CheckIfCanPrintCopy,
+        CanPrintCopy,
         CheckIsFiscalized,
         CloseFiscalDay,
         CloseFiscalShift,
