@@ -7,6 +7,7 @@ using DeviceIntegrator.Devices.FiscalizationControl;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 using DeviceIntegrator.Infrastructure;
 using DeviceIntegrator.Tests.Host;
+using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
