@@ -13,7 +13,10 @@ using DeviceIntegrator.Infrastructure.Configuration.AppConfigFile;
 using DeviceIntegrator.Infrastructure.LocalDB;
 using DeviceIntegrator.Infrastructure.LocalDB.Structure;
 using DeviceIntegrator.Tests.Host;
+using DeviceIntegrator.Devices.TransactionTerminal.Refunds;
+using SignalRHost;
 using SignalRHost.ReceiptPrinter.Factories;
+using SignalRHost.TransactionTerminal.Handlers;
 using SignalRHost.ReceiptPrinter.Handlers;
 using Xunit;
 using static DeviceIntegrator.Tests.Jobs.Receipt.ReceiptJobsTests;
@@ -96,6 +99,13 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
 
             public ControlUnit() : base(null) { }
 
+            public bool Down { get; init; }
+
+            public override void CheckStatus()
+            {
+                if (Down) throw new DeviceException("FC1");
+            }
+
             public override string SendReceipt(SendReceiptDto sendReceiptDto)
             {
                 Sent.Add(sendReceiptDto);
@@ -123,6 +133,16 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
             Assert.Equal(new[] { "CC1", "CC2" }, failed.AdditionalData.Select(x => x.Value));
             Assert.Equal(("R-Receipt-fc", 10m, 0m, 1.87m), (unit.Sent[0].ReceiptId, unit.Sent[0].BruttoTotal, unit.Sent[0].BruttoNegativeTotal, unit.Sent[0].Vat.Single().Value));
             Assert.Equal((-10m, 10m, -1.87m), (unit.Sent[1].BruttoTotal, unit.Sent[1].BruttoNegativeTotal, unit.Sent[1].Vat.Single().Value));
+        }
+
+        [Fact]
+        public void ControlUnitThatIsDown_StopsPaymentsAndRefunds_BeforeTheTerminalIsAsked()
+        {
+            // Nothing past the status check is given: reaching it would fail otherwise than with FC1.
+            var check = new FiscalizationControlCheckStatusHandler(new ControlUnitFactory(new ControlUnit { Down = true }));
+
+            Assert.Equal("FC1", Assert.Throws<DeviceException>(() => new PayHandler(null, null, check, null).Handle(new CardPaymentDtoEx { TransactionId = "S-1001" })).Message);
+            Assert.Equal("FC1", Assert.Throws<DeviceException>(() => new SignalRHost.TransactionTerminal.Handlers.RefundHandler(null, null, null, check).Handle(new RefundRequest())).Message);
         }
 
         [Theory]
