@@ -3,6 +3,7 @@ using Quaratro.Common;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Validation;
 using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.DependencyInjection;
 using ILogger = NLog.ILogger;
 using LifetimeScope = DeviceIntegrator.Infrastructure.DependencyInjection.Attributes.LifetimeScope;
 using NLog;
@@ -97,6 +98,8 @@ public class RemotePrinterHubConnectionProvider : IRemotePrinterHubConnectionPro
         _hubConnection = new HubConnectionBuilder()
             .WithUrl(_hubConnectionUrlLazy.Value)
             .WithAutomaticReconnect()
+            // The receipt printer hub writes enums as their names (Startup's JSON protocol).
+            .AddJsonProtocol(o => o.PayloadSerializerOptions.Converters.Add(new System.Text.Json.Serialization.JsonStringEnumConverter()))
             .Build();
             
         // Handlers must be attached before StartAsync so that no state change after start is

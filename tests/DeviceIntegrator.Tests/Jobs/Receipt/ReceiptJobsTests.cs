@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.FiscalizationControl;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
+using DeviceIntegrator.Devices.ReceiptPrinter.Remote;
+using DeviceIntegrator.Devices.ReceiptPrinter.Remote.Commands;
 using DeviceIntegrator.Infrastructure;
 using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR;
@@ -159,6 +163,24 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
             {
                 Assert.True((await Call(_program.ProgramUrl, method, reply)).GetProperty("Status").GetBoolean(), method);
             }
+        }
+
+        private sealed record RemoteSettings(string Ip, int Port) : IRemoteFiscalPrinterSettings;
+
+        [Fact]
+        public void ReceiptPrinterHub_AnswersAnotherStationsRemotePrinter()
+        {
+            // Another station's RemoteFiscalPrinter reaches this one by its network address (loopback is refused).
+            var address = Dns.GetHostAddresses(Dns.GetHostName()).First(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a));
+            var remote = new RemotePrinterCommandExecutor(new RemotePrinterConnection(
+                new RemotePrinterHubConnectionProvider(new RemoteSettings(address.ToString(), new Uri(_program.ProgramUrl).Port))));
+            var id = "Receipt-remote-" + Guid.NewGuid().ToString("N");
+
+            Assert.True(remote.Execute<bool>(new RemoteCommand(RemoteMethod.CanPrintCopy)));
+            var receipt = remote.Execute<PrintReceiptDto, ReceiptResultDto>(new RemoteCommand<PrintReceiptDto>(Sale(id), RemoteMethod.PrintReceipt));
+            Assert.True(receipt.IsSuccess);
+            Assert.Equal("False", receipt.AdditionalData.Single(x => x.Key == "IsCopy").Value);
+            Assert.Contains("TP99", Assert.ThrowsAny<Exception>(() => remote.Execute<string, object>(new RemoteCommand<string>("", RemoteMethod.GetReceiptInfo))).Message);
         }
 
         [Fact]
