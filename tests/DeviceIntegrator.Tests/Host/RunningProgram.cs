@@ -104,6 +104,9 @@ namespace DeviceIntegrator.Tests.Host
 
         protected static string TestDataFile(string name) => Path.Combine(AppContext.BaseDirectory, name);
 
+        /// <summary>The stand-in started n-th (as given to the constructor), to drive it through its stdin.</summary>
+        protected Process StandIn(int index) => _standIns[index];
+
         private Process Start(string dll, string arguments, IDictionary<string, string> environment = null)
         {
             var process = new Process

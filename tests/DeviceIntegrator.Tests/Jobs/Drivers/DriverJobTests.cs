@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using DeviceIntegrator.Devices.Errors;
+using DeviceIntegrator.Tests.Jobs.Payment;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.AspNetCore.SignalR.Client;
+using Xunit;
+
+namespace DeviceIntegrator.Tests.Jobs.Drivers
+{
+    /// <summary>
+    /// Ticket printing, gates, lockers, the PocketKey and Benefit readers through the running program and
+    /// the stand-ins DriversProgram starts.
+    /// </summary>
+    [Collection(DriversCollection.Name)]
+    public sealed class DriverJobTests
+    {
+        private readonly DriversProgram _program;
+
+        public DriverJobTests(DriversProgram program) => _program = program;
+
+        private Task<HubClient> Nh() => HubClient.Connect(_program.ProgramUrl + "/notificationHub");
+
+        private static object Ticket(string eventName) => new
+        {
+            EventName = eventName, Number = 7, ClubZone = "Zone A", User = "Anna Nowak", UserNumber = "M1001",
+            Employee = "Jan", StartDate = new DateTime(2025, 5, 1, 18, 30, 0),
+        };
+
+        /// <summary>The ticket data of the print of that event in the print folder.</summary>
+        private static JsonElement Printed(string eventName) =>
+            Directory.GetFiles(DriversProgram.PrintFolder).Select(f => JsonDocument.Parse(File.ReadAllText(f)).RootElement)
+                .Single(d => d.GetProperty("Data").GetProperty("TicketData").GetProperty("EventName").GetString() == eventName);
+
+        [Fact]
+        public async Task PrintTicket_ThroughBothHubs_PrintsTheTicketDataWithTicketRdlc()
+        {
+            await using var nh = await Nh();
+            await using var tph = await HubClient.Connect(_program.ProgramUrl + "/ticketPrinterHub");
+            var answer = await nh.Answer("sendPrintTicketResult", "DoPrintTicket", Ticket("Yoga NH"));
+            await tph.Connection.InvokeAsync("PrintTicket", Ticket("Yoga TPH"));
+
+            Assert.True(answer.GetProperty("Status").GetBoolean());
+            foreach (var eventName in new[] { "Yoga NH", "Yoga TPH" })
+            {
+                var print = Printed(eventName);
+                Assert.Equal("Ticket.rdlc", print.GetProperty("Report").GetString());
+                var data = print.GetProperty("Data").GetProperty("TicketData");
+                Assert.Equal(7, data.GetProperty("Number").GetInt32());
+                Assert.Equal("Anna Nowak", data.GetProperty("User").GetString());
+                Assert.Equal("M1001", data.GetProperty("UserNumber").GetString());
+                Assert.Equal(new DateTime(2025, 5, 1, 18, 30, 0), data.GetProperty("StartDate").GetDateTime());
+            }
+        }
+
+        [Fact]
+        public async Task TicketWithoutEventName_IsAnErrorOnBothHubs_AndNotPrinted()
+        {
+            await using var nh = await Nh();
+            await using var tph = await HubClient.Connect(_program.ProgramUrl + "/ticketPrinterHub");
+            var answer = await nh.Answer("sendPrintTicketResult", "DoPrintTicket", Ticket(" "));
+            var error = await Assert.ThrowsAsync<HubException>(() => tph.Connection.InvokeAsync("PrintTicket", Ticket("")));
+
+            Assert.False(answer.GetProperty("Status").GetBoolean());
+            Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.Unknown), answer.GetProperty("FailureReason").GetString());
+            Assert.EndsWith(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, "1"), error.Message);
+        }
+
+        [Fact]
+        public async Task ManageGate_OpensAndClosesTheGateOnTheAccessServer()
+        {
+            await using var nh = await Nh();
+            var open = await nh.Answer("sendManageGateResult", "DoManageGate", new { Gate = "Turnstile 1", Action = 0 });
+            var opened = (await DriversProgram.GateState()).GetProperty("gates").EnumerateArray().Single(g => g.GetProperty("name").GetString() == "Turnstile 1");
+            var close = await nh.Answer("sendManageGateResult", "DoManageGate", new { Gate = "Turnstile 1", Action = 3 });
+            var closed = (await DriversProgram.GateState()).GetProperty("gates").EnumerateArray().Single(g => g.GetProperty("name").GetString() == "Turnstile 1");
+
+            Assert.True(open.GetProperty("Status").GetBoolean());
+            Assert.Equal("Turnstile 1", open.GetProperty("Gate").GetString());
+            Assert.True(opened.GetProperty("open").GetBoolean());
+            Assert.Equal(3, close.GetProperty("Action").GetInt32());
+            Assert.False(closed.GetProperty("open").GetBoolean());
+        }
+
+        [Fact]
+        public async Task Lockers_AssignListAndDetachOnTheAccessServer()
+        {
+            await using var nh = await Nh();
+            var locker = new { CardNumber = "C-501", LockerId = 501L, UserId = 42L, LockerNumber = "501", UserFirstName = "Anna", UserLastName = "Nowak" };
+            var assign = await nh.Answer("sendAssignCardResult", "DoAssignCard", locker);
+            var used = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
+            var detach = await nh.Answer("sendDetachCardResult", "DoDetachCard", locker);
+            var usedAfter = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
+            var info = await nh.Answer("sendGetLockerInfoResult", "DoGetLockerInfo", "501");
+
+            Assert.True(assign.GetProperty("Status").GetBoolean());
+            var held = used.GetProperty("Lockers").EnumerateArray().Single(l => l.GetProperty("LockerId").GetInt64() == 501);
+            Assert.Equal("C-501", held.GetProperty("CardNumber").GetString());
+            Assert.Equal(42, held.GetProperty("UserId").GetInt64());
+            Assert.True(detach.GetProperty("Status").GetBoolean());
+            Assert.DoesNotContain(usedAfter.GetProperty("Lockers").EnumerateArray(), l => l.GetProperty("LockerId").GetInt64() == 501);
+            // This locker manager has no lookup by number: the job answers an error.
+            Assert.False(info.GetProperty("Status").GetBoolean());
+            Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown), info.GetProperty("FailureReason").GetString());
+        }
+
+        [Fact]
+        public async Task PocketKey_StoresTheFingerOnTheCard_AndClearsIt()
+        {
+            await using var nh = await Nh();
+            _program.PocketKey("finger 0A0B0C0D0E");
+            var saved = await nh.Answer("sendSaveFingerprintOnCardResult", "DoSaveFingerprintOnCard");
+            var cleared = await nh.Answer("sendClearFingerprintOnCardResult", "DoClearFingerprintOnCard");
+
+            // The card number is the UID 04A1B2C3 read as a little-endian Int32; the payload holds the UID and the template.
+            var cardNumber = BitConverter.ToInt32(Convert.FromHexString("04A1B2C3")).ToString();
+            Assert.True(saved.GetProperty("IsSuccess").GetBoolean());
+            Assert.Equal(cardNumber, saved.GetProperty("CardNumber").GetString());
+            Assert.Equal(Convert.FromHexString("0404A1B2C30A0B0C0D0E"), saved.GetProperty("Fingerprint").GetBytesFromBase64());
+            Assert.True(cleared.GetProperty("IsSuccess").GetBoolean());
+            Assert.Equal(cardNumber, cleared.GetProperty("CardNumber").GetString());
+        }
+
+        [Fact]
+        public async Task PocketKeyWithNoCard_AnswersFailureWithoutCardNumber()
+        {
+            await using var nh = await Nh();
+            _program.PocketKey("remove");
+            _program.PocketKey("finger 0A0B0C0D0E");
+            try
+            {
+                var saved = await nh.Answer("sendSaveFingerprintOnCardResult", "DoSaveFingerprintOnCard");
+                Assert.False(saved.GetProperty("IsSuccess").GetBoolean());
+                Assert.Equal(JsonValueKind.Null, saved.GetProperty("CardNumber").ValueKind);
+            }
+            finally
+            {
+                _program.PocketKey("card 04A1B2C3");
+            }
+        }
+
+        [Fact]
+        public async Task LockerHeldByAnotherCard_IsAnsweredAsTheLockerManagersError()
+        {
+            await using var nh = await Nh();
+            var first = await nh.Answer("sendAssignCardResult", "DoAssignCard", new { CardNumber = "C-601", LockerId = 601L, UserId = 1L, LockerNumber = "601" });
+            var second = await nh.Answer("sendAssignCardResult", "DoAssignCard", new { CardNumber = "C-602", LockerId = 601L, UserId = 2L, LockerNumber = "601" });
+            var used = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
+
+            Assert.True(first.GetProperty("Status").GetBoolean());
+            Assert.False(second.GetProperty("Status").GetBoolean());
+            // The access server's fault is wrapped as a device error, so it is not "device not available".
+            Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown), second.GetProperty("FailureReason").GetString());
+            Assert.Equal("C-601", used.GetProperty("Lockers").EnumerateArray().Single(l => l.GetProperty("LockerId").GetInt64() == 601).GetProperty("CardNumber").GetString());
+        }
+    }
+}

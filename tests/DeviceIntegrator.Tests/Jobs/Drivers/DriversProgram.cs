@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using DeviceIntegrator.Tests.Host;
+using Xunit;
+
+namespace DeviceIntegrator.Tests.Jobs.Drivers
+{
+    /// <summary>
+    /// The program with the EpsonTicketPrinter (printing into a temp print folder), the AccessServer and
+    /// AccessServerLockerManager on the GateService stand-in, the PocketKeyReader on its stand-in (card
+    /// 04A1B2C3 on it) and the BenefitReader on the SerialDevice stand-in, linked as COM87 in the
+    /// program's working folder.
+    /// </summary>
+    public sealed class DriversProgram : RunningProgram
+    {
+        public const int ComPort = 87;
+        private static readonly int GatePort = FreePort();
+        private static readonly int PocketKeyPort = FreePort();
+        public static readonly string PrintFolder = Path.Combine(Path.GetTempPath(), "drivers-prints-" + Guid.NewGuid().ToString("N"));
+
+        public DriversProgram() : base(Data(), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder },
+            ("GateService", $"--urls {GateUrl}"),
+            ("PocketKeyReader", $"--port {PocketKeyPort} --card 04A1B2C3"),
+            ("SerialDevice", $"--link \"{Path.Combine(ProgramFolder(), "COM" + ComPort)}\""))
+        {
+        }
+
+        public static string GateUrl => "http://127.0.0.1:" + GatePort;
+
+        /// <summary>A line to the PocketKey stand-in (card, remove, finger).</summary>
+        public void PocketKey(string line) => StandIn(1).StandardInput.WriteLine(line);
+
+        /// <summary>A line to the serial device stand-in (benefit, hex, text).</summary>
+        public void Serial(string line) => StandIn(2).StandardInput.WriteLine(line);
+
+        public static async Task<JsonElement> GateState()
+        {
+            using var client = new HttpClient();
+            return JsonDocument.Parse(await client.GetStringAsync(GateUrl + "/stub/state")).RootElement;
+        }
+
+        /// <summary>The data file with the stand-ins' ports filled in.</summary>
+        private static string Data()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "posweb.drivers-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(file, File.ReadAllText(TestDataFile("Jobs/Drivers/posweb.drivers.json"))
+                .Replace("{GatePort}", GatePort.ToString()).Replace("{PocketKeyPort}", PocketKeyPort.ToString()).Replace("{ComPort}", ComPort.ToString()));
+            return file;
+        }
+
+        /// <summary>The program's working folder, where it opens COMn.</summary>
+        private static string ProgramFolder()
+        {
+            var binFolder = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var root = binFolder;
+            while (!File.Exists(Path.Combine(root.FullName, "DeviceIntegrator.sln")))
+            {
+                root = root.Parent;
+            }
+            return Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", binFolder.Parent.Name, binFolder.Name);
+        }
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class DriversCollection : ICollectionFixture<DriversProgram>
+    {
+        public const string Name = "Drivers program";
+    }
+}
