@@ -81,7 +81,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.True(open.GetProperty("Status").GetBoolean());
             Assert.Equal("Turnstile 1", open.GetProperty("Gate").GetString());
             Assert.True(opened.GetProperty("open").GetBoolean());
-            Assert.Equal(3, close.GetProperty("Action").GetInt32());
+            Assert.Equal("Close", close.GetProperty("Action").GetString());
             Assert.False(closed.GetProperty("open").GetBoolean());
         }
 
@@ -155,6 +155,18 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             // The access server's fault is wrapped as a device error, so it is not "device not available".
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown), second.GetProperty("FailureReason").GetString());
             Assert.Equal("C-601", used.GetProperty("Lockers").EnumerateArray().Single(l => l.GetProperty("LockerId").GetInt64() == 601).GetProperty("CardNumber").GetString());
+        }
+
+        [Fact]
+        public async Task BenefitCardOnTheSerialPort_IsPushedToTheClient()
+        {
+            await using var nh = await Nh();
+            var scan = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
+            using (nh.Connection.On<JsonElement>("sendBenefitCardScanResult", e => scan.TrySetResult(e)))
+            {
+                _program.Serial("benefit 12345678901;Jan Kowalski;2025-01-01;Gym;T1;S1");
+                Assert.Equal("12345678901", (await scan.Task.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("CardNumber").GetString());
+            }
         }
     }
 }

@@ -22,7 +22,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         private static readonly int PocketKeyPort = FreePort();
         public static readonly string PrintFolder = Path.Combine(Path.GetTempPath(), "drivers-prints-" + Guid.NewGuid().ToString("N"));
 
-        public DriversProgram() : base(Data(), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder },
+        public DriversProgram() : base(Data(GatePort), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder },
             ("GateService", $"--urls {GateUrl}"),
             ("PocketKeyReader", $"--port {PocketKeyPort} --card 04A1B2C3"),
             ("SerialDevice", $"--link \"{Path.Combine(ProgramFolder(), "COM" + ComPort)}\""))
@@ -43,12 +43,12 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             return JsonDocument.Parse(await client.GetStringAsync(GateUrl + "/stub/state")).RootElement;
         }
 
-        /// <summary>The data file with the stand-ins' ports filled in.</summary>
-        private static string Data()
+        /// <summary>The data file with the stand-ins' ports filled in, the access server on gatePort.</summary>
+        internal static string Data(int gatePort)
         {
             var file = Path.Combine(Path.GetTempPath(), "posweb.drivers-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(file, File.ReadAllText(TestDataFile("Jobs/Drivers/posweb.drivers.json"))
-                .Replace("{GatePort}", GatePort.ToString()).Replace("{PocketKeyPort}", PocketKeyPort.ToString()).Replace("{ComPort}", ComPort.ToString()));
+                .Replace("{GatePort}", gatePort.ToString()).Replace("{PocketKeyPort}", PocketKeyPort.ToString()).Replace("{ComPort}", ComPort.ToString()));
             return file;
         }
 
@@ -63,6 +63,20 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             }
             return Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", binFolder.Parent.Name, binFolder.Name);
         }
+    }
+
+    /// <summary>The same program with no access server listening where the data file points.</summary>
+    public sealed class GateDownProgram : RunningProgram
+    {
+        public GateDownProgram() : base(DriversProgram.Data(FreePort()), new Dictionary<string, string>())
+        {
+        }
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class GateDownCollection : ICollectionFixture<GateDownProgram>
+    {
+        public const string Name = "Drivers program, access server down";
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]
