@@ -25,7 +25,7 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
         {
             using var client = new HttpClient();
             var received = JsonDocument.Parse(await client.GetStringAsync(_program.PosWebUrl + "/stub/received")).RootElement;
-            return received.GetProperty("deviceStatuses").EnumerateArray().ToArray();
+            return received.GetProperty("DeviceStatuses").EnumerateArray().ToArray();
         }
 
         [Fact]
@@ -40,10 +40,10 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
             Assert.True((await pickup.WaitAsync(TimeSpan.FromSeconds(20))).GetBoolean());
 
             var status = Assert.Single((await DeviceStatusesAtPosWeb())[before..]);
-            Assert.Equal("CRT-591", status.GetProperty("deviceModel").GetString());
-            Assert.Equal("CardSupplier", status.GetProperty("deviceKind").GetString());
+            Assert.Equal("CRT-591", status.GetProperty("DeviceModel").GetString());
+            Assert.Equal("CardSupplier", status.GetProperty("DeviceKind").GetString());
             Assert.Equal("One card at the RF/IC card operation position. Few cards in stacker. The error card bin is not full.",
-                status.GetProperty("deviceStatus").GetString());
+                status.GetProperty("DeviceStatus").GetString());
 
             // The reject takes the stacker's last card to the bin.
             await supplier.Connection.InvokeAsync("RejectCard");
