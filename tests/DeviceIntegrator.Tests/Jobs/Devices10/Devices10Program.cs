@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
     /// the CRT-591 card supplier (two cards in the stacker, a card at the front taken after one sensor read)
     /// and the keyboard barcode reader, as posweb.devices10.json selects them.
     /// </summary>
-    public sealed class Devices10Program : RunningProgram
+    public sealed class Devices10Program : RunningProgram, IDisposable
     {
         public static readonly string FingerImage = Path.Combine(Path.GetTempPath(), $"devices10-finger-{Guid.NewGuid():N}.pgm");
 
@@ -22,6 +22,12 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
             ["CRT591_STANDIN_PICKUP_READS"] = "1",
         })
         {
+        }
+
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            File.Delete(FingerImage);
         }
     }
 
