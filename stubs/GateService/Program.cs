@@ -1,6 +1,7 @@
 // Stand-in for the access server's GateService (SOAP over HTTP): answers the operations the station's
 // WCF client calls (AccessServer, AccessServerLockerManager) and keeps gates, lockers and fingerprint
-// enrollment devices in memory until it stops.
+// enrollment devices in memory until it stops; and its SignalR 2 endpoint (/signalr) that pushes cards read
+// on its reader to the subscribed stations (AccessServerCardReader).
 using System.Xml;
 using System.Xml.Linq;
 using GateService;
@@ -12,6 +13,7 @@ if (string.IsNullOrEmpty(builder.Configuration["urls"]))
 var deviceIds = (builder.Configuration["fingerprint-devices"] ?? "")
     .Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 var server = new GateServer(deviceIds);
+var signalR = new SignalR2();
 
 var app = builder.Build();
 
@@ -23,6 +25,11 @@ app.MapPost("/stub/finger/{deviceId}", async (string deviceId, HttpRequest reque
     await request.Body.CopyToAsync(body);
     return server.PlaceFinger(deviceId, body.ToArray()) ? Results.Ok() : Results.NotFound();
 });
+// A card on the access server's reader, pushed to the stations subscribed for that endpoint (or to all).
+app.MapPost("/stub/card/{cardNumber}", (string cardNumber) => signalR.PushCard(null, cardNumber) > 0 ? Results.Ok() : Results.NotFound());
+app.MapPost("/stub/card/{endpointId}/{cardNumber}", (string endpointId, string cardNumber) =>
+    signalR.PushCard(endpointId, cardNumber) > 0 ? Results.Ok() : Results.NotFound());
+signalR.Map(app, "/signalr");
 
 // Every other POST is a SOAP call, whatever the path of the configured address.
 app.MapPost("/{**path}", async (HttpContext context) =>
