@@ -46,7 +46,7 @@ namespace Quaratro.Common
             return RepeatOnError(func, null, DefaultAttemptsToRepeat, DefaultDelayMiliseconds, logContext, actionName);
         }
 
-        public static T RepeatOnError<T>(Func<T> func, Action<Exception> onError, int attemptsToRepeat,
+        private static T RepeatOnError<T>(Func<T> func, Action<Exception> onError, int attemptsToRepeat,
             int delayMiliseconds, string logContext, string actionName)
         {
             for (var attempt = 1; ; attempt++)

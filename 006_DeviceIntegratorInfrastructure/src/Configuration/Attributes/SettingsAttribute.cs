@@ -11,7 +11,7 @@ namespace DeviceIntegrator.Infrastructure.Configuration.Attributes
         public DeviceKind? DeviceKind { get; }
 
         /// <summary>
-        /// DeviceKind stays null unless the three-argument constructor is used.
+        /// DeviceKind stays null unless a constructor taking a device kind is used.
         /// </summary>
         public SettingsAttribute(string prefix, ConfigurationSource source)
         {
