@@ -1,6 +1,5 @@
 using BarcodeStandard;
 using SkiaSharp;
-using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using Quaratro.Common.Logs;
@@ -126,7 +125,7 @@ namespace DeviceIntegrator.Devices.Zebra
             if (!string.IsNullOrWhiteSpace(chosenPrinter))
                 return chosenPrinter;
 
-            var printerSettings = new PrinterSettings();
+            var printerSettings = new PrintFolderPrinterSettings();
 
             if (printerSettings.IsDefaultPrinter && printerSettings.IsValid)
             {
