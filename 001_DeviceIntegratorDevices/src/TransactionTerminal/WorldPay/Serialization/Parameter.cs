@@ -45,7 +45,6 @@ public static class Parameter
     public const int BatchReport = 50;
     public const int SHA1 = 59;
     public const int CardIssuerCode = 60;
-    public const int RetrievalReferenceNumber = 80;
     public const int TransactionReference = 98;
     /// <summary>
     /// The replies' spelling of TransactionReference.
