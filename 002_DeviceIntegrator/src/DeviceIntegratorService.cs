@@ -72,7 +72,7 @@ namespace DeviceIntegrator
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             _host = CreateHostBuilder(services).Build();
 
-            using var d = LoggingManager.SetLogFileScope(LogFile.Main);
+            using var d = LoggingManager.SetLogFileScope(LogFile.Application);
 
             try
             {
@@ -230,7 +230,7 @@ namespace DeviceIntegrator
 
         protected override void OnStart(string[] args)
         {
-            using var _ = LoggingManager.SetLogFileScope(LogFile.Main);
+            using var _ = LoggingManager.SetLogFileScope(LogFile.Application);
 
             Logger.Info("Service is starting");
 
@@ -249,7 +249,7 @@ namespace DeviceIntegrator
 
         protected override void OnPause()
         {
-            using var _ = LoggingManager.SetLogFileScope(LogFile.Main);
+            using var _ = LoggingManager.SetLogFileScope(LogFile.Application);
 
             Logger.Info("Service paused");
 
@@ -258,7 +258,7 @@ namespace DeviceIntegrator
 
         protected override bool OnPowerEvent(PowerBroadcastStatus powerStatus)
         {
-            using var _ = LoggingManager.SetLogFileScope(LogFile.Main);
+            using var _ = LoggingManager.SetLogFileScope(LogFile.Application);
 
             Logger.Info("Computer power status has changed: " + powerStatus.ToString());
 
@@ -267,7 +267,7 @@ namespace DeviceIntegrator
 
         protected override void OnShutdown()
         {
-            using var _ = LoggingManager.SetLogFileScope(LogFile.Main);
+            using var _ = LoggingManager.SetLogFileScope(LogFile.Application);
 
             Logger.Info("The service is shutting down");
 
@@ -276,7 +276,7 @@ namespace DeviceIntegrator
 
         protected override void OnStop()
         {
-            using (LoggingManager.SetLogFileScope(LogFile.Main))
+            using (LoggingManager.SetLogFileScope(LogFile.Application))
             {
                 Logger.Info("Service is stopping");
                 // Blocks the service stop until asynchronous teardown finishes.
@@ -311,7 +311,7 @@ namespace DeviceIntegrator
             }
 
 
-            using var d = LoggingManager.SetLogFileScope(LogFile.Main);
+            using var d = LoggingManager.SetLogFileScope(LogFile.Application);
             Logger.Debug("Received custom command {0}", command);
         }
 

@@ -41,7 +41,6 @@ namespace Quaratro.Common.Logs
         DataProcessing,
         SqliteDatabase,
         TcpIpListener,
-        Main,
         Init,
         General,
         StatusChecking,
