@@ -21,7 +21,9 @@ namespace DeviceIntegrator.Tests.Host
     public class RunningProgram : IDisposable
     {
         private static readonly string[] StationFiles = { "app.cfg.json", "cfg.data" };
-        private readonly string _stationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaratro", "VelvoLix");
+        public static readonly string StationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaratro", "VelvoLix");
+        // bin/<Configuration>/net10.0 of the tests; the program and the stand-ins are built alike.
+        private static readonly DirectoryInfo BinFolder = new(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
         private readonly string _backupSuffix = ".bak-" + Guid.NewGuid().ToString("N");
         private readonly StringBuilder _output = new();
         private readonly Process _posWeb;
@@ -38,42 +40,31 @@ namespace DeviceIntegrator.Tests.Host
         /// </summary>
         protected RunningProgram(string posWebData, IDictionary<string, string> environment, params (string Project, string Arguments)[] standIns)
         {
-            // bin/<Configuration>/net10.0 of the tests; the program and the stand-in are built alike.
-            var binFolder = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var configuration = binFolder.Parent.Name;
-            var root = binFolder;
-            while (!File.Exists(Path.Combine(root.FullName, "DeviceIntegrator.sln")))
-            {
-                root = root.Parent;
-            }
-
             PosWebUrl = "http://127.0.0.1:" + FreePort();
             var port = FreePort();
             ProgramUrl = "http://127.0.0.1:" + port;
 
-            Directory.CreateDirectory(_stationFolder);
+            Directory.CreateDirectory(StationFolder);
             foreach (var file in StationFiles)
             {
-                var path = Path.Combine(_stationFolder, file);
+                var path = Path.Combine(StationFolder, file);
                 if (File.Exists(path))
                 {
                     File.Move(path, path + _backupSuffix);
                 }
             }
-            File.WriteAllText(Path.Combine(_stationFolder, "app.cfg.json"),
+            File.WriteAllText(Path.Combine(StationFolder, "app.cfg.json"),
                 $"{{\"EndpointId\":\"{Guid.NewGuid()}\",\"ClubNumber\":\"1\",\"Company\":\"tests\",\"Host\":\"{PosWebUrl}\",\"Port\":\"{port}\"}}");
 
             // xunit does not dispose a fixture whose constructor fails, so a failed start cleans up here.
             try
             {
-                var posWebFolder = Path.Combine(root.FullName, "stubs", "PosWeb");
                 foreach (var (project, arguments) in standIns)
                 {
-                    _standIns.Add(Start(Path.Combine(root.FullName, "stubs", project, "bin", configuration, binFolder.Name, project + ".dll"), arguments));
+                    _standIns.Add(Start(Path.Combine(BuildFolder(Path.Combine("stubs", project)), project + ".dll"), arguments));
                 }
-                _posWeb = Start(Path.Combine(posWebFolder, "bin", configuration, binFolder.Name, "PosWeb.dll"),
-                    $"--urls {PosWebUrl} --data {posWebData ?? Path.Combine(posWebFolder, "posweb.data.json")}");
-                _program = Start(Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", configuration, binFolder.Name, "DeviceIntegrator.dll"), "noservice", environment);
+                _posWeb = Start(Path.Combine(BuildFolder(Path.Combine("stubs", "PosWeb")), "PosWeb.dll"), $"--urls {PosWebUrl} --data {posWebData ?? PosWebSample}");
+                _program = Start(Path.Combine(BuildFolder("002_DeviceIntegrator"), "DeviceIntegrator.dll"), "noservice", environment);
 
                 // Main writes this line once the start is over and it waits for Enter.
                 var deadline = DateTime.UtcNow.AddSeconds(90);
@@ -102,7 +93,37 @@ namespace DeviceIntegrator.Tests.Host
             get { lock (_output) { return _output.ToString(); } }
         }
 
+        /// <summary>The PosWeb stand-in's sample data file.</summary>
+        public static string PosWebSample => Path.Combine(RepositoryFolder().FullName, "stubs", "PosWeb", "posweb.data.json");
+
         protected static string TestDataFile(string name) => Path.Combine(AppContext.BaseDirectory, name);
+
+        /// <summary>A temporary copy of the test data file with each {Name} in it replaced by its value.</summary>
+        protected static string TestDataFile(string name, params (string Name, object Value)[] values)
+        {
+            var text = File.ReadAllText(TestDataFile(name));
+            foreach (var (key, value) in values)
+            {
+                text = text.Replace("{" + key + "}", value.ToString());
+            }
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + Path.GetFileName(name));
+            File.WriteAllText(file, text);
+            return file;
+        }
+
+        /// <summary>Where the project in that folder of the repository is built, alike the tests.</summary>
+        protected static string BuildFolder(string projectFolder) =>
+            Path.Combine(RepositoryFolder().FullName, projectFolder, "bin", BinFolder.Parent.Name, BinFolder.Name);
+
+        private static DirectoryInfo RepositoryFolder()
+        {
+            var root = BinFolder;
+            while (!File.Exists(Path.Combine(root.FullName, "DeviceIntegrator.sln")))
+            {
+                root = root.Parent;
+            }
+            return root;
+        }
 
         /// <summary>The stand-in started n-th (as given to the constructor), to drive it through its stdin.</summary>
         protected Process StandIn(int index) => _standIns[index];
@@ -157,7 +178,7 @@ namespace DeviceIntegrator.Tests.Host
 
             foreach (var file in StationFiles)
             {
-                var path = Path.Combine(_stationFolder, file);
+                var path = Path.Combine(StationFolder, file);
                 File.Delete(path);
                 if (File.Exists(path + _backupSuffix))
                 {

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using DeviceIntegrator.Tests.Jobs.Station;
+using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
@@ -20,8 +20,8 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
         [InlineData("123456789012", "123456789012")]
         public async Task ScanFromTheUtility_ReachesNotificationHubClients_Decoded(string scan, string decoded)
         {
-            await using var nh = await NotificationClient.Open(_program);
-            await using var mcu = await NotificationClient.Open(_program, "/magneticCardUtilityHub");
+            await using var nh = await HubClient.Open(_program);
+            await using var mcu = await HubClient.Open(_program, "/magneticCardUtilityHub");
 
             var config = await mcu.Connection.InvokeAsync<System.Text.Json.JsonElement>("GetConfiguration");
             Assert.True(config.GetProperty("IsEnabled").GetBoolean());

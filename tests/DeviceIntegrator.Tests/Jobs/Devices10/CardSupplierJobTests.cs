@@ -3,7 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
-using DeviceIntegrator.Tests.Jobs.Station;
+using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
@@ -21,17 +21,13 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
 
         public CardSupplierJobTests(Devices10Program program) => _program = program;
 
-        private async Task<JsonElement[]> DeviceStatusesAtPosWeb()
-        {
-            using var client = new HttpClient();
-            var received = JsonDocument.Parse(await client.GetStringAsync(_program.PosWebUrl + "/stub/received")).RootElement;
-            return received.GetProperty("DeviceStatuses").EnumerateArray().ToArray();
-        }
+        private async Task<JsonElement[]> DeviceStatusesAtPosWeb() =>
+            (await HubClient.Get(_program.PosWebUrl + "/stub/received")).GetProperty("DeviceStatuses").EnumerateArray().ToArray();
 
         [Fact]
         public async Task IssuedCard_IsReadInTheConfiguredFormat_ItsStatusReachesPosWeb_AndItsPickupIsPushed()
         {
-            await using var supplier = await NotificationClient.Open(_program, "/cardSupplierHub");
+            await using var supplier = await HubClient.Open(_program, "/cardSupplierHub");
             var before = (await DeviceStatusesAtPosWeb()).Length;
             var pickup = supplier.Listen("SendCardStatus");
 
@@ -48,29 +44,6 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
             // The reject takes the stacker's last card to the bin.
             await supplier.Connection.InvokeAsync("RejectCard");
             var error = await Assert.ThrowsAsync<HubException>(() => supplier.Connection.InvokeAsync<string>("IssueNewCard", Array.Empty<int>()));
-            Assert.Contains("A0, Stacker is empty", error.Message);
-        }
-
-        [Fact]
-        public async Task IssuingFromAnEmptyStacker_FailsWithTheDevicesError()
-        {
-            await using var supplier = await NotificationClient.Open(_program, "/cardSupplierHub");
-            HubException error = null;
-            for (var i = 0; i < 3 && error == null; i++)
-            {
-                var pickup = supplier.Listen("SendCardStatus");
-                try
-                {
-                    await supplier.Connection.InvokeAsync<string>("IssueNewCard", Array.Empty<int>());
-                    await pickup.WaitAsync(TimeSpan.FromSeconds(20));
-                }
-                catch (HubException e)
-                {
-                    error = e;
-                }
-            }
-
-            Assert.NotNull(error);
             Assert.Contains("A0, Stacker is empty", error.Message);
         }
     }

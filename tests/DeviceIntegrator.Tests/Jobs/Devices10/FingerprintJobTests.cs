@@ -7,7 +7,6 @@ using DeviceIntegrator.Devices.Biometric;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.Suprema.BioMini;
 using DeviceIntegrator.Tests.Host;
-using DeviceIntegrator.Tests.Jobs.Station;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
@@ -46,8 +45,8 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
         [Fact]
         public async Task Fingerprint_IsTheTemplateTheReaderComputesFromTheImage()
         {
-            await using var nh = await NotificationClient.Open(_program);
-            await using var scanner = await NotificationClient.Open(_program, "/fingerprintScannerHub");
+            await using var nh = await HubClient.Open(_program);
+            await using var scanner = await HubClient.Open(_program, "/fingerprintScannerHub");
 
             WriteFinger(8);
             var first = Expected();
@@ -77,7 +76,7 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
             {
                 WriteFinger(period);
             }
-            await using var nh = await NotificationClient.Open(_program);
+            await using var nh = await HubClient.Open(_program);
 
             var answer = await nh.Call("DoGetFingerprint", "sendGetFingerprintResult");
 
@@ -97,8 +96,8 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
         [Fact]
         public async Task WithoutAReader_TheScannerIsUnavailable_AndAScanAnswersNotConnected()
         {
-            await using var nh = await NotificationClient.Open(_program);
-            await using var scanner = await NotificationClient.Open(_program, "/fingerprintScannerHub");
+            await using var nh = await HubClient.Open(_program);
+            await using var scanner = await HubClient.Open(_program, "/fingerprintScannerHub");
 
             Assert.False(await scanner.Connection.InvokeAsync<bool>("CheckIsAvailable"));
             var answer = await nh.Call("DoGetFingerprint", "sendGetFingerprintResult");

@@ -18,12 +18,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         public static string GateUrl => "http://127.0.0.1:" + GatePort;
 
         /// <summary>The data file with the reader's access server on gatePort.</summary>
-        internal static string Data(int gatePort)
-        {
-            var file = Path.Combine(Path.GetTempPath(), "posweb.asr-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(file, File.ReadAllText(TestDataFile("Jobs/Drivers/posweb.asr.json")).Replace("{GatePort}", gatePort.ToString()));
-            return file;
-        }
+        internal static string Data(int gatePort) => TestDataFile("Jobs/Drivers/posweb.asr.json", ("GatePort", gatePort));
     }
 
     /// <summary>The same program with no access server listening where the reader's address points.</summary>

@@ -5,7 +5,7 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using DeviceIntegrator.Tests.Jobs.Payment;
+using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
@@ -22,24 +22,21 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         public async Task CardOnTheAccessServersReader_IsPushedAsACardScan()
         {
             // The reader subscribes with the station's endpoint id; the stand-in pushes only to that subscription.
-            var station = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaratro", "VelvoLix", "app.cfg.json");
+            var station = Path.Combine(RunningProgram.StationFolder, "app.cfg.json");
             var endpointId = JsonDocument.Parse(File.ReadAllText(station)).RootElement.GetProperty("EndpointId").GetString();
-            await using var nh = await HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-            var scan = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
-            using (nh.Connection.On<JsonElement>("sendCardScanResult", e => scan.TrySetResult(e)))
+            await using var nh = await HubClient.Open(_program);
+            var scan = nh.Listen("sendCardScanResult");
+            using var client = new HttpClient();
+            var deadline = DateTime.UtcNow.AddSeconds(20);
+            while ((await client.PostAsync($"{AccessServerReaderProgram.GateUrl}/stub/card/{endpointId}/0045123", null)).StatusCode != HttpStatusCode.OK)
             {
-                using var client = new HttpClient();
-                var deadline = DateTime.UtcNow.AddSeconds(20);
-                while ((await client.PostAsync($"{AccessServerReaderProgram.GateUrl}/stub/card/{endpointId}/0045123", null)).StatusCode != HttpStatusCode.OK)
-                {
-                    Assert.True(DateTime.UtcNow < deadline, "The reader did not subscribe:\n" + _program.Output);
-                    await Task.Delay(500);
-                }
-                var card = await scan.Task.WaitAsync(TimeSpan.FromSeconds(20));
-
-                Assert.Equal("0045123", card.GetProperty("cardNumber").GetString());
-                Assert.Equal("", card.GetProperty("userUniqueHash").GetString());
+                Assert.True(DateTime.UtcNow < deadline, "The reader did not subscribe:\n" + _program.Output);
+                await Task.Delay(500);
             }
+            var card = await scan.WaitAsync(TimeSpan.FromSeconds(20));
+
+            Assert.Equal("0045123", card.GetProperty("cardNumber").GetString());
+            Assert.Equal("", card.GetProperty("userUniqueHash").GetString());
         }
     }
 

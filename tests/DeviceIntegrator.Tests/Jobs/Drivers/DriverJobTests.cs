@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
-using DeviceIntegrator.Tests.Jobs.Payment;
+using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
@@ -22,8 +22,6 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
 
         public DriverJobTests(DriversProgram program) => _program = program;
 
-        private Task<HubClient> Nh() => HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-
         private static object Ticket(string eventName) => new
         {
             EventName = eventName, Number = 7, ClubZone = "Zone A", User = "Anna Nowak", UserNumber = "M1001",
@@ -38,9 +36,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task PrintTicket_ThroughBothHubs_PrintsTheTicketDataWithTicketRdlc()
         {
-            await using var nh = await Nh();
-            await using var tph = await HubClient.Connect(_program.ProgramUrl + "/ticketPrinterHub");
-            var answer = await nh.Answer("sendPrintTicketResult", "DoPrintTicket", Ticket("Yoga NH"));
+            await using var nh = await HubClient.Open(_program);
+            await using var tph = await HubClient.Open(_program, "/ticketPrinterHub");
+            var answer = await nh.Call("DoPrintTicket", "sendPrintTicketResult", Ticket("Yoga NH"));
             await tph.Connection.InvokeAsync("PrintTicket", Ticket("Yoga TPH"));
 
             Assert.True(answer.GetProperty("Status").GetBoolean());
@@ -59,9 +57,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task TicketWithoutEventName_IsAnErrorOnBothHubs_AndNotPrinted()
         {
-            await using var nh = await Nh();
-            await using var tph = await HubClient.Connect(_program.ProgramUrl + "/ticketPrinterHub");
-            var answer = await nh.Answer("sendPrintTicketResult", "DoPrintTicket", Ticket(" "));
+            await using var nh = await HubClient.Open(_program);
+            await using var tph = await HubClient.Open(_program, "/ticketPrinterHub");
+            var answer = await nh.Call("DoPrintTicket", "sendPrintTicketResult", Ticket(" "));
             var error = await Assert.ThrowsAsync<HubException>(() => tph.Connection.InvokeAsync("PrintTicket", Ticket("")));
 
             Assert.False(answer.GetProperty("Status").GetBoolean());
@@ -72,11 +70,11 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task ManageGate_OpensAndClosesTheGateOnTheAccessServer()
         {
-            await using var nh = await Nh();
-            var open = await nh.Answer("sendManageGateResult", "DoManageGate", new { Gate = "Turnstile 1", Action = 0 });
-            var opened = (await DriversProgram.GateState()).GetProperty("gates").EnumerateArray().Single(g => g.GetProperty("name").GetString() == "Turnstile 1");
-            var close = await nh.Answer("sendManageGateResult", "DoManageGate", new { Gate = "Turnstile 1", Action = 3 });
-            var closed = (await DriversProgram.GateState()).GetProperty("gates").EnumerateArray().Single(g => g.GetProperty("name").GetString() == "Turnstile 1");
+            await using var nh = await HubClient.Open(_program);
+            var open = await nh.Call("DoManageGate", "sendManageGateResult", new { Gate = "Turnstile 1", Action = 0 });
+            var opened = (await HubClient.Get(DriversProgram.GateUrl + "/stub/state")).GetProperty("gates").EnumerateArray().Single(g => g.GetProperty("name").GetString() == "Turnstile 1");
+            var close = await nh.Call("DoManageGate", "sendManageGateResult", new { Gate = "Turnstile 1", Action = 3 });
+            var closed = (await HubClient.Get(DriversProgram.GateUrl + "/stub/state")).GetProperty("gates").EnumerateArray().Single(g => g.GetProperty("name").GetString() == "Turnstile 1");
 
             Assert.True(open.GetProperty("Status").GetBoolean());
             Assert.Equal("Turnstile 1", open.GetProperty("Gate").GetString());
@@ -88,13 +86,13 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task Lockers_AssignListAndDetachOnTheAccessServer()
         {
-            await using var nh = await Nh();
+            await using var nh = await HubClient.Open(_program);
             var locker = new { CardNumber = "C-501", LockerId = 501L, UserId = 42L, LockerNumber = "501", UserFirstName = "Anna", UserLastName = "Nowak" };
-            var assign = await nh.Answer("sendAssignCardResult", "DoAssignCard", locker);
-            var used = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
-            var detach = await nh.Answer("sendDetachCardResult", "DoDetachCard", locker);
-            var usedAfter = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
-            var info = await nh.Answer("sendGetLockerInfoResult", "DoGetLockerInfo", "501");
+            var assign = await nh.Call("DoAssignCard", "sendAssignCardResult", locker);
+            var used = await nh.Call("DoGetUsedLockers", "sendGetUsedLockersResult");
+            var detach = await nh.Call("DoDetachCard", "sendDetachCardResult", locker);
+            var usedAfter = await nh.Call("DoGetUsedLockers", "sendGetUsedLockersResult");
+            var info = await nh.Call("DoGetLockerInfo", "sendGetLockerInfoResult", "501");
 
             Assert.True(assign.GetProperty("Status").GetBoolean());
             var held = used.GetProperty("Lockers").EnumerateArray().Single(l => l.GetProperty("LockerId").GetInt64() == 501);
@@ -110,10 +108,10 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task PocketKey_StoresTheFingerOnTheCard_AndClearsIt()
         {
-            await using var nh = await Nh();
+            await using var nh = await HubClient.Open(_program);
             _program.PocketKey("finger 0A0B0C0D0E");
-            var saved = await nh.Answer("sendSaveFingerprintOnCardResult", "DoSaveFingerprintOnCard");
-            var cleared = await nh.Answer("sendClearFingerprintOnCardResult", "DoClearFingerprintOnCard");
+            var saved = await nh.Call("DoSaveFingerprintOnCard", "sendSaveFingerprintOnCardResult");
+            var cleared = await nh.Call("DoClearFingerprintOnCard", "sendClearFingerprintOnCardResult");
 
             // The card number is the UID 04A1B2C3 read as a little-endian Int32; the payload holds the UID and the template.
             var cardNumber = BitConverter.ToInt32(Convert.FromHexString("04A1B2C3")).ToString();
@@ -127,12 +125,12 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task PocketKeyWithNoCard_AnswersFailureWithoutCardNumber()
         {
-            await using var nh = await Nh();
+            await using var nh = await HubClient.Open(_program);
             _program.PocketKey("remove");
             _program.PocketKey("finger 0A0B0C0D0E");
             try
             {
-                var saved = await nh.Answer("sendSaveFingerprintOnCardResult", "DoSaveFingerprintOnCard");
+                var saved = await nh.Call("DoSaveFingerprintOnCard", "sendSaveFingerprintOnCardResult");
                 Assert.False(saved.GetProperty("IsSuccess").GetBoolean());
                 Assert.Equal(JsonValueKind.Null, saved.GetProperty("CardNumber").ValueKind);
             }
@@ -145,10 +143,10 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task LockerHeldByAnotherCard_IsAnsweredAsTheLockerManagersError()
         {
-            await using var nh = await Nh();
-            var first = await nh.Answer("sendAssignCardResult", "DoAssignCard", new { CardNumber = "C-601", LockerId = 601L, UserId = 1L, LockerNumber = "601" });
-            var second = await nh.Answer("sendAssignCardResult", "DoAssignCard", new { CardNumber = "C-602", LockerId = 601L, UserId = 2L, LockerNumber = "601" });
-            var used = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
+            await using var nh = await HubClient.Open(_program);
+            var first = await nh.Call("DoAssignCard", "sendAssignCardResult", new { CardNumber = "C-601", LockerId = 601L, UserId = 1L, LockerNumber = "601" });
+            var second = await nh.Call("DoAssignCard", "sendAssignCardResult", new { CardNumber = "C-602", LockerId = 601L, UserId = 2L, LockerNumber = "601" });
+            var used = await nh.Call("DoGetUsedLockers", "sendGetUsedLockersResult");
 
             Assert.True(first.GetProperty("Status").GetBoolean());
             Assert.False(second.GetProperty("Status").GetBoolean());
@@ -160,13 +158,10 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task BenefitCardOnTheSerialPort_IsPushedToTheClient()
         {
-            await using var nh = await Nh();
-            var scan = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
-            using (nh.Connection.On<JsonElement>("sendBenefitCardScanResult", e => scan.TrySetResult(e)))
-            {
-                _program.Serial("benefit 12345678901;Jan Kowalski;2025-01-01;Gym;T1;S1");
-                Assert.Equal("12345678901", (await scan.Task.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("CardNumber").GetString());
-            }
+            await using var nh = await HubClient.Open(_program);
+            var scan = nh.Listen("sendBenefitCardScanResult");
+            _program.Serial("benefit 12345678901;Jan Kowalski;2025-01-01;Gym;T1;S1");
+            Assert.Equal("12345678901", (await scan.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("CardNumber").GetString());
         }
     }
 }

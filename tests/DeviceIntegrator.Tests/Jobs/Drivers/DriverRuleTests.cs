@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Tests.Host;
-using DeviceIntegrator.Tests.Jobs.Payment;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
@@ -19,10 +18,10 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task PrintTicket_WithNoTicketPrinterSelected_IsDeviceNotConnected()
         {
-            await using var nh = await HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-            await using var tph = await HubClient.Connect(_program.ProgramUrl + "/ticketPrinterHub");
+            await using var nh = await HubClient.Open(_program);
+            await using var tph = await HubClient.Open(_program, "/ticketPrinterHub");
             var ticket = new { EventName = "Yoga", Number = 1 };
-            var answer = await nh.Answer("sendPrintTicketResult", "DoPrintTicket", ticket);
+            var answer = await nh.Call("DoPrintTicket", "sendPrintTicketResult", ticket);
             var error = await Assert.ThrowsAsync<HubException>(() => tph.Connection.InvokeAsync("PrintTicket", ticket));
 
             var notConnected = ErrorCodes.CreateErrorCode(ErrorPrefixEnum.BookingTicketPrinter, ErrorCodeEnum.DeviceNotConnected);
@@ -42,9 +41,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         [Fact]
         public async Task GateAndLockers_WithTheAccessServerDown_AnswerTheirErrors()
         {
-            await using var nh = await HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-            var gate = await nh.Answer("sendManageGateResult", "DoManageGate", new { Gate = "Turnstile 1", Action = 0 });
-            var lockers = await nh.Answer("sendGetUsedLockersResult", "DoGetUsedLockers");
+            await using var nh = await HubClient.Open(_program);
+            var gate = await nh.Call("DoManageGate", "sendManageGateResult", new { Gate = "Turnstile 1", Action = 0 });
+            var lockers = await nh.Call("DoGetUsedLockers", "sendGetUsedLockersResult");
 
             Assert.False(gate.GetProperty("Status").GetBoolean());
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.AccessServer, ErrorCodeEnum.DeviceNotAvailable), gate.GetProperty("FailureReason").GetString());

@@ -25,7 +25,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         public DriversProgram() : base(Data(GatePort), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder },
             ("GateService", $"--urls {GateUrl}"),
             ("PocketKeyReader", $"--port {PocketKeyPort} --card 04A1B2C3"),
-            ("SerialDevice", $"--link \"{Path.Combine(ProgramFolder(), "COM" + ComPort)}\""))
+            ("SerialDevice", $"--link \"{Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort)}\""))
         {
         }
 
@@ -37,32 +37,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         /// <summary>A line to the serial device stand-in (benefit, hex, text).</summary>
         public void Serial(string line) => StandIn(2).StandardInput.WriteLine(line);
 
-        public static async Task<JsonElement> GateState()
-        {
-            using var client = new HttpClient();
-            return JsonDocument.Parse(await client.GetStringAsync(GateUrl + "/stub/state")).RootElement;
-        }
-
         /// <summary>The data file with the stand-ins' ports filled in, the access server on gatePort.</summary>
-        internal static string Data(int gatePort)
-        {
-            var file = Path.Combine(Path.GetTempPath(), "posweb.drivers-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(file, File.ReadAllText(TestDataFile("Jobs/Drivers/posweb.drivers.json"))
-                .Replace("{GatePort}", gatePort.ToString()).Replace("{PocketKeyPort}", PocketKeyPort.ToString()).Replace("{ComPort}", ComPort.ToString()));
-            return file;
-        }
-
-        /// <summary>The program's working folder, where it opens COMn.</summary>
-        private static string ProgramFolder()
-        {
-            var binFolder = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var root = binFolder;
-            while (!File.Exists(Path.Combine(root.FullName, "DeviceIntegrator.sln")))
-            {
-                root = root.Parent;
-            }
-            return Path.Combine(root.FullName, "002_DeviceIntegrator", "bin", binFolder.Parent.Name, binFolder.Name);
-        }
+        internal static string Data(int gatePort) =>
+            TestDataFile("Jobs/Drivers/posweb.drivers.json", ("GatePort", gatePort), ("PocketKeyPort", PocketKeyPort), ("ComPort", ComPort));
     }
 
     /// <summary>The same program with no access server listening where the data file points.</summary>

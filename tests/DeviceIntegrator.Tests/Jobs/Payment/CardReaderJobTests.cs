@@ -17,15 +17,13 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
 
         public CardReaderJobTests(RunningProgram program) => _program = program;
 
-        private Task<HubClient> Nh() => HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-
         [Fact]
         public async Task ScansRelayedThroughNotificationHub_ArePushedToTheClient()
         {
-            await using var nh = await Nh();
-            var card = await nh.Answer("sendCardScanResult", "McuCardScanned", "4711");
+            await using var nh = await HubClient.Open(_program);
+            var card = await nh.Call("McuCardScanned", "sendCardScanResult", "4711");
             // The barcode is padded to the Unicard length (14) and sent with the raw scan.
-            var barcode = await nh.Answer("sendBarcodeScan", "McuBarcodeScanned", "4711");
+            var barcode = await nh.Call("McuBarcodeScanned", "sendBarcodeScan", "4711");
             var config = await nh.Connection.InvokeAsync<McuConfigView>("GetMcuConfig");
 
             Assert.Equal("4711", card.GetProperty("CardNumber").GetString());
@@ -38,36 +36,33 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [Fact]
         public async Task ScanFromTheMagneticCardUtilityHub_IsPushedToNotificationHubClients()
         {
-            await using var nh = await Nh();
-            await using var mcu = await HubClient.Connect(_program.ProgramUrl + "/magneticCardUtilityHub");
-            var answer = new TaskCompletionSource<System.Text.Json.JsonElement>();
-            using (nh.Connection.On<System.Text.Json.JsonElement>("sendCardScanResult", e => answer.TrySetResult(e)))
-            {
-                await mcu.Connection.InvokeAsync("NotificationReceived", new { Input = "9001" });
-                Assert.Equal("9001", (await answer.Task.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("CardNumber").GetString());
-            }
+            await using var nh = await HubClient.Open(_program);
+            await using var mcu = await HubClient.Open(_program, "/magneticCardUtilityHub");
+            var answer = nh.Listen("sendCardScanResult");
+            await mcu.Connection.InvokeAsync("NotificationReceived", new { Input = "9001" });
+            Assert.Equal("9001", (await answer.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("CardNumber").GetString());
         }
 
         [Fact]
         public async Task DoAferCardScan_AnswersOnlyAnError()
         {
-            await using var nh = await Nh();
-            var error = await nh.Answer("sendAferCardScanResult", "DoAferCardScan", new object[] { null });
+            await using var nh = await HubClient.Open(_program);
+            var error = await nh.Call("DoAferCardScan", "sendAferCardScanResult", new object[] { null });
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.CardReader, ErrorCodeEnum.InvalidArgument), error.GetProperty("FailureReason").GetString());
 
             // The virtual reader gives its feedback without an answer.
             await Assert.ThrowsAsync<TimeoutException>(() =>
-                nh.Answer("sendAferCardScanResult", "DoAferCardScan", new { IsSuccess = true }).WaitAsync(TimeSpan.FromSeconds(3)));
+                nh.Call("DoAferCardScan", "sendAferCardScanResult", new { IsSuccess = true }).WaitAsync(TimeSpan.FromSeconds(3)));
         }
 
         [Fact]
         public async Task LockerTagOnTheVirtualCard_IsEmptyAndWritesSucceed()
         {
-            await using var nh = await Nh();
-            var locker = await nh.Answer("sendGetLockerNumberResult", "DoGetLockerNumber", new { CardNumber = "4711" });
-            var write = await nh.Answer("sendWriteUserCardDateResult", "DoWriteUserCardDate",
+            await using var nh = await HubClient.Open(_program);
+            var locker = await nh.Call("DoGetLockerNumber", "sendGetLockerNumberResult", new { CardNumber = "4711" });
+            var write = await nh.Call("DoWriteUserCardDate", "sendWriteUserCardDateResult",
                 new { CardNumber = "4711", StartDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 12, 31) });
-            var clear = await nh.Answer("sendClearLockerNumberResult", "DoClearLockerNumber");
+            var clear = await nh.Call("DoClearLockerNumber", "sendClearLockerNumberResult");
 
             Assert.True(locker.GetProperty("Status").GetBoolean());
             Assert.Equal("", locker.GetProperty("TagValue").GetString());

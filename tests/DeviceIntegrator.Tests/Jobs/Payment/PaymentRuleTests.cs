@@ -20,8 +20,6 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
 
         public PaymentRuleTests(RunningProgram program) => _program = program;
 
-        private Task<HubClient> Nh() => HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-
         private static JsonElement[] Pending(JsonElement list, string transactionId) =>
             list.GetProperty("Operations").EnumerateArray().Where(o => o.GetProperty("ExValue1").GetString() == transactionId).ToArray();
 
@@ -30,28 +28,28 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [InlineData("DoRefund", "sendRefundResult", "Payment-R2", 3.1)]
         public async Task PaymentPosWebRejects_IsKeptPending_UntilConfirmed(string method, string eventName, string key, decimal amount)
         {
-            await using var nh = await Nh();
+            await using var nh = await HubClient.Open(_program);
             // The local database outlives the program, so the listing is narrowed to this payment's time.
             var since = new { From = DateTime.Now.AddSeconds(-1) };
-            var payment = await nh.Answer(eventName, method, new { TransactionId = key });
+            var payment = await nh.Call(method, eventName, new { TransactionId = key });
             var paymentNumber = payment.GetProperty("DeviceResult").GetProperty("PaymentNumber").GetString();
 
             // The card was charged (or refunded): the client hears success, and the station keeps what PosWeb refused.
             Assert.True(payment.GetProperty("Status").GetBoolean());
-            var pending = Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", since), key);
+            var pending = Pending(await nh.Call("DoGetOperationsList", "sendGetListOperations", since), key);
             Assert.Contains(pending, o => o.GetProperty("ExValue0").GetString() == paymentNumber && decimal.Parse(o.GetProperty("ExValue2").GetString()) == amount);
 
-            var confirm = await nh.Answer("sendConfirmPayment", "DoConfirmPayment", new { TransactionId = key, PaymentNumber = paymentNumber });
+            var confirm = await nh.Call("DoConfirmPayment", "sendConfirmPayment", new { TransactionId = key, PaymentNumber = paymentNumber });
             Assert.True(confirm.GetProperty("Status").GetBoolean());
             // A processed operation hides every pending one of the same sale.
-            Assert.Empty(Pending(await nh.Answer("sendGetListOperations", "DoGetOperationsList", new { }), key));
+            Assert.Empty(Pending(await nh.Call("DoGetOperationsList", "sendGetListOperations", new { }), key));
         }
 
         [Fact]
         public async Task PaymentWithAnEmptyTransactionId_FailsWithoutCharging()
         {
-            await using var nh = await Nh();
-            var answer = await nh.Answer("sendCardPaymentResult", "DoCardPayment", new { TransactionId = "", Amount = 5m });
+            await using var nh = await HubClient.Open(_program);
+            var answer = await nh.Call("DoCardPayment", "sendCardPaymentResult", new { TransactionId = "", Amount = 5m });
 
             Assert.False(answer.GetProperty("Status").GetBoolean());
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.Unknown), answer.GetProperty("FailureReason").GetString());

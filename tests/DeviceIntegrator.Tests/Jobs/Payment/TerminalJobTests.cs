@@ -17,20 +17,16 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
 
         public TerminalJobTests(RunningProgram program) => _program = program;
 
-        private Task<HubClient> Nh() => HubClient.Connect(_program.ProgramUrl + "/notificationHub");
-
-        private Task<HubClient> Tth() => HubClient.Connect(_program.ProgramUrl + "/transactionTerminalHub");
-
         /// <summary>The last notification PosWeb accepted for the key.</summary>
         private async Task<JsonElement> Notification(string paymentKey) =>
-            (await HubClient.Received(_program.PosWebUrl)).GetProperty("Notifications").EnumerateArray()
+            (await HubClient.Get(_program.PosWebUrl + "/stub/received")).GetProperty("Notifications").EnumerateArray()
             .Last(n => n.GetProperty("PaymentKey").GetString() == paymentKey);
 
         [Fact]
         public async Task DoCardPayment_ChargesTheSaleAmountFromPosWeb_AndNotifiesIt()
         {
-            await using var nh = await Nh();
-            var answer = await nh.Answer("sendCardPaymentResult", "DoCardPayment", new { TransactionId = "Payment-S1", Amount = 1m });
+            await using var nh = await HubClient.Open(_program);
+            var answer = await nh.Call("DoCardPayment", "sendCardPaymentResult", new { TransactionId = "Payment-S1", Amount = 1m });
 
             Assert.True(answer.GetProperty("Status").GetBoolean());
             Assert.Equal(23.4m, answer.GetProperty("DeviceResult").GetProperty("CollectedAmount").GetDecimal());
@@ -43,7 +39,7 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [Fact]
         public async Task TthPayAndMultiPay_ChargeThePosWebAmounts()
         {
-            await using var tth = await Tth();
+            await using var tth = await HubClient.Open(_program, "/transactionTerminalHub");
             var pay = await tth.Connection.InvokeAsync<JsonElement>("Pay", new { TransactionId = "Payment-S2", Amount = 99m });
             var multiPay = await tth.Connection.InvokeAsync<JsonElement>("MultiPay", new { TransactionIds = new[] { "Payment-S2", "Payment-S3" } });
 
@@ -57,9 +53,9 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [Fact]
         public async Task DoRefund_RefundsThePosWebAmount_ByTheSupportedAmountRefund()
         {
-            await using var nh = await Nh();
-            var type = await nh.Answer("sendDoGetSupportedRefundTypeResult", "DoGetSupportedRefundType");
-            var refund = await nh.Answer("sendRefundResult", "DoRefund", new { TransactionId = "Payment-R1", Amount = 1m });
+            await using var nh = await HubClient.Open(_program);
+            var type = await nh.Call("DoGetSupportedRefundType", "sendDoGetSupportedRefundTypeResult");
+            var refund = await nh.Call("DoRefund", "sendRefundResult", new { TransactionId = "Payment-R1", Amount = 1m });
 
             Assert.False(type.GetProperty("IsRefundByTransactionSupported").GetBoolean());
             Assert.True(type.GetProperty("IsAmountRefundSupported").GetBoolean());
@@ -73,8 +69,8 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [Fact]
         public async Task DoCheckCardTerminal_ReportsTheVirtualTerminalActiveButNotConfigured()
         {
-            await using var nh = await Nh();
-            var answer = await nh.Answer("sendCheckCardTerminalResult", "DoCheckCardTerminal", "Payment-S1");
+            await using var nh = await HubClient.Open(_program);
+            var answer = await nh.Call("DoCheckCardTerminal", "sendCheckCardTerminalResult", "Payment-S1");
 
             Assert.True(answer.GetProperty("Status").GetBoolean());
             Assert.True(answer.GetProperty("IsActive").GetBoolean());
@@ -84,10 +80,10 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [Fact]
         public async Task DailySettlementAndPreSettlement_Succeed()
         {
-            await using var tth = await Tth();
+            await using var tth = await HubClient.Open(_program, "/transactionTerminalHub");
             Assert.True(await tth.Connection.InvokeAsync<bool>("MakeTerminalDailySettlement"));
-            await using var nh = await Nh();
-            Assert.True((await nh.Answer("sendPreSettlementResult", "DoPreSettlement")).GetProperty("Status").GetBoolean());
+            await using var nh = await HubClient.Open(_program);
+            Assert.True((await nh.Call("DoPreSettlement", "sendPreSettlementResult")).GetProperty("Status").GetBoolean());
         }
 
         [Theory]
@@ -97,10 +93,10 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         [InlineData("sendNotifyTxStatus", "DoNotifyTxStatus", "IsValid")]
         public async Task CallsTheTerminalDoesNotSupport_AreAnsweredAsDone(string eventName, string method, string flag)
         {
-            await using var nh = await Nh();
+            await using var nh = await HubClient.Open(_program);
             var args = flag == null ? new object[0] : new object[] { JsonSerializer.Deserialize<JsonElement>($"{{\"{flag}\":true,\"TransactionId\":\"Payment-S1\"}}") };
-            Assert.True((await nh.Answer(eventName, method, args)).GetProperty("Status").GetBoolean());
-            await using var tth = await Tth();
+            Assert.True((await nh.Call(method, eventName, args)).GetProperty("Status").GetBoolean());
+            await using var tth = await HubClient.Open(_program, "/transactionTerminalHub");
             Assert.False(await tth.Connection.InvokeAsync<bool>("IsCancellationSupported"));
         }
     }

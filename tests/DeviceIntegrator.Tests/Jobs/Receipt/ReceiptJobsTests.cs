@@ -13,7 +13,6 @@ using DeviceIntegrator.Infrastructure;
 using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace DeviceIntegrator.Tests.Jobs.Receipt
@@ -29,18 +28,10 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
 
         public ReceiptJobsTests(RunningProgram program) => _program = program;
 
-        internal static HubConnection Connect(string url) => new HubConnectionBuilder().WithUrl(url)
-            .AddJsonProtocol(o => o.PayloadSerializerOptions.PropertyNamingPolicy = null).Build();
-
-        internal static async Task<JsonElement> Call(string url, string method, string reply, params object[] args)
+        internal static async Task<JsonElement> Call(RunningProgram program, string method, string reply, params object[] args)
         {
-            await using var connection = Connect(url + "/notificationHub");
-            var answer = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
-            connection.On<JsonElement>(reply, e => answer.TrySetResult(e));
-            await connection.StartAsync();
-            await connection.SendCoreAsync(method, args);
-            Assert.Same(answer.Task, await Task.WhenAny(answer.Task, Task.Delay(TimeSpan.FromSeconds(20))));
-            return await answer.Task;
+            await using var client = await HubClient.Open(program);
+            return await client.Call(method, reply, args);
         }
 
         internal static PrintReceiptDto Sale(string transactionId, params KeyValueStruct[] extra) => new()
@@ -69,7 +60,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
 
         private async Task<JsonElement[]> Operations(short kind)
         {
-            var list = await Call(_program.ProgramUrl, "DoGetOperationsList", "sendGetListOperations", new { OperationKind = kind });
+            var list = await Call(_program, "DoGetOperationsList", "sendGetListOperations", new { OperationKind = kind });
             Assert.True(list.GetProperty("Status").GetBoolean());
             return list.GetProperty("Operations").EnumerateArray().ToArray();
         }
@@ -79,12 +70,12 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         {
             var id = "Receipt-" + Guid.NewGuid().ToString("N");
 
-            var original = await Call(_program.ProgramUrl, "DoPrintReceipt", "sendPrintReceiptResult", Sale(id));
+            var original = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", Sale(id));
             Assert.True(original.GetProperty("Status").GetBoolean(), original.ToString());
             Assert.Equal("VirtualPosnetThermal", original.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
             Assert.Equal("False", Value(original.GetProperty("DeviceResult").GetProperty("AdditionalData"), "IsCopy"));
 
-            var copy = await Call(_program.ProgramUrl, "DoPrintReceipt", "sendPrintReceiptResult",
+            var copy = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult",
                 Sale(id, new KeyValueStruct { Key = "IsCopy", Value = "true" }, new KeyValueStruct { Key = "ReceiptNumber", Value = "000000" }));
             Assert.True(copy.GetProperty("Status").GetBoolean(), copy.ToString());
             Assert.Equal("True", Value(copy.GetProperty("DeviceResult").GetProperty("AdditionalData"), "IsCopy"));
@@ -97,7 +88,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         [Fact]
         public async Task PrintRefund_PrintsOnTheVirtualPrinter()
         {
-            var refund = await Call(_program.ProgramUrl, "DoPrintRefund", "sendPrintRefundResult", Sale("Receipt-refund-" + Guid.NewGuid().ToString("N")));
+            var refund = await Call(_program, "DoPrintRefund", "sendPrintRefundResult", Sale("Receipt-refund-" + Guid.NewGuid().ToString("N")));
 
             Assert.True(refund.GetProperty("Status").GetBoolean(), refund.ToString());
             Assert.Equal("VirtualPosnetThermal", refund.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
@@ -108,7 +99,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         {
             var id = "Receipt-repair-" + Guid.NewGuid().ToString("N");
 
-            var repair = await Call(_program.ProgramUrl, "DoTryRepairReceipt", "sendTryRepairReceiptResult", new RepairReceiptRequestDto { TransactionId = id });
+            var repair = await Call(_program, "DoTryRepairReceipt", "sendTryRepairReceiptResult", new RepairReceiptRequestDto { TransactionId = id });
 
             Assert.False(repair.GetProperty("Status").GetBoolean());
             Assert.Equal(id, repair.GetProperty("DeviceResult").GetProperty("TransactionId").GetString());
@@ -117,7 +108,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         [Fact]
         public async Task CloseFiscalDay_SettlesTheTerminal_AndPrintsTheDayReport()
         {
-            var day = await Call(_program.ProgramUrl, "DoCloseFiscalDay", "sendCloseFiscalDayResult", Report("Receipt-day", 0));
+            var day = await Call(_program, "DoCloseFiscalDay", "sendCloseFiscalDayResult", Report("Receipt-day", 0));
 
             Assert.True(day.GetProperty("Status").GetBoolean(), day.ToString());
             Assert.True(day.GetProperty("ElavonPackageSent").GetBoolean());
@@ -130,7 +121,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         [InlineData("DoPrintUserConfirmation", "sendPrintUserConfirmationResult")]
         public async Task Reports_ArePrintedOnTheSelectedPrinter(string method, string reply)
         {
-            var report = await Call(_program.ProgramUrl, method, reply, Report("Receipt-report", 0));
+            var report = await Call(_program, method, reply, Report("Receipt-report", 0));
 
             Assert.True(report.GetProperty("Status").GetBoolean(), report.ToString());
             Assert.Equal("VirtualPosnetThermal", report.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
@@ -143,7 +134,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         {
             var id = "Receipt-cash-" + Guid.NewGuid().ToString("N");
 
-            var slip = await Call(_program.ProgramUrl, method, reply, Report(id, (decimal)amount));
+            var slip = await Call(_program, method, reply, Report(id, (decimal)amount));
 
             Assert.True(slip.GetProperty("Status").GetBoolean(), slip.ToString());
             var recorded = (await Operations(2)).Single(o => o.GetProperty("ExValue1").GetString() == id);
@@ -153,15 +144,15 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         [Fact]
         public async Task PrinterState_Drawer_Identity_AndPorts_Answer()
         {
-            var fiscalized = await Call(_program.ProgramUrl, "DoCheckIsFiscalized", "sendCheckIsFiscalizedResult");
+            var fiscalized = await Call(_program, "DoCheckIsFiscalized", "sendCheckIsFiscalizedResult");
             Assert.True(fiscalized.GetProperty("Result").GetBoolean());
 
-            var identity = await Call(_program.ProgramUrl, "DoGetReceiptPrinterIdentity", "sendReceiptPrinterIdentityResult");
+            var identity = await Call(_program, "DoGetReceiptPrinterIdentity", "sendReceiptPrinterIdentityResult");
             Assert.Equal("VirtualPosnetThermal", identity.GetProperty("Identity").GetString());
 
             foreach (var (method, reply) in new[] { ("DoOpenCashDrawer", "sendOpenCashDrawerResult"), ("DoOpenReceiptPrinterPort", "sendOpenReceiptPrinterPortResult"), ("DoCloseReceiptPrinterPort", "sendCloseReceiptPrinterPortResult") })
             {
-                Assert.True((await Call(_program.ProgramUrl, method, reply)).GetProperty("Status").GetBoolean(), method);
+                Assert.True((await Call(_program, method, reply)).GetProperty("Status").GetBoolean(), method);
             }
         }
 
@@ -186,8 +177,8 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         [Fact]
         public async Task RegisterReceipt_OnTheVirtualControlUnit_GivesNoControlCode_AndANullReceiptIsAFiscalizationError()
         {
-            await using var connection = Connect(_program.ProgramUrl + "/fiscalizationControlHub");
-            await connection.StartAsync();
+            await using var client = await HubClient.Open(_program, "/fiscalizationControlHub");
+            var connection = client.Connection;
 
             var code = await connection.InvokeAsync<string>("RegisterReceipt",
                 new SendReceiptDto { ReceiptId = "Receipt-FC-1", ReceiptDate = "20240501100000", BruttoTotal = 10m });

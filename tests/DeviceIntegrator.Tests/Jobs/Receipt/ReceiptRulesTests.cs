@@ -53,18 +53,18 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
             var id = "Receipt-db-" + Guid.NewGuid().ToString("N");
             RecordPrintedReceipt(id);
 
-            var info = await Call(_program.ProgramUrl, "DoGetReceiptInfo", "sendGetReceiptInfo", id);
+            var info = await Call(_program, "DoGetReceiptInfo", "sendGetReceiptInfo", id);
             Assert.Equal(id, info.GetProperty("DeviceResult").GetProperty("TransactionId").GetString());
             Assert.Equal("POSNET-123", info.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
 
-            var data = await Call(_program.ProgramUrl, "DoGetReceiptAdditionalData", "sendGetReceiptAdditionalData", id);
+            var data = await Call(_program, "DoGetReceiptAdditionalData", "sendGetReceiptAdditionalData", id);
             Assert.Equal("R-" + id, data.GetProperty("Result").EnumerateArray().Single(x => x.GetProperty("Key").GetString() == "ReceiptId").GetProperty("Value").GetString());
 
-            var again = await Call(_program.ProgramUrl, "DoPrintReceipt", "sendPrintReceiptResult", Sale(id));
+            var again = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", Sale(id));
             Assert.False(again.GetProperty("Status").GetBoolean());
             Assert.Equal("TP12", again.GetProperty("FailureReason").GetString());
 
-            var repair = await Call(_program.ProgramUrl, "DoTryRepairReceipt", "sendTryRepairReceiptResult", new RepairReceiptRequestDto { TransactionId = id });
+            var repair = await Call(_program, "DoTryRepairReceipt", "sendTryRepairReceiptResult", new RepairReceiptRequestDto { TransactionId = id });
             Assert.Equal("TP12", repair.GetProperty("FailureReason").GetString());
         }
 
@@ -73,11 +73,11 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         {
             var id = "Receipt-unknown-" + Guid.NewGuid().ToString("N");
 
-            var info = await Call(_program.ProgramUrl, "DoGetReceiptInfo", "sendGetReceiptInfo", id);
+            var info = await Call(_program, "DoGetReceiptInfo", "sendGetReceiptInfo", id);
             Assert.True(info.GetProperty("Status").GetBoolean());
             Assert.Equal(System.Text.Json.JsonValueKind.Null, info.GetProperty("DeviceResult").ValueKind);
 
-            var data = await Call(_program.ProgramUrl, "DoGetReceiptAdditionalData", "sendGetReceiptAdditionalData", id);
+            var data = await Call(_program, "DoGetReceiptAdditionalData", "sendGetReceiptAdditionalData", id);
             Assert.True(data.GetProperty("Status").GetBoolean());
             Assert.Equal(0, data.GetProperty("Result").GetArrayLength());
         }
@@ -87,7 +87,7 @@ namespace DeviceIntegrator.Tests.Jobs.Receipt
         [InlineData("DoGetReceiptAdditionalData", "sendGetReceiptAdditionalData")]
         public async Task EmptyTransactionId_IsAnInvalidArgument(string method, string reply)
         {
-            var answer = await Call(_program.ProgramUrl, method, reply, " ");
+            var answer = await Call(_program, method, reply, " ");
 
             Assert.False(answer.GetProperty("Status").GetBoolean());
             Assert.Equal("TP99", answer.GetProperty("FailureReason").GetString());

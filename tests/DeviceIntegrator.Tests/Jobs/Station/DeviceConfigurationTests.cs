@@ -19,12 +19,11 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task DoDownloadConfiguration_AnswersWhatPosWebServes()
         {
-            var dataFile = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "..", "stubs", "PosWeb", "posweb.data.json");
-            var served = JsonDocument.Parse(File.ReadAllText(dataFile), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })
+            var served = JsonDocument.Parse(File.ReadAllText(RunningProgram.PosWebSample), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip })
                 .RootElement.GetProperty("DevicesConfiguration").EnumerateArray()
                 .Select(x => x.GetProperty("Key").GetString() + "=" + x.GetProperty("Value").GetString()).OrderBy(x => x);
 
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var answer = await client.Call("DoDownloadConfiguration", "sendDownloadConfigurationResult");
 
             Assert.True(answer.GetProperty("Status").GetBoolean());
@@ -35,7 +34,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task DoGetDevicesConfiguration_ListsTheDevicesOfDoGetDevices_WithTheSelectedOneFlagged()
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var devices = await client.Connection.InvokeAsync<JsonElement>("DoGetDevices");
             var printers = await client.Call("DoGetAvailablePrinters", "sendGetAvailablePrintersResult");
             var answer = await client.Call("DoGetDevicesConfiguration", "sendGetDevicesConfigurationResult");
@@ -69,7 +68,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [InlineData("FingerprintReader", false)]
         public async Task CheckIfDeviceIsSelected_FollowsThePosWebSelection(string kind, bool selected)
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             Assert.Equal(selected, await client.Connection.InvokeAsync<bool>("CheckIfDeviceIsSelected", new { Device = kind }));
         }
     }

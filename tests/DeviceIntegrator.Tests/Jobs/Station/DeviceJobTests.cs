@@ -24,7 +24,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
             var lockerId = Random.Shared.NextInt64(100000, 999999);
             var card = (lockerId * 7).ToString();
             var assignment = new { CardNumber = card, LockerId = lockerId, UserId = 5L, UserFirstName = "Anna", UserLastName = "Nowak", LockerNumber = "Station-" + lockerId };
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
 
             Assert.True((await client.Call("DoAssignCard", "sendAssignCardResult", assignment)).GetProperty("Status").GetBoolean());
 
@@ -43,7 +43,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
             Assert.Equal(JsonValueKind.Null, info.GetProperty("LockerDto").ValueKind);
         }
 
-        private static async Task<JsonElement[]> UsedLockers(NotificationClient client)
+        private static async Task<JsonElement[]> UsedLockers(HubClient client)
         {
             var answer = await client.Call("DoGetUsedLockers", "sendGetUsedLockersResult");
             Assert.True(answer.GetProperty("Status").GetBoolean());
@@ -53,7 +53,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task DoPrintCard_PrintsOnTheVirtualZebra()
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var answer = await client.Call("DoPrintCard", "sendPrintCardResult",
                 new { ClubName = "Station club", UserId = 1001L, UserFirstName = "Anna", UserLastName = "Nowak", CardNumber = "70001", UserBirthDate = new DateTime(1985, 1, 1) });
 
@@ -63,7 +63,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task SignaturePad_ChecksShowsAndClosesTheForm_AndRelaysTheSignature()
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var check = await client.Call("DoCheckSignatureReader", "sendCheckSignatureReaderResult");
             Assert.True(check.GetProperty("Status").GetBoolean());
             Assert.True(check.GetProperty("Connected").GetBoolean());
@@ -78,7 +78,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task DocumentScanner_IsConnected_AndTheVirtualScanAnswersNoFailure()
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var check = await client.Call("DoCheckDocumentScanner", "sendCheckDocumentScannerResult");
             Assert.True(check.GetProperty("Status").GetBoolean());
             Assert.True(check.GetProperty("Connected").GetBoolean());
@@ -96,7 +96,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [InlineData("DoDetachCard", "sendDetachCardResult", ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown)]
         public async Task AMissingArgument_IsAnsweredWithTheDevicesErrorCode(string method, string answerEvent, ErrorPrefixEnum prefix, ErrorCodeEnum code)
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var answer = await client.Call(method, answerEvent, new object[] { null });
 
             Assert.False(answer.GetProperty("Status").GetBoolean());

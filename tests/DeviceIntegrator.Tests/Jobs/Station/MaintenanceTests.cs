@@ -27,7 +27,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         public async Task DoLog_WritesTheClientsTextToTheLog_ButNotABlankOne()
         {
             var text = "Station client says " + Guid.NewGuid();
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             await client.Connection.InvokeAsync("DoLog", new { Message = "   " });
             await client.Connection.InvokeAsync("DoLog", new { Message = text });
 
@@ -38,7 +38,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task DoAcceptDiUpdate_Acknowledges_AndStartsNoUpdateWhenPosWebHasNone()
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var answer = await client.Call("DoAcceptDiUpdate", "doAcceptDiUpdateResult");
 
             Assert.True(answer.GetProperty("Status").GetBoolean());
@@ -49,7 +49,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Fact]
         public async Task RestartApplication_InConsoleMode_OnlyAsksForAManualRestart()
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var failure = client.Listen("sendGetAvailablePrintersResult");
             await client.Connection.InvokeAsync("RestartApplication");
 

@@ -11,20 +11,19 @@ namespace DeviceIntegrator.Tests.Jobs.Station
     [Collection(RunningProgramCollection.Name)]
     public sealed class StationContextTests
     {
-        private static readonly string StationFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Quaratro", "VelvoLix");
         private readonly RunningProgram _program;
 
         public StationContextTests(RunningProgram program) => _program = program;
 
         private static JsonElement StationFile() =>
-            JsonDocument.Parse(File.ReadAllText(Path.Combine(StationFolder, "app.cfg.json"))).RootElement;
+            JsonDocument.Parse(File.ReadAllText(Path.Combine(RunningProgram.StationFolder, "app.cfg.json"))).RootElement;
 
         private static string Version => typeof(DeviceIntegrator.Startup).Assembly.GetName().Version.ToString();
 
         [Fact]
         public async Task ApplicationHub_GetApplicationContext_ReturnsTheStationFile()
         {
-            await using var client = await NotificationClient.Open(_program, "/applicationHub");
+            await using var client = await HubClient.Open(_program, "/applicationHub");
             var context = await client.Connection.InvokeAsync<JsonElement>("GetApplicationContext");
 
             var file = StationFile();
@@ -40,7 +39,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [InlineData("OnReconnected", "diReconnect")]
         public async Task NotificationHub_SendsTheStationContextInShortKeys(string method, string answerEvent)
         {
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             var context = await client.Call(method, answerEvent);
 
             var file = StationFile();
@@ -55,7 +54,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         {
             var before = StationFile();
             var host = new Uri(before.GetProperty("Host").GetString());
-            var snDat = Path.Combine(StationFolder, "SN.dat");
+            var snDat = Path.Combine(RunningProgram.StationFolder, "SN.dat");
             var snDatBefore = File.Exists(snDat) ? File.ReadAllText(snDat) : null;
             object Request(string company, string club) => new
             {
@@ -67,7 +66,7 @@ namespace DeviceIntegrator.Tests.Jobs.Station
                 EndpointId = before.GetProperty("EndpointId").GetString(),
             };
 
-            await using var client = await NotificationClient.Open(_program);
+            await using var client = await HubClient.Open(_program);
             try
             {
                 var answer = await client.Call("DoSaveConfig", "sendSaveConfigResult", Request("Station company", " 42 "));

@@ -1,29 +1,27 @@
 using System;
+using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
-using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace DeviceIntegrator.Tests.Jobs.Station
+namespace DeviceIntegrator.Tests.Host
 {
     /// <summary>
-    /// A station web client on one hub: it sends PascalCase payloads, as the hubs read them, and waits for one answer event.
+    /// A station web client on one hub of the program: it sends PascalCase payloads, as the hubs read them, and waits for one answer event.
     /// </summary>
-    internal sealed class NotificationClient : IAsyncDisposable
+    internal sealed class HubClient : IAsyncDisposable
     {
-        private readonly HubConnection _connection;
+        private HubClient(HubConnection connection) => Connection = connection;
 
-        private NotificationClient(HubConnection connection) => _connection = connection;
+        public HubConnection Connection { get; }
 
-        public HubConnection Connection => _connection;
-
-        public static async Task<NotificationClient> Open(RunningProgram program, string hub = "/notificationHub")
+        public static async Task<HubClient> Open(RunningProgram program, string hub = "/notificationHub")
         {
             var connection = new HubConnectionBuilder().WithUrl(program.ProgramUrl + hub)
                 .AddJsonProtocol(o => o.PayloadSerializerOptions.PropertyNamingPolicy = null).Build();
             await connection.StartAsync();
-            return new NotificationClient(connection);
+            return new HubClient(connection);
         }
 
         /// <summary>
@@ -32,15 +30,16 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         public async Task<JsonElement> Call(string method, string answerEvent, params object[] args)
         {
             var answer = Listen(answerEvent);
-            await _connection.SendCoreAsync(method, args);
+            await Connection.SendCoreAsync(method, args);
             return await answer.WaitAsync(TimeSpan.FromSeconds(20));
         }
 
+        /// <summary>The first payload of the event from now on.</summary>
         public Task<JsonElement> Listen(string answerEvent)
         {
             var answer = new TaskCompletionSource<JsonElement>(TaskCreationOptions.RunContinuationsAsynchronously);
             IDisposable subscription = null;
-            subscription = _connection.On<JsonElement>(answerEvent, payload =>
+            subscription = Connection.On<JsonElement>(answerEvent, payload =>
             {
                 subscription.Dispose();
                 answer.TrySetResult(payload);
@@ -48,6 +47,13 @@ namespace DeviceIntegrator.Tests.Jobs.Station
             return answer.Task;
         }
 
-        public ValueTask DisposeAsync() => _connection.DisposeAsync();
+        /// <summary>The JSON a stand-in answers on a GET of the url (its /stub/... routes).</summary>
+        public static async Task<JsonElement> Get(string url)
+        {
+            using var client = new HttpClient();
+            return JsonDocument.Parse(await client.GetStringAsync(url)).RootElement;
+        }
+
+        public ValueTask DisposeAsync() => Connection.DisposeAsync();
     }
 }
