@@ -40,7 +40,6 @@ public sealed class PosWebData
     private readonly List<ConfirmPayment> _confirmations = new();
     private readonly Dictionary<Guid, JsonElement> _environmentInformation = new();
     private readonly List<DeviceStatusNotification> _deviceStatuses = new();
-    private readonly List<JsonElement> _espagoResults = new();
 
     public static PosWebData Load(string path) =>
         JsonSerializer.Deserialize<PosWebData>(File.ReadAllText(path), new JsonSerializerOptions(JsonSerializerDefaults.Web) { ReadCommentHandling = JsonCommentHandling.Skip });
@@ -54,8 +53,6 @@ public sealed class PosWebData
     public void Add(ConfirmPayment confirmation) { lock (_sync) _confirmations.Add(confirmation); }
 
     public void Add(DeviceStatusNotification status) { lock (_sync) _deviceStatuses.Add(status); }
-
-    public void AddEspagoResult(JsonElement result) { lock (_sync) _espagoResults.Add(result); }
 
     /// <summary>The latest information of an endpoint replaces the one it sent before.</summary>
     public void StoreEnvironmentInformation(Guid endpointId, JsonElement information)
@@ -72,7 +69,6 @@ public sealed class PosWebData
                 Confirmations = _confirmations.ToList(),
                 EnvironmentInformation = _environmentInformation.Values.ToList(),
                 DeviceStatuses = _deviceStatuses.ToList(),
-                EspagoResults = _espagoResults.ToList(),
             };
     }
 

@@ -96,13 +96,6 @@ api.MapGet("ClubMember/GetUserAvatarBase64", (long userId) =>
     return m == null ? Results.NotFound() : Results.Json(new { Avatar = new { Data = m.Avatar } });
 });
 
-// The back request URL EspagoPaymentRequest hands to Espago: Espago posts the payment result here.
-api.MapPost("espago/notifypaymentresult", (JsonElement result) =>
-{
-    data.AddEspagoResult(result);
-    return Results.Ok();
-});
-
 // AvailableUpdateProvider: requested from {Host} + IUpdateSettings.CurrentVersionCheckUrl, so
 // its path comes from the data file. No update is an empty answer, which the caller reads as none.
 if (!string.IsNullOrEmpty(data.Update?.CheckPath))
