@@ -1,5 +1,5 @@
 // Stand-in for the Nets BAXI terminal SDK (a payment terminal): the BaxiCtrl control (a plain class
-// here), answering as a control with no terminal attached; Raise* methods fire its events on demand.
+// here), answering as a control with no terminal attached.
 using System;
 using BaxiEcrGui;
 
@@ -134,12 +134,7 @@ namespace BBS.BAXI
 
         public bool ActivateCompanion(string address) => false;
 
-        public void RaiseDisplayText(string text) => OnDisplayText?.Invoke(this, new DisplayTextEventArgs { DisplayText = text });
-        public void RaiseTerminalReady() => OnTerminalReady?.Invoke(this, new TerminalReadyEventArgs());
-        public void RaisePrintText(string text) => OnPrintText?.Invoke(this, new PrintTextEventArgs { PrintText = text });
-        public void RaiseLocalMode(LocalModeEventArgs args) => OnLocalMode?.Invoke(this, args);
-        public void RaiseError(int errorCode, string errorString) => OnError?.Invoke(this, new BaxiErrorEventArgs { ErrorCode = errorCode, ErrorString = errorString });
-        public void RaiseJsonReceived(string json) => OnJsonReceived?.Invoke(this, new JsonReceivedArgs { JsonString = json });
+        private void RaiseError(int errorCode, string errorString) => OnError?.Invoke(this, new BaxiErrorEventArgs { ErrorCode = errorCode, ErrorString = errorString });
 
         private int RejectNotActive()
         {

@@ -1,16 +1,11 @@
-// Stand-in for the Elavon Smartlink Pro ECR utility COM library (a payment terminal): the address,
-// certificate path and event server are kept here; no terminal is ever reachable.
+// Stand-in for the Elavon Smartlink Pro ECR utility COM library (a payment terminal): no terminal is
+// ever reachable, so what it is told about one changes nothing.
 using System.Net.Sockets;
 
 namespace ECRUtilATLLib
 {
-    /// <summary>What the library was told about the terminal, shared by its classes as in the COM library.</summary>
     internal static class Terminal
     {
-        public static string IPAddress { get; set; }
-        public static string SslCertificatePath { get; set; }
-        public static bool EventServerRunning { get; set; }
-
         /// <summary>
         /// The answer of a request that needs the terminal: nothing is attached, so the connection is refused.
         /// </summary>
@@ -22,21 +17,29 @@ namespace ECRUtilATLLib
     {
         public string IPAddressIn { get; set; }
 
-        public void SetIPAddress() => Terminal.IPAddress = IPAddressIn;
+        public void SetIPAddress()
+        {
+        }
     }
 
     public class SSLCertificateClass
     {
         public string PathIn { get; set; }
 
-        public void SetPath() => Terminal.SslCertificatePath = PathIn;
+        public void SetPath()
+        {
+        }
     }
 
     public class TerminalEventClass
     {
-        public void StartServer() => Terminal.EventServerRunning = true;
+        public void StartServer()
+        {
+        }
 
-        public void StopServer() => Terminal.EventServerRunning = false;
+        public void StopServer()
+        {
+        }
     }
 
     public class StatusClass

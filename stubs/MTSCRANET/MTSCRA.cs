@@ -69,17 +69,13 @@ namespace MTSCRANET
             RaiseDeviceConnectionStateChanged(MTConnectionState.Disconnected);
         }
 
-        public void RaiseDeviceList(MTConnectionType connectionType, List<MTDeviceInformation> deviceList)
+        private void RaiseDeviceList(MTConnectionType connectionType, List<MTDeviceInformation> deviceList)
             => OnDeviceList?.Invoke(this, connectionType, deviceList);
 
-        public void RaiseDeviceConnectionStateChanged(MTConnectionState state)
+        private void RaiseDeviceConnectionStateChanged(MTConnectionState state)
         {
             _state = state;
             OnDeviceConnectionStateChanged?.Invoke(this, state);
         }
-
-        public void RaiseCardDataState(MTCardDataState state) => OnCardDataState?.Invoke(this, state);
-
-        public void RaiseDataReceived(IMTCardData cardData) => OnDataReceived?.Invoke(this, cardData);
     }
 }

@@ -80,10 +80,6 @@ namespace wgssSTU
         public void disconnect()
         {
         }
-
-        public void RaisePenData(IPenData penData) => onPenData?.Invoke(penData);
-
-        public void RaiseGetReportException(ITabletEventsException exception) => onGetReportException?.Invoke(exception);
     }
 
     public enum Scale
