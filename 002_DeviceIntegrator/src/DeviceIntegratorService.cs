@@ -70,6 +70,9 @@ namespace DeviceIntegrator
             var services = new StructureMapContainerFactory(Container);
             // Registers code-page encodings, which .NET 8 does not provide by default.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            // Sets the working directory before the host is built, so that the host's content root
+            // and relative paths such as appsettings.json resolve beside the executable.
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
             _host = CreateHostBuilder(services).Build();
 
             using var d = LoggingManager.SetLogFileScope(LogFile.Application);
@@ -85,9 +88,6 @@ namespace DeviceIntegrator
 
                 SetApplicationCulture();
 
-                // Sets the working directory before the bootstrapper so relative paths such as
-                // appsettings.json resolve beside the executable.
-                Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
                 using var service = new DeviceIntegratorService();
 
                 if (args.Contains("noservice") || Environment.UserInteractive)
