@@ -100,7 +100,7 @@ public class LogsMaintenanceService
             var path = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
             // Fixed folder under the common application data folder; it must match where NLog
             // writes the dated log folders.
-            logsFolder = Path.Combine(path, @"Quaratro\VelvoLix\Logs\DeviceIntegrator");
+            logsFolder = Path.Combine(path, "Quaratro", "VelvoLix", "Logs", "DeviceIntegrator");
             return true;
         }
         catch (Exception ex)
