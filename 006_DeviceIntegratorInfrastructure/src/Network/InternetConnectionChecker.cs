@@ -29,7 +29,8 @@ namespace DeviceIntegrator.Infrastructure.Network
 
         public async Task<ConnectionState> CheckInternetConnectionAsync()
         {
-            if (!_stationContextProvider.Get().TryGetPosWebApiUri(out var posWebApiUri))
+            var stationContext = _stationContextProvider.Get();
+            if (string.IsNullOrWhiteSpace(stationContext?.Host) || !stationContext.TryGetPosWebApiUri(out var posWebApiUri))
             {
                 return ConnectionState.Unknown;
             }
