@@ -36,7 +36,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
         }
 
         /// <summary>
-        /// This only validates the address and opens no connection.
+        /// This only validates and stores the address and opens no connection.
         /// </summary>
         public override void Initialize(string address)
         {
@@ -44,6 +44,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
             {
                 throw new InvalidOperationException("Unable to connect, invalid TCP/IP connection address.");
             }
+
+            Address = address;
         }
 
         protected bool TryParseConfiguration(string ipAddressWithPort, out ChannelConfiguration configuration)
