@@ -41,30 +41,14 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command
             return checkSum;
         }
 
-        /// <summary>
-        /// Keeps bytes up to the first zero, which removes the zero padding left from the 1024-byte
-        /// read buffers.
-        /// </summary>
         protected byte[] GetResponse(NetworkStream networkStream)
         {
-            var rawData = ReadMessage(networkStream);
-
-            var z = 0;
-            for (var i = 0; i < rawData.Length; i++)
-            {
-                if (rawData[i] == 0)
-                    break;
-                z++;
-            }
-
-            var data = new byte[z];
-            Array.Copy(rawData, data, z);
-            return data;
+            return ReadMessage(networkStream);
         }
 
         /// <summary>
-        /// Reads until a buffer holds ETX (3) or the stream returns 0 bytes. Each whole 1024-byte
-        /// buffer is appended, padding included.
+        /// Reads until the bytes read hold ETX (3) or the stream returns 0 bytes, and appends only
+        /// the bytes read.
         /// </summary>
         private static byte[] ReadMessage(NetworkStream networkStream)
         {
@@ -81,14 +65,14 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command
                     break;
                 }
 
-                messageCollection.AddRange(response);
-                for (var i = 0; i < response.Length; i++)
+                messageCollection.AddRange(response.Take(n));
+                for (var i = 0; i < n; i++)
                 {
                     if (response[i] == 3)
                     {
-                        // If ETX is the last byte in the buffer, the LRC has not arrived yet, so
-                        // one more byte is read to finish the frame.
-                        if (i == response.Length - 1)
+                        // If ETX is the last byte read, the LRC has not arrived yet, so one more
+                        // byte is read to finish the frame.
+                        if (i == n - 1)
                         {
                             networkStream.Read(response, 0, 1);
                             messageCollection.Add(response[0]);
