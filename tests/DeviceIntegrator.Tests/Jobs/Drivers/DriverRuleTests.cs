@@ -1,3 +1,8 @@
+using System.Collections.Concurrent;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Tests.Host;
@@ -50,6 +55,42 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             // The locker manager wraps the communication failure in its device exception.
             Assert.False(lockers.GetProperty("Status").GetBoolean());
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown), lockers.GetProperty("FailureReason").GetString());
+        }
+    }
+
+    [Collection(GatLockCollection.Name)]
+    public sealed class GatLockerRuleTests
+    {
+        private readonly GatLockProgram _program;
+
+        public GatLockerRuleTests(GatLockProgram program) => _program = program;
+
+        [Fact]
+        public async Task DetachCard_SendsLoeschen_WithTheIdTheControllerHoldsForTheLocker()
+        {
+            // The test plays the controller: it holds locker 12 for card 123 (7b) under the ID 4711 and keeps each request.
+            using var controller = new TcpListener(IPAddress.Loopback, GatLockProgram.LockPort);
+            controller.Start();
+            var requests = new ConcurrentQueue<string>();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    using var client = await controller.AcceptTcpClientAsync();
+                    using var reader = new StreamReader(client.GetStream());
+                    var request = "";
+                    for (string line; !request.Contains("</GANTNER>") && (line = await reader.ReadLineAsync()) != null;) request += line;
+                    requests.Enqueue(request);
+                    var reply = request.Contains("<LOESCHEN>") ? "<LOESCHEN/>"
+                        : "<BELEGUNGSLISTE><BELEGUNG><ID>4711</ID><DATENTRAEGER>7b</DATENTRAEGER><SCHRANK>12</SCHRANK></BELEGUNG></BELEGUNGSLISTE>";
+                    await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes($"<GANTNER>{reply}</GANTNER>"));
+                }
+            });
+            await using var nh = await HubClient.Open(_program);
+            var detach = await nh.Call("DoDetachCard", "sendDetachCardResult", new { CardNumber = "123", LockerId = 5L, LockerNumber = "12" });
+
+            Assert.True(detach.GetProperty("Status").GetBoolean());
+            Assert.Contains(requests, r => r.Contains("<LOESCHEN>") && r.Contains("<ID>4711</ID>"));
         }
     }
 }

@@ -50,6 +50,25 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         }
     }
 
+    /// <summary>
+    /// The program with the GantnerLockerManager on the XML protocol, its controller at LockPort, where the
+    /// test plays it.
+    /// </summary>
+    public sealed class GatLockProgram : RunningProgram
+    {
+        public static readonly int LockPort = FreePort();
+        private static readonly string DataFile = TestDataFile("Jobs/Drivers/posweb.gat.json", ("LockPort", LockPort));
+
+        // The PosWeb stand-in has read its data file once the program has started.
+        public GatLockProgram() : base(DataFile, new Dictionary<string, string>()) => File.Delete(DataFile);
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class GatLockCollection : ICollectionFixture<GatLockProgram>
+    {
+        public const string Name = "GAT locker program";
+    }
+
     [CollectionDefinition(Name, DisableParallelization = true)]
     public sealed class GateDownCollection : ICollectionFixture<GateDownProgram>
     {

@@ -64,9 +64,9 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
             Logger.Info($"GatLockXmlProtocol.DetachCard:: Trying to detach the card number {cardNumber} from the locker ID {locker.LockerId}.");
             try
             {
-                var operationId = locker.OperationId;
-                // When no operation ID is stored, nothing is sent and the call returns without
-                // error.
+                var operationId = locker.OperationId ?? GetLockerInfoByLockerNumber(locker.LockerNumber)?.OperationId;
+                // When the controller holds no occupancy of the locker, nothing is sent and the
+                // call returns without error.
                 if (operationId != null)
                 {
                     var dataXml = "<GANTNER> \r\n" +
@@ -167,7 +167,8 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
                             new
                             {
                                 CardNumber = x.Element("DATENTRAEGER").Value.ToString(CultureInfo.InvariantCulture),
-                                LockNumber = x.Element("SCHRANK").Value.ToString(CultureInfo.InvariantCulture)
+                                LockNumber = x.Element("SCHRANK").Value.ToString(CultureInfo.InvariantCulture),
+                                OperationId = (long?)x.Element("ID")
                             });
 
             var list = new List<LockerDto>();
@@ -177,7 +178,8 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
                 var o = new LockerDto()
                 {
                     CardNumber = element.CardNumber,
-                    LockerNumber = element.LockNumber
+                    LockerNumber = element.LockNumber,
+                    OperationId = element.OperationId
                 };
 
                 list.Add(o);
