@@ -1,9 +1,17 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using DeviceIntegrator.Devices.TransactionTerminal;
 using DeviceIntegrator.Devices.TransactionTerminal.ElavonProtocol.Dto;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Display;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Enums;
+using DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Straal;
 using DeviceIntegrator.Infrastructure.Devices;
 using Xunit;
@@ -12,6 +20,8 @@ namespace DeviceIntegrator.Tests.Terminals
 {
     public class McxTests
     {
+        public McxTests() => Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
         [Fact]
         public void Request_IsFramedBySTXAndETX_WithFieldSeparators_AndAnXorChecksumAfterSTX()
         {
@@ -54,6 +64,73 @@ namespace DeviceIntegrator.Tests.Terminals
             Assert.IsType<StraalTransactionTerminal>(terminal);
             Assert.True(terminal.Initialize());
             Assert.Throws<System.Net.Sockets.SocketException>(() => terminal.CheckTerminalStatus());
+        }
+
+        [Fact]
+        public void Mcx_IsConfigured_AndItsStatusCheckAsksTheTerminal()
+        {
+            using var played = Terminal((int)TransactionStatus.Idle);
+            var container = TerminalHost.Start("McxTerminalIpProvider", ("CreditCardTerminalIpAddress", "127.0.0.1:" + ((IPEndPoint)played.LocalEndpoint).Port));
+            var terminal = container.GetInstance<IDeviceFactory>().Create<ITransactionTerminal>("McxTerminalIpProvider");
+
+            Assert.True(terminal.IsConfigured);
+            Assert.True(terminal.CheckTerminalStatus());
+        }
+
+        [Fact]
+        public void McxPurchase_PassesWaitCard_WhoseStatusReplyHasTheChecksumZero()
+        {
+            // "20|0|1" (WaitCard) XORs to 0x00.
+            using var played = Terminal((int)TransactionStatus.Idle, (int)TransactionStatus.WaitCard, (int)TransactionStatus.WaitTrEnd);
+            var container = TerminalHost.Start("McxTerminalIpProvider", ("CreditCardTerminalIpAddress", "127.0.0.1:" + ((IPEndPoint)played.LocalEndpoint).Port));
+            var executor = container.GetInstance<IMcxTransactionExecutor>();
+            var states = new List<short>();
+            executor.TerminalStatusChanged += (_, e) => states.Add(e.StateOut);
+
+            Assert.NotNull(executor.PerformTransaction(new TransactionDto(new[] { "Payment-M1" }, 12.5m)));
+            Assert.Equal(new[] { (short)PedState.StateWaitingCard, (short)TransactionStatus.WaitTrEnd.MapToOutputState() }, states);
+        }
+
+        /// <summary>
+        /// The test plays the MCX terminal on a free loopback port, each connection on its own: a status
+        /// request is answered with the next of the statuses, any other request is refused.
+        /// </summary>
+        private static TcpListener Terminal(params int[] statuses)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var next = new ConcurrentQueue<int>(statuses);
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var client = await listener.AcceptTcpClientAsync();
+                    _ = Task.Run(() =>
+                    {
+                        using var _ = client;
+                        var stream = client.GetStream();
+                        var request = new List<byte>();
+                        for (int b; (b = stream.ReadByte()) >= 0;)
+                        {
+                            request.Add((byte)b);
+                            // A request ends with ETX and its checksum.
+                            if (request.Count < 2 || request[^2] != 0x03) continue;
+                            var function = Encoding.ASCII.GetString(request.ToArray(), 1, 2);
+                            stream.Write(Frame(function == "20" && next.TryDequeue(out var status) ? $"20|0|{status}" : function + "|1"));
+                            request.Clear();
+                        }
+                    });
+                }
+            });
+            return listener;
+        }
+
+        /// <summary>STX, the fields ('|' separates them), ETX and the XOR of all after STX.</summary>
+        private static byte[] Frame(string fields)
+        {
+            var frame = Encoding.ASCII.GetBytes("\x02" + fields.Replace('|', '\x1C') + "\x03").ToList();
+            frame.Add(frame.Skip(1).Aggregate((byte)0, (x, y) => (byte)(x ^ y)));
+            return frame.ToArray();
         }
     }
 }

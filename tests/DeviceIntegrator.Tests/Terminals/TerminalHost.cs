@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using DeviceIntegrator.Devices.RdlcPrinting;
 using DeviceIntegrator.Devices.TransactionTerminal;
 using DeviceIntegrator.Infrastructure.Configuration;
 using DeviceIntegrator.Infrastructure.Configuration.Attributes;
@@ -13,8 +14,8 @@ namespace DeviceIntegrator.Tests.Terminals
 {
     /// <summary>
     /// The program's start in small: Infrastructure and the Devices' dependencies registered as the
-    /// service does, the terminals' settings made from the given device configuration, the devices
-    /// registered by name, and the configured devices initialized.
+    /// service does, the terminals' and the report printing's settings made from the given device
+    /// configuration, the devices registered by name, and the configured devices initialized.
     /// </summary>
     internal static class TerminalHost
     {
@@ -45,7 +46,7 @@ namespace DeviceIntegrator.Tests.Terminals
 
             var factory = container.GetInstance<IConfigurationFactory>();
             foreach (var settings in devices.SafeGetTypes().Where(t => t.IsInterface && t.HasCustomAttribute<SettingsAttribute>()
-                         && t.Namespace.StartsWith("DeviceIntegrator.Devices.TransactionTerminal")))
+                         && (t.Namespace.StartsWith("DeviceIntegrator.Devices.TransactionTerminal") || t == typeof(IRdlcPrintSettings))))
                 container.Configure(x => x.For(settings).Use(factory.Create(settings)));
             container.RegisterDevicesInAssemblies(devices);
 
