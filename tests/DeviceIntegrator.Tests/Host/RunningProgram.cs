@@ -26,6 +26,7 @@ namespace DeviceIntegrator.Tests.Host
         private static readonly DirectoryInfo BinFolder = new(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
         private readonly string _backupSuffix = ".bak-" + Guid.NewGuid().ToString("N");
         private readonly StringBuilder _output = new();
+        private readonly string _posWebData;
         private readonly Process _posWeb;
         private readonly Process _program;
         private readonly List<Process> _standIns = new();
@@ -40,6 +41,7 @@ namespace DeviceIntegrator.Tests.Host
         /// </summary>
         protected RunningProgram(string posWebData, IDictionary<string, string> environment, params (string Project, string Arguments)[] standIns)
         {
+            _posWebData = posWebData;
             PosWebUrl = "http://127.0.0.1:" + FreePort();
             var port = FreePort();
             ProgramUrl = "http://127.0.0.1:" + port;
@@ -184,6 +186,11 @@ namespace DeviceIntegrator.Tests.Host
                 {
                     File.Move(path + _backupSuffix, path);
                 }
+            }
+            // A data file under the temp folder is a TestDataFile copy.
+            if (_posWebData?.StartsWith(Path.GetTempPath()) == true)
+            {
+                File.Delete(_posWebData);
             }
         }
     }

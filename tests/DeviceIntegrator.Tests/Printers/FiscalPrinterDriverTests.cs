@@ -19,9 +19,17 @@ using Xunit;
 
 namespace DeviceIntegrator.Tests.Printers
 {
-    public class FiscalPrinterDriverTests
+    public class FiscalPrinterDriverTests : IDisposable
     {
+        private readonly string _chdFolder = Path.Combine(Path.GetTempPath(), "di-chd-tests-" + Path.GetRandomFileName());
+
         public FiscalPrinterDriverTests() => System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_chdFolder))
+                Directory.Delete(_chdFolder, true);
+        }
 
         [Fact]
         public void DatecsReceipt_SplitsLongNames_AndPaysCashCardThenTheRestAsOther()
@@ -68,7 +76,7 @@ namespace DeviceIntegrator.Tests.Printers
         [InlineData(CHDProtocol.FPrintBulgaria, "1,0,0042,0,Ok;\n1,0,0043,7,Err;\n", true, 1, "Input file syntax error")]
         public void ChdResultFile_DecidesTheReportOutcome_PerProtocol(CHDProtocol protocol, string content, bool error, int code, string message)
         {
-            var dir = Path.Combine(Path.GetTempPath(), "di-chd-tests-" + Path.GetRandomFileName());
+            var dir = _chdFolder;
             Directory.CreateDirectory(Path.Combine(dir, "Archive"));
             Directory.CreateDirectory(Path.Combine(dir, "out"));
             File.WriteAllText(Path.Combine(dir, "chd_fdrv.ini"), "ResultFileName = result.res\r\n");

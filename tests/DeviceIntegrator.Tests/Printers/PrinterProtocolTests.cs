@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Abstractions;
 using System.Linq;
@@ -13,9 +14,15 @@ using Xunit;
 
 namespace DeviceIntegrator.Tests.Printers
 {
-    public class PrinterProtocolTests
+    public class PrinterProtocolTests : IDisposable
     {
         private static readonly string Dir = Path.Combine(Path.GetTempPath(), "di-printer-tests-" + Path.GetRandomFileName());
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Dir))
+                Directory.Delete(Dir, true);
+        }
 
         [Theory]
         [InlineData("#n", false, "1B 50 23 6E 1B 5C")]

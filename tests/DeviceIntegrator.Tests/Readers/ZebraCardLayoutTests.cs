@@ -9,9 +9,15 @@ using Xunit;
 
 namespace DeviceIntegrator.Tests.Readers
 {
-    public class ZebraCardLayoutTests
+    public class ZebraCardLayoutTests : IDisposable
     {
         private static readonly string Dir = Path.Combine(Path.GetTempPath(), "di-zebra-tests-" + Path.GetRandomFileName());
+
+        public void Dispose()
+        {
+            if (Directory.Exists(Dir))
+                Directory.Delete(Dir, true);
+        }
 
         [Theory]
         [InlineData("card", PrintCardStatus.OK)]

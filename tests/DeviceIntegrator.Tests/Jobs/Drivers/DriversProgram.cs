@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     /// 04A1B2C3 on it) and the BenefitReader on the SerialDevice stand-in, linked as COM87 in the
     /// program's working folder.
     /// </summary>
-    public sealed class DriversProgram : RunningProgram
+    public sealed class DriversProgram : RunningProgram, IDisposable
     {
         public const int ComPort = 87;
         private static readonly int GatePort = FreePort();
@@ -25,8 +25,20 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         public DriversProgram() : base(Data(GatePort), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder },
             ("GateService", $"--urls {GateUrl}"),
             ("PocketKeyReader", $"--port {PocketKeyPort} --card 04A1B2C3"),
-            ("SerialDevice", $"--link \"{Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort)}\""))
+            ("SerialDevice", $"--link \"{Link}\""))
         {
+        }
+
+        private static string Link => Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort);
+
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            File.Delete(Link);
+            if (Directory.Exists(PrintFolder))
+            {
+                Directory.Delete(PrintFolder, true);
+            }
         }
 
         public static string GateUrl => "http://127.0.0.1:" + GatePort;
