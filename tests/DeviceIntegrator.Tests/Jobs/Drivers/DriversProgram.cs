@@ -69,10 +69,10 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     public sealed class GatLockProgram : RunningProgram
     {
         public static readonly int LockPort = FreePort();
-        private static readonly string DataFile = TestDataFile("Jobs/Drivers/posweb.gat.json", ("LockPort", LockPort));
 
-        // The PosWeb stand-in has read its data file once the program has started.
-        public GatLockProgram() : base(DataFile, new Dictionary<string, string>()) => File.Delete(DataFile);
+        public GatLockProgram() : base(TestDataFile("Jobs/Drivers/posweb.gat.json", ("LockPort", LockPort)), new Dictionary<string, string>())
+        {
+        }
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]
