@@ -37,12 +37,15 @@ namespace DeviceIntegrator.Tests.Terminals
         [Theory]
         [InlineData("GeideaComTransactionTerminal", typeof(GeideaComTransactionTerminal))]
         [InlineData("GeideaTcpIpTransactionTerminal", typeof(GeideaTcpIpTransactionTerminal))]
-        public void SelectedByName_IsCreated_AndReportsFailedInitialization_WhenTheTerminalApiIsAbsent(string name, System.Type type)
+        public void SelectedByName_IsCreated_AndAnswersNotConnected_WithNoTerminalAttached(string name, System.Type type)
         {
-            var terminal = TerminalHost.Start(name).GetInstance<IDeviceFactory>().Create<ITransactionTerminal>(name);
+            // The TCP/IP terminal at this machine (port 6100), the serial one at COM0: neither opens.
+            var terminal = TerminalHost.Start(name, ("CreditCardTerminalIpAddress", "127.0.0.1")).GetInstance<IDeviceFactory>().Create<ITransactionTerminal>(name);
 
             Assert.IsType(type, terminal);
-            Assert.False(terminal.Initialize());
+            // The start only needs the connection check to run; the status check reports the terminal absent.
+            Assert.True(terminal.Initialize());
+            Assert.False(terminal.CheckTerminalStatus());
         }
     }
 }
