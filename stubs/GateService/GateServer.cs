@@ -103,15 +103,15 @@ public class GateServer
         }
     }
 
-    /// <summary>Opens (for seconds, 0 = until closed) or closes a gate; false for a gate with no name.</summary>
-    private bool SetGate(string name, bool open, int seconds)
+    /// <summary>Opens (for milliseconds, 0 = until closed) or closes a gate; false for a gate with no name.</summary>
+    private bool SetGate(string name, bool open, int milliseconds)
     {
         if (string.IsNullOrWhiteSpace(name))
             return false;
         if (!_gates.TryGetValue(name, out var gate))
             _gates[name] = gate = new Gate();
         gate.Open = open;
-        gate.OpenUntilUtc = open && seconds > 0 ? DateTime.UtcNow.AddSeconds(seconds) : null;
+        gate.OpenUntilUtc = open && milliseconds > 0 ? DateTime.UtcNow.AddMilliseconds(milliseconds) : null;
         return true;
     }
 
