@@ -12,6 +12,13 @@ public sealed record Payment(string PaymentKey, decimal Amount, bool RejectsNoti
 public sealed record ClubMember(long Id, string MemberNo, string FullName, string Address, string Street, string StreetAdditionalLine,
     string PostalCode, string City, string PersonalId, string Ruc, string Phone, string Email, string Avatar);
 
+public sealed record Company(string Name, string ClubNumber, string TaxId, string Street, string PostalCode, string City,
+    string State, string Country, string Phone, string IsoCurrencySymbol);
+
+public sealed record Station(Guid EndpointId, string Name);
+
+public sealed record VatRate(string Symbol, decimal Value);
+
 public sealed record AvailableUpdate(string CheckPath, string Version, string Url);
 
 public sealed record TerminalReceipt(string ReceiptAsString);
@@ -32,6 +39,11 @@ public sealed class PosWebData
     public List<Payment> Refunds { get; set; } = new();
     public List<ClubMember> ClubMembers { get; set; } = new();
     public Dictionary<string, string> RdlcFiles { get; set; } = new(StringComparer.OrdinalIgnoreCase);
+    public List<Company> Companies { get; set; } = new();
+    public List<Station> Stations { get; set; } = new();
+    public List<VatRate> VatRates { get; set; } = new();
+    // Stored documents by id, their bytes in Base64.
+    public Dictionary<string, string> Documents { get; set; } = new();
     public AvailableUpdate Update { get; set; }
 
     // Received from the station; the lock guards them since requests run in parallel.

@@ -96,6 +96,29 @@ api.MapGet("ClubMember/GetUserAvatarBase64", (long userId) =>
     return m == null ? Results.NotFound() : Results.Json(new { Avatar = new { Data = m.Avatar } });
 });
 
+// CompanyProvider: the company of the club named in the Club header.
+api.MapGet("Company/GetCompanyData", (HttpRequest request) =>
+{
+    var company = data.Companies.FirstOrDefault(c => c.ClubNumber == request.Headers["Club"].ToString());
+    return company == null ? Results.NotFound() : Results.Json(new { Company = company });
+});
+
+// StationNameProvider: the station's name by its endpoint id.
+api.MapGet("Station/GetStationName", (Guid endpointId) =>
+{
+    var station = data.Stations.FirstOrDefault(s => s.EndpointId == endpointId);
+    return station == null ? Results.NotFound() : Results.Json(new { station.Name });
+});
+
+// VatRatesProvider.
+api.MapGet("Sale/GetVatRates", () => Results.Json(new { data.VatRates }));
+
+// DocumentDownloader: the stored document's bytes.
+api.MapGet("FileStore/GetDocument", (long documentId) =>
+    data.Documents.TryGetValue(documentId.ToString(CultureInfo.InvariantCulture), out var document)
+        ? Results.Bytes(Convert.FromBase64String(document), "application/octet-stream")
+        : Results.NotFound());
+
 // AvailableUpdateProvider: requested from {Host} + IUpdateSettings.CurrentVersionCheckUrl, so
 // its path comes from the data file. No update is an empty answer, which the caller reads as none.
 if (!string.IsNullOrEmpty(data.Update?.CheckPath))
