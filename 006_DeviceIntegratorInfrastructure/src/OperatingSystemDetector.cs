@@ -24,7 +24,7 @@ public class OperatingSystemDetector : IOperatingSystemDetector
         var request = new GetRegistrySubKeyRequest(operationSystemInformationKey);
         // This request passes no create flag, but the provider shown falls back to CreateSubKey
         // when the open fails.
-        string currentOperatingSystem = _registry.Provide(request).Outcome.GetValueOrDefault("ProductName", String.Empty);
+        string currentOperatingSystem = _registry.Provide(request).Outcome?.GetValueOrDefault("ProductName", String.Empty) ?? String.Empty;
 
         return currentOperatingSystem.StartsWith(systemName);
     }

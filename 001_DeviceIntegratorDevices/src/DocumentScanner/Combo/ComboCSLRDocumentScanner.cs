@@ -124,6 +124,7 @@ namespace DeviceIntegrator.Devices.DocumentScanner.Combo
                 return false;
             }
 
+            processInner.WaitForExit();
             processInner.OutputDataReceived -= onDataReceived;
             return processInner.ExitCode >= 0;
         }
