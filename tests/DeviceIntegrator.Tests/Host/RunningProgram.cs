@@ -61,7 +61,9 @@ namespace DeviceIntegrator.Tests.Host
             {
                 foreach (var (project, arguments) in standIns)
                 {
-                    _standIns.Add(Start(Path.Combine(BuildFolder(Path.Combine("stubs", project)), project + ".dll"), arguments));
+                    // "Project/program": the stand-in's own program, where its process name matters.
+                    var program = project.Split('/');
+                    _standIns.Add(Start(Path.Combine(BuildFolder(Path.Combine("stubs", program[0])), program.Length > 1 ? program[1] : project + ".dll"), arguments));
                 }
                 _posWeb = Start(Path.Combine(BuildFolder(Path.Combine("stubs", "PosWeb")), "PosWeb.dll"), $"--urls {PosWebUrl} --data {posWebData ?? PosWebSample}");
                 _program = Start(Path.Combine(BuildFolder("002_DeviceIntegrator"), "DeviceIntegrator.dll"), "noservice", environment);
@@ -132,7 +134,7 @@ namespace DeviceIntegrator.Tests.Host
         {
             var process = new Process
             {
-                StartInfo = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
+                StartInfo = new ProcessStartInfo(dll.EndsWith(".dll") ? "dotnet" : dll, dll.EndsWith(".dll") ? $"\"{dll}\" {arguments}" : arguments)
                 {
                     WorkingDirectory = Path.GetDirectoryName(dll),
                     RedirectStandardInput = true,

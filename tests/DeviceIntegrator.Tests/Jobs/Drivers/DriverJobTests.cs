@@ -5,6 +5,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Tests.Host;
+using DeviceIntegrator.Tests.Jobs.Receipt;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
@@ -12,8 +13,8 @@ using Xunit;
 namespace DeviceIntegrator.Tests.Jobs.Drivers
 {
     /// <summary>
-    /// Ticket printing, gates, lockers, the PocketKey and Benefit readers through the running program and
-    /// the stand-ins DriversProgram starts.
+    /// Ticket printing, gates, lockers, the PocketKey and Benefit readers, the document scanner and the
+    /// FiscalWire receipt printer through the running program and the stand-ins DriversProgram starts.
     /// </summary>
     [Collection(DriversCollection.Name)]
     public sealed class DriverJobTests
@@ -162,6 +163,38 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             var scan = nh.Listen("sendBenefitCardScanResult");
             _program.Serial("benefit 12345678901;Jan Kowalski;2025-01-01;Gym;T1;S1");
             Assert.Equal("12345678901", (await scan.WaitAsync(TimeSpan.FromSeconds(20))).GetProperty("CardNumber").GetString());
+        }
+
+        [Fact]
+        public async Task DocumentScan_AnswersTheDocumentOnTheReader()
+        {
+            File.WriteAllText(DriversProgram.Document, "{\n  \"HasFirstPageData\": true,\n  \"FirstName\": \"Anna\",\n  \"LastName\": \"Nowak\",\n  \"DocumentNumber\": \"ABC123456\"\n}");
+            try
+            {
+                await using var nh = await HubClient.Open(_program);
+                var answer = await nh.Call("DoDocumentScan", "sendScanDocumentResult");
+
+                Assert.True(answer.GetProperty("Success").GetBoolean(), answer.ToString());
+                var data = answer.GetProperty("Data");
+                Assert.Equal(("Anna", "Nowak", "ABC123456"), (data.GetProperty("FirstName").GetString(), data.GetProperty("LastName").GetString(), data.GetProperty("DocumentNumber").GetString()));
+            }
+            finally
+            {
+                File.Delete(DriversProgram.Document);
+            }
+        }
+
+        [Fact]
+        public async Task PrintReceipt_IsPrintedAndNumberedByTheFiscalWireProgram()
+        {
+            await using var nh = await HubClient.Open(_program);
+            var first = await nh.Call("DoPrintReceipt", "sendPrintReceiptResult", ReceiptJobsTests.Sale("FiscalWire-" + Guid.NewGuid().ToString("N")));
+            var second = await nh.Call("DoPrintReceipt", "sendPrintReceiptResult", ReceiptJobsTests.Sale("FiscalWire-" + Guid.NewGuid().ToString("N")));
+
+            Assert.True(first.GetProperty("Status").GetBoolean(), first.ToString());
+            Assert.Equal("DT0001", first.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
+            Assert.Equal(int.Parse(first.GetProperty("DeviceResult").GetProperty("ReceiptNumber").GetString()) + 1,
+                int.Parse(second.GetProperty("DeviceResult").GetProperty("ReceiptNumber").GetString()));
         }
     }
 }

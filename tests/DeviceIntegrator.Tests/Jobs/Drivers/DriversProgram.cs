@@ -12,21 +12,38 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     /// <summary>
     /// The program with the EpsonTicketPrinter (printing into a temp print folder), the AccessServer and
     /// AccessServerLockerManager on the GateService stand-in, the PocketKeyReader on its stand-in (card
-    /// 04A1B2C3 on it) and the BenefitReader on the SerialDevice stand-in, linked as COM87 in the
-    /// program's working folder.
+    /// 04A1B2C3 on it), the BenefitReader on the SerialDevice stand-in, linked as COM87 in the
+    /// program's working folder, the ComboCSLRDocumentScanner reading <see cref="Document"/> and the
+    /// FiscalWireDatecsRomaniaPrinter on the fiscalwire stand-in in a temp folder.
     /// </summary>
-    public sealed class DriversProgram : RunningProgram
+    public sealed class DriversProgram : RunningProgram, IDisposable
     {
         public const int ComPort = 87;
         private static readonly int GatePort = FreePort();
         private static readonly int PocketKeyPort = FreePort();
         public static readonly string PrintFolder = Path.Combine(Path.GetTempPath(), "drivers-prints-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Document = Path.Combine(Path.GetTempPath(), $"drivers-document-{Guid.NewGuid():N}.json");
+        private static readonly string FiscalWireFolder = Path.Combine(Path.GetTempPath(), "drivers-fiscalwire-" + Guid.NewGuid().ToString("N"));
 
-        public DriversProgram() : base(Data(GatePort), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder },
+        public DriversProgram() : base(Data(GatePort), new Dictionary<string, string>
+            {
+                ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder,
+                ["DOCUMENT_SCANNER_STANDIN_DOCUMENT"] = Document,
+            },
             ("GateService", $"--urls {GateUrl}"),
             ("PocketKeyReader", $"--port {PocketKeyPort} --card 04A1B2C3"),
-            ("SerialDevice", $"--link \"{Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort)}\""))
+            ("SerialDevice", $"--link \"{Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort)}\""),
+            ("FiscalWire/fiscalwire", $"--commands {FiscalWireFolder}/commands.inp --answers {FiscalWireFolder}/answers"))
         {
+        }
+
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            if (Directory.Exists(FiscalWireFolder))
+            {
+                Directory.Delete(FiscalWireFolder, true);
+            }
         }
 
         public static string GateUrl => "http://127.0.0.1:" + GatePort;
@@ -39,7 +56,8 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
 
         /// <summary>The data file with the stand-ins' ports filled in, the access server on gatePort.</summary>
         internal static string Data(int gatePort) =>
-            TestDataFile("Jobs/Drivers/posweb.drivers.json", ("GatePort", gatePort), ("PocketKeyPort", PocketKeyPort), ("ComPort", ComPort));
+            TestDataFile("Jobs/Drivers/posweb.drivers.json", ("GatePort", gatePort), ("PocketKeyPort", PocketKeyPort), ("ComPort", ComPort),
+                ("FiscalWireFolder", FiscalWireFolder));
     }
 
     /// <summary>The same program with no access server listening where the data file points.</summary>
