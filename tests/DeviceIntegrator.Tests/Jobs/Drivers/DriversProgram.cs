@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -40,9 +41,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         void IDisposable.Dispose()
         {
             Dispose();
-            if (Directory.Exists(FiscalWireFolder))
+            foreach (var folder in new[] { PrintFolder, FiscalWireFolder }.Where(Directory.Exists))
             {
-                Directory.Delete(FiscalWireFolder, true);
+                Directory.Delete(folder, true);
             }
         }
 
