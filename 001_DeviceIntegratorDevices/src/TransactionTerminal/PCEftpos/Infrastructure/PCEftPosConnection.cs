@@ -7,9 +7,10 @@ using NLog;
 namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Infrastructure
 {
     /// <summary>
-    /// Instance lifetime, so each consumer gets its own connection and its own TCP communicator.
+    /// One per build, so the terminal and its action handlers share the connection and its TCP
+    /// communicator.
     /// </summary>
-    [Dependency(LifetimeScope = DeviceIntegrator.Infrastructure.DependencyInjection.Attributes.LifetimeScope.AlwaysUnique)]
+    [Dependency]
     public sealed class PCEftPosConnection : IPCEftPosConnection
     {
         private readonly ITcpCommunicatorWithListener _communicator;

@@ -1,0 +1,58 @@
+using System.Linq;
+using System.Threading.Tasks;
+using DeviceIntegrator.Devices.Errors;
+using DeviceIntegrator.Devices.TransactionTerminal;
+using DeviceIntegrator.Tests.Host;
+using Xunit;
+
+namespace DeviceIntegrator.Tests.Jobs.Payment
+{
+    [Collection(PCEftposCollection.Name)]
+    public sealed class PCEftposJobTests
+    {
+        private readonly PCEftposProgram _program;
+
+        public PCEftposJobTests(PCEftposProgram program) => _program = program;
+
+        [Fact]
+        public async Task PaymentAndPreSettlement_RunOnTheTerminalLoggedOnAtStart()
+        {
+            await using var nh = await HubClient.Open(_program);
+            var payment = await nh.Call("DoCardPayment", "sendCardPaymentResult", new { TransactionId = "Payment-S1", Amount = 1m });
+            var preSettlement = await nh.Call("DoPreSettlement", "sendPreSettlementResult");
+
+            Assert.True(payment.GetProperty("Status").GetBoolean());
+            Assert.Equal(23.4m, payment.GetProperty("DeviceResult").GetProperty("CollectedAmount").GetDecimal());
+            Assert.True(preSettlement.GetProperty("Status").GetBoolean());
+            // Set dialog and logon at start, the sale's amount in cents, a status enquiry, the settlement with
+            // subcode P (pre-settlement), then the dialog set again.
+            var requests = _program.Client.Requests.ToArray();
+            Assert.Equal(new[] { "2", "G", "M", "K", "P", "2" }, requests.Select(r => r.Substring(4, 1)));
+            Assert.Equal("000002340", requests[2].Substring(20, 9));
+            Assert.Equal('P', requests[4][5]);
+        }
+    }
+
+    [Collection(StripeCollection.Name)]
+    public sealed class StripeJobTests
+    {
+        private readonly StripeProgram _program;
+
+        public StripeJobTests(StripeProgram program) => _program = program;
+
+        [Fact]
+        public async Task StripeApiUnreachable_StatusAndPaymentAnswerFailure()
+        {
+            await using var nh = await HubClient.Open(_program);
+            var check = await nh.Call("DoCheckCardTerminal", "sendCheckCardTerminalResult", "Payment-S1");
+            var payment = await nh.Call("DoCardPayment", "sendCardPaymentResult", new { TransactionId = "Payment-S1" });
+
+            Assert.False(check.GetProperty("Status").GetBoolean());
+            Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.TransactionTerminal, ErrorCodeEnum.DeviceNotAvailable), check.GetProperty("FailureReason").GetString());
+            // The payment the API refused is answered at once as not processed, without waiting for a status.
+            Assert.False(payment.GetProperty("Status").GetBoolean());
+            Assert.Equal(nameof(TransactionStatusOut.NotProcessed), payment.GetProperty("DeviceResult").GetProperty("TransactionStatus").GetString());
+            Assert.Contains("Error processing transaction Payment-S1", _program.Output);
+        }
+    }
+}
