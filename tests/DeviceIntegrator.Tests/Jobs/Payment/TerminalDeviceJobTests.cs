@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.TransactionTerminal;
 using DeviceIntegrator.Tests.Host;
+using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
 namespace DeviceIntegrator.Tests.Jobs.Payment
@@ -15,21 +16,22 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         public PCEftposJobTests(PCEftposProgram program) => _program = program;
 
         [Fact]
-        public async Task PaymentAndPreSettlement_RunOnTheTerminalLoggedOnAtStart()
+        public async Task PaymentPreSettlementAndSettlement_RunOnTheTerminalLoggedOnAtStart()
         {
             await using var nh = await HubClient.Open(_program);
+            await using var tth = await HubClient.Open(_program, "/transactionTerminalHub");
             var payment = await nh.Call("DoCardPayment", "sendCardPaymentResult", new { TransactionId = "Payment-S1", Amount = 1m });
             var preSettlement = await nh.Call("DoPreSettlement", "sendPreSettlementResult");
+            Assert.True(await tth.Connection.InvokeAsync<bool>("MakeTerminalDailySettlement"));
 
             Assert.True(payment.GetProperty("Status").GetBoolean());
             Assert.Equal(23.4m, payment.GetProperty("DeviceResult").GetProperty("CollectedAmount").GetDecimal());
             Assert.True(preSettlement.GetProperty("Status").GetBoolean());
-            // Set dialog and logon at start, the sale's amount in cents, a status enquiry, the settlement with
-            // subcode P (pre-settlement), then the dialog set again.
+            // Set dialog and logon at start, the sale's amount in cents, then for each settlement a status
+            // enquiry, the settlement with its subcode (P: pre-settlement, S: daily) and the dialog set again.
             var requests = _program.Client.Requests.ToArray();
-            Assert.Equal(new[] { "2", "G", "M", "K", "P", "2" }, requests.Select(r => r.Substring(4, 1)));
+            Assert.Equal(new[] { "2 ", "G ", "M0", "K0", "PP", "2 ", "K0", "PS", "2 " }, requests.Select(r => r.Substring(4, 2)));
             Assert.Equal("000002340", requests[2].Substring(20, 9));
-            Assert.Equal('P', requests[4][5]);
         }
     }
 
