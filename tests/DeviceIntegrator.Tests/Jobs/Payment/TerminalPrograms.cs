@@ -65,20 +65,13 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
     /// <summary>The program with the PCEftposTransactionTerminal on the client the test plays.</summary>
     public sealed class PCEftposProgram : RunningProgram, IDisposable
     {
-        private readonly string _data;
-
         public PCEftposProgram() : this(new PCEftposClient())
         {
         }
 
-        private PCEftposProgram(PCEftposClient client) : this(client, Data("PCEftposTransactionTerminal", client.Port))
-        {
-        }
-
-        private PCEftposProgram(PCEftposClient client, string data) : base(data, new Dictionary<string, string>())
+        private PCEftposProgram(PCEftposClient client) : base(Data("PCEftposTransactionTerminal", client.Port), new Dictionary<string, string>())
         {
             Client = client;
-            _data = data;
         }
 
         public PCEftposClient Client { get; }
@@ -91,7 +84,6 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         {
             Dispose();
             Client.Dispose();
-            File.Delete(_data);
         }
     }
 
@@ -99,23 +91,10 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
     /// The program with the StripeTransactionTerminal, its HTTPS sent to a proxy address where nothing
     /// listens, so the Stripe API cannot be reached.
     /// </summary>
-    public sealed class StripeProgram : RunningProgram, IDisposable
+    public sealed class StripeProgram : RunningProgram
     {
-        private readonly string _data;
-
-        public StripeProgram() : this(PCEftposProgram.Data("StripeTransactionTerminal", 0))
+        public StripeProgram() : base(PCEftposProgram.Data("StripeTransactionTerminal", 0), new Dictionary<string, string> { ["HTTPS_PROXY"] = "http://127.0.0.1:" + FreePort() })
         {
-        }
-
-        private StripeProgram(string data) : base(data, new Dictionary<string, string> { ["HTTPS_PROXY"] = "http://127.0.0.1:" + FreePort() })
-        {
-            _data = data;
-        }
-
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            File.Delete(_data);
         }
     }
 
