@@ -30,6 +30,10 @@ namespace DeviceIntegrator.Tests.Host
         private readonly Process _posWeb;
         private readonly Process _program;
         private readonly List<Process> _standIns = new();
+        // What the station folder held before the start; the rest (database, logs, RDLC files, …) the program made.
+        private readonly string[] _stationEntries;
+        // The station folder, or Quaratro above it, when the start made it.
+        private readonly string _createdFolder;
 
         public RunningProgram() : this(null, new Dictionary<string, string>())
         {
@@ -46,6 +50,8 @@ namespace DeviceIntegrator.Tests.Host
             var port = FreePort();
             ProgramUrl = "http://127.0.0.1:" + port;
 
+            _stationEntries = Directory.Exists(StationFolder) ? Directory.GetFileSystemEntries(StationFolder) : Array.Empty<string>();
+            _createdFolder = new[] { Path.GetDirectoryName(StationFolder), StationFolder }.FirstOrDefault(f => !Directory.Exists(f));
             Directory.CreateDirectory(StationFolder);
             foreach (var file in StationFiles)
             {
@@ -188,6 +194,21 @@ namespace DeviceIntegrator.Tests.Host
                 {
                     File.Move(path + _backupSuffix, path);
                 }
+            }
+            foreach (var entry in Directory.GetFileSystemEntries(StationFolder).Except(_stationEntries))
+            {
+                if (Directory.Exists(entry))
+                {
+                    Directory.Delete(entry, true);
+                }
+                else
+                {
+                    File.Delete(entry);
+                }
+            }
+            if (_createdFolder != null && !Directory.EnumerateFileSystemEntries(StationFolder).Any())
+            {
+                Directory.Delete(_createdFolder, true);
             }
             // A data file under the temp folder is a TestDataFile copy.
             if (_posWebData?.StartsWith(Path.GetTempPath()) == true)
