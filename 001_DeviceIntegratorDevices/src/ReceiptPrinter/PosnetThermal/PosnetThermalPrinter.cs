@@ -189,7 +189,7 @@ public class PosnetThermalPrinter(
         {
             // The port name is reduced to its number here. A non-numeric result throws, and the
             // catch below turns that into a false return.
-            _serialPortNumber = int.Parse(comPortInfoProvider.GetSerialPortFromName(comInfo));
+            _serialPortNumber = int.Parse(comPortInfoProvider.GetSerialPortFromName(comInfo, asInt: true));
                 
             var port = printerConnectionProvider.Connect(_serialPortNumber.Value);
 
