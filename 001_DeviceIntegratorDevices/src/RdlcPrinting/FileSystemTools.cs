@@ -99,14 +99,13 @@ namespace DeviceIntegrator.Devices.RdlcPrinting
 
         /// <summary>
         /// CreateDirectory does not fail on an existing path, so the built rules are applied to an
-        /// existing folder too.
+        /// existing folder too. The rules exist on Windows only; elsewhere the folder is only created.
         /// </summary>
         public static void CreateDirectoryForEveryone(string path, bool readWrite = true) {
             DirectoryInfo di = new DirectoryInfo(path);
-            // The rules are built before the folder exists and written once it has been created.
-            DirectorySecurity ds = CreateDirSecurity(readWrite, addowner: true);
             Directory.CreateDirectory(path);
-            di.SetAccessControl(ds);
+            if (System.OperatingSystem.IsWindows())
+                di.SetAccessControl(CreateDirSecurity(readWrite, addowner: true));
         }
 
         /// <summary>
