@@ -61,8 +61,8 @@ public sealed class ElavonTransactionHandler : IElavonTransactionHandler
                 Task monitorTask = Task.Factory
                     .StartNew(() => MonitorTransaction(paymentTask));
 
-                // Only the monitor task is awaited; it loops until the payment task leaves
-                // Running, so the payment result is ready when it returns.
+                // Only the monitor task is awaited; it loops until the payment task has
+                // completed, so the payment result is ready when it returns.
                 monitorTask.Wait();
                 // A faulted monitor (a failed status poll, for example) discards the payment
                 // outcome and reports Unknown, even if the payment itself completed.
@@ -126,9 +126,7 @@ public sealed class ElavonTransactionHandler : IElavonTransactionHandler
         // Starting from Unknown makes the first poll raise an event unless the terminal itself
         // reports Unknown.
         var previousPedState = PedStateOutcome.Unknown;
-        // If the payment task has not yet reached Running when this starts, the loop body never
-        // executes and no events are raised.
-        while (paymentTask.Status == TaskStatus.Running)
+        while (!paymentTask.IsCompleted)
         {
             Thread.Sleep(MonitorIntervalInMs);
             var currentPedState = _statusHandler
