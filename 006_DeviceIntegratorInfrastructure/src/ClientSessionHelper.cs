@@ -30,7 +30,7 @@ namespace DeviceIntegrator.Infrastructure
             {
                 if (HasAnyConnections)
                 {
-                    DisconnectOtherClients();
+                    DisconnectOtherClients(id);
                 }
 
                 // Adding happens after the close message is sent, so the new client never gets its
@@ -98,10 +98,10 @@ namespace DeviceIntegrator.Infrastructure
         /// The caller must hold the lock. The send is not awaited, so a failed send is never
         /// observed here.
         /// </summary>
-        private void DisconnectOtherClients()
+        private void DisconnectOtherClients(string id)
         {
-            // New connection is established, we disconnect all clients to keep the authority over the device
-            _hubContext.Clients.Clients(_connectedClients.ToList()).SendAsync("orderedClose");
+            // New connection is established, we disconnect all other clients to keep the authority over the device
+            _hubContext.Clients.Clients(_connectedClients.Where(c => c != id).ToList()).SendAsync("orderedClose");
         }
     }
 }
