@@ -163,9 +163,9 @@ namespace DeviceIntegrator.Devices.SignatureReader.Wacom
             _process = ApplicationLoader.StartProcessAndBypassUac(procInfo);
             Logger.Info("ApplicationLoader.StartProcessAndBypassUac(procInfo) finished");
             Logger.Info("_process.OutputDataReceived += Process_OutputDataReceived;");
-            // The handler is attached after the process has started. Output is read only if the
-            // loader begins reading, which this code does not do.
+            // The handler is attached after the process has started, then reading begins.
             _process.OutputDataReceived += Process_OutputDataReceived;
+            _process.BeginOutputReadLine();
         }
 
         private SignatureForm CreateSignatureForm(ShowSignatureFormDto dto, IUsbDevice usbDevice)
