@@ -182,7 +182,9 @@ namespace DeviceIntegrator.Devices.SignatureReader.Wacom
             };
             signatureForm.OkButtonClick += DataReceivedEvent;
             signatureForm.ClearButtonClick += ClearSignature;
-            // The token is cancelled when OK is pressed. The background task then closes the form.
+            // The token is cancelled when OK is pressed. The background task then closes the form;
+            // it reads _signatureForm, so the field is set before it starts.
+            _signatureForm = signatureForm;
             _cancellationTokenSource = new CancellationTokenSource();
             Task.Run(() =>
             {
