@@ -37,10 +37,14 @@ namespace DeviceIntegrator.Tests.Jobs.Station
         [Theory]
         [InlineData("GetApplicationContext", "sendApplicationContext")]
         [InlineData("OnReconnected", "diReconnect")]
-        public async Task NotificationHub_SendsTheStationContextInShortKeys(string method, string answerEvent)
+        public async Task NotificationHub_SendsTheStationContextInShortKeys_AndDoesNotTellTheCallerToClose(string method, string answerEvent)
         {
             await using var client = await HubClient.Open(_program);
+            var closes = 0;
+            using var _ = client.Connection.On("orderedClose", () => closes++);
             var context = await client.Call(method, answerEvent);
+            await client.Call("GetApplicationContext", "sendApplicationContext");
+            Assert.Equal(0, closes);
 
             var file = StationFile();
             Assert.Equal(file.GetProperty("Company").GetString(), context.GetProperty("i").GetString());
