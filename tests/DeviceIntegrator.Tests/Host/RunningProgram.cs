@@ -159,7 +159,7 @@ namespace DeviceIntegrator.Tests.Host
             return port;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             // Enter stops the program; the stand-in has no other way out.
             if (_program != null && !_program.HasExited)

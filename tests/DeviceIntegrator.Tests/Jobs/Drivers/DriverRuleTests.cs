@@ -1,6 +1,10 @@
+using System;
+using System.Linq;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
+using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
 using DeviceIntegrator.Tests.Host;
+using static DeviceIntegrator.Tests.Jobs.Receipt.ReceiptJobsTests;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
@@ -50,6 +54,53 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             // The locker manager wraps the communication failure in its device exception.
             Assert.False(lockers.GetProperty("Status").GetBoolean());
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown), lockers.GetProperty("FailureReason").GetString());
+        }
+    }
+
+    [Collection(PosnetCollection.Name)]
+    public sealed class PosnetPrinterTests
+    {
+        private readonly PosnetProgram _program;
+
+        public PosnetPrinterTests(PosnetProgram program) => _program = program;
+
+        [Fact]
+        public async Task Receipt_IsPrintedOnThePortOfItsSetting()
+        {
+            var sale = Sale("Receipt-posnet-" + Guid.NewGuid().ToString("N"));
+            sale.SystemNumber = "M1001";
+            var receipt = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", sale);
+
+            Assert.True(receipt.GetProperty("Status").GetBoolean(), receipt + "\n" + _program.Output);
+            Assert.Equal("PT12345678", receipt.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
+            Assert.Equal("42", receipt.GetProperty("DeviceResult").GetProperty("ReceiptNumber").GetString());
+            var frames = _program.Printer.Frames;
+            Assert.Contains(frames, f => f.StartsWith("1$lWater (A)\r1.00\rA/3.50/3.50/"));
+            Assert.Contains(frames, f => f.StartsWith("2$lTowel (A)\r1.00\rA/6.50/6.50/"));
+            Assert.Contains(frames, f => f.Contains("$yTill 1\rAnna\rM1001\r") && f.Contains("10.00/10.00//10.00/"));
+        }
+    }
+
+    [Collection(EpsonCollection.Name)]
+    public sealed class EpsonPrinterTests
+    {
+        private readonly EpsonProgram _program;
+
+        public EpsonPrinterTests(EpsonProgram program) => _program = program;
+
+        [Fact]
+        public async Task Receipt_IsPrintedAndRecorded_SoItIsNotPrintedAgain()
+        {
+            var sale = Sale("Receipt-epson-" + Guid.NewGuid().ToString("N"));
+            sale.ClubData = new ClubData { Name = "Club 1" };
+            var receipt = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", sale);
+            var info = await Call(_program, "DoGetReceiptInfo", "sendGetReceiptInfo", sale.TransactionId);
+            var again = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", sale);
+
+            Assert.True(receipt.GetProperty("Status").GetBoolean(), receipt + "\n" + _program.Output);
+            Assert.Equal(sale.TransactionId, info.GetProperty("DeviceResult").GetProperty("TransactionId").GetString());
+            Assert.False(again.GetProperty("Status").GetBoolean());
+            Assert.Equal("TP12", again.GetProperty("FailureReason").GetString());
         }
     }
 }

@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Text;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
+using DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal;
 using DeviceIntegrator.Tests.Host;
+using SerialDevice;
 using Xunit;
 
 namespace DeviceIntegrator.Tests.Jobs.Drivers
@@ -48,6 +52,142 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         public GateDownProgram() : base(DriversProgram.Data(FreePort()), new Dictionary<string, string>())
         {
         }
+    }
+
+    /// <summary>
+    /// The Posnet printer as the program's code talks to it, played on a pseudo-terminal linked under the
+    /// port name the program opens: it answers the DLE and ENQ status bytes as ready, the fiscal state (23#s)
+    /// with its receipt number and serial number, and its clock (#c); a payment ($y) counts a receipt.
+    /// </summary>
+    public sealed class PosnetPrinter : IDisposable
+    {
+        private readonly PseudoTerminal _terminal = new();
+        private readonly string _link;
+        private readonly List<string> _frames = new();
+        private int _receiptNumber = 41;
+
+        public PosnetPrinter(string link)
+        {
+            _link = link;
+            File.Delete(link);
+            File.CreateSymbolicLink(link, _terminal.SlavePath);
+            new Thread(Play) { IsBackground = true }.Start();
+        }
+
+        /// <summary>The bodies of the frames the printer got.</summary>
+        public string[] Frames { get { lock (_frames) { return _frames.ToArray(); } } }
+
+        private void Play()
+        {
+            StringBuilder frame = null;
+            byte[] received;
+            while ((received = _terminal.Read()).Length > 0)
+            {
+                foreach (var b in received)
+                {
+                    if (frame != null)
+                    {
+                        frame.Append((char)b);
+                        if (frame.Length >= 3 && frame[^2] == '\x1b' && frame[^1] == '\\')
+                        {
+                            Answer(frame.ToString(1, frame.Length - 3));
+                            frame = null;
+                        }
+                    }
+                    else if (b == 0x1b)
+                    {
+                        frame = new StringBuilder();
+                    }
+                    else if (b is 0x05 or 0x10)
+                    {
+                        _terminal.Write(new byte[] { 0x04 });
+                    }
+                }
+            }
+        }
+
+        private void Answer(string body)
+        {
+            lock (_frames) { _frames.Add(body); }
+            if (body.StartsWith("23#s"))
+                _terminal.Write(ThermalCommandHelper.CreateCommand($"2#X0;1;/0/0/0/0/0/0/0/{_receiptNumber}/0/0/0/0/0/0/0/0/PT12345678"));
+            else if (body.StartsWith("#c"))
+                _terminal.Write(ThermalCommandHelper.CreateCommand("1#C24;5;1;10;0;0", false));
+            else if (body.Contains("$y"))
+                _receiptNumber++;
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_link);
+            _terminal.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The program with the PosnetThermalPrinter on the fixed port 61, played by PosnetPrinter as COM61 in
+    /// the program's working folder from before the start, as the printer opens its port at the start.
+    /// </summary>
+    public sealed class PosnetProgram : RunningProgram
+    {
+        public const int ComPort = 61;
+
+        public PosnetProgram() : this(new PosnetPrinter(Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort)))
+        {
+        }
+
+        private PosnetProgram(PosnetPrinter printer) : base(TestDataFile("Jobs/Drivers/posweb.posnet.json", ("ComPort", ComPort)), new Dictionary<string, string>())
+        {
+            Printer = printer;
+        }
+
+        public PosnetPrinter Printer { get; }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            Printer?.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// The program with the EpsonPrinter, printing into a temp print folder; the printer's store and the
+    /// downloaded Receipt.rdlc in the station folder are removed at the end unless they were there before.
+    /// </summary>
+    public sealed class EpsonProgram : RunningProgram
+    {
+        public static readonly string PrintFolder = Path.Combine(Path.GetTempPath(), "epson-prints-" + Guid.NewGuid().ToString("N"));
+        private static readonly string Store = Path.Combine(StationFolder, "ReceiptPrinter");
+        private static readonly string Rdlc = Path.Combine(StationFolder, "RdlcFiles", "Receipt.rdlc");
+        private readonly bool _storeExisted = Directory.Exists(Store);
+        private readonly bool _rdlcExisted = File.Exists(Rdlc);
+
+        public EpsonProgram() : base(TestDataFile("Jobs/Drivers/posweb.epson.json"), new Dictionary<string, string> { ["DEVICE_INTEGRATOR_PRINT_FOLDER"] = PrintFolder })
+        {
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (Directory.Exists(PrintFolder))
+                Directory.Delete(PrintFolder, true);
+            if (!_storeExisted && Directory.Exists(Store))
+                Directory.Delete(Store, true);
+            if (!_rdlcExisted)
+                File.Delete(Rdlc);
+        }
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class PosnetCollection : ICollectionFixture<PosnetProgram>
+    {
+        public const string Name = "Posnet printer program";
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class EpsonCollection : ICollectionFixture<EpsonProgram>
+    {
+        public const string Name = "Epson printer program";
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]
