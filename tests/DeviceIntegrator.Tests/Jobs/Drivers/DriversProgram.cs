@@ -131,12 +131,13 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     public sealed class PosnetProgram : RunningProgram
     {
         public const int ComPort = 61;
+        private static readonly string Data = TestDataFile("Jobs/Drivers/posweb.posnet.json", ("ComPort", ComPort));
 
         public PosnetProgram() : this(new PosnetPrinter(Path.Combine(BuildFolder("002_DeviceIntegrator"), "COM" + ComPort)))
         {
         }
 
-        private PosnetProgram(PosnetPrinter printer) : base(TestDataFile("Jobs/Drivers/posweb.posnet.json", ("ComPort", ComPort)), new Dictionary<string, string>())
+        private PosnetProgram(PosnetPrinter printer) : base(Data, new Dictionary<string, string>())
         {
             Printer = printer;
         }
@@ -147,6 +148,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         {
             base.Dispose();
             Printer?.Dispose();
+            File.Delete(Data);
         }
     }
 
