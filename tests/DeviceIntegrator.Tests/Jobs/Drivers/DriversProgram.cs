@@ -205,7 +205,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             base.Dispose();
             if (Directory.Exists(PrintFolder))
                 Directory.Delete(PrintFolder, true);
-            if (!_rdlcExisted)
+            if (!_rdlcExisted && File.Exists(Rdlc))
                 File.Delete(Rdlc);
         }
     }
