@@ -169,7 +169,7 @@ namespace DeviceIntegrator.Tests.Host
             return port;
         }
 
-        public virtual void Dispose()
+        public void Dispose()
         {
             // Enter stops the program; the stand-in has no other way out.
             if (_program != null && !_program.HasExited)

@@ -163,7 +163,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     /// The program with the PosnetThermalPrinter on the fixed port 61, played by PosnetPrinter as COM61 in
     /// the program's working folder from before the start, as the printer opens its port at the start.
     /// </summary>
-    public sealed class PosnetProgram : RunningProgram
+    public sealed class PosnetProgram : RunningProgram, IDisposable
     {
         public const int ComPort = 61;
         private static readonly string Data = TestDataFile("Jobs/Drivers/posweb.posnet.json", ("ComPort", ComPort));
@@ -179,9 +179,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
 
         public PosnetPrinter Printer { get; }
 
-        public override void Dispose()
+        void IDisposable.Dispose()
         {
-            base.Dispose();
+            Dispose();
             Printer?.Dispose();
         }
     }
@@ -190,7 +190,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     /// The program with the EpsonPrinter, printing into a temp print folder; the downloaded Receipt.rdlc in
     /// the station folder is removed at the end unless it was there before.
     /// </summary>
-    public sealed class EpsonProgram : RunningProgram
+    public sealed class EpsonProgram : RunningProgram, IDisposable
     {
         public static readonly string PrintFolder = Path.Combine(Path.GetTempPath(), "epson-prints-" + Guid.NewGuid().ToString("N"));
         private static readonly string Rdlc = Path.Combine(StationFolder, "RdlcFiles", "Receipt.rdlc");
@@ -200,9 +200,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         {
         }
 
-        public override void Dispose()
+        void IDisposable.Dispose()
         {
-            base.Dispose();
+            Dispose();
             if (Directory.Exists(PrintFolder))
                 Directory.Delete(PrintFolder, true);
             if (!_rdlcExisted && File.Exists(Rdlc))
