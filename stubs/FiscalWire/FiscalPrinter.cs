@@ -13,6 +13,18 @@ public sealed class FiscalPrinter(string serial)
 
     public string Serial => serial;
 
+    /// <summary>What the printer keeps between runs: the last receipt number and the cash in the drawer.</summary>
+    public string Memory
+    {
+        get => FormattableString.Invariant($"{_receiptNumber};{_cash}");
+        set
+        {
+            var parts = value.Split(';');
+            _receiptNumber = int.Parse(parts[0], CultureInfo.InvariantCulture);
+            _cash = decimal.Parse(parts[1], CultureInfo.InvariantCulture);
+        }
+    }
+
     /// <summary>
     /// Runs one command line: its answer line and, when it closes a receipt, the receipt's number.
     /// Ok: done; Er: a malformed field or a command out of sequence (a sale error cancels the receipt);

@@ -334,8 +334,8 @@ public class LogsMaintenanceService
         using var _ = LoggingManager.SetActionScope(nameof(RemoveObsoleteLogFiles));
         try
         {
-            // Resolves to the parent of the logs folder, where the flat log files live.
-            var logFilesLocation = Path.GetFullPath(Path.Combine(logsFolderFullPath, @"..\."));
+            // The parent of the logs folder, where the flat log files live.
+            var logFilesLocation = Path.GetDirectoryName(Path.GetFullPath(logsFolderFullPath));
 
             var legacyLogFilePath = Path.Combine(logFilesLocation, "DeviceIntegrator.log");
             FileDeleteSafeIfExists(legacyLogFilePath);

@@ -57,6 +57,8 @@ public sealed class PCEftposTransactionTerminal : BaseTerminal, IManualSettlemen
     public override bool Initialize()
     {
         _transactionActionHandler.TransactionStatusChanged += OnTransactionStatusChanged;
+        ((ISettlementActionHandler)_dailySettlementActionHandler).SettlementStatusChanged += OnTransactionStatusChanged;
+        ((ISettlementActionHandler)_preSettlementActionHandler).SettlementStatusChanged += OnTransactionStatusChanged;
 
         return _operationsWrapper.Execute(() =>
         {
@@ -76,6 +78,8 @@ public sealed class PCEftposTransactionTerminal : BaseTerminal, IManualSettlemen
     public override void Dispose()
     {
         _transactionActionHandler.TransactionStatusChanged -= OnTransactionStatusChanged;
+        ((ISettlementActionHandler)_dailySettlementActionHandler).SettlementStatusChanged -= OnTransactionStatusChanged;
+        ((ISettlementActionHandler)_preSettlementActionHandler).SettlementStatusChanged -= OnTransactionStatusChanged;
         _connection.Disconnect();
     }
 

@@ -62,18 +62,40 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         }
     }
 
+    [Collection(GateDownCollection.Name)]
+    public sealed class FiscalWireNonResidentTests
+    {
+        private readonly GateDownProgram _program;
+
+        public FiscalWireNonResidentTests(GateDownProgram program) => _program = program;
+
+        [Fact]
+        public async Task PrintReceipt_StartingTheFiscalWireProgramForEach_GetsItsOwnNumber_AndArchivesItsAnswers()
+        {
+            var first = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", Sale("FiscalWire-" + Guid.NewGuid().ToString("N")));
+            var second = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", Sale("FiscalWire-" + Guid.NewGuid().ToString("N")));
+
+            var numbers = new[] { first, second }.Select(r => r.GetProperty("DeviceResult").GetProperty("ReceiptNumber").GetString()).ToArray();
+            Assert.True(second.GetProperty("Status").GetBoolean(), second + "\n" + _program.Output);
+            Assert.Equal(int.Parse(numbers[0]) + 1, int.Parse(numbers[1]));
+            var archive = Path.Combine(DriversProgram.FiscalWireFolder, "archive");
+            var archived = Directory.GetFiles(archive, "*.nrb").Select(File.ReadAllText).ToArray();
+            Assert.All(numbers, n => Assert.Contains(archived, a => a.Contains("Nr = " + n)));
+            Assert.Equal(2, Directory.GetFiles(archive, "*.txt").Length);
+            Assert.Empty(Directory.GetFiles(Path.Combine(DriversProgram.FiscalWireFolder, "answers")));
+        }
+    }
+
     [Collection(GatLockCollection.Name)]
     public sealed class GatLockerRuleTests
     {
-        private readonly GatLockProgram _program;
-
-        public GatLockerRuleTests(GatLockProgram program) => _program = program;
-
-        [Fact]
-        public async Task DetachCard_SendsLoeschen_WithTheIdTheControllerHoldsForTheLocker()
+        [Theory]
+        [InlineData("GatLockXmlProtocol")]
+        [InlineData("GatRelaxxXmlProtocol")]
+        public async Task DetachCard_SendsLoeschen_WithTheIdTheControllerHoldsForTheLocker(string protocol)
         {
             // The test plays the controller: it holds locker 12 for card 123 (7b) under the ID 4711 and keeps each request.
-            using var controller = new TcpListener(IPAddress.Loopback, GatLockProgram.LockPort);
+            using var controller = new TcpListener(IPAddress.Loopback, 0);
             controller.Start();
             var requests = new ConcurrentQueue<string>();
             _ = Task.Run(async () =>
@@ -86,11 +108,13 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
                     for (string line; !request.Contains("</GANTNER>") && (line = await reader.ReadLineAsync()) != null;) request += line;
                     requests.Enqueue(request);
                     var reply = request.Contains("<LOESCHEN>") ? "<LOESCHEN/>"
-                        : "<BELEGUNGSLISTE><BELEGUNG><ID>4711</ID><DATENTRAEGER>7b</DATENTRAEGER><SCHRANK>12</SCHRANK></BELEGUNG></BELEGUNGSLISTE>";
+                        : "<BELEGUNGSLISTE><BELEGUNG><ID>4711</ID><DATENTRAEGER>7b</DATENTRAEGER><SCHRANK>12</SCHRANK>"
+                          + "<DATUM_ZEIT_VON></DATUM_ZEIT_VON><DATUM_ZEIT_BIS>99991231235959</DATUM_ZEIT_BIS></BELEGUNG></BELEGUNGSLISTE>";
                     await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes($"<GANTNER>{reply}</GANTNER>"));
                 }
             });
-            await using var nh = await HubClient.Open(_program);
+            using var program = new GatLockProgram(protocol, ((IPEndPoint)controller.LocalEndpoint).Port);
+            await using var nh = await HubClient.Open(program);
             var detach = await nh.Call("DoDetachCard", "sendDetachCardResult", new { CardNumber = "123", LockerId = 5L, LockerNumber = "12" });
 
             Assert.True(detach.GetProperty("Status").GetBoolean());

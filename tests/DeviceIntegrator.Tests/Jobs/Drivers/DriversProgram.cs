@@ -19,7 +19,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     /// AccessServerLockerManager on the GateService stand-in, the PocketKeyReader on its stand-in (card
     /// 04A1B2C3 on it), the BenefitReader on the SerialDevice stand-in, linked as COM87 in the
     /// program's working folder, the ComboCSLRDocumentScanner reading <see cref="Document"/> and the
-    /// FiscalWireDatecsRomaniaPrinter on the fiscalwire stand-in in a temp folder.
+    /// FiscalWireDatecsRomaniaPrinter on the resident fiscalwire stand-in in a temp folder.
     /// </summary>
     public sealed class DriversProgram : RunningProgram, IDisposable
     {
@@ -28,7 +28,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         private static readonly int PocketKeyPort = FreePort();
         public static readonly string PrintFolder = Path.Combine(Path.GetTempPath(), "drivers-prints-" + Guid.NewGuid().ToString("N"));
         public static readonly string Document = Path.Combine(Path.GetTempPath(), $"drivers-document-{Guid.NewGuid():N}.json");
-        private static readonly string FiscalWireFolder = Path.Combine(Path.GetTempPath(), "drivers-fiscalwire-" + Guid.NewGuid().ToString("N"));
+        internal static readonly string FiscalWireFolder = Path.Combine(Path.GetTempPath(), "drivers-fiscalwire-" + Guid.NewGuid().ToString("N"));
 
         public DriversProgram() : base(Data(GatePort), new Dictionary<string, string>
             {
@@ -65,29 +65,35 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         /// <summary>The data file with the stand-ins' ports filled in, the access server on gatePort.</summary>
         internal static string Data(int gatePort) =>
             TestDataFile("Jobs/Drivers/posweb.drivers.json", ("GatePort", gatePort), ("PocketKeyPort", PocketKeyPort), ("ComPort", ComPort),
-                ("FiscalWireFolder", FiscalWireFolder));
+                ("FiscalWireFolder", FiscalWireFolder), ("FiscalWireExecutable", Path.Combine(BuildFolder(Path.Combine("stubs", "FiscalWire")), "fiscalwire")));
     }
 
-    /// <summary>The same program with no access server listening where the data file points.</summary>
-    public sealed class GateDownProgram : RunningProgram
+    /// <summary>
+    /// The same program with no access server listening where the data file points and no fiscalwire
+    /// running, so the FiscalWire printer starts the stand-in for each receipt (non-resident mode).
+    /// </summary>
+    public sealed class GateDownProgram : RunningProgram, IDisposable
     {
         public GateDownProgram() : base(DriversProgram.Data(FreePort()), new Dictionary<string, string>())
         {
+            // The folder the driver writes its commands in; the resident stand-in makes it.
+            Directory.CreateDirectory(DriversProgram.FiscalWireFolder);
+        }
+
+        void IDisposable.Dispose()
+        {
+            Dispose();
+            if (Directory.Exists(DriversProgram.FiscalWireFolder))
+                Directory.Delete(DriversProgram.FiscalWireFolder, true);
         }
     }
 
     /// <summary>
-    /// The program with the GantnerLockerManager on the XML protocol, its controller at LockPort, where the
-    /// test plays it.
+    /// The program with the GantnerLockerManager on the given XML protocol, its controller on lockPort, where
+    /// the test plays it.
     /// </summary>
-    public sealed class GatLockProgram : RunningProgram
-    {
-        public static readonly int LockPort = FreePort();
-
-        public GatLockProgram() : base(TestDataFile("Jobs/Drivers/posweb.gat.json", ("LockPort", LockPort)), new Dictionary<string, string>())
-        {
-        }
-    }
+    public sealed class GatLockProgram(string protocol, int lockPort)
+        : RunningProgram(TestDataFile("Jobs/Drivers/posweb.gat.json", ("LockPort", lockPort), ("Protocol", protocol)), new Dictionary<string, string>());
 
     /// <summary>
     /// The Posnet printer as the program's code talks to it, played on a pseudo-terminal linked under the
@@ -211,7 +217,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]
-    public sealed class GatLockCollection : ICollectionFixture<GatLockProgram>
+    public sealed class GatLockCollection
     {
         public const string Name = "GAT locker program";
     }

@@ -21,12 +21,15 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
             await using var nh = await HubClient.Open(_program);
             await using var tth = await HubClient.Open(_program, "/transactionTerminalHub");
             var payment = await nh.Call("DoCardPayment", "sendCardPaymentResult", new { TransactionId = "Payment-S1", Amount = 1m });
+            var display = nh.Listen("sendTransactionStatus");
             var preSettlement = await nh.Call("DoPreSettlement", "sendPreSettlementResult");
             Assert.True(await tth.Connection.InvokeAsync<bool>("MakeTerminalDailySettlement"));
 
             Assert.True(payment.GetProperty("Status").GetBoolean());
             Assert.Equal(23.4m, payment.GetProperty("DeviceResult").GetProperty("CollectedAmount").GetDecimal());
             Assert.True(preSettlement.GetProperty("Status").GetBoolean());
+            // The client's display event during the pre-settlement reaches the caller.
+            Assert.Equal("SETTLEMENT IN PROGRESS", (await display.WaitAsync(System.TimeSpan.FromSeconds(5))).GetProperty("AdditionalText").GetString());
             // Set dialog and logon at start, the sale's amount in cents, then for each settlement a status
             // enquiry, the settlement with its subcode (P: pre-settlement, S: daily) and the dialog set again.
             var requests = _program.Client.Requests.ToArray();

@@ -14,7 +14,8 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
     /// <summary>
     /// The PC-EFTPOS client the terminal connects to, played by the test on a free loopback port: it
     /// keeps each request (its text after '#') and answers set dialog, logon, status, transaction and
-    /// settlement as done, a transaction with the amount and reference it was sent.
+    /// settlement as done, a transaction with the amount and reference it was sent, a settlement after the
+    /// display event "SETTLEMENT IN PROGRESS".
     /// </summary>
     public sealed class PCEftposClient : IDisposable
     {
@@ -50,6 +51,11 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
                         '2' or 'G' or 'K' or 'P' => "",
                         _ => null,
                     };
+                    if (request[4] == 'P')
+                    {
+                        var display = "S0" + "01" + "40" + "SETTLEMENT IN PROGRESS".PadRight(40) + "00000000" + "0" + "000";
+                        await stream.WriteAsync(Encoding.ASCII.GetBytes($"#{display.Length + 5:D4}{display}"));
+                    }
                     if (fields != null)
                     {
                         var reply = $"{request[4]}{request[5]}1{fields}";

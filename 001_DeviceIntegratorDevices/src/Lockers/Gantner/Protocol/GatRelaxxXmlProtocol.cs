@@ -55,7 +55,7 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
                                 LockNumber = x.Element("SCHRANK").Value.ToString(CultureInfo.InvariantCulture),
                                 DateFrom = this.ParseFromLockerXmlInfo(x.Element("DATUM_ZEIT_VON").Value.ToString(CultureInfo.InvariantCulture)),
                                 DateTo = this.ParseFromLockerXmlInfo(x.Element("DATUM_ZEIT_BIS").Value.ToString(CultureInfo.InvariantCulture)),
-                                
+                                OperationId = (long?)x.Element("ID")
                             })
                           .Where(x => 
                           (x.DateFrom == null || x.DateFrom <= DateTime.Now) &&
@@ -66,6 +66,7 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
                            CardNumber = element.CardNumber,
                            LockerNumber = element.LockNumber,
                            DateTo = element.DateTo,
+                           OperationId = element.OperationId,
                            AllowedForRent = true
                        });
             return lockers.ToArray();

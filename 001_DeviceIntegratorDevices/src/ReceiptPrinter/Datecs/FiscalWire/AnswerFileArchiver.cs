@@ -31,16 +31,15 @@ public class AnswerFileArchiver : IAnswerFileArchiver
             _fileSystem.Directory.CreateDirectory(_answerFileArchiverSettings.AnswerFileArchiveDirectory);
         }
         var fileName = _fileSystem.Path.GetFileName(answerPath);
-        // Paths are joined with a backslash, so this assumes Windows-style paths.
-        var destinationFileName = _answerFileArchiverSettings.AnswerFileArchiveDirectory + "\\" + fileName;
+        var destinationFileName = _fileSystem.Path.Combine(_answerFileArchiverSettings.AnswerFileArchiveDirectory, fileName);
 
         var destinationFileExists = _fileSystem.File.Exists(destinationFileName);
 
         // On a name clash the file is prefixed with the current file time, so an earlier archived
         // file is never overwritten; two clashes in the same tick would still collide.
         _fileSystem.File.Move(answerPath, destinationFileExists
-            ? $"{_answerFileArchiverSettings.AnswerFileArchiveDirectory}\\{_time.Now().ToFileTime()}_{fileName}"
-            : _answerFileArchiverSettings.AnswerFileArchiveDirectory + "\\" + fileName);
+            ? _fileSystem.Path.Combine(_answerFileArchiverSettings.AnswerFileArchiveDirectory, $"{_time.Now().ToFileTime()}_{fileName}")
+            : _fileSystem.Path.Combine(_answerFileArchiverSettings.AnswerFileArchiveDirectory, fileName));
     }
 
     public void ArchiveAllFiles(string sourceDirectory)
@@ -53,13 +52,13 @@ public class AnswerFileArchiver : IAnswerFileArchiver
         foreach (var path in _fileSystem.Directory.EnumerateFiles(sourceDirectory))
         {
             var fileName = _fileSystem.Path.GetFileName(path);
-            var destinationFileName = _answerFileArchiverSettings.AnswerFileArchiveDirectory + "\\" + fileName;
+            var destinationFileName = _fileSystem.Path.Combine(_answerFileArchiverSettings.AnswerFileArchiveDirectory, fileName);
 
             var destinationFileExists = _fileSystem.File.Exists(destinationFileName);
 
             _fileSystem.File.Move(path, destinationFileExists
-                ? $"{_answerFileArchiverSettings.AnswerFileArchiveDirectory}\\{_time.Now().ToFileTime()}_{fileName}"
-                : _answerFileArchiverSettings.AnswerFileArchiveDirectory + "\\" + fileName);
+                ? _fileSystem.Path.Combine(_answerFileArchiverSettings.AnswerFileArchiveDirectory, $"{_time.Now().ToFileTime()}_{fileName}")
+                : _fileSystem.Path.Combine(_answerFileArchiverSettings.AnswerFileArchiveDirectory, fileName));
         }
     }
 }

@@ -21,7 +21,7 @@ public class AnswerFileLocation
 
     public string BuildPath()
     {
-        return AnswerFileDirectory + "\\" + AnswerFileName;
+        return System.IO.Path.Combine(AnswerFileDirectory, AnswerFileName);
     }
 }
 
