@@ -2,7 +2,8 @@
 // reads one JSON document per line from: it reads the document in the JSON file that
 // DOCUMENT_SCANNER_STANDIN_DOCUMENT names (the document laid on the reader) and prints it on one line.
 // With no document on the reader it answers that no page was read; a document it cannot read is a failed
-// scan (a negative exit code, which the driver answers as one).
+// scan: exit code -1, which the driver answers as a failure on Windows. On Linux it reads 255 (no exit code
+// there is below 0, the driver's test for a failure), takes it for a scan that printed nothing and answers nothing.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
