@@ -4,9 +4,8 @@ using DeviceIntegrator.Infrastructure.Devices;
 namespace DeviceIntegrator.Devices.Backlight
 {
 	/// <summary>
-	/// Flags enum, so outputs combine with bitwise OR. Output9 is 0xFF (255), not 256, so it
-	/// overlaps Output1 through Output8 together; testing HasFlag(Output9) is true only when all
-	/// eight are set.
+	/// Flags enum, so outputs combine with bitwise OR. Each output has its own bit, so outputs
+	/// do not overlap.
 	/// </summary>
 	[Flags]
 	public enum BacklightOutput
@@ -20,7 +19,7 @@ namespace DeviceIntegrator.Devices.Backlight
 		Output6 = 32,
 		Output7 = 64,
 		Output8 = 128,
-		Output9 = 0xFF,
+		Output9 = 256,
 		Output10 = 512,
 	}
 
