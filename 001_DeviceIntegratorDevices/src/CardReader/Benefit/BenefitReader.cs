@@ -70,9 +70,12 @@ namespace DeviceIntegrator.Devices.CardReader.Benefit
             catch (Exception e)
             {
                 Logger.Error(e, "Cannot communicate with Benefit reader on port: {0}", port);
-                _serialPort.DataReceived -= OnDataReceived;
-                _serialPort.ErrorReceived -= OnErrorReceived;
-                _serialPort.Dispose();
+                if (_serialPort != null)
+                {
+                    _serialPort.DataReceived -= OnDataReceived;
+                    _serialPort.ErrorReceived -= OnErrorReceived;
+                    _serialPort.Dispose();
+                }
                 return false;
             }
         }
