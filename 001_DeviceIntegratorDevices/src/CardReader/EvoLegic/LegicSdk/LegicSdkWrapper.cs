@@ -38,7 +38,7 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic.LegicSdk
             {
                 uint[] baParam1 = new uint[3];
                 baParam1[0] = 0; baParam1[1] = 64; baParam1[2] = 0;
-                Buffer.BlockCopy(baParam, 0, capsBuffer, 0, baParam.Length);
+                Buffer.BlockCopy(baParam1, 0, capsBuffer, 0, baParam1.Length * 4);
 
                 status = (LegicResultStatus)_legicDllCaller.SetReaderCaps(mediaReaderHandle, 9, ref capsBuffer, (uint)(baParam1.Length * 4));
                 if (status == LegicResultStatus.Ok)
