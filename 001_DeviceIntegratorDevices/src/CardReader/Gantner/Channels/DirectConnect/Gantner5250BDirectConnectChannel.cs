@@ -75,10 +75,11 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
 		public override bool WriteLockerInfo(LockerInfo li)
 		{
 			var prms = new Dictionary<string, object> {{"lockerInfo", li}};
+			_lockerInfoWritten = false;
 			Send("CR_WriteLockerInfoLegicRequest", prms);
 		
 			// Relies on Send blocking until the response handler has set _lockerInfoWritten; after
-			// a timeout this may still hold the previous write's value.
+			// a timeout this stays false.
 			return _lockerInfoWritten;
 		}
 
