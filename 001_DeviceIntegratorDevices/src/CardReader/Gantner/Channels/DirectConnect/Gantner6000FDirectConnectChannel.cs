@@ -76,6 +76,7 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
 		public override bool WriteLockerInfo(LockerInfo li)
 		{
 			var prms = new Dictionary<string, object> { { "lockerInfo", li } };
+			_lockerInfoWritten = false;
 				
 			Send("CR_WriteLockerInfoMifareRequest", prms);
 
