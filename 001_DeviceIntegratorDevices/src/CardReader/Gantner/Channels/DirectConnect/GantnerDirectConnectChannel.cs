@@ -124,7 +124,7 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
         /// <summary>
         /// True only while the keep-alive task is running.
         /// </summary>
-        public override bool IsActive => _keepAliveTask?.Status == TaskStatus.Running;
+        public override bool IsActive => _keepAliveTask != null && !_keepAliveTask.IsCompleted;
 
         public override void ClearLastErrorCode()
         {
@@ -224,12 +224,11 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
             _keepAliveCancellationTokenSource = new CancellationTokenSource();
             cancellationTokenSource.Register(() => { _keepAliveCancellationTokenSource.Cancel(); });
 
-            // StartNew with an async lambda returns the outer task, which finishes at the first
-            // await, so IsActive and the dispose wait follow that outer task rather than the loop
-            // itself.
+            // StartNew with an async lambda returns an outer task that finishes at the first
+            // await, so it is unwrapped and IsActive and the dispose wait follow the loop itself.
             _keepAliveTask = Task.Factory.StartNew(
                 async () => { await KeepConnectionAliveAsync(_keepAliveCancellationTokenSource.Token); },
-                TaskCreationOptions.LongRunning);
+                TaskCreationOptions.LongRunning).Unwrap();
         }
 
         public override bool ResetDevice()
