@@ -41,6 +41,7 @@ public class DeviceRegistrationHandler : IActionHandler<DirectConnectQuickInitCa
     {
         try
         {
+            _response = null;
             _directConnect.OnResponseReceive += DirectConnect_OnResponseReceive;
             _directConnect.OnDisconnected += DirectConnect_OnDisconnected;
 
