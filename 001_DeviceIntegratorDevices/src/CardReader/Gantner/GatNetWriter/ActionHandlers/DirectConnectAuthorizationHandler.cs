@@ -42,6 +42,7 @@ public sealed class DirectConnectAuthorizationHandler :
     {
         try
         {
+            _response = null;
             Logger.Info("Send AuthenticationRequestA request {0}", request.Dump());
             _directConnect.OnResponseReceive += DirectConnect_OnResponseReceive;
             _directConnect.OnDisconnected += DirectConnect_OnDisconnected;
