@@ -36,6 +36,7 @@ public sealed class QuickRemoveDeviceHandler : IActionHandler<QuickRemoveDeviceR
     {
         try
         {
+            _response = null!;
             // Subscribed before Send so a reply that arrives at once is not missed.
             _directConnect.OnResponseReceive += DirectConnect_OnResponseReceive;
             _directConnect.OnDisconnected += DirectConnect_OnDisconnected;
