@@ -36,6 +36,7 @@ public class ReadLockerInfoHandler : IActionHandler<ReadLockerInfoRequest, ReadL
     {
         try
         {
+            _response = null!;
             // Handlers go on before Send so an immediate reply is caught, and come off in finally
             // on every path.
             _directConnect.OnResponseReceive += DirectConnect_OnResponseReceive;
