@@ -36,6 +36,7 @@ public sealed class TerminateAllDevicesHandler : IActionHandler<TerminateAllDevi
     {
         try
         {
+            _response = null!;
             // Subscribe before sending, or a fast reply could fire before anyone is listening.
             _directConnect.OnResponseReceive += DirectConnect_OnResponseReceive;
             _directConnect.OnDisconnected += DirectConnect_OnDisconnected;
