@@ -38,6 +38,7 @@ public sealed class WriteLockerInfoHandler : IActionHandler<WriteLockerInfoReque
         {
             // Handlers attach before Send so no early reply is lost, and detach in finally on
             // success, timeout or error.
+            _response = null!;
             _directConnect.OnResponseReceive += DirectConnect_OnResponseReceive;
             _directConnect.OnDisconnected += DirectConnect_OnDisconnected;
             Logger.Info("Send WriteLockerInfoRequest request");
