@@ -40,6 +40,12 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.EndDate
             Logger.Info("Reading card data '{0}'", uniqueDeviceId);
 
             var readResponse = _readCardHandler.Handle(new ReadLockerInfoRequest(uniqueDeviceId));
+            if (readResponse != null && !readResponse.RequestStatus.Successful)
+            {
+                Logger.Error("Failed to read card {0}. Response: {1}", uniqueDeviceId, readResponse.Dump());
+                return;
+            }
+
             // If the read returns no segments, two blank segments are written instead, so every
             // other field is written with its default value.
             var segments = readResponse?.Parameters?.LockerSegments ?? new List<LockerSegment>
