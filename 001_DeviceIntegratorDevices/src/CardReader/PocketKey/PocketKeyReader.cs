@@ -29,6 +29,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
         private TcpClient _tcpClient;
         private NetworkStream _networkStream;
         private Queue<PocketKeyAction> _queue;
+        private volatile bool _disposed;
 
         public PocketKeyReader(
             IPocketKeyReaderSettings pocketKeyReaderSettings,
@@ -112,7 +113,8 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
 
         /// <summary>
         /// Main loop. Each pass checks for exit, runs at most one queued action, then tries to read
-        /// one frame. Any exception is logged and the loop continues, so only cancellation ends it.
+        /// one frame. Any exception is logged and the loop continues. Cancellation or disposal ends
+        /// it, and a lost connection hands over to a new loop after reconnecting.
         /// </summary>
         private void RunReader()
         {
@@ -155,6 +157,25 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
                         // A timeout returns -1 here, which is not 0x2a, so the pass ends and the
                         // loop comes back to the cancellation check.
                         int initByte = ReadByte(_networkStream);
+
+                        if (initByte == -1 && IsConnectionLost())
+                        {
+                            if (_disposed)
+                            {
+                                return;
+                            }
+
+                            Logger.Warn("connection lost, reconnecting");
+                            _networkStream?.Dispose();
+                            _tcpClient?.Close();
+                            Thread.Sleep(1000);
+                            if (Initialize())
+                            {
+                                return;
+                            }
+
+                            continue;
+                        }
 
                         // Bytes are discarded until a 0x2a start byte, which lets the loop
                         // resynchronise after a partial frame.
@@ -207,6 +228,19 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
             }
         }
 
+        private bool IsConnectionLost()
+        {
+            try
+            {
+                Socket socket = _tcpClient.Client;
+                return socket == null || !socket.Connected || (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0);
+            }
+            catch (Exception)
+            {
+                return true;
+            }
+        }
+
         private static void LogInput(ReadTagExtendedMessage readTagExtendedMessage)
         {
             var builder = new StringBuilder();
@@ -250,10 +284,10 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
 
             do
             {
-                // The longer timeout gives the user time at the reader. It is restored to 1 s only
-                // on the success path.
+                // The longer timeout gives the user time at the reader. It is restored to 1 s on
+                // success or after the last attempt.
                 _networkStream.ReadTimeout = 30 * 1000; // 30sek
-                int initByte = stm.ReadByte();
+                int initByte = ReadByte(_networkStream);
 
                 if (initByte == 0x2a)
                 {
@@ -288,6 +322,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
 
             } while (numberOfAttempts != 10);
 
+            _networkStream.ReadTimeout = 1 * 1000; // 1sek
             Logger.Info("10 krotna proba odczytu DoEnrollFingerPrint nie powiadla sie");
         }
 
@@ -330,7 +365,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
             do
             {
                 _networkStream.ReadTimeout = 30 * 1000; // 30sek
-                int initByte = stm.ReadByte();
+                int initByte = ReadByte(_networkStream);
 
                 if (initByte == 0x2a)
                 {
@@ -362,6 +397,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
 
             } while (numberOfAttempts != 10);
 
+            _networkStream.ReadTimeout = 1 * 1000; // 1sek
             Logger.Info("10 krotna proba odczytu DoEnrollFingerPrint nie powiadla sie");
         }
 
@@ -398,6 +434,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
 
         public override void Dispose()
         {
+            _disposed = true;
             _networkStream?.Dispose();
             if (_tcpClient != null && _tcpClient.Connected)
             {
