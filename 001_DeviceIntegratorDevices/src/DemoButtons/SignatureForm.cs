@@ -387,7 +387,8 @@ namespace DemoButtons
             {
                 // Rectangle.Contains excludes the bottom edge row, so that row is matched
                 // separately.
-                if ((m_btns[i].Bounds.Contains(pt)) || ((m_btns[i].Bounds.Y + m_btns[i].Bounds.Height) == pt.Y))
+                if ((m_btns[i].Bounds.Contains(pt)) || ((m_btns[i].Bounds.Y + m_btns[i].Bounds.Height) == pt.Y
+                    && pt.X >= m_btns[i].Bounds.X && pt.X < m_btns[i].Bounds.Right))
                 {
                     m_btns[i].PerformClick();
                     return;
