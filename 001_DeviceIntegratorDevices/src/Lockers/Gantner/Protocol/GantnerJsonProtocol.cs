@@ -157,8 +157,8 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 		protected void Send<TTag>(string caption, TTag tag = null, Dictionary<string, object> parameters = null, bool wait = true, int waiterTimeout = WAITER_TIMEOUT)
 			where TTag : BaseTag
 		{
-			// Throws when tag is null, despite the null default, because GetType is called on it.
-			Logger.Debug("{0}.Send<TTag>:: {1}<{2}>", ImplementationName, caption, tag.GetType().Name);
+			// The tag may be null (its default), so the type name falls back to TTag.
+			Logger.Debug("{0}.Send<TTag>:: {1}<{2}>", ImplementationName, caption, tag?.GetType().Name ?? typeof(TTag).Name);
 
 			// Create the request.
 			var msg = new GenericRequestEx<TTag>();
@@ -204,7 +204,10 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 					var autoEvent = new AutoResetEvent(false);
 					// Register the waiter before sending so a fast response can find it. A
 					// duplicate request ID throws here.
-					_commandWaiter.Add(request.Id.ToString(), autoEvent);
+					lock (_commandWaiter)
+					{
+						_commandWaiter.Add(request.Id.ToString(), autoEvent);
+					}
 
 					// Sending.
 					_communicationMainCtrl.CommunicationController.Send(request);
@@ -213,8 +216,11 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 					autoEvent.WaitOne(waiterTimeout);
 
 					// Remove the waiter.
+					lock (_commandWaiter)
+					{
+						_commandWaiter.Remove(request.Id.ToString());
+					}
 					autoEvent.Dispose();
-					_commandWaiter.Remove(request.Id.ToString());
 				}
 				else
 				{
@@ -232,8 +238,11 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 		{
 			// Runs on the receive side without the send lock. A response that arrives after its
 			// waiter was removed is dropped.
-			var autoEvent = _commandWaiter.ContainsKey(reqId) ? _commandWaiter[reqId] : null;
-			autoEvent?.Set();
+			lock (_commandWaiter)
+			{
+				var autoEvent = _commandWaiter.ContainsKey(reqId) ? _commandWaiter[reqId] : null;
+				autoEvent?.Set();
+			}
 		}
 
 		/// <summary>
@@ -251,7 +260,13 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 				if (_keepAlive.IsAlive)
 				{
 					// Thread.Abort throws PlatformNotSupportedException on .NET 8.
-					_keepAlive.Abort();
+					try
+					{
+						_keepAlive.Abort();
+					}
+					catch (PlatformNotSupportedException)
+					{
+					}
 				}
 			}
 			Monitor.Exit(_keepAliveSuspender);
@@ -264,6 +279,7 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 		{
 			if (_communicationMainCtrl.JsonInterfaceController.Open(_lockersAddress, _lockersPort, _startOfFrame, _endOfFrame, _optionalPassword, GetType().FullName))
 			{
+				_loginWaiter.Reset();
 				_communicationMainCtrl.CommunicationController.SendLoginRequest();
 
 				// The login result arrives through LoginCompleted; after 2 seconds with no reply,
@@ -286,7 +302,10 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 			_isLoggedIn = false;
 			// Pending waiters are dropped without being signaled; their senders still wait out
 			// their own timeout.
-			_commandWaiter.Clear();
+			lock (_commandWaiter)
+			{
+				_commandWaiter.Clear();
+			}
 		}
 
 		/// <summary>
