@@ -80,6 +80,7 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 
             var getAuthorizationsRequest = new GetAuthorizationsRequest();
             getAuthorizationsRequest.Parameters.Add("CardUID", cardNumber);
+            _lastAuthorizationRecordId = Guid.Empty;
 
             // Send blocks until the reply is signalled. By then OnCommandReceived has refreshed
             // _lastAuthorizationRecordId for this card.
@@ -87,9 +88,8 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
                 true,
                 WAITER_TIMEOUT);
 
-            // If the query failed or found no authorization, the field keeps its previous value,
-            // which may belong to an earlier call. It only stays empty when no successful reply
-            // ever set it.
+            // If the query failed or found no authorization, the field stays empty because it was
+            // cleared before the request was sent.
             if (_lastAuthorizationRecordId.Equals(Guid.Empty))
             {
                 Logger.Error($"GatRelaxxJsonProtocol.DetachCard:: Failed to get last AuthorizationRecordId!");
@@ -277,9 +277,15 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
 
         private List<string> GetLockersWithCardAuthorization(GetAuthorizationsResponse response)
         {
-            // A tag with a null LockerAuthorizations list would throw here. Authorizations without
+            // Tags with a null LockerAuthorizations list are skipped. Authorizations without
             // a locker number are skipped.
+            if (response.Tag == null)
+            {
+                return new List<string>();
+            }
+
             return response.Tag
+                .Where(x => x.LockerAuthorizations != null)
                 .SelectMany(x => x.LockerAuthorizations.Select(l => l.Parameters["LockerNumber"]))
                 .Where(l => l != null)
                 .Select(l => l.ToString())
