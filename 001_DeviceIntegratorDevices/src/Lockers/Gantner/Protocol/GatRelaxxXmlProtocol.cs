@@ -80,10 +80,10 @@ namespace DeviceIntegrator.Devices.Lockers.Gantner.Protocol
             DateTime? result = null;
             if (!string.IsNullOrWhiteSpace(dateStr))
             {
-                // The pattern uses hh (12-hour), so hours 13 to 23 fail to parse. Only the exact
+                // The pattern uses HH (24-hour). If parsing fails, only the exact
                 // string "99991231235959" is then mapped to DateTime.MaxValue, and other values
                 // give null.
-                if (DateTime.TryParseExact(dateStr, @"yyyyMMddhhmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var value))
+                if (DateTime.TryParseExact(dateStr, @"yyyyMMddHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var value))
                 {
                     result = value;
                 }
