@@ -51,7 +51,7 @@ namespace DeviceIntegrator.Devices.Protocols.Gantner
 
                 if (endOfFrame != 0x00 || startOfFrame != 0x00)
                 {
-                    if (!bytes.Contains(endOfFrame) || !bytes.Contains(startOfFrame))
+                    if ((endOfFrame != 0x00 && !bytes.Contains(endOfFrame)) || (startOfFrame != 0x00 && !bytes.Contains(startOfFrame)))
                     {
                         message = null;
                         return false;
