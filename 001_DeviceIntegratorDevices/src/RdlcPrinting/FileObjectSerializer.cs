@@ -42,6 +42,7 @@ namespace DeviceIntegrator.Devices.RdlcPrinting
             // while rewriting the same type reuses its stream.
             var ads = info.GetAlternateDataStream (typeof(TClass).FullName) ;
             using (var f = ads.OpenWrite()) {
+                f.SetLength(0);
                 ser.WriteObject(f, value);
             }
             // The value passed in is returned, not a re-read copy.
