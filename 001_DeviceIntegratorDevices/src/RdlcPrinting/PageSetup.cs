@@ -73,14 +73,17 @@ namespace DeviceIntegrator.Devices.RdlcPrinting
                 rv.ResoulutionHeight = ResoulutionHeight;
             }
 
-            // Only margins and resolutions are divided. Height and Width stay as given.
+            // Margins, resolutions, Height and Width are divided, and the result is in inches.
             if (Metric == Metric.Cm) {
-                rv.Left = Cm2Inch(Left);
-                rv.Right = Cm2Inch(Right);
-                rv.Top = Cm2Inch(Top);
-                rv.Bottom = Cm2Inch(Bottom);
-                rv.ResoulutionWidth = Cm2Inch(ResoulutionWidth);
-                rv.ResoulutionHeight = Cm2Inch(ResoulutionHeight);
+                rv.Left = Cm2Inch(rv.Left);
+                rv.Right = Cm2Inch(rv.Right);
+                rv.Top = Cm2Inch(rv.Top);
+                rv.Bottom = Cm2Inch(rv.Bottom);
+                rv.ResoulutionWidth = Cm2Inch(rv.ResoulutionWidth);
+                rv.ResoulutionHeight = Cm2Inch(rv.ResoulutionHeight);
+                rv.Height = Cm2Inch(Height);
+                rv.Width = Cm2Inch(Width);
+                rv.Metric = Metric.Inch;
             }
             return rv;
         }
