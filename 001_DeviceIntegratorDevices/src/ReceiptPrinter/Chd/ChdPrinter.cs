@@ -94,9 +94,9 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
                 Logger.Info("Initilizing CHD printer");
                 chdPrinterSettings.Initialize();
                 CleanFiles();
-                // Initialize succeeds only when ExecPath names an existing file and a result file
+                // Initialize succeeds only when ExecPath names an existing directory and a result file
                 // name is configured.
-                return _fileSystem.File.Exists(chdPrinterSettings.ExecPath) && !string.IsNullOrWhiteSpace(chdPrinterSettings.ResultFileName);
+                return _fileSystem.Directory.Exists(chdPrinterSettings.ExecPath) && !string.IsNullOrWhiteSpace(chdPrinterSettings.ResultFileName);
             }
             catch (Exception exception)
             {
@@ -622,6 +622,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
             var resultFileName = chdPrinterSettings.ResultFilePattern;
             var commandFileName = chdPrinterSettings.CommandFileName;
             var commandFileNameParts = commandFileName.Split('.');
+            var commandFileExtension = ".txt";
 
             // A result extension or pattern that is set in the settings wins. Only when one is
             // blank is it taken from the command file name, and only when that name holds exactly
@@ -629,6 +630,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
             if (commandFileNameParts.Length == 2)
             {
                 commandFileName = commandFileNameParts[0];
+                commandFileExtension = "." + commandFileNameParts[1];
                 if (string.IsNullOrWhiteSpace(resultFileExtension))
                 {
                     resultFileExtension = commandFileNameParts[1];
@@ -736,7 +738,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
                                     result.CurrentReceiptNumber = resultValue;
                                     break;
                                 case "Subtotal":
-                                    result.Subtotal = decimal.Parse(resultValue);
+                                    result.Subtotal = decimal.Parse(resultValue, CultureInfo.InvariantCulture);
                                     break;
                                 case "ErrorCode":
                                     result.ErrorCode = int.Parse(resultValue);
@@ -757,15 +759,14 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
                         Logger.Info(result.ErrorMessage ?? "");
                     }
 
-                    // Only the other protocol archives here. The command file is rebuilt with a
-                    // fixed ".txt" extension, which matches the file WriteCommandsToFile wrote
-                    // only when that file also used ".txt". File.Copy throws if a file with the
+                    // Only the other protocol archives here. The command file is rebuilt with the
+                    // same extension that WriteCommandsToFile used. File.Copy throws if a file with the
                     // same name is already in "Archive".
                     if (_chdPrinterSettings.Protocol != CHDProtocol.FPrintBulgaria)
                     {
                         Logger.Info("Copy file to archive...");
-                        var commandFile = _fileSystem.Path.Combine(chdPrinterSettings.ExecPath, fileName + ".txt");
-                        _fileSystem.File.Copy(commandFile, _fileSystem.Path.Combine(chdPrinterSettings.ExecPath, "Archive", fileName + ".txt"));
+                        var commandFile = _fileSystem.Path.Combine(chdPrinterSettings.ExecPath, fileName + commandFileExtension);
+                        _fileSystem.File.Copy(commandFile, _fileSystem.Path.Combine(chdPrinterSettings.ExecPath, "Archive", fileName + commandFileExtension));
                         _fileSystem.File.Delete(commandFile);
                         _fileSystem.File.Copy(resultFile, _fileSystem.Path.Combine(chdPrinterSettings.ExecPath, "Archive", resultSessionName + "." + chdPrinterSettings.ResultFileExtension));
                         _fileSystem.File.Delete(resultFile);
