@@ -53,23 +53,24 @@ public class ChdPrinterCleaner
                 if (_fileSystem.File.Exists(_fileSystem.Path.Combine(ChdPrinterPath, commandFile)))
                 {
                     Logger.Info("Przenoszenie " + commandFile + " i " + _fileSystem.Path.GetFileName(f) + " do archiwum");
-                    // File.Copy without overwrite throws IOException when the name already exists
-                    // in the archive; both sources are still deleted below.
+                    // A file whose name already exists in the archive is not copied again; any other
+                    // copy error keeps both sources in ExecPath for a later run.
                     try
                     {
-                        _fileSystem.File.Copy($@"{_fileSystem.Path.Combine(ChdPrinterPath, commandFile)}",
-                            $@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, commandFile)}");
-                        _fileSystem.File.Copy($@"{f}",
-                            _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, _fileSystem.Path.GetFileName(f)));
+                        if (!_fileSystem.File.Exists(_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, commandFile)))
+                            _fileSystem.File.Copy($@"{_fileSystem.Path.Combine(ChdPrinterPath, commandFile)}",
+                                $@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, commandFile)}");
+                        if (!_fileSystem.File.Exists(_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, _fileSystem.Path.GetFileName(f))))
+                            _fileSystem.File.Copy($@"{f}",
+                                _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, _fileSystem.Path.GetFileName(f)));
                     }
-                    catch (IOException)
+                    catch (IOException e)
                     {
-                        //fallthrough - it's most possibly duplicated file in archive
-                        // we're not going to do anything about it
+                        Logger.Error(e, "Nie udało się skopiować " + commandFile + " i " + _fileSystem.Path.GetFileName(f) + " do archiwum");
+                        continue;
                     }
                    
-                    // Deletion runs even when a copy failed, so a pair is removed from ExecPath
-                    // once it is seen.
+                    // Deletion runs only once both files are present in the archive.
                     _fileSystem.File.Delete($@"{_fileSystem.Path.Combine(ChdPrinterPath, commandFile)}");
                     _fileSystem.File.Delete(f);
                 }
@@ -103,16 +104,17 @@ public class ChdPrinterCleaner
             if (pair.Value.Any())
             {
                 // The zip name uses the current culture's short date, so its format depends on
-                // machine settings. If it contains path separators, Combine treats them as
+                // machine settings. Slashes are replaced so Combine does not treat them as
                 // folders.
-                var archivePath = _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, pair.Key.ToShortDateString() + ".zip");
+                var dateName = pair.Key.ToShortDateString().Replace('/', '-').Replace('\\', '-');
+                var archivePath = _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, dateName + ".zip");
                 Logger.Info("Tworzenie archiwum paragonów: " + archivePath);
                 var i = 1;
                 // Never overwrites a zip: with "d.zip" present it tries "d_1.zip", then "d_2.zip",
                 // and so on.
                 while (_fileSystem.File.Exists(archivePath))
                 {
-                    archivePath = _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, pair.Key.ToShortDateString() + "_" + i + ".zip");
+                    archivePath = _fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile, dateName + "_" + i + ".zip");
                     i++;
                 }
 
