@@ -41,8 +41,8 @@ public class ChdPrinterRunner
             var psi = new ProcessStartInfo(info);
             psi.CreateNoWindow = true;
             psi.WindowStyle = ProcessWindowStyle.Hidden;
-            // Redirecting standard output requires UseShellExecute false; the output is never read
-            // here.
+            // Redirecting standard output requires UseShellExecute false; the output is read
+            // asynchronously and logged at debug level.
             psi.UseShellExecute = false;
             psi.RedirectStandardOutput = true;
 
@@ -51,6 +51,14 @@ public class ChdPrinterRunner
             if (process2 != null)
             {
                 Logger.Info($"Nowy proces został uruchomiony: {process2.Id}");
+                process2.OutputDataReceived += (_, args) =>
+                {
+                    if (args.Data != null)
+                    {
+                        Logger.Debug(args.Data);
+                    }
+                };
+                process2.BeginOutputReadLine();
             }
         }
         catch (Exception e)
