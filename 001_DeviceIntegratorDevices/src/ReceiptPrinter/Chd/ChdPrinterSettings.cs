@@ -70,9 +70,9 @@ public class ChdPrinterSettings
                 {
                     ResultFileName = line[1].TrimStart().TrimEnd();
                     // "result.tmp" gives pattern "result" and extension "tmp". A value without a
-                    // dot makes index 1 throw IndexOutOfRangeException.
+                    // dot gives an empty extension.
                     ResultFilePattern = ResultFileName.Split('.')[0];
-                    ResultFileExtension = ResultFileName.Split('.')[1];
+                    ResultFileExtension = ResultFileName.Split('.').Length > 1 ? ResultFileName.Split('.')[1] : string.Empty;
                 }
             }
         }
