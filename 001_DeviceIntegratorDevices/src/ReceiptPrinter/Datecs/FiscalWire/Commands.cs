@@ -171,9 +171,9 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire
 
 		public string Build()
 		{
-			// Unlike the other enums here, _type is interpolated by name, so the field carries
-			// "CashState" or "DailyFinancialReport" and not 0 or 1.
-			return $"Z,1,______,_,__;{_type};";
+			// Like the other enums here, _type goes out as its integer value, so the field carries
+			// 0 (CashState) or 1 (DailyFinancialReport).
+			return $"Z,1,______,_,__;{_type.ToInt()};";
 		}
 	}
 
