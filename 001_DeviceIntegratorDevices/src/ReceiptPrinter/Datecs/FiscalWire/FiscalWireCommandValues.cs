@@ -38,8 +38,8 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire
 	}
 
 	/// <summary>
-	/// Accepts up to three decimals (max 99999.999), but ToString rounds to two, so 1.255 is
-	/// written as "1.26" and 0.001 as "0".
+	/// Accepts up to three decimals (max 99999.999); ToString rounds half away from zero to three
+	/// decimals.
 	/// </summary>
 	public sealed class Quantity : ValueObject<decimal>
 	{
@@ -54,7 +54,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire
 			Value = amount;
 		}
 
-		public override string ToString() => Math.Round(Value, 2, MidpointRounding.AwayFromZero).ToString(CultureInfo.InvariantCulture);
+		public override string ToString() => Math.Round(Value, 3, MidpointRounding.AwayFromZero).ToString(CultureInfo.InvariantCulture);
 	}
 
 	public sealed class Stand : ValueObject<short>
