@@ -65,9 +65,9 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire.ResponsePars
 
                 var receievedFile = Task.Factory.StartNew(() =>
                 {
-                    // The loop stops as soon as any file appears in the folder, not only an .nrb
-                    // file, so the search below can still return null.
-                    while (!token.IsCancellationRequested && !_fileSystem.Directory.EnumerateFiles(path).Any())
+                    // The loop stops as soon as an .nrb file appears in the folder or the timeout
+                    // passes, so the search below can still return null.
+                    while (!token.IsCancellationRequested && !_fileSystem.Directory.EnumerateFiles(path, "*.nrb").Any())
                     {
                         Thread.Sleep(500);
                     }
