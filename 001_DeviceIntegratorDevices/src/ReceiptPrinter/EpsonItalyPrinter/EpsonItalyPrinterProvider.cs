@@ -163,7 +163,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
             var response = _apiClient.RegisterTransaction(request);
             return new ReportResultDto
             {
-                ErrorOccurred = response.TransactionCompletion?.Result.ResultCode == "BAD",
+                ErrorOccurred = response.TransactionCompletion?.Result?.ResultCode == "BAD",
                 DeviceIdentity = response.TransactionCompletion?.FiscalData?.DeviceSerial,
                 PrintTime = response.TransactionCompletion?.SimpleReceiptResult?.DateTime ?? DateTime.Now
             };
@@ -182,16 +182,16 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter
             var response = _apiClient.RegisterTransaction(request);
             var result = new ReceiptResultDto
             {
-                IsSuccess = response.TransactionCompletion.Result.ResultCode != "BAD",
-                ReceiptNumber = response.TransactionCompletion.FiscalData?.DocumentNumber ?? null,
-                DeviceIdentity = response.TransactionCompletion.FiscalData?.DeviceSerial ?? null,
-                PrintTime = response.TransactionCompletion.SimpleReceiptResult?.DateTime ?? DateTime.Now
+                IsSuccess = response.TransactionCompletion?.Result != null && response.TransactionCompletion.Result.ResultCode != "BAD",
+                ReceiptNumber = response.TransactionCompletion?.FiscalData?.DocumentNumber ?? null,
+                DeviceIdentity = response.TransactionCompletion?.FiscalData?.DeviceSerial ?? null,
+                PrintTime = response.TransactionCompletion?.SimpleReceiptResult?.DateTime ?? DateTime.Now
             };
 
             if (!result.IsSuccess)
             {
                 // The error code is copied only on failure, so successful results leave it unset.
-                result.ErrorCode = response.TransactionCompletion.Result.ErrorCode;
+                result.ErrorCode = response.TransactionCompletion?.Result?.ErrorCode;
             }
             
             return result;
