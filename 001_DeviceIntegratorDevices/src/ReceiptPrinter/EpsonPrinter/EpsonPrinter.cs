@@ -45,8 +45,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
         }
 
         /// <summary>
-        /// Resolves the printer name lazily on first use; PrintCashDeposit and PrintCashWithdraw
-        /// skip this and rely on an earlier call having set it.
+        /// Resolves the printer name lazily on first use.
         /// </summary>
         public bool OpenCashDrawer()
         {
@@ -60,6 +59,11 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
 
         public ReportResultDto PrintCashDeposit(ReportDto report)
         {
+            if (string.IsNullOrWhiteSpace(_receiptPrinterProvider.ReceiptPrinterName))
+            {
+                _receiptPrinterProvider.ReceiptPrinterName = ChosePrinter();
+            }
+
             return _receiptPrinterProvider.PrintCashDeposit(0, report);
         }
 
@@ -95,6 +99,11 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
 
         public ReportResultDto PrintCashWithdraw(ReportDto report)
         {
+            if (string.IsNullOrWhiteSpace(_receiptPrinterProvider.ReceiptPrinterName))
+            {
+                _receiptPrinterProvider.ReceiptPrinterName = ChosePrinter();
+            }
+
             return _receiptPrinterProvider.PrintCashWithdraw(0, report);
         }
 
