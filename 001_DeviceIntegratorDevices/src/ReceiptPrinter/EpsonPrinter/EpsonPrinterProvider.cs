@@ -732,9 +732,9 @@ public class EpsonPrinterProvider : IEpsonPrinterProvider
     private static List<VatValueItem> GetVatSummary(List<PurchaseItem> receiptInfoItems)
     {
         receiptInfoItems.Should().NotBeNull();
-        // Items split from one line all carry the line's VAT symbol, so each of them adds to the
-        // group sums.
-        var values = receiptInfoItems.GroupBy(x => x.VatSymbol).ToList();
+        // Items split from one line all carry the line's VAT symbol and item number, so only the
+        // first of them per item number adds to the group sums.
+        var values = receiptInfoItems.GroupBy(x => x.ItemNumber).Select(x => x.First()).GroupBy(x => x.VatSymbol).ToList();
         var vatListItem = new List<VatValueItem>();
         foreach (var value in values)
         {
