@@ -119,8 +119,8 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
         {
             var backupFileName =
                 Path.Combine(GetStorePath(), "current.bak.xml");
-            // With no backup file, _Current stays null and the getter returns null without raising
-            // an error.
+            // With no backup file, a FileNotFoundException is raised so that the getter recreates
+            // the store.
             if (File.Exists(backupFileName))
             {
                 // Nacteme zaloho
@@ -128,6 +128,10 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonPrinter
                 {
                     _Current = (ReceiptPrinterData)_Serializer.ReadObject(fs);
                 }
+            }
+            else
+            {
+                throw new FileNotFoundException("Backup file not found.", backupFileName);
             }
         }
 
