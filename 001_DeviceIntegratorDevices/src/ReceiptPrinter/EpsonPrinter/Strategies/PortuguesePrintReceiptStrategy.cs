@@ -102,13 +102,17 @@ public sealed class PortuguesePrintReceiptStrategy : PrintReceiptStrategy
         try
         {
             Logger.Debug("Printing receipt to PDF for transaction {0}.", printDto.TransactionId);
-            // Print failures are only logged, so Use still reports success; the copy count in
-            // printDto is not passed to the PDF printer.
-            _pdfPrinter.Print(fullPathToFile, printDto.AdobeAcrobatReaderPath, printerName);
+            // Print failures are logged and rethrown to the caller; each copy counted in
+            // printDto is sent to the PDF printer separately.
+            for (var copy = 0; copy < printDto.ConfiguredNumberOfCopies; copy++)
+            {
+                _pdfPrinter.Print(fullPathToFile, printDto.AdobeAcrobatReaderPath, printerName);
+            }
         }
         catch (System.Exception ex)
         {
             Logger.Error(ex, "Failed to printing receipt to PDF for transaction {0}.", printDto.TransactionId);
+            throw;
         }
     }
 }
