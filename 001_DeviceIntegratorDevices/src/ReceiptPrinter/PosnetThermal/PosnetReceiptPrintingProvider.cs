@@ -338,9 +338,9 @@ public class PosnetReceiptPrintingProvider : IPosnetReceiptPrintingProvider
             // także cash musi być dodane na sztywno do listy i poźniej usuniete razem z kartami
             var paymentMethodCash = printReceiptDto.PaymentMethods.FirstOrDefault(x => x.PaymentMethod == ThermalPaymentMethod.Cash)
                                     ?? new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Cash };
-            // Cash stays in this list, so its count and type code are sent, while the card is
+            // Cash is left out of this list and sent as its own amount, while the card is
             // signalled only by a flag.
-            var otherPayments = printReceiptDto.PaymentMethods.Where(x => x.PaymentMethod != ThermalPaymentMethod.Card).ToList();
+            var otherPayments = printReceiptDto.PaymentMethods.Where(x => x.PaymentMethod != ThermalPaymentMethod.Card && x.PaymentMethod != ThermalPaymentMethod.Cash).ToList();
 
             // The receipt number before closing is kept in the database, so a crash after this
             // point can be repaired by comparing numbers.
@@ -349,7 +349,7 @@ public class PosnetReceiptPrintingProvider : IPosnetReceiptPrintingProvider
 
             Logger.Debug("Finish prinitng receipt ...");
             var na = "0;0;0;0;0;0;0;1;";
-            // The count of non-card payments and the card flag must match the per-payment text and
+            // The count of non-card, non-cash payments and the card flag must match the per-payment text and
             // value fields appended below, in the same order.
             string payCommand = na + otherPayments.Count + ";0" + (paymentMethodCard ? ";1" : ";0");
             foreach (var p in otherPayments)
