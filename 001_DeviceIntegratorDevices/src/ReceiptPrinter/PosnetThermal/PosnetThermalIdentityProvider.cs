@@ -131,6 +131,10 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
                 var exc =new DeviceException(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.ThermalPrinter, ThermalPrinterErrorCodeEnum.InvalidEnqStatus));
                 throw exc;
             }
+            catch (DeviceException)
+            {
+                throw;
+            }
             catch (Exception e)
             {
                 Logger.Error(e, "GetLastParNum error exception. Unable to retrieve device number");
