@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using NLog;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
@@ -127,9 +128,9 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
                 // to integers.
                 if (!(x.Value >= NotFiscalVatRate) && x.Value != 0m)
                 {
-                    // The format uses the current culture, so the decimal separator follows the
-                    // process locale.
-                    return x.Value.ToString("0.00");
+                    // The format uses the invariant culture, so the decimal separator is always
+                    // a dot.
+                    return x.Value.ToString("0.00", CultureInfo.InvariantCulture);
                 }
 
                 return ((int)x.Value).ToString();
