@@ -29,9 +29,8 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
         }
 
         /// <summary>
-        /// Reuses the cached port only when it is still open and its name contains the requested
-        /// name. Otherwise it is closed and a new one is opened. Matching by Contains means "COM1"
-        /// also matches an open "COM10".
+        /// Reuses the cached port only when it is still open and its name equals the requested
+        /// name, ignoring case. Otherwise it is closed and a new one is opened.
         /// </summary>
         public ISerialPort Connect(string portName)
         {
@@ -39,7 +38,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             {
                 if (_serialPort != null)
                 {
-                    if (_serialPort.PortName.Contains(portName) == false || _serialPort.IsOpen == false)
+                    if (string.Equals(_serialPort.PortName, portName, StringComparison.OrdinalIgnoreCase) == false || _serialPort.IsOpen == false)
                     {
                         Logger.Debug("Serial: {0} ({1}). Requested: {2}.", _serialPort.PortName, _serialPort.IsOpen, portName);
                         // Dispose also sleeps 500 ms, so switching ports delays the connect.
@@ -83,6 +82,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             catch (Exception ex)
             {
                 Logger.Error(ex, "Exception occurred when creating serial port on {0}", portName);
+                serialPort.TryClose();
                 // The port that failed is not yet in _serialPort, so this closes only a previously
                 // cached connection.
                 Dispose();
