@@ -37,7 +37,7 @@ public class RemotePrinterHubConnectionProvider : IRemotePrinterHubConnectionPro
     {
         // Fast path with no lock. The check is repeated inside the lock because another caller may
         // have finished creating the connection while this one waited.
-        if (_hubConnection is null)
+        if (_hubConnection?.State != HubConnectionState.Connected)
         {
             Logger.Debug("The hub connection is not initialized, waiting for init");
             // Wait for the init to happen on separate thread
