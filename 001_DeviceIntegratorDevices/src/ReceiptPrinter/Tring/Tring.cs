@@ -86,8 +86,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
             var result = _printer.UnosNovca(VrstePlacanja.Gotovina, Convert.ToDouble(report.Amount));
             LogResult("PrintCashDeposit", result);
             // PrinterStatus is filled from the first answer entry whenever one exists, even when
-            // VrstaOdgovora is not Greska. Its Vrijednost must be integer text, or int.Parse
-            // throws to the caller because this method has no catch.
+            // VrstaOdgovora is not Greska. A Vrijednost that is not integer text gives ErrorCode 0.
             var error = result.Odgovori.FirstOrDefault();
 
             return new ReportResultDto
@@ -97,7 +96,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
                 ErrorOccurred = result.VrstaOdgovora == VrsteOdgovora.Greska,
                 PrinterStatus = error == null ? null : new PrinterStatusDto
                 {
-                    ErrorCode = int.Parse(error.Vrijednost.ToString()!),
+                    ErrorCode = int.TryParse(error.Vrijednost?.ToString(), out var depositCode) ? depositCode : 0,
                     ErrorMessage = error.Naziv
                 },
                 OtherOperationInProgress = false
@@ -119,7 +118,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
                 ErrorOccurred = result.VrstaOdgovora == VrsteOdgovora.Greska,
                 PrinterStatus = error == null ? null : new PrinterStatusDto
                 {
-                    ErrorCode = int.Parse(error.Vrijednost.ToString()!),
+                    ErrorCode = int.TryParse(error.Vrijednost?.ToString(), out var withdrawCode) ? withdrawCode : 0,
                     ErrorMessage = error.Naziv
                 },
                 OtherOperationInProgress = false
@@ -152,16 +151,15 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
                         racun.DodajStavkuRacuna(item);
                     }
                 ;
-                // Only the first entry of each kind is used, and a duplicate Cash entry is
-                // ignored. A missing kind gets a placeholder that the Value > 0 checks below are
-                // expected to skip. For example, Cash 10 and Card 5 add two payment types and no
-                // check or other payment.
-                var cash = printReceipt.PaymentMethods.FirstOrDefault(x => x.PaymentMethod == ThermalPaymentMethod.Cash) ?? new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Cash };
-                var card = printReceipt.PaymentMethods.FirstOrDefault(x => x.PaymentMethod == ThermalPaymentMethod.Card) ?? new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Card };
-                var check = printReceipt.PaymentMethods.FirstOrDefault(x => x.PaymentMethod == ThermalPaymentMethod.Check) ?? new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Check };
-                // Every kind other than Cash, Card and Check goes to Ostalo, but only the first
-                // such entry counts.
-                var other = printReceipt.PaymentMethods.FirstOrDefault(x => x.PaymentMethod != ThermalPaymentMethod.Cash && x.PaymentMethod != ThermalPaymentMethod.Card && x.PaymentMethod != ThermalPaymentMethod.Check) ?? new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Other };
+                // All entries of each kind are summed. A missing kind sums to zero, which the
+                // Value > 0 checks below skip. For example, Cash 10 and Card 5 add two payment
+                // types and no check or other payment.
+                var cash = new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Cash, Value = printReceipt.PaymentMethods.Where(x => x.PaymentMethod == ThermalPaymentMethod.Cash).Sum(x => x.Value) };
+                var card = new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Card, Value = printReceipt.PaymentMethods.Where(x => x.PaymentMethod == ThermalPaymentMethod.Card).Sum(x => x.Value) };
+                var check = new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Check, Value = printReceipt.PaymentMethods.Where(x => x.PaymentMethod == ThermalPaymentMethod.Check).Sum(x => x.Value) };
+                // Every kind other than Cash, Card and Check goes to Ostalo, and all such
+                // entries are summed.
+                var other = new ThermalPaymentMethodInfo { PaymentMethod = ThermalPaymentMethod.Other, Value = printReceipt.PaymentMethods.Where(x => x.PaymentMethod != ThermalPaymentMethod.Cash && x.PaymentMethod != ThermalPaymentMethod.Card && x.PaymentMethod != ThermalPaymentMethod.Check).Sum(x => x.Value) };
 
                 // Zero or negative amounts are never sent as payment types.
                 if (cash.Value > 0)
@@ -279,7 +277,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
                 ErrorOccurred = result.VrstaOdgovora == VrsteOdgovora.Greska,
                 PrinterStatus = error == null ? null : new PrinterStatusDto
                 {
-                    ErrorCode = int.Parse(error.Vrijednost.ToString()!),
+                    ErrorCode = int.TryParse(error.Vrijednost?.ToString(), out var stateCode) ? stateCode : 0,
                     ErrorMessage = error.Naziv
                 },
                 OtherOperationInProgress = false
@@ -315,7 +313,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Tring
                 ErrorOccurred = result.VrstaOdgovora == VrsteOdgovora.Greska,
                 PrinterStatus = error == null ? null : new PrinterStatusDto
                 {
-                    ErrorCode = int.Parse(error.Vrijednost.ToString()!),
+                    ErrorCode = int.TryParse(error.Vrijednost?.ToString(), out var dayCode) ? dayCode : 0,
                     ErrorMessage = error.Naziv
                 },
                 OtherOperationInProgress = false
