@@ -38,10 +38,11 @@ namespace DeviceIntegrator.Devices.Suprema.BioMini
             var scannerManager = _scannerManagerFactory.Create();
             scannerManager.Init();
             Logger.Info("Reader has been initialized.");
-            // This return happens before the try block, so UnInit is not called on this path.
+            // This return happens before the try block, so UnInit is called here directly.
             if (scannerManager.ScannersCount == 0)
             {
                 Logger.Warn("Reader has not been found. Can't get fingerprint for the device.");
+                scannerManager.UnInit();
                 return new FingerprintDto() { FingerprintOperationStatus = FingerprintOperationStatus.ReaderNotDetected };
             }
 
