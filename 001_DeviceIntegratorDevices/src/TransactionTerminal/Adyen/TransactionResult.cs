@@ -61,10 +61,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen
                 return "Response is null.";
             }
 
-            var adRes = _response.Response.AdditionalResponse.Replace("message=", string.Empty);
+            var adRes = _response.Response?.AdditionalResponse?.Replace("message=", string.Empty) ?? string.Empty;
 
-            // The first piece comes before any '%' and is not an escape, so it is dropped.
-            var keys = adRes.Split('%').Select(n => "%" + n[..2]).Distinct().ToList();
+            // The first piece comes before any '%' and pieces shorter than two characters are not escapes;
+            // all of them map to a bare "%", which ends up first after Distinct and is dropped.
+            var keys = adRes.Split('%').Select((n, i) => i == 0 || n.Length < 2 ? "%" : "%" + n[..2]).Distinct().ToList();
             keys.RemoveAt(0);
 
             foreach(var key in keys)
@@ -73,7 +74,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Adyen
             }
             adRes = adRes.Replace("&","\n");
 
-            return $"{_response.Response.Result}: {adRes}";
+            return $"{_response.Response?.Result}: {adRes}";
         }
 
     }
