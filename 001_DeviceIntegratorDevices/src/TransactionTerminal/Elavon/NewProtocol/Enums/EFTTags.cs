@@ -360,10 +360,10 @@ public enum EFTTags
     TAG_EFT_SCHEME_LABEL = 0x02004F, //Optio
 
     /// <summary>
-    /// The bounds here are 0 and int.MinValue, so the maximum is below the minimum. Compare with
+    /// The bounds here are 0 and int.MaxValue. Compare with
     /// TAG_EFT_SERVER_TXN_DATA_RECORD_NUM, which uses 0 to int.MaxValue.
     /// </summary>
-    [Range(0, int.MinValue), Description("Detailed transaction data record number")]
+    [Range(0, int.MaxValue), Description("Detailed transaction data record number")]
     TAG_EFT_REC_TXN_DATA_RECORD_NUM = 0x020050, //Optio
 
     /// <summary>
