@@ -829,7 +829,7 @@ public enum MobileTopUpTags
                  "- 0x00: Not Authorized\r\n" +
                  "- 0x01: Authorized\r\n" +
                  "- 0x02: No transaction")]
-    [Length(12)]
+    [Length(1)]
     TAG_TPA_SERVER_REPORT_STATUS = 0x06 * 0x010000 + 0x1A,
 
     /// <summary>
