@@ -67,11 +67,13 @@ public class ElavonSmartlinkProTransactionHandler : IElavonSmartlinkProTransacti
 
             // Blocks the caller until monitoring ends, which happens once the payment task leaves
             // the Running state.
-            monitorTask.Wait();
+            monitorTask.ContinueWith(_ => { }).Wait();
+            if (monitorTask.IsFaulted)
+                Logger.Error(monitorTask.Exception, "Transaction monitoring failed");
 
-           // A faulted monitor yields the generic error result. Otherwise the payment result is
-           // returned, and DoTransaction already turns its own exceptions into error results.
-           return monitorTask.IsFaulted
+           // A faulted payment yields the generic error result. Otherwise the payment result is
+           // returned once it finishes, and DoTransaction already turns its own exceptions into error results.
+           return paymentTask.IsFaulted
                ? new ElavonTransactionErrorResult()
                : paymentTask.Result;
         }
