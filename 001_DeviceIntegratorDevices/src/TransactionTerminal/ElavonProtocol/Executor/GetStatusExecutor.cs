@@ -34,9 +34,11 @@ public class GetStatusExecutor : BaseElavonCommandExecutor<EmptyExecutorInput, P
                 //cursed way to read status with len =1 and 8
                 byte[] buffer = new byte[17];
                
-                // A single read of up to 17 bytes: an 8-byte header plus at most 9 content bytes.
-                // The read may return fewer bytes, leaving the rest as zeros.
-                stream.Read(buffer, 0, 17);
+                // The 8-byte header is read first, then the content length it announces (at most 9 bytes).
+                ReadFully(stream, buffer, 0, 8);
+                int announcedLength = BitConverter.ToInt32(buffer, 0);
+                if (announcedLength > 0)
+                    ReadFully(stream, buffer, 8, announcedLength);
                 
                 // Logging is isolated so that a failure here cannot stop the status from being
                 // parsed.
@@ -75,6 +77,18 @@ public class GetStatusExecutor : BaseElavonCommandExecutor<EmptyExecutorInput, P
             Logger.Error(e, "Elavon");
             // Any connection, read or parse failure is reported as Unknown rather than thrown.
             return PedState.Unknown;
+        }
+    }
+
+    private static void ReadFully(System.IO.Stream stream, byte[] buffer, int offset, int count)
+    {
+        int total = 0;
+        while (total < count)
+        {
+            int read = stream.Read(buffer, offset + total, count - total);
+            if (read <= 0)
+                throw new System.IO.EndOfStreamException();
+            total += read;
         }
     }
 }
