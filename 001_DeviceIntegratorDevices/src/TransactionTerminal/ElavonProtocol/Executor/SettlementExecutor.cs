@@ -40,13 +40,17 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.ElavonProtocol.Executor
                     // Receive the response
                     byte[] responseHeader = new byte[8];
 
-                    // There is no retry limit. The loop ends only on a nonzero first header byte
-                    // or when a read throws, for example on timeout.
+                    // There is no retry limit. The loop ends only on a nonzero content length in the
+                    // header, when the connection closes, or when a read throws, for example on timeout.
                     while (true)
                     {
-                        stream.Read(responseHeader, 0, 8);
+                        int headerRead = stream.Read(responseHeader, 0, 8);
+                        if (headerRead == 0)
+                        {
+                            throw new IOException("Connection closed before response header");
+                        }
                         //Length of content
-                        if (responseHeader[0] != 0)
+                        if (BitConverter.ToInt32(responseHeader, 0) != 0)
                         {
                             break;
                         }
