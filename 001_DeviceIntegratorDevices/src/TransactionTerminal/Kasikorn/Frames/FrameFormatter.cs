@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 
@@ -152,7 +153,7 @@ public sealed class FrameFormatter : IFrameFormatter
         var sztmpLen = $"{inLength:D2}";
         var byTmp = StrToByte(sztmpLen);
 
-        var szValue = string.Format("{0:F" + inLength + "F2}", dbValue);
+        var szValue = string.Format(CultureInfo.InvariantCulture, "{0:F2}", dbValue).PadLeft(inLength, '0');
         var byValue = StrToByte(szValue);
 
         return PackTLV(bySource, byTag, inLength, byValue);
