@@ -18,7 +18,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Enums
         [Description("Acknowledge (positive)")]
         ACK = 0x06,
         [Description("Acknowledge (negative)")]
-        NAK = 0x16,
+        NAK = 0x15,
         [Description("Synchronize")]
         SYN = 0x06,
         [Description("Field separator")]
