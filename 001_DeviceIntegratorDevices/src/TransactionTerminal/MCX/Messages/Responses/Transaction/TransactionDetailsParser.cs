@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Messages.Responses.Outcomes;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
@@ -123,21 +124,28 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Messages.Responses.Tr
         }
 
         /// <summary>
-        /// Splits the tag field on 'D'; each piece is a three-character tag suffix, a two-character
-        /// length, then data. "D00102AB" gives tag "D001", length "02", data "AB".
+        /// Reads the tag field in sequence; each tag is 'D', a three-character tag suffix, a two-character
+        /// hex length in bytes, then the data as hex text, two characters a byte. "DF0102AB4D" gives
+        /// tag "DF01", length "02", data "AB4D".
         /// </summary>
         private IEnumerable<TlvTag> ParseTags(String tags)
         {
-            // Anything before the first 'D' is dropped, and a 'D' inside data starts a new piece;
-            // pieces under five characters make Substring throw.
-            var tagSequences = tags.Split('D').Skip(1);
+            // Anything before the first 'D' is dropped; the length decides where the next tag starts,
+            // and a tag cut short before its length makes Substring throw.
             var tagsList = new List<TlvTag>();
-            foreach (var tagSequence in tagSequences)
+            var position = tags.IndexOf('D');
+            if (position < 0)
             {
-                var tag = $"D{tagSequence.Substring(0, 3)}";
-                var length = tagSequence.Substring(3, 2);
-                var data = tagSequence.Substring(5);
+                return tagsList;
+            }
+            while (position < tags.Length)
+            {
+                var tag = tags.Substring(position, 4);
+                var length = tags.Substring(position + 4, 2);
+                var dataLength = Math.Min(2 * int.Parse(length, NumberStyles.HexNumber), tags.Length - position - 6);
+                var data = tags.Substring(position + 6, dataLength);
                 tagsList.Add(new TlvTag(tag, length, data));
+                position += 6 + dataLength;
             }
             return tagsList;
         }
