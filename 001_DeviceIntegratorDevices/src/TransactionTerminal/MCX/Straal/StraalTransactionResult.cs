@@ -18,7 +18,9 @@ public sealed class StraalTransactionResult : ITransactionResult
     /// </summary>
     public TransactionStatusOut TransactionStatusOut => _outcome.ReturnCode switch
     {
-        ResponseCode.Success => TransactionStatusOut.Authorised,
+        ResponseCode.Success when _outcome.TransactionResultCode == TransactionResultCode.TransactionAccepted
+            => TransactionStatusOut.Authorised,
+        ResponseCode.Success => TransactionStatusOut.NotAuthorised,
         ResponseCode.GenericError => TransactionStatusOut.NotProcessed,
         ResponseCode.SecurityBreach => TransactionStatusOut.NotAuthorised,
         _ => TransactionStatusOut.Unknown
