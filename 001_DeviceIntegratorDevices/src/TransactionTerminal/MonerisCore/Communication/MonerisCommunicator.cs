@@ -90,26 +90,29 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore.Communication
             var totalReadBytes = 0;
             var totalBytes = new List<byte>();
 
-            // Reads until the socket has nothing buffered, so one result can hold several messages
-            // or only part of one.
+            // Reads the two-byte length, then exactly that many bytes, so one result holds one
+            // whole message and any later message stays in the stream.
             do
             {
                 var receiveBuffer = new byte[BufferLength];
 
-                var receivedBytes = stream.Read(receiveBuffer, 0, receiveBuffer.Length);
+                var neededBytes = totalBytes.Count < 2
+                    ? 2 - totalBytes.Count
+                    : 2 + ((totalBytes[0] << 8) | totalBytes[1]) - totalBytes.Count;
+
+                var receivedBytes = stream.Read(receiveBuffer, 0, Math.Min(neededBytes, receiveBuffer.Length));
 
                 if (receivedBytes <= 0)
                 {
-                    // A zero-byte read means the peer closed, and the loop ends once no data is
-                    // left.
-                    continue;
+                    // A zero-byte read means the peer closed before the whole message arrived.
+                    throw new System.IO.IOException("Connection closed before the full response was read");
                 }
 
                 totalBytes.AddRange(receiveBuffer.Take(receivedBytes));
 
                 totalReadBytes += receivedBytes;
             }
-            while (stream.DataAvailable);
+            while (totalBytes.Count < 2 || totalBytes.Count < 2 + ((totalBytes[0] << 8) | totalBytes[1]));
 
             return Normalize(totalBytes.ToArray());
         }
