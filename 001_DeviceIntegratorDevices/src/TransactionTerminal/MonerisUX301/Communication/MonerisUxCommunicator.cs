@@ -76,7 +76,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communicatio
             var buffer = new List<byte>();
             var stxReceived = false;
 
-            while (stream.DataAvailable)
+            while (stream.DataAvailable || (stxReceived && WaitForMoreData(stream)))
             {
                 var currentByte = ReadByteAndAdd(buffer, stream, ref stxReceived);
 
@@ -105,6 +105,12 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communicatio
             }
 
             return buffer;
+        }
+
+        private bool WaitForMoreData(NetworkStream stream)
+        {
+            _tcpIpHelper.EnsureStreamCanBeRead(stream, 500);
+            return stream.DataAvailable;
         }
 
         private byte ReadByteAndAdd(List<byte> buffer, NetworkStream stream, ref bool stxFound)
