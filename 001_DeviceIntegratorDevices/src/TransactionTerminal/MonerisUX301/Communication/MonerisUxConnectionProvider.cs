@@ -22,6 +22,7 @@ public class MonerisUxConnectionProvider : TcpIpConnectionProviderWithMonitor, I
     private readonly IMonerisUxCommunicator _communicator;
     private readonly IApplicationExitCancellationTokenManager _applicationExitCancellationTokenManager;
     private readonly IMonerixUxStateStorage _monerixUxStateStorage;
+    private readonly object _streamLock = new();
 
     public MonerisUxConnectionProvider(IMonerisUxSettings monerisSettings,
         IMonerisCommandBuilder commandBuilder,
@@ -45,13 +46,16 @@ public class MonerisUxConnectionProvider : TcpIpConnectionProviderWithMonitor, I
     {
         Logger.Info("Sending LAN status command");
 
-        var networkStream = _client.GetStream();
-        var command = _commandBuilder.CreatePosStatus();
-        var response = _communicator.Execute<MonerisStatusParser>(networkStream, command);
+        lock (_streamLock)
+        {
+            var networkStream = _client.GetStream();
+            var command = _commandBuilder.CreatePosStatus();
+            var response = _communicator.Execute<MonerisStatusParser>(networkStream, command);
 
-        Logger.Info("Received LAN status command response: {Data}", response.Dump());
+            Logger.Info("Received LAN status command response: {Data}", response.Dump());
 
-        return response.IsSuccess;
+            return response.IsSuccess;
+        }
     }
 
     /// <summary>
@@ -98,6 +102,7 @@ public class MonerisUxConnectionProvider : TcpIpConnectionProviderWithMonitor, I
     {
         MonerisTransactionResponse transactionResponse;
         using (_monerixUxStateStorage.SetTransactionScope())
+        lock (_streamLock)
         {
             var networkStream = _client.GetStream();
 
@@ -149,12 +154,15 @@ public class MonerisUxConnectionProvider : TcpIpConnectionProviderWithMonitor, I
 
             // A transaction started during the wait owns the terminal, so the idle text must not
             // be sent.
-            if (_monerixUxStateStorage.IsTransactionActive())
+            lock (_streamLock)
             {
-                return;
-            }
+                if (_monerixUxStateStorage.IsTransactionActive())
+                {
+                    return;
+                }
 
-            ExecuteDisplayCommand();
+                ExecuteDisplayCommand();
+            }
         }
         catch (Exception ex)
         {
