@@ -39,7 +39,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi.ClientWrapper.T
                 var lenght = _lenght.ToString().PadLeft(LENGTH_FIELD_LENGHT, '0').Select(x => (byte)x);
                 allBytes.AddRange(lenght);
                 allBytes.Add((byte)Separator.UnitSeparator.ToInt());
-                // Null content writes the single zero byte of EMPTY_BYTES, not nothing; the length
+                // Null content writes no content bytes; the length
                 // field is not checked against the content.
                 allBytes.AddRange(_content ?? EMPTY_BYTES);
                 allBytes.Add((byte)Separator.RecordSeparator.ToInt());
@@ -54,6 +54,6 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Nets.Baxi.ClientWrapper.T
         private readonly Enum _tag;
         private readonly int _lenght;
         private readonly byte[] _content;
-        private static readonly byte[] EMPTY_BYTES = new byte[1];
+        private static readonly byte[] EMPTY_BYTES = new byte[0];
     }
 }
