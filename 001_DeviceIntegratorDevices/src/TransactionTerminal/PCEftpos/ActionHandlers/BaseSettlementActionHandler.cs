@@ -22,8 +22,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.ActionHandlers
         private readonly AutoResetEvent _autoResetEvent = new AutoResetEvent(false);
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         /// <summary>
-        /// Stays the timeout error unless a SettlementResponse arrives, and it is not reset, so a
-        /// later call on the same instance can return an earlier result.
+        /// Stays the timeout error unless a SettlementResponse arrives, and it is reset at the
+        /// start of each call.
         /// </summary>
         private IResult _result = Result.Error<string>("Could not connect to the terminal: Timeout error");
         private const string _PRESETTLEMENT = "P";
@@ -45,6 +45,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.ActionHandlers
             if (!_connection.IsConnected)
                 throw new Exception("Device integrator should be connected to PC-Eft pos client");
 
+            _result = Result.Error<string>("Could not connect to the terminal: Timeout error");
             // Subscribes before sending so a fast reply is not lost.
             _connection.ResponseReceived += Connection_OnResponseReceived;
             _connection.Send(isPreSettlement
