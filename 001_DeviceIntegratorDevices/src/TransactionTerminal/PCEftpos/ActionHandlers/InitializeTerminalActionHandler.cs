@@ -23,7 +23,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.ActionHandlers
         private const string WINDOWS_PRINTER_VALUE = "1";
         private const string POS_PRINTER_VALUE = "9";
         /// <summary>
-        /// Stays the timeout error unless a reply sets it; it is not reset between calls.
+        /// Set to the timeout error at the start of each call; stays so unless a reply sets it.
         /// </summary>
         private IResult _result = Result.Error<string>("Could not connect to the terminal: Timeout error");
 
@@ -38,6 +38,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.ActionHandlers
             if (!_connection.IsConnected)
                 throw new Exception("Device integrator should be connected to PC-Eft pos client");
 
+            _result = Result.Error<string>("Could not connect to the terminal: Timeout error");
             _connection.ResponseReceived += Connection_OnResponseReceived;
             _connection.Send(new Serialization.Messages.Request.SetDialogRequest());
             // The timeout setting is in seconds; on timeout the call returns the current result.
