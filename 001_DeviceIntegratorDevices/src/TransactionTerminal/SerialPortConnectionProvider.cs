@@ -27,9 +27,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
 
         public override bool IsActive
         {
-            // A LongRunning task wrapping an async lambda reports Running only until the lambda
-            // reaches its first await, so this can read false while the monitor is still looping.
-            get { return _monitorTask?.Status == TaskStatus.Running; }
+            // The stored task is the unwrapped monitor loop, so it stays incomplete while the loop runs.
+            get { return _monitorTask != null && !_monitorTask.IsCompleted; }
         }
 
         public override bool IsUpAndRunning
@@ -59,7 +58,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal
 
             // StartNew with an async lambda returns a Task<Task>, and the outer task finishes at
             // the first await.
-            _monitorTask = Task.Factory.StartNew(async () => await MonitorAsync(address, _monitorCancellationTokenSource.Token), TaskCreationOptions.LongRunning);
+            _monitorTask = Task.Factory.StartNew(async () => await MonitorAsync(address, _monitorCancellationTokenSource.Token), TaskCreationOptions.LongRunning).Unwrap();
         }
 
         private async Task MonitorAsync(string address, CancellationToken cancellationToken)
