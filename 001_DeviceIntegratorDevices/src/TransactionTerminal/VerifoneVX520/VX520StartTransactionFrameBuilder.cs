@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -38,7 +39,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
         /// </summary>
         private string AmountToString(decimal amount)
         {
-            string[] numbers = amount.ToString(CultureInfo.InvariantCulture).Split('.');
+            string[] numbers = decimal.Round(amount, 2, MidpointRounding.AwayFromZero).ToString(CultureInfo.InvariantCulture).Split('.');
             var decimalPart = numbers[0];
             var fractionalPart = numbers.Length > 1 ? numbers[1] : string.Empty;
             return decimalPart.PadLeft(9, '0') + fractionalPart.PadRight(2, '0');
