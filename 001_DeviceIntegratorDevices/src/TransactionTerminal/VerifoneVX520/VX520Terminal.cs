@@ -126,7 +126,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
 
         /// <summary>
         /// A non-ACK reply raises AssertionFailedException. It is caught here, the port is flushed,
-        /// and the caller goes on to read the response.
+        /// and the exception is passed on to the caller.
         /// </summary>
         private void SendFrame(List<byte> frame)
         {
@@ -138,6 +138,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
             catch (AssertionFailedException)
             {
                 serialPort.Flush();
+                throw;
             }
         }
 
@@ -151,8 +152,16 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
         /// </summary>
         private void WaitForAcknowledgment()
         {
-            int readByte = serialPort.ReadByte();
-            readByte.Should().Be(0x06);
+            serialPort.ReadTimeout = ACK_READ_TIMEOUT;
+            try
+            {
+                int readByte = serialPort.ReadByte();
+                readByte.Should().Be(0x06);
+            }
+            finally
+            {
+                serialPort.ReadTimeout = READ_TIMEOUT;
+            }
         }
 
         /// <summary>
