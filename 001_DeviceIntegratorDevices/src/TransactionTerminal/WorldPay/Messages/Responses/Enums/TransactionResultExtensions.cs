@@ -13,8 +13,7 @@ public static class TransactionResultExtensions
             TransactionResult.ApprovedOnline or
             TransactionResult.ApprovedOffline or
             TransactionResult.ApprovedManual or
-            TransactionResult.PreSalesCompleted or
-            TransactionResult.PreValidCard
+            TransactionResult.PreSalesCompleted
                 => TransactionStatusOut.Authorised,
 
             //not authorised
@@ -24,7 +23,8 @@ public static class TransactionResultExtensions
             TransactionResult.CardNumberNotMatched or
             TransactionResult.ExpiryDateNotMatched or
             TransactionResult.TransactionNotValidForRequestedOperation or
-            TransactionResult.CardNotAccepted
+            TransactionResult.CardNotAccepted or
+            TransactionResult.PreValidCard
                 => TransactionStatusOut.NotAuthorised,
 
             //cancelled
