@@ -225,7 +225,7 @@ namespace DeviceIntegrator
         {
             var fullPath = Path.Combine(_currentDirectory, libDir);
             // Any architecture other than X86, including Arm64, selects the x64 folder.
-            var arch = RuntimeInformation.OSArchitecture == Architecture.X86 ? "x86" : "x64";
+            var arch = RuntimeInformation.ProcessArchitecture == Architecture.X86 ? "x86" : "x64";
             fullPath = Path.Combine(fullPath, arch);
 
             Logger.Debug($"### Copying {{libDir}} libraries from {{fullPath}}: START ###", libDir, fullPath);
