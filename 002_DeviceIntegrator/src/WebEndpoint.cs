@@ -72,9 +72,11 @@ namespace DeviceIntegrator
                     // Stored before running, so Dispose can shut the host down even if running
                     // fails afterwards.
                     _webApp = host;
-                    // Runs until the application-exit token is cancelled; the returned task is not
-                    // awaited here.
-                    _webApp.RunAsync(_applicationExitCancellationTokenManager.GetCancellationToken());
+                    // Starts synchronously so start-up failures reach the handlers below, then runs
+                    // until the application-exit token is cancelled; that wait is not awaited here.
+                    var cancellationToken = _applicationExitCancellationTokenManager.GetCancellationToken();
+                    _webApp.StartAsync(cancellationToken).GetAwaiter().GetResult();
+                    _webApp.WaitForShutdownAsync(cancellationToken);
                 }
 
                 return true;
