@@ -92,8 +92,14 @@ namespace GalmeLor.SmartCard.SecurityModule
 				return false;
 			}
 
-			return	CryUtil.CompareBytes(vbEncodedHash, 0, vbVerified, 0, vbEncodedHash.Length - 29) && 
-					CryUtil.CompareBytes(vbEncodedHash, vbEncodedHash.Length - 21, vbVerified, vbVerified.Length - 21, 21);
+			// Locate the 0x01 marker that precedes the 8 random bytes, so any digest length is handled.
+			int nMarker = 2;
+			while (nMarker < vbEncodedHash.Length - 1 && vbEncodedHash[nMarker] == 0) {
+				nMarker++;
+			}
+
+			return	CryUtil.CompareBytes(vbEncodedHash, 0, vbVerified, 0, nMarker + 1) && 
+					CryUtil.CompareBytes(vbEncodedHash, nMarker + 9, vbVerified, nMarker + 9, vbEncodedHash.Length - nMarker - 9);
 		}
 		
 	}
