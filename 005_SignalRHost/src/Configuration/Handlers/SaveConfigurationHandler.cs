@@ -27,10 +27,7 @@ public sealed class SaveConfigurationHandler : ISaveConfigurationHandler
         if (!string.IsNullOrWhiteSpace(input.Host))
         {
             stationContext.Company = input.MasterCompany;
-            if (!string.IsNullOrWhiteSpace(input.PosWebApi))
-            {
-                stationContext.Host = input.Protocol + "://" + input.Host;
-            }
+            stationContext.Host = input.Protocol + "://" + input.Host;
         }
 
         if (Guid.TryParse(input.EndpointId, out Guid endpointId))
