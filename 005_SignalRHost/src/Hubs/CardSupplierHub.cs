@@ -50,7 +50,17 @@ namespace SignalRHost.Hubs
 
                         // Fire-and-forget so the card number is returned without waiting for the
                         // pickup check.
-                        Task.Run(() => SendCardStatus(cardSupplier));
+                        Task.Run(() =>
+                        {
+                            try
+                            {
+                                SendCardStatus(cardSupplier);
+                            }
+                            catch (Exception exception)
+                            {
+                                Logger.Error(exception, "Error checking card pickup status.");
+                            }
+                        });
 
                         return cardNumber;
                     }
