@@ -91,7 +91,15 @@ public sealed class FiscalizationControlHandler : IFiscalizationControlHandler
 
         // A rollback registers the same receipt with the refund flag flipped, which cancels out
         // its totals and taxes.
-        var rollbackCode = RollbackRegistration(input);
+        KeyValueStruct rollbackCode = null;
+        try
+        {
+            rollbackCode = RollbackRegistration(input);
+        }
+        catch (Exception e)
+        {
+            Logger.Error(e, "Rollback registration failed for request {0}", input.Dump());
+        }
 
         if (rollbackCode != null)
         {
