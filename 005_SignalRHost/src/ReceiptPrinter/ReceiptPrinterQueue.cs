@@ -30,7 +30,7 @@ public sealed class ReceiptPrinterQueue : IReceiptPrinterQueue, IAsyncDisposable
         // The monitor stops with application exit rather than with this object's disposal.
         var monitorCancellationToken = applicationExitCancellationTokenManager.GetCancellationToken();
         // LongRunning keeps the polling loop on its own thread instead of tying up a pool thread.
-        _monitorTask = Task.Factory.StartNew(async () => await MonitorAsync(monitorCancellationToken), TaskCreationOptions.LongRunning);
+        _monitorTask = Task.Factory.StartNew(async () => await MonitorAsync(monitorCancellationToken), TaskCreationOptions.LongRunning).Unwrap();
     }
 
     /// <summary>
