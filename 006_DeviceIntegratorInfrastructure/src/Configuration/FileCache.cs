@@ -121,6 +121,12 @@ namespace DeviceIntegrator.Infrastructure.Configuration
  
                 return (true, value);
             }
+            catch (Exception e)
+            {
+                Logger.Error(e, "Failed to get data cached in file");
+
+                return (false, default(T));
+            }
             finally
             {
                 _cacheFileAccessLocker.Release();
