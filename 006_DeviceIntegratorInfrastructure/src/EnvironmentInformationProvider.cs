@@ -189,8 +189,9 @@ namespace DeviceIntegrator.Infrastructure
             try
             {
                 DEVMODE devMode = default;
+                devMode.dmSize = (short)Marshal.SizeOf(typeof(DEVMODE));
                 // -1 is ENUM_CURRENT_SETTINGS and a null device means the current display. The
-                // return value is ignored, so a failed call yields "0x0". dmSize is never set.
+                // return value is ignored, so a failed call yields "0x0".
                 EnumDisplaySettings(null, -1, ref devMode);
 
                 return devMode.dmPelsWidth + "x" + devMode.dmPelsHeight;
@@ -312,11 +313,12 @@ namespace DeviceIntegrator.Infrastructure
                                 {
                                     using (x)
                                     {
-                                        // InstalledOn is taken from the last hotfix row WMI
-                                        // returns, which is not guaranteed to be the newest date.
+                                        // InstalledOn is taken from the hotfix row with the
+                                        // newest parseable date.
                                         return x.GetPropertyValue("InstalledOn")?.ToString();
                                     }
                                 })
+                                .OrderBy(d => DateTime.TryParseExact(d, "M/d/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out var parsed) ? parsed : DateTime.MinValue)
                                 .LastOrDefault();
 
                     // Only the "M/d/yyyy" format is accepted. No rows (null) or any other format
@@ -521,8 +523,7 @@ namespace DeviceIntegrator.Infrastructure
         }
 
         /// <summary>
-        /// Only the leading fields of the native DEVMODE are declared, and dmSize is left at 0 by
-        /// the caller.
+        /// Mirrors the native DEVMODE layout. dmSize is set by the caller.
         /// </summary>
         private struct DEVMODE
         {
@@ -530,12 +531,14 @@ namespace DeviceIntegrator.Infrastructure
             public string dmDeviceName;
             public short dmSpecVersion;
             public short dmDriverVersion;
+            public short dmSize;
             public short dmDriverExtra;
             public int dmFields;
             public int dmPositionX;
             public int dmPositionY;
             public int dmDisplayOrientation;
             public int dmDisplayFixedOutput;
+            public short dmColor;
             public short dmDuplex;
             public short dmYResolution;
             public short dmTTOption;
@@ -546,6 +549,16 @@ namespace DeviceIntegrator.Infrastructure
             public int dmBitsPerPel;
             public int dmPelsWidth;
             public int dmPelsHeight;
+            public int dmDisplayFlags;
+            public int dmDisplayFrequency;
+            public int dmICMMethod;
+            public int dmICMIntent;
+            public int dmMediaType;
+            public int dmDitherType;
+            public int dmReserved1;
+            public int dmReserved2;
+            public int dmPanningWidth;
+            public int dmPanningHeight;
         }
     }
 }
