@@ -115,7 +115,7 @@ public class MagneticCardUtilityProcessManager : IMagneticCardUtilityProcessMana
         processStartInfo = new ProcessStartInfo
         {
             WorkingDirectory = workingDirectory,
-            FileName = ProcessName,
+            FileName = Path.Combine(workingDirectory, ProcessName),
             WindowStyle = ProcessWindowStyle.Minimized
         };
 
