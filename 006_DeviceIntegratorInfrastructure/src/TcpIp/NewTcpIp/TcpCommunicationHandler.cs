@@ -57,8 +57,12 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
           _timeouts = timeouts;
           _ipEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
           Logger.Info("Try to connect to {0}", _ipEndPoint);
-          // The client comes from the provider cache, so a client created earlier keeps its
-          // original timeouts.
+          // Any client left from an earlier call (failed, timed out or never disconnected) is
+          // closed, so a fresh client with these timeouts is connected.
+          if (_tcpClientProvider.CurrentCanBeClosed())
+          {
+            _tcpClientProvider.CloseCurrent();
+          }
           _tcpClientProvider.Current(timeouts.SendTimeout, timeouts.ReceiveTimeout).Connect(_ipEndPoint);
 
           return _tcpClientProvider.IsCurrentConnected;
@@ -95,9 +99,9 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
       lock (_monitorObject)
       {
         var tcpClient = _tcpClientProvider.Current(_timeouts.SendTimeout, _timeouts.ReceiveTimeout);
-        // Disposing the NetworkStream created by GetStream does not close the TcpClient, because
-        // it does not own the socket; the connection stays open.
-        using (var networkStream = tcpClient.GetStream())
+        // The NetworkStream created by GetStream owns the socket, so it is not disposed here;
+        // the connection stays open.
+        var networkStream = tcpClient.GetStream();
         {
           _networkStreamWriter.Write(request, networkStream);
         }
@@ -109,7 +113,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
       lock (_monitorObject)
       {
         var tcpClient = _tcpClientProvider.Current(_timeouts.SendTimeout, _timeouts.ReceiveTimeout);
-        using (var networkStream = tcpClient.GetStream())
+        var networkStream = tcpClient.GetStream();
         {
           return _networkStreamReader.Read(networkStream);
         }
@@ -121,7 +125,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
       lock (_monitorObject)
       {
         var tcpClient = _tcpClientProvider.Current(_timeouts.SendTimeout, _timeouts.ReceiveTimeout);
-        using (var networkStream = tcpClient.GetStream())
+        var networkStream = tcpClient.GetStream();
         {
           _networkStreamWriter.Write(request, networkStream);
           // The loop waits only while the stream is unreadable and has no data; a readable stream
