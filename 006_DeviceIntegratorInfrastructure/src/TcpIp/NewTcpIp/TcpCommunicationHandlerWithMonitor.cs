@@ -65,20 +65,23 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
     }
 
     /// <summary>
-    /// The timeouts argument is ignored and this overload takes no lock, unlike the others.
+    /// The timeouts argument is ignored.
     /// </summary>
     public bool Connect(string ip, int port, TcpConnectionTimeouts timeouts)
     {
-      try
+      lock (_monitorObject)
       {
-        _ipEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
-        _monitor.StartMonitoring(_tcpClientProvider, _ipEndPoint);
-        return _tcpClientProvider.IsCurrentConnected;
-      }
-      catch (Exception e)
-      {
-        Logger.Error(e, "An error occurred during connection to {0}:{1}", ip, port);
-        return false;
+        try
+        {
+          _ipEndPoint = new IPEndPoint(IPAddress.Parse(ip), port);
+          _monitor.StartMonitoring(_tcpClientProvider, _ipEndPoint);
+          return _tcpClientProvider.IsCurrentConnected;
+        }
+        catch (Exception e)
+        {
+          Logger.Error(e, "An error occurred during connection to {0}:{1}", ip, port);
+          return false;
+        }
       }
     }
 
@@ -147,7 +150,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
         // one, and GetStream then throws.
         var tcpClient = _tcpClientProvider.Current();
 
-        using (var networkStream = tcpClient.GetStream())
+        var networkStream = tcpClient.GetStream();
         {
           _networkStreamWriter.Write(request, networkStream);
         }
@@ -159,7 +162,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
       lock (_monitorObject)
       {
         var tcpClient = _tcpClientProvider.Current();
-        using (var networkStream = tcpClient.GetStream())
+        var networkStream = tcpClient.GetStream();
         {
           return _networkStreamReader.Read(networkStream);
         }
@@ -172,7 +175,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
       {
         var tcpClient = _tcpClientProvider.Current();
 
-        using (var networkStream = tcpClient.GetStream())
+        var networkStream = tcpClient.GetStream();
         {
           _networkStreamWriter.Write(request, networkStream);
           // Waits in 20 ms steps until data arrives or the stream becomes unreadable.
