@@ -48,12 +48,12 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
           // operating system.
           _tcpClientProvider.Current(true).Connect(_ipEndPoint);
 
-          // Each successful call adds another subscription; calling Connect twice without
-          // Disconnect raises DataReceived twice per message.
+          // Any earlier subscription is removed first so that each message is raised only once.
+          _tcpIpListener.DataReceived -= On_ListenerDataReceived;
           _tcpIpListener.DataReceived += On_ListenerDataReceived;
           _tcpIpListener.ConnectAndStartListen(_tcpClientProvider, _ipEndPoint);
 
-          // Connected is set only here and never reset by Disconnect.
+          // Connected is reset by Disconnect.
           Connected = _tcpClientProvider.IsCurrentConnected;
           return _tcpClientProvider.IsCurrentConnected;
         }
@@ -75,6 +75,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
         // reaching subscribers.
         _tcpIpListener.DataReceived -= On_ListenerDataReceived;
         _tcpIpListener.StopListen();
+        Connected = false;
 
         if (_tcpClientProvider.CurrentCanBeClosed())
         {
