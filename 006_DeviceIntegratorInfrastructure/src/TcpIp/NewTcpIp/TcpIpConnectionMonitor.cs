@@ -16,6 +16,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
     private readonly IApplicationExitCancellationTokenManager _applicationExitCancellationTokenManager;
     private Action _additionalLogic;
     private bool _isTcpIpConnectionMonitorEnabled = true;
+    private CancellationTokenSource _monitorCancellationTokenSource;
     /// <summary>
     /// One check every 5 seconds, so a dropped connection is re-established after up to about 5
     /// seconds plus connect time.
@@ -32,9 +33,12 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
       using (LoggingManager.SetActionScope("TcpIpConnectionMonitor::Start"))
       {
         Logger.Info("Starting TCP/IP connection monitoring");
-        // Calling StartMonitoring twice starts two loops that share the same flag and provider.
+        // Calling StartMonitoring again cancels the loop started by the previous call.
+        _monitorCancellationTokenSource?.Cancel();
+        _monitorCancellationTokenSource?.Dispose();
+        _monitorCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(_applicationExitCancellationTokenManager.GetCancellationToken());
         _isTcpIpConnectionMonitorEnabled = true;
-        var cancellationToken = _applicationExitCancellationTokenManager.GetCancellationToken();
+        var cancellationToken = _monitorCancellationTokenSource.Token;
         // Fire-and-forget: exceptions are handled inside the loop, and the returned task is
         // intentionally discarded.
         _ = Task.Factory.StartNew(async () => { await MonitorConnectionAsync(client, endPoint, cancellationToken); });
