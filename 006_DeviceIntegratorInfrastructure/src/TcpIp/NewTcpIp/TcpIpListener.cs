@@ -19,6 +19,8 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
 
         private readonly IApplicationExitCancellationTokenManager _applicationExitCancellationTokenManager;
         private readonly INetworkStreamReader _networkStreamReader;
+        private readonly object _listenLock = new object();
+        private System.Threading.CancellationTokenSource _listenCancellationTokenSource;
         private bool _isTcpIpListenerEnabled;
 
         #endregion
@@ -51,16 +53,21 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
             using (LoggingManager.SetLogFileScope(LogFile.TcpIpListener, nameof(TcpIpListener) + "::Start"))
             {
                 Logger.Info("Connect and Start listen {0}", endPoint);
-                if (_isTcpIpListenerEnabled)
+                System.Threading.CancellationToken cancellationToken;
+                lock (_listenLock)
                 {
-                    Logger.Error("TCP/IP listning already started");
-                    return;
-                }
+                    if (_isTcpIpListenerEnabled)
+                    {
+                        Logger.Error("TCP/IP listning already started");
+                        return;
+                    }
 
-                // The flag is set before the task starts, so a second call that arrives right
-                // after this one is rejected.
-                _isTcpIpListenerEnabled = true;
-                var cancellationToken = _applicationExitCancellationTokenManager.GetCancellationToken();
+                    // The flag is set before the task starts, so a second call that arrives right
+                    // after this one is rejected.
+                    _isTcpIpListenerEnabled = true;
+                    _listenCancellationTokenSource = System.Threading.CancellationTokenSource.CreateLinkedTokenSource(_applicationExitCancellationTokenManager.GetCancellationToken());
+                    cancellationToken = _listenCancellationTokenSource.Token;
+                }
                 // The lambda returns a Task, so StartNew yields a Task<Task>. Nothing awaits it,
                 // and any fault ends up in the loop's own catch blocks.
                 Task.Factory.StartNew(async () => await ListenSocketAsync(tcpClientProvider, endPoint, cancellationToken), cancellationToken);
@@ -68,15 +75,24 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
         }
 
         /// <summary>
-        /// Only clears the flag. The loop sees it on its next pass, within about one
-        /// ListenInterval, and the current client is left as it is.
+        /// Clears the flag and cancels the token of the running loop, so that loop ends on its
+        /// next pass, and the current client is left as it is.
         /// </summary>
         public void StopListen()
         {
             using (LoggingManager.SetActionScope(nameof(TcpIpListener) + "::Stop"))
             {
                 Logger.Info("Triggering the TCP/IP listener stop");
-                _isTcpIpListenerEnabled = false;
+                lock (_listenLock)
+                {
+                    _isTcpIpListenerEnabled = false;
+                    if (_listenCancellationTokenSource != null)
+                    {
+                        _listenCancellationTokenSource.Cancel();
+                        _listenCancellationTokenSource.Dispose();
+                        _listenCancellationTokenSource = null;
+                    }
+                }
             }
         }
 
