@@ -214,7 +214,7 @@ namespace DeviceIntegrator.Infrastructure.TcpIp
       {
         if (_client?.Client != null && _client.Connected)
         {
-          _client.Client.BeginReceive(_inBuffer, 0, _inBuffer.Length, SocketFlags.None, InternalDataReceived, null);
+          _client.Client.BeginReceive(_inBuffer, 0, _inBuffer.Length, SocketFlags.None, InternalDataReceived, _client.Client);
         }
       }
       catch (Exception e)
@@ -227,10 +227,14 @@ namespace DeviceIntegrator.Infrastructure.TcpIp
     {
       try
       {
-        // A zero-byte read means the peer closed the connection; receiving then stops without
-        // raising Disconnected.
+        // A zero-byte read means the peer closed the connection; the client is then closed and
+        // Disconnected is raised.
         if (!TryGetReceivedDataLength(ar, out var dataCount))
         {
+          if (_client != null && ReferenceEquals(_client.Client, ar.AsyncState))
+          {
+            Disconnect();
+          }
           return;
         }
 
