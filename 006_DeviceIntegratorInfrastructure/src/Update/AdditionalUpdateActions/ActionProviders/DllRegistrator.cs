@@ -8,7 +8,7 @@ namespace DeviceIntegrator.Infrastructure.Update.AdditionalUpdateActions.ActionP
 
         public void RegisterRegSrv(string dllPath)
         {
-            _processManager.Create(new System.Diagnostics.ProcessStartInfo("C:\\Windows\\System32\\regsvr32.exe", dllPath));
+            _processManager.Create(new System.Diagnostics.ProcessStartInfo("C:\\Windows\\System32\\regsvr32.exe", "\"" + dllPath.Trim('"') + "\""));
         }
     }
 }
