@@ -134,7 +134,14 @@ namespace DeviceIntegrator.Infrastructure.Update.Handlers
 
                     Logger.Debug("Download completed");
                     Logger.Info("Moving downloaded package from {0} to {1}", tempPackageZipFullPath, packageZipFullPath);
-                    _fileSystem.File.Move(tempPackageZipFullPath, packageZipFullPath);
+                    try
+                    {
+                        _fileSystem.File.Move(tempPackageZipFullPath, packageZipFullPath);
+                    }
+                    catch (Exception ex)
+                    {
+                        downloadError = Optional<Exception>.Some(ex);
+                    }
                     _autoResetEvent.Set();
                 };
 
