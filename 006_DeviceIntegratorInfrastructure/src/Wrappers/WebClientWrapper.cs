@@ -23,6 +23,7 @@ namespace DeviceIntegrator.Infrastructure.Wrappers
         /// SetTimeout.
         /// </summary>
         private TimeSpan _timeout;
+        private bool _timeoutSet;
 
         /// <summary>
         /// Requests that are already open keep the timeout they were created with.
@@ -30,6 +31,7 @@ namespace DeviceIntegrator.Infrastructure.Wrappers
         public void SetTimeout(TimeSpan timeout)
         {
             _timeout = timeout;
+            _timeoutSet = true;
         }
 
         /// <summary>
@@ -42,7 +44,8 @@ namespace DeviceIntegrator.Infrastructure.Wrappers
             // TotalMilliseconds is a double and the cast drops the fraction. For example, 2.5 s
             // becomes 2500 and 0.4 ms becomes 0. Timeout.InfiniteTimeSpan gives -1, which
             // WebRequest treats as no timeout.
-            result.Timeout = (int)_timeout.TotalMilliseconds;
+            if (_timeoutSet)
+                result.Timeout = (int)_timeout.TotalMilliseconds;
             return result;
         }
 
