@@ -48,7 +48,7 @@ namespace Quaratro.Common.Logs
         {
             protected override IList<JsonProperty> CreateProperties(Type type, MemberSerialization memberSerialization)
             {
-                return base.CreateProperties(typeof(TInterface), memberSerialization);
+                return base.CreateProperties(typeof(TInterface).IsAssignableFrom(type) ? typeof(TInterface) : type, memberSerialization);
             }
         }
 
