@@ -1,4 +1,5 @@
 using System.Drawing.Imaging;
+using System.Globalization;
 using Quaratro.Common.Logs;
 using DeviceIntegrator.Devices.RdlcPrinting;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -218,8 +219,8 @@ public class SaudiArabiaPrintReceiptStrategy: PrintReceiptStrategy
             new TLV(1, receipt.CompanyName),
             new TLV(2, receipt.Company.Nip),
             new TLV(3, receipt.Date.ToString("yyyy-MM-dd\"T\"HH:mm:ss\"Z\"")),
-            new TLV(4, receipt.TotalBrutto.ToString("0.00")),
-            new TLV(5, receipt.TotalVat.ToString("0.00"))
+            new TLV(4, receipt.TotalBrutto.ToString("0.00", CultureInfo.InvariantCulture)),
+            new TLV(5, receipt.TotalVat.ToString("0.00", CultureInfo.InvariantCulture))
         };
 
         using var stream = new MemoryStream();
