@@ -76,10 +76,10 @@ public class LogsMaintenanceService
             }
 
             Logger.Info("Starting DI logs folder maintenance {LogsFolder}", logsFolderFullPath);
-            // LongRunning keeps the loop off a shared pool thread; the stored task is the outer
-            // StartNew task, which completes at the worker's first await.
+            // LongRunning keeps the loop off a shared pool thread; the stored task is unwrapped,
+            // so it completes when the worker loop itself ends.
             _backgroundWorkerTask = Task.Factory.StartNew(async () => await LogsMaintenanceBackgroundWorkerAsync(logsFolderFullPath, cancellationToken),
-                TaskCreationOptions.LongRunning);
+                TaskCreationOptions.LongRunning).Unwrap();
         }
         catch (Exception ex)
         {
