@@ -65,8 +65,8 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
 		}
 
 		/// <summary>
-		/// Runs on the communication controller's thread while Send waits on another, sharing a
-		/// plain Dictionary between them.
+		/// Runs on the communication controller's thread while Send waits on another; both
+		/// reach the waiters only under a lock on the dictionary.
 		/// </summary>
 		private void CommunicationController_CommandReceived(CommandBase command)
 		{
@@ -94,21 +94,30 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
 			var reqId = request.Id.ToString();
 			var wtr = new AutoResetEvent(false);
 			// Registered before sending, so a fast response still finds its waiter.
-			_signalWaiter.Add(reqId, wtr);
+			lock (_signalWaiter)
+			{
+				_signalWaiter.Add(reqId, wtr);
+			}
 
 			_communicationMainCtrl.CommunicationController.Send(request);
 			// The result is not checked; after 500 ms without a response the call simply carries
 			// on.
 			wtr.WaitOne(500);
 
+			lock (_signalWaiter)
+			{
+				_signalWaiter.Remove(reqId);
+			}
 			wtr.Dispose();
-			_signalWaiter.Remove(reqId);
 		}
 
 		private void SignalWaiter(string reqId)
 		{
-			var wtr = _signalWaiter.TryGetValue(reqId, out var autoResetEvent) ? autoResetEvent : null;
-			wtr?.Set();
+			lock (_signalWaiter)
+			{
+				var wtr = _signalWaiter.TryGetValue(reqId, out var autoResetEvent) ? autoResetEvent : null;
+				wtr?.Set();
+			}
 		}
 	}
 }
