@@ -62,11 +62,15 @@ public sealed class ElavonTransactionHandler : IElavonTransactionHandler
                     .StartNew(() => MonitorTransaction(paymentTask));
 
                 // Only the monitor task is awaited; it loops until the payment task has
-                // completed, so the payment result is ready when it returns.
-                monitorTask.Wait();
-                // A faulted monitor (a failed status poll, for example) discards the payment
-                // outcome and reports Unknown, even if the payment itself completed.
-                return monitorTask.IsFaulted
+                // completed, so unless it faults the payment result is ready when it returns.
+                monitorTask.ContinueWith(_ => { }).Wait();
+                if (monitorTask.IsFaulted)
+                    Logger.Error(monitorTask.Exception, "Transaction monitoring failed");
+
+                // A faulted monitor (a failed status poll, for example) is only logged; the payment
+                // result is returned once it finishes, and ProcessTransaction already turns its own
+                // exceptions into error results.
+                return paymentTask.IsFaulted
                     ? new ElavonTransactionErrorResult(TransactionStatusOut.Unknown)
                     : paymentTask.Result;
             }
