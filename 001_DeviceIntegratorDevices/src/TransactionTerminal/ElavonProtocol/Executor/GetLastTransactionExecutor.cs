@@ -38,7 +38,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.ElavonProtocol.Executor
                     
                     // Receive the response
                     byte[] responseHeader = new byte[8];
-                    // Polls up to 10 times, 100 ms apart. A zero first byte counts as "no reply
+                    // Polls up to 10 times, 100 ms apart. A zero content length counts as "no reply
                     // yet". After the tenth try, parsing goes on with whatever header was last
                     // read.
                     int ite = 0;
@@ -50,7 +50,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.ElavonProtocol.Executor
                         }
                         stream.Read(responseHeader, 0, 8);
                         //Length of content
-                        if (responseHeader[0] != 0)
+                        if (BitConverter.ToInt32(responseHeader, 0) != 0)
                         {
                             break;
                         }
