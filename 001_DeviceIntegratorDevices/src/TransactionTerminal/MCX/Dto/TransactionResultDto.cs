@@ -43,8 +43,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Dto
         public decimal CollectedAmount => TransactionAmount;
 
         /// <summary>
-        /// Only the function status is considered here; codes other than Success, GenericError and
-        /// SecurityBreach map to Unknown.
+        /// Success is Authorised only when the transaction was accepted, and NotAuthorised otherwise;
+        /// codes other than Success, GenericError and SecurityBreach map to Unknown.
         /// </summary>
         public TransactionStatusOut TransactionStatusOut
         {
@@ -53,7 +53,9 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Dto
                 switch (McxFunctionStatus)
                 {
                     case ResponseCode.Success:
-                        return TransactionStatusOut.Authorised;
+                        return TransactionResultCode == TransactionResultCode.TransactionAccepted
+                            ? TransactionStatusOut.Authorised
+                            : TransactionStatusOut.NotAuthorised;
                     case ResponseCode.GenericError:
                         return TransactionStatusOut.NotProcessed;
                     case ResponseCode.SecurityBreach:
