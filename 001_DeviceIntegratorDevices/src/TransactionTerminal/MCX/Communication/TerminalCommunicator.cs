@@ -28,8 +28,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication
         }
 
         /// <summary>
-        /// The reply is bounded by what is available once a blocking read returns, not by ETX, so a
-        /// frame split across slow packets can arrive incomplete and fail the checksum check.
+        /// Reads until the frame is complete (ETX and the checksum byte after it have arrived) or the
+        /// peer closes the connection, so a frame split across slow packets is still read whole.
         /// </summary>
         public IEnumerable<Token> MakeRequestAndGetResponse(NetworkStream stream, byte[] requestBytes)
         {
@@ -49,14 +49,15 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication
             {
                 var buffer = new byte[BUFFER_LENGTH];
                 var bytesRead = stream.Read(buffer, 0, buffer.Length);
-                data.AddRange(buffer.Take(bytesRead));
-
-                if (bytesRead > 0)
+                if (bytesRead == 0)
                 {
-                    dataLength += bytesRead;
+                    break;
                 }
+
+                data.AddRange(buffer.Take(bytesRead));
+                dataLength += bytesRead;
             }
-            while (stream.DataAvailable);
+            while (!IsFrameComplete(data));
 
             // Drops any bytes before STX and anything after the checksum byte that follows the
             // first ETX.
@@ -70,6 +71,21 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication
                 $"TerminalCommunicator.MakeRequestAndGetResponse:: Checksum not match");
 
             return _parser.Parse(normalizedResponse);
+        }
+
+        /// <summary>
+        /// True once an ETX after the first STX and the checksum byte that follows it are in.
+        /// </summary>
+        private static bool IsFrameComplete(List<byte> data)
+        {
+            var stx = data.IndexOf((byte)Enums.ControlMarks.STX.ToInt());
+            if (stx < 0)
+            {
+                return false;
+            }
+
+            var etx = data.IndexOf((byte)Enums.ControlMarks.ETX.ToInt(), stx + 1);
+            return etx >= 0 && etx + 1 < data.Count;
         }
 
         private byte[] Normalize(List<byte> buffer)
