@@ -34,11 +34,12 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.PCEftpos.Infrastructure
         public bool IsConnected => _communicator.Connected;
         
         /// <summary>
-        /// Subscribes before connecting so data arriving at once is not missed; calling this twice
-        /// adds the handler twice.
+        /// Subscribes before connecting so data arriving at once is not missed; any earlier
+        /// subscription is removed first, so calling this twice still raises each reply once.
         /// </summary>
         public void Connect(string ip, int port)
         {
+            _communicator.DataReceived -= CommunicatorOnDataReceived;
             _communicator.DataReceived += CommunicatorOnDataReceived;
             _communicator.Connect(ip, port);
         }
