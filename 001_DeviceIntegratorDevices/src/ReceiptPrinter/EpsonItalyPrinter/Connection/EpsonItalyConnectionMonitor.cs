@@ -25,6 +25,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter.Connection
         /// the next loop check.
         /// </summary>
         private bool _isPrinterConnectionMonitorEnabled = true;
+        private CancellationTokenSource _monitorCancellationTokenSource;
 
         public EpsonItalyConnectionMonitor(IEpsonConnectionMonitorAppSettings settings,
             IApplicationExitCancellationTokenManager applicationExitCancellationTokenManager,
@@ -41,11 +42,13 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter.Connection
 
             Logger.Info("Starting Epson Italy printer connection monitoring");
 
-            // Calling Start while a loop is already running starts a second loop; nothing here
-            // guards against it.
+            // Calling Start again cancels the loop started by the previous call.
+            _monitorCancellationTokenSource?.Cancel();
+            _monitorCancellationTokenSource?.Dispose();
+            _monitorCancellationTokenSource = CancellationTokenSource.CreateLinkedTokenSource(_applicationExitCancellationTokenManager.GetCancellationToken());
             _isPrinterConnectionMonitorEnabled = true;
 
-            var cancellationToken = _applicationExitCancellationTokenManager.GetCancellationToken();
+            var cancellationToken = _monitorCancellationTokenSource.Token;
 
             // StartNew with an async lambda returns a Task<Task>; the discard drops it, so
             // failures are seen only through the loop's own logging.
@@ -91,8 +94,8 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.EpsonItalyPrinter.Connection
             }
             catch (Exception e)
             {
-                // Cancellation on application exit is the normal way out, so it is logged at debug
-                // and not as an error.
+                // Cancellation on application exit or by a later Start is the normal way out, so it
+                // is logged at debug and not as an error.
                 if (TaskHelpers.IsTaskCancelledException(e))
                 {
                     Logger.Debug("EpsonItalyConnectionMonitor.MonitorConnectionAsync task exited.");
