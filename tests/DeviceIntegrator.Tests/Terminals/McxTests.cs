@@ -12,6 +12,8 @@ using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command.Display;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Enums;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx;
+using DeviceIntegrator.Devices.TransactionTerminal.MCX.Messages.Responses;
+using DeviceIntegrator.Devices.TransactionTerminal.MCX.Messages.Responses.Transaction;
 using DeviceIntegrator.Devices.TransactionTerminal.MCX.Straal;
 using DeviceIntegrator.Infrastructure.Devices;
 using Xunit;
@@ -64,6 +66,16 @@ namespace DeviceIntegrator.Tests.Terminals
             Assert.IsType<StraalTransactionTerminal>(terminal);
             Assert.True(terminal.Initialize());
             Assert.Throws<System.Net.Sockets.SocketException>(() => terminal.CheckTerminalStatus());
+        }
+
+        [Fact]
+        public void StraalEndTransactionReply_WithSuccessButARefusedTransaction_IsNotAuthorised()
+        {
+            // TrEnd (0x16) answered Success: a purchase, refused, number 7, its details with only the amount 12.
+            var reply = new ResponseParser().Parse(Frame("22|0|1|1|7|" + new string(',', 11) + "12" + new string(',', 16))).ToArray();
+            var result = new StraalTransactionResult(new EndTransactionResponse(reply, new TransactionDetailsParserFactory()).CreateOutcome());
+
+            Assert.Equal(TransactionStatusOut.NotAuthorised, result.TransactionStatusOut);
         }
 
         [Fact]

@@ -35,6 +35,12 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
             var requests = _program.Client.Requests.ToArray();
             Assert.Equal(new[] { "2 ", "G ", "M0", "K0", "PP", "2 ", "K0", "PS", "2 " }, requests.Select(r => r.Substring(4, 2)));
             Assert.Equal("000002340", requests[2].Substring(20, 9));
+
+            // A later settlement the client leaves unanswered fails; the earlier one's success is not reported again.
+            _program.Client.AnswersSettlements = false;
+            var unanswered = await tth.Connection.InvokeAsync<bool>("MakeTerminalDailySettlement");
+            _program.Client.AnswersSettlements = true;
+            Assert.False(unanswered);
         }
     }
 

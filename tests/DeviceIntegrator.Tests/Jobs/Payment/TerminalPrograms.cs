@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
     /// The PC-EFTPOS client the terminal connects to, played by the test on a free loopback port: it
     /// keeps each request (its text after '#') and answers set dialog, logon, status, transaction and
     /// settlement as done, a transaction with the amount and reference it was sent, a settlement after the
-    /// display event "SETTLEMENT IN PROGRESS".
+    /// display event "SETTLEMENT IN PROGRESS" (left unanswered while AnswersSettlements is off).
     /// </summary>
     public sealed class PCEftposClient : IDisposable
     {
@@ -30,6 +30,8 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
         public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
 
         public ConcurrentQueue<string> Requests { get; } = new();
+
+        public bool AnswersSettlements { get; set; } = true;
 
         private async Task Serve()
         {
@@ -48,7 +50,8 @@ namespace DeviceIntegrator.Tests.Jobs.Payment
                     {
                         'M' => "00" + "APPROVED".PadRight(20) + "00P" + "CREDIT ".PadRight(7) + "000000000"
                                + request.Substring(20, 9) + "000000000" + "123456" + request.Substring(35, 16),
-                        '2' or 'G' or 'K' or 'P' => "",
+                        '2' or 'G' or 'K' => "",
+                        'P' when AnswersSettlements => "",
                         _ => null,
                     };
                     if (request[4] == 'P')
