@@ -78,7 +78,7 @@ _ = Task.Run(() =>
     }
 });
 
-// stdin: card <uid hex> [locker] | remove | finger <template hex> | state | quit
+// stdin: card <uid hex> [locker] | remove | finger <template hex> | state | drop | quit
 string line;
 while ((line = Console.ReadLine()) != null)
 {
@@ -105,10 +105,15 @@ while ((line = Console.ReadLine()) != null)
                 Console.WriteLine($"card {(reader.CardUid == null ? "none" : Convert.ToHexString(reader.CardUid))}, locker {reader.Locker?.ToString() ?? "none"}, " +
                     $"template on card {(template == null ? "none" : Convert.ToHexString(template))}, finger {(reader.Finger == null ? "none" : "placed")}");
                 break;
+            case "drop":
+                // The reader closes the station's connection (as when it restarts) and takes the next one.
+                lock (writeLock)
+                    (station as NetworkStream)?.Socket.Shutdown(SocketShutdown.Both);
+                break;
             case "quit":
                 return;
             default:
-                Console.WriteLine("commands: card <uid hex> [locker] | remove | finger <template hex> | state | quit");
+                Console.WriteLine("commands: card <uid hex> [locker] | remove | finger <template hex> | state | drop | quit");
                 break;
         }
     }

@@ -5,6 +5,7 @@ using DeviceIntegrator.Devices.BarcodeReader.Policy.Magtek;
 using DeviceIntegrator.Devices.CardReader;
 using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.ActionHandlers;
 using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.DirectConnect;
+using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.EndDate;
 using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.Lockers;
 using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.MessageParsers.Responses;
 using DeviceIntegrator.Devices.CardReader.Gantner.GatNetWriter.Messagaes.Requests;
@@ -86,7 +87,12 @@ namespace DeviceIntegrator.Tests.Readers
 
         private sealed class WriteHandler : IActionHandler<WriteLockerInfoRequest, WriteLockerInfoResponse>
         {
-            public WriteLockerInfoResponse Handle(WriteLockerInfoRequest request) => null;
+            public WriteLockerInfoRequest Written;
+            public WriteLockerInfoResponse Handle(WriteLockerInfoRequest request)
+            {
+                Written = request;
+                return new WriteLockerInfoResponse { RequestStatus = new RequestStatus { Successful = true } };
+            }
         }
 
         [Theory]
@@ -100,6 +106,17 @@ namespace DeviceIntegrator.Tests.Readers
             var lockers = new InCardLockerSystem(new ReadHandler { Json = json }, new WriteHandler());
 
             Assert.Equal(expected, lockers.GetLockerNumber("device", "card"));
+        }
+
+        [Fact]
+        public void FailedCardRead_WritesNoEndDateOverTheCard()
+        {
+            var write = new WriteHandler();
+            var endDates = new InCardEndDateSystem(write, new ReadHandler { Json = "{\"Caption\":\"NW_ReadLockerInfoResponse\",\"IsResponse\":true,\"RequestStatus\":{\"Successful\":false}}" });
+
+            endDates.WriteEndDate("device", new DateTime(2026, 12, 31));
+
+            Assert.Null(write.Written);
         }
 
         [Fact]

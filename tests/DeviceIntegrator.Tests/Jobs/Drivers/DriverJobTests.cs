@@ -142,6 +142,23 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
         }
 
         [Fact]
+        public async Task PocketKeyReader_ThatClosedTheConnection_StillPushesTheNextScan()
+        {
+            await using var nh = await HubClient.Open(_program);
+            var scan = nh.Listen("sendCardScanResult");
+            _program.PocketKey("drop");
+            // The card is put on again each second until the station is back on the reader.
+            for (var i = 0; i < 20 && !scan.IsCompleted; i++)
+            {
+                _program.PocketKey("card 04A1B2C3");
+                await Task.WhenAny(scan, Task.Delay(1000));
+            }
+
+            Assert.True(scan.IsCompleted, "No card scan after the reader closed the connection");
+            Assert.Equal("04A1B2C3", (await scan).GetProperty("CardNumber").GetString());
+        }
+
+        [Fact]
         public async Task LockerHeldByAnotherCard_IsAnsweredAsTheLockerManagersError()
         {
             await using var nh = await HubClient.Open(_program);

@@ -56,7 +56,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
 
         public static string GateUrl => "http://127.0.0.1:" + GatePort;
 
-        /// <summary>A line to the PocketKey stand-in (card, remove, finger).</summary>
+        /// <summary>A line to the PocketKey stand-in (card, remove, finger, drop).</summary>
         public void PocketKey(string line) => StandIn(1).StandardInput.WriteLine(line);
 
         /// <summary>A line to the serial device stand-in (benefit, hex, text).</summary>

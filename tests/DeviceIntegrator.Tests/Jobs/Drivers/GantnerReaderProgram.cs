@@ -61,6 +61,9 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             ["LockerOneNumber"] = 17, ["LockerTwoInUse"] = false, ["LockerTwoNumber"] = 0, ["SegmentCertificateEnabled"] = false,
         };
 
+        /// <summary>False: write requests get no response, as when the card leaves the reader mid-write.</summary>
+        public bool AnswerWrites { get; set; } = true;
+
         /// <summary>Captions of the requests received, in order.</summary>
         public ConcurrentQueue<string> Received { get; } = new();
 
@@ -113,6 +116,7 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
                     result = (JsonObject)Locker.DeepClone();
                     break;
                 case "CR_WriteLockerInfoLegicRequest":
+                    if (!AnswerWrites) return;
                     Locker = (JsonObject)parameters["lockerInfo"].DeepClone();
                     result["Result"] = true;
                     break;

@@ -46,5 +46,26 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.True(clear.GetProperty("Status").GetBoolean());
             Assert.False(service.Locker["LockerOneInUse"].GetValue<bool>());
         }
+
+        [Fact]
+        public async Task WriteWithNoResponse_AfterASuccessfulWrite_AnswersFailure()
+        {
+            var service = _program.Service;
+            await using var nh = await HubClient.Open(_program);
+            var dates = new { CardNumber = "04A1B2C3", StartDate = new DateTime(2025, 1, 1), EndDate = new DateTime(2025, 12, 31) };
+            var written = await nh.Call("DoWriteUserCardDate", "sendWriteUserCardDateResult", dates);
+            service.AnswerWrites = false;
+            try
+            {
+                var unanswered = await nh.Call("DoWriteUserCardDate", "sendWriteUserCardDateResult", dates);
+
+                Assert.True(written.GetProperty("Status").GetBoolean());
+                Assert.False(unanswered.GetProperty("Status").GetBoolean());
+            }
+            finally
+            {
+                service.AnswerWrites = true;
+            }
+        }
     }
 }
