@@ -40,7 +40,7 @@ public sealed class FiscalPrinter(string serial)
             "S" => Sale(fields),
             "T" => Pay(fields, out closed),
             "I" => CashInOut(fields),
-            "Z" => _total == null && fields.Length > 1 && fields[1] is "0" or "1" or "CashState" or "DailyFinancialReport" ? "Ok" : "Er",
+            "Z" => _total == null && fields.Length > 1 && fields[1] is "0" or "1" ? "Ok" : "Er",
             "X" => _total == null ? "Ok" : "Er",
             _ => "No",
         };

@@ -36,11 +36,12 @@ namespace DeviceIntegrator.Tests.Printers
         [Theory]
         [InlineData(2.345, "B", "S,1,______,_,__;Coffee;2.35;1;1;1;2;0;0;")]
         [InlineData(10, "X", "S,1,______,_,__;Coffee;10.00;1;1;1;1;0;0;")]
-        public void FiscalWireCommandFile_HoldsOneSaleLinePerReceiptLine(decimal price, string vatRate, string line)
+        [InlineData(10, "X", "S,1,______,_,__;Coffee;10.00;0.125;1;1;1;0;0;", 0.125)]
+        public void FiscalWireCommandFile_HoldsOneSaleLinePerReceiptLine(decimal price, string vatRate, string line, double quantity = 1)
         {
             var commands = new SaleCommandFactory().Create(new PrintReceiptDto
             {
-                Lines = new[] { new ThermalReceiptLine { Name = "Coffee", Price = price, Quantity = 1, VatRate = vatRate } }
+                Lines = new[] { new ThermalReceiptLine { Name = "Coffee", Price = price, Quantity = (decimal)quantity, VatRate = vatRate } }
             });
             var path = new CommandsFileBuilder(new FileSystem(), new CommandFiles()).CreateFile(commands);
 

@@ -213,5 +213,14 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.Equal(int.Parse(first.GetProperty("DeviceResult").GetProperty("ReceiptNumber").GetString()) + 1,
                 int.Parse(second.GetProperty("DeviceResult").GetProperty("ReceiptNumber").GetString()));
         }
+
+        [Fact]
+        public async Task CloseFiscalDay_PrintsTheDailyZReportOnTheFiscalWireProgram()
+        {
+            await using var nh = await HubClient.Open(_program);
+            var day = await nh.Call("DoCloseFiscalDay", "sendCloseFiscalDayResult", new { TransactionId = "FiscalWire-day", TillName = "Till 1", Cashier = "Anna", Lines = Array.Empty<object>() });
+
+            Assert.True(day.GetProperty("Status").GetBoolean(), day + "\n" + _program.Output);
+        }
     }
 }

@@ -120,6 +120,35 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.True(detach.GetProperty("Status").GetBoolean());
             Assert.Contains(requests, r => r.Contains("<LOESCHEN>") && r.Contains("<ID>4711</ID>"));
         }
+
+        [Fact]
+        public async Task UsedLockers_OnRelaxx_LeaveOutAnOccupancyThatEndedYesterdayAfternoon()
+        {
+            // The test plays the controller: locker 12 is held without end, locker 13 was held till yesterday 15:00.
+            var ended = DateTime.Today.AddDays(-1).AddHours(15).ToString("yyyyMMddHHmmss");
+            using var controller = new TcpListener(IPAddress.Loopback, 0);
+            controller.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    using var client = await controller.AcceptTcpClientAsync();
+                    using var reader = new StreamReader(client.GetStream());
+                    for (string request = "", line; !request.Contains("</GANTNER>") && (line = await reader.ReadLineAsync()) != null;) request += line;
+                    var reply = "<BELEGUNGSLISTE>"
+                        + "<BELEGUNG><ID>1</ID><DATENTRAEGER>7b</DATENTRAEGER><SCHRANK>12</SCHRANK><DATUM_ZEIT_VON></DATUM_ZEIT_VON><DATUM_ZEIT_BIS>99991231235959</DATUM_ZEIT_BIS></BELEGUNG>"
+                        + $"<BELEGUNG><ID>2</ID><DATENTRAEGER>7c</DATENTRAEGER><SCHRANK>13</SCHRANK><DATUM_ZEIT_VON></DATUM_ZEIT_VON><DATUM_ZEIT_BIS>{ended}</DATUM_ZEIT_BIS></BELEGUNG>"
+                        + "</BELEGUNGSLISTE>";
+                    await client.GetStream().WriteAsync(Encoding.ASCII.GetBytes($"<GANTNER>{reply}</GANTNER>"));
+                }
+            });
+            using var program = new GatLockProgram("GatRelaxxXmlProtocol", ((IPEndPoint)controller.LocalEndpoint).Port);
+            await using var nh = await HubClient.Open(program);
+            var used = await nh.Call("DoGetUsedLockers", "sendGetUsedLockersResult");
+
+            Assert.True(used.GetProperty("Status").GetBoolean(), used.ToString());
+            Assert.Equal(new[] { "12" }, used.GetProperty("Lockers").EnumerateArray().Select(l => l.GetProperty("LockerNumber").GetString()));
+        }
     }
 
     [Collection(PosnetCollection.Name)]

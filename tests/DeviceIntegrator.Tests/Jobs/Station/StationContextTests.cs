@@ -108,5 +108,37 @@ namespace DeviceIntegrator.Tests.Jobs.Station
                 }
             }
         }
+
+        [Fact]
+        public async Task DoSaveConfig_WithAHostAndNoPosWebApi_SavesTheHost()
+        {
+            var before = StationFile();
+            var host = new Uri(before.GetProperty("Host").GetString());
+            var snDat = Path.Combine(RunningProgram.StationFolder, "SN.dat");
+            var snDatBefore = File.Exists(snDat) ? File.ReadAllText(snDat) : null;
+            var company = before.GetProperty("Company").GetString();
+
+            await using var client = await HubClient.Open(_program);
+            try
+            {
+                var answer = await client.Call("DoSaveConfig", "sendSaveConfigResult", new { MasterCompany = company, Protocol = "http", Host = "127.0.0.1:1" });
+
+                Assert.True(answer.GetProperty("Status").GetBoolean());
+                Assert.Equal("http://127.0.0.1:1", StationFile().GetProperty("Host").GetString());
+            }
+            finally
+            {
+                await client.Call("DoSaveConfig", "sendSaveConfigResult",
+                    new { MasterCompany = company, Protocol = host.Scheme, Host = host.Authority, PosWebApi = "PosWebApi" });
+                if (snDatBefore == null)
+                {
+                    File.Delete(snDat);
+                }
+                else
+                {
+                    File.WriteAllText(snDat, snDatBefore);
+                }
+            }
+        }
     }
 }
