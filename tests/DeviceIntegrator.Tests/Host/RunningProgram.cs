@@ -74,6 +74,13 @@ namespace DeviceIntegrator.Tests.Host
                     _standIns.Add(Start(Path.Combine(BuildFolder(Path.Combine("stubs", program[0])), program.Length > 1 ? program[1] : project + ".dll"), arguments));
                 }
                 _posWeb = Start(Path.Combine(BuildFolder(Path.Combine("stubs", "PosWeb")), "PosWeb.dll"), $"--urls {PosWebUrl} --data {posWebData ?? PosWebSample}");
+                // The program reads its configuration from PosWeb at start, so PosWeb listens first.
+                var posWebDeadline = DateTime.UtcNow.AddSeconds(30);
+                while (!PortListens(new Uri(PosWebUrl).Port))
+                {
+                    Assert.False(_posWeb.HasExited || DateTime.UtcNow > posWebDeadline, "PosWeb did not start:\n" + Output);
+                    Thread.Sleep(200);
+                }
                 _program = Start(Path.Combine(BuildFolder("002_DeviceIntegrator"), "DeviceIntegrator.dll"), "noservice", environment);
 
                 // Main writes this line once the start is over and it waits for Enter.
@@ -158,6 +165,20 @@ namespace DeviceIntegrator.Tests.Host
             process.Start();
             process.BeginOutputReadLine();
             return process;
+        }
+
+        private static bool PortListens(int port)
+        {
+            try
+            {
+                using var client = new TcpClient();
+                client.Connect(IPAddress.Loopback, port);
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
         }
 
         protected static int FreePort()
