@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
 using DeviceIntegrator.Devices.ReceiptPrinter.Dto;
@@ -172,6 +174,8 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.Contains(frames, f => f.StartsWith("1$lWater (A)\r1.00\rA/3.50/3.50/"));
             Assert.Contains(frames, f => f.StartsWith("2$lTowel (A)\r1.00\rA/6.50/6.50/"));
             Assert.Contains(frames, f => f.Contains("$yTill 1\rAnna\rM1001\r") && f.Contains("10.00/10.00//10.00/"));
+            // Cash goes only as its own amount: no other payment counted, named or valued after it.
+            Assert.StartsWith("0;0;0;0;0;0;0;1;0;0;0;0$yTill 1\rAnna\rM1001\r10.00/10.00//10.00/0.00/", Assert.Single(frames, f => f.Contains("$yTill 1\rAnna\rM1001\r")));
         }
     }
 
@@ -195,6 +199,37 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.Equal(sale.TransactionId, info.GetProperty("DeviceResult").GetProperty("TransactionId").GetString());
             Assert.False(again.GetProperty("Status").GetBoolean());
             Assert.Equal("TP12", again.GetProperty("FailureReason").GetString());
+        }
+
+        [Fact]
+        public async Task Receipt_WithALineOfTwoTaxes_CountsItsVatOnceInTheSummary()
+        {
+            var sale = Sale("Receipt-epson-" + Guid.NewGuid().ToString("N"));
+            sale.ClubData = new ClubData { Name = "Club 1" };
+            sale.Lines.RemoveAt(0);
+            sale.Lines[0].Taxes = new[] { new ThermalReceiptLineTax { Name = "Spa", Value = 0.80m, CalculatedValue = 0.80m }, new ThermalReceiptLineTax { Name = "Eco", Value = 0.42m, CalculatedValue = 0.42m } };
+            var receipt = await Call(_program, "DoPrintReceipt", "sendPrintReceiptResult", sale);
+
+            Assert.True(receipt.GetProperty("Status").GetBoolean(), receipt + "\n" + _program.Output);
+            var printed = Directory.GetFiles(EpsonProgram.PrintFolder).Select(File.ReadAllText).Single(p => p.Contains("\"Spa\""));
+            var vat = Assert.Single(JsonDocument.Parse(printed).RootElement.GetProperty("Data").GetProperty("VatSummary").EnumerateArray());
+            Assert.Equal((1.22m, 5.28m), (vat.GetProperty("TotalValue").GetDecimal(), vat.GetProperty("TotalNetValue").GetDecimal()));
+        }
+    }
+
+    /// <summary>An Epson program of its own, so a cash slip is its first job.</summary>
+    [Collection(EpsonFreshStartCollection.Name)]
+    public sealed class EpsonFreshStartTests
+    {
+        [Fact]
+        public async Task CashDeposit_AsTheFirstJob_IsPrintedOnTheChosenPrinter()
+        {
+            using var program = new EpsonProgram();
+            var deposit = await Call(program, "DoPrintCashDeposit", "sendPrintCashDeposit",
+                new ReportDto { TransactionId = "Deposit-epson-" + Guid.NewGuid().ToString("N"), TillName = "Till 1", Cashier = "Anna", Amount = 20m, Date = new DateTime(2024, 5, 1), Lines = new List<ThermalLine>() });
+
+            Assert.True(deposit.GetProperty("Status").GetBoolean(), deposit + "\n" + program.Output);
+            Assert.Equal("PrintFolder", deposit.GetProperty("DeviceResult").GetProperty("DeviceIdentity").GetString());
         }
     }
 }

@@ -235,6 +235,12 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]
+    public sealed class EpsonFreshStartCollection
+    {
+        public const string Name = "Epson printer program started by the test";
+    }
+
+    [CollectionDefinition(Name, DisableParallelization = true)]
     public sealed class GateDownCollection : ICollectionFixture<GateDownProgram>
     {
         public const string Name = "Drivers program, access server down";
