@@ -8,18 +8,18 @@ using Microsoft.AspNetCore.SignalR;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
-namespace DeviceIntegrator.Tests.Jobs.Devices10
+namespace DeviceIntegrator.Tests.Jobs.Peripherals
 {
     /// <summary>
     /// The card supplier hub on the Crt591CardSupplier over the CRT-591 stand-in: two cards in the stacker, a card
     /// at the front is taken after one sensor read. A failed issue re-opens the device, which reloads the stacker.
     /// </summary>
-    [Collection(Devices10Collection.Name)]
+    [Collection(PeripheralsCollection.Name)]
     public sealed class CardSupplierJobTests
     {
-        private readonly Devices10Program _program;
+        private readonly PeripheralsProgram _program;
 
-        public CardSupplierJobTests(Devices10Program program) => _program = program;
+        public CardSupplierJobTests(PeripheralsProgram program) => _program = program;
 
         private async Task<JsonElement[]> DeviceStatusesAtPosWeb() =>
             (await HubClient.Get(_program.PosWebUrl + "/stub/received")).GetProperty("DeviceStatuses").EnumerateArray().ToArray();

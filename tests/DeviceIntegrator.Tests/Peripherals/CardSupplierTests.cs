@@ -7,7 +7,7 @@ using DeviceIntegrator.Devices.CardSupplier.CRT591.Communication;
 using Quaratro.Common;
 using Xunit;
 
-namespace DeviceIntegrator.Tests.Devices10
+namespace DeviceIntegrator.Tests.Peripherals
 {
     /// <summary>Drives Crt591CardSupplier over the CRT_591 native stand-in (loaded through CRT591_STANDIN_CARDS).</summary>
     public class CardSupplierTests

@@ -10,28 +10,28 @@ using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
-namespace DeviceIntegrator.Tests.Jobs.Devices10
+namespace DeviceIntegrator.Tests.Jobs.Peripherals
 {
     /// <summary>The fingerprint jobs on the SupremaBioMiniReader, whose scanner's finger is the image file the test writes.</summary>
-    [Collection(Devices10Collection.Name)]
+    [Collection(PeripheralsCollection.Name)]
     public sealed class FingerprintJobTests
     {
-        private readonly Devices10Program _program;
+        private readonly PeripheralsProgram _program;
 
-        public FingerprintJobTests(Devices10Program program) => _program = program;
+        public FingerprintJobTests(PeripheralsProgram program) => _program = program;
 
         /// <summary>A 64x64 PGM of diagonal ridges of the given period; period 0 gives a flat grey image.</summary>
         private static void WriteFinger(int period)
         {
             var pixels = Enumerable.Range(0, 64 * 64)
                 .Select(i => period == 0 ? (byte)128 : (byte)((i % 64 + 2 * (i / 64)) % period < period / 2 ? 30 : 220));
-            File.WriteAllBytes(Devices10Program.FingerImage, "P5\n64 64\n255\n"u8.ToArray().Concat(pixels).ToArray());
+            File.WriteAllBytes(PeripheralsProgram.FingerImage, "P5\n64 64\n255\n"u8.ToArray().Concat(pixels).ToArray());
         }
 
         /// <summary>What the reader computes from the same image in this process.</summary>
         private static FingerprintDto Expected()
         {
-            Environment.SetEnvironmentVariable("XPERIX_STANDIN_IMAGE", Devices10Program.FingerImage);
+            Environment.SetEnvironmentVariable("XPERIX_STANDIN_IMAGE", PeripheralsProgram.FingerImage);
             try
             {
                 return new SupremaBioMiniReader(new UFScannerManagerFactory()).GetFingerprint();
@@ -70,7 +70,7 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
         {
             if (period < 0)
             {
-                File.Delete(Devices10Program.FingerImage);
+                File.Delete(PeripheralsProgram.FingerImage);
             }
             else
             {

@@ -5,7 +5,7 @@ using DeviceIntegrator.Devices.Biometric;
 using DeviceIntegrator.Devices.Suprema.BioMini;
 using Xunit;
 
-namespace DeviceIntegrator.Tests.Devices10
+namespace DeviceIntegrator.Tests.Peripherals
 {
     public class FingerprintReaderTests
     {

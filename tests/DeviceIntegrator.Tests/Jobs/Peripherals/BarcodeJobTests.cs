@@ -4,15 +4,15 @@ using DeviceIntegrator.Tests.Host;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
-namespace DeviceIntegrator.Tests.Jobs.Devices10
+namespace DeviceIntegrator.Tests.Jobs.Peripherals
 {
     /// <summary>The keyboard barcode reader: the magnetic card utility reads its configuration and hands scans to the MagneticCardUtilityHub.</summary>
-    [Collection(Devices10Collection.Name)]
+    [Collection(PeripheralsCollection.Name)]
     public sealed class BarcodeJobTests
     {
-        private readonly Devices10Program _program;
+        private readonly PeripheralsProgram _program;
 
-        public BarcodeJobTests(Devices10Program program) => _program = program;
+        public BarcodeJobTests(PeripheralsProgram program) => _program = program;
 
         [Theory]
         // KeyboardScannerLengthDecoded is 10: a shorter scan is padded and sent with the raw one; a longer one is kept.

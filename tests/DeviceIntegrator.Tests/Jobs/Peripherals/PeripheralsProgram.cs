@@ -4,18 +4,18 @@ using System.IO;
 using DeviceIntegrator.Tests.Host;
 using Xunit;
 
-namespace DeviceIntegrator.Tests.Jobs.Devices10
+namespace DeviceIntegrator.Tests.Jobs.Peripherals
 {
     /// <summary>
     /// The program with the BioMini fingerprint reader (its image is the file at <see cref="FingerImage"/>),
     /// the CRT-591 card supplier (two cards in the stacker, a card at the front taken after one sensor read)
-    /// and the keyboard barcode reader, as posweb.devices10.json selects them.
+    /// and the keyboard barcode reader, as posweb.peripherals.json selects them.
     /// </summary>
-    public sealed class Devices10Program : RunningProgram, IDisposable
+    public sealed class PeripheralsProgram : RunningProgram, IDisposable
     {
-        public static readonly string FingerImage = Path.Combine(Path.GetTempPath(), $"devices10-finger-{Guid.NewGuid():N}.pgm");
+        public static readonly string FingerImage = Path.Combine(Path.GetTempPath(), $"peripherals-finger-{Guid.NewGuid():N}.pgm");
 
-        public Devices10Program() : base(TestDataFile("Jobs/Devices10/posweb.devices10.json"), new Dictionary<string, string>
+        public PeripheralsProgram() : base(TestDataFile("Jobs/Peripherals/posweb.peripherals.json"), new Dictionary<string, string>
         {
             ["XPERIX_STANDIN_IMAGE"] = FingerImage,
             ["CRT591_STANDIN_CARDS"] = "2",
@@ -32,8 +32,8 @@ namespace DeviceIntegrator.Tests.Jobs.Devices10
     }
 
     [CollectionDefinition(Name, DisableParallelization = true)]
-    public sealed class Devices10Collection : ICollectionFixture<Devices10Program>
+    public sealed class PeripheralsCollection : ICollectionFixture<PeripheralsProgram>
     {
-        public const string Name = "Devices10 program";
+        public const string Name = "Peripherals program";
     }
 }
