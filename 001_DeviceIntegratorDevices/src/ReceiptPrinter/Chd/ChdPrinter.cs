@@ -674,7 +674,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
                     // RemoveEmptyEntries makes CRLF and LF endings give the same lines.
                     var lines = resultFileContent.Replace("[CHD_FDRV]", string.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                     // Both codes start at -1, so a file with no recognised lines counts as failed
-                    // (ResultCode != 0). GetErrorMessage then skips it because ErrorCode is
+                    // (ResultCode != 0). SetErrorMessage then skips it because ErrorCode is
                     // negative.
                     result.ResultCode = -1;
                     result.ErrorCode = -1;
@@ -747,13 +747,13 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
                         }
                     }
                     
-                    GetResultMessage(result);
+                    SetResultMessage(result);
                     if (!string.IsNullOrWhiteSpace(result.ResultMessage))
                     {
                         Logger.Info(result.ResultMessage ?? "");
                     }
 
-                    GetErrorMessage(result);
+                    SetErrorMessage(result);
                     if (!string.IsNullOrWhiteSpace(result.ErrorMessage))
                     {
                         Logger.Info(result.ErrorMessage ?? "");
@@ -790,7 +790,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
             throw new TimeoutException("Printer did not return any result in 45 seconds.");
         }
 
-        private static void GetErrorMessage(SaleResult result)
+        private static void SetErrorMessage(SaleResult result)
         {
             // A negative ErrorCode means none was read, so no message is set.
             if (result.ErrorCode < 0)
@@ -869,7 +869,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
             }
         }
 
-        private static void GetResultMessage(SaleResult result)
+        private static void SetResultMessage(SaleResult result)
         {
             switch (result.ResultCode)
             {
