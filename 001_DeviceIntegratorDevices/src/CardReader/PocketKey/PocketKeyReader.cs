@@ -186,7 +186,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
 
                         messageIncludedParts.Add((byte) initByte);
 
-                        GetMessage(messageIncludedParts, _networkStream);
+                        ReadMessage(messageIncludedParts, _networkStream);
                         var messageParser = new PocketKeyMessageParser();
                         byte[] receivedBytes = messageIncludedParts.ToArray();
                         PocketKeyMessage message = messageParser.ParseMessage(receivedBytes);
@@ -271,7 +271,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
                 0x2a, 0x11, 0x00, 0x00, 0x00, 0x00,
             };
             // The CRC covers only the six header bytes and is placed at the CRC position that
-            // GetMessage reads, followed by a zero trailing byte.
+            // ReadMessage reads, followed by a zero trailing byte.
             byte crc = Crc8.ComputeChecksum(bytesArray.ToArray());
             bytesArray.Add(crc);
             bytesArray.Add(0x00);
@@ -293,7 +293,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
                 {
                     bytes.Clear();
                     bytes.Add((byte) initByte);
-                    GetMessage(bytes, stm);
+                    ReadMessage(bytes, stm);
                     byte[] receivedBytes = bytes.ToArray();
                     var messageParser = new PocketKeyMessageParser();
                     PocketKeyMessage message = messageParser.ParseMessage(receivedBytes);
@@ -371,7 +371,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
                 {
                     bytes.Clear();
                     bytes.Add((byte) initByte);
-                    GetMessage(bytes, stm);
+                    ReadMessage(bytes, stm);
                     byte[] receivedBytes = bytes.ToArray();
                     var messageParser = new PocketKeyMessageParser();
                     PocketKeyMessage message = messageParser.ParseMessage(receivedBytes);
@@ -474,18 +474,18 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
         /// 16-bit length is the low byte plus 256 × the high byte (as PocketKeyMessageParser reads
         /// it). End of stream (-1) is stored as 0xFF and not detected.
         /// </summary>
-        private static void GetMessage(List<byte> message, System.IO.Stream stm)
+        private static void ReadMessage(List<byte> message, System.IO.Stream stm)
         {
             message.Add((byte)stm.ReadByte()); /* HEADER */
-            byte length = (byte)stm.ReadByte(); /* LENGTH */
-            byte numberParameters = (byte)stm.ReadByte(); /* NUMBER OF PARAMETERS */
-            message.Add(length);
-            message.Add(numberParameters);
+            byte lengthLow = (byte)stm.ReadByte(); /* LENGTH */
+            byte lengthHigh = (byte)stm.ReadByte(); /* NUMBER OF PARAMETERS */
+            message.Add(lengthLow);
+            message.Add(lengthHigh);
             message.Add((byte)stm.ReadByte()); /* COMMAND */
             message.Add((byte)stm.ReadByte()); /* STATUS #1 */
             message.Add((byte)stm.ReadByte()); /* STATUS #2 */
             message.Add((byte)stm.ReadByte()); /* CRC */
-            for (var i = 0; i < (length + (256 * numberParameters)); i++)
+            for (var i = 0; i < (lengthLow + (256 * lengthHigh)); i++)
             {
                 message.Add((byte)stm.ReadByte());
             }
