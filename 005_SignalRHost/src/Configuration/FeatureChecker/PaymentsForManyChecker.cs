@@ -9,8 +9,8 @@ public sealed class PaymentsForManyChecker : IFeatureChecker
     public (Feature Feature, bool Exists) CheckFeature()
     {
         var type = typeof(SignalRHost.TransactionTerminal.TransactionTerminalHub);
-        var onlyOnePosMultiCardPaympent = type.GetMethod(nameof(SignalRHost.TransactionTerminal.TransactionTerminalHub.MultiPay)) != null;
+        var multiPayExists = type.GetMethod(nameof(SignalRHost.TransactionTerminal.TransactionTerminalHub.MultiPay)) != null;
 
-        return (Feature.Multipay, onlyOnePosMultiCardPaympent);
+        return (Feature.Multipay, multiPayExists);
     }
 }
