@@ -2398,14 +2398,14 @@ namespace SignalRHost
             {
                 try
                 {
-                    var senselessPrinterResult = await _receiptPrinterFacade.PrintReceipt(receiptDto);
+                    var printResult = await _receiptPrinterFacade.PrintReceipt(receiptDto);
 
                     await Clients.Caller.SendAsync("sendPrintReceiptResult",
                         new
                         {
-                            Status = senselessPrinterResult.IsSuccess,
-                            DeviceResult = senselessPrinterResult,
-                            senselessPrinterResult.OtherOperationInProgress
+                            Status = printResult.IsSuccess,
+                            DeviceResult = printResult,
+                            printResult.OtherOperationInProgress
                         });
                 }
                 catch (DeviceException ex)
