@@ -17,11 +17,11 @@ public class AccessServerChannelFactory : IDisposable
     /// </summary>
     private static readonly BasicHttpBinding BasicHttpBinding = new BasicHttpBinding();
 
-    private readonly ChannelFactory<IGateService> _deployAgentHttpChannelFactory;
+    private readonly ChannelFactory<IGateService> _gateServiceChannelFactory;
 
     public AccessServerChannelFactory(string url)
     {
-        _deployAgentHttpChannelFactory = new ChannelFactory<IGateService>(
+        _gateServiceChannelFactory = new ChannelFactory<IGateService>(
             BasicHttpBinding,
             new EndpointAddress(url)
         );
@@ -84,11 +84,11 @@ public class AccessServerChannelFactory : IDisposable
 
     private ICommunicationObject CreateChannel()
     {
-        return (ICommunicationObject)_deployAgentHttpChannelFactory.CreateChannel();
+        return (ICommunicationObject)_gateServiceChannelFactory.CreateChannel();
     }
 
     public void Dispose()
     {
-        ((IDisposable)_deployAgentHttpChannelFactory)?.Dispose();
+        ((IDisposable)_gateServiceChannelFactory)?.Dispose();
     }
 }
