@@ -36,8 +36,8 @@ public class EndDayCommand : BaseCommand
         networkStream.Write(message.ToArray(), 0, message.Count);
         var response = GetResponse(networkStream);
 
-        var output2 = Encoding.ASCII.GetString(response, 0, response.Length);
-        Logger.Info("Received: {0}", output2);
+        var responseText = Encoding.ASCII.GetString(response, 0, response.Length);
+        Logger.Info("Received: {0}", responseText);
 
         // The response code is read, but the result is returned empty either way.
         var responseCheckSum = CalculateCheckSum(response);
@@ -46,7 +46,7 @@ public class EndDayCommand : BaseCommand
         {
             var firstStepResult = ReadToNextSeparator(response, 1);
             var secondStepResult = ReadToNextSeparator(response, firstStepResult.NextPointer);
-            var terminalId = (ResponseCode) secondStepResult.ReturnedValue;
+            var responseCode = (ResponseCode) secondStepResult.ReturnedValue;
         }
 
         return result;

@@ -47,8 +47,8 @@ public class TransactionBeginningCommand : BaseCommand
 		Logger.Info("Received: {0}", str);
 		networkStream.Write(request.ToArray(), 0, request.Count);
 		var response = GetResponse(networkStream);
-        var str2 = Encoding.ASCII.GetString(response,0,response.Length);
-        Logger.Info("Received: {0}", str2);
+        var responseText = Encoding.ASCII.GetString(response,0,response.Length);
+        Logger.Info("Received: {0}", responseText);
         
         var checkSumResponse = CalculateCheckSum(response);
 		// The returned BatchResult is always a new default instance; the response status is read
