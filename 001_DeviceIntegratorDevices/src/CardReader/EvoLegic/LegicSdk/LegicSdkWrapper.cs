@@ -45,8 +45,8 @@ namespace DeviceIntegrator.Devices.CardReader.EvoLegic.LegicSdk
                 {
                     uint slot = 0x1;
                     receivedBytes = 10;
-                    var gettedData = _legicDllCaller.ReadData(mediaReaderHandle, slot, ref capsBuffer, ref receivedBytes);
-                    if (gettedData == (uint)LegicResultStatus.Ok)
+                    var readStatus = _legicDllCaller.ReadData(mediaReaderHandle, slot, ref capsBuffer, ref receivedBytes);
+                    if (readStatus == (uint)LegicResultStatus.Ok)
                     {
                         readResult.Data = BitConverter.ToString(capsBuffer, 0, (int)receivedBytes);
                     }
