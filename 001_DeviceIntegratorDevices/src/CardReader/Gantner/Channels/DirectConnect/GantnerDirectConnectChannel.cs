@@ -57,7 +57,7 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
         protected bool _lockerInfoWritten;
         private readonly ManualResetEvent _loginWaiter;
         protected readonly ManualResetEvent _openWaiter;
-        private bool _reseted;
+        private bool _resetSucceeded;
         private readonly MainController<GenericRequest, GenericResponse> _communicationMainCtrl;
         private DateTime _lastReceivedNotification;
         private bool _lastDeviceCheckResult;
@@ -235,9 +235,9 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
         {
             // Stays false unless a successful response with a true Result arrives before the
             // timeout.
-            _reseted = false;
+            _resetSucceeded = false;
             Send("CR_ResetDeviceRequest", wait: true, waiterTimeout: WAITER_DOUBLE_TIMEOUT);
-            return _reseted;
+            return _resetSucceeded;
         }
 
         public override void SetAutoScanInterval(int interval)
@@ -346,7 +346,7 @@ namespace DeviceIntegrator.Devices.CardReader.Gantner.Channels.DirectConnect
                 }
                 case "CR_ResetDeviceResponse":
                 {
-                    _reseted = response.RequestStatus.Successful && Convert.ToBoolean(response.Parameters["Result"] ?? false);
+                    _resetSucceeded = response.RequestStatus.Successful && Convert.ToBoolean(response.Parameters["Result"] ?? false);
                     SignalWaiter(response.RequestId.ToString());
                     break;
                 }
