@@ -107,19 +107,19 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             {
                 // Symbols are matched case-sensitively; a lower-case "a" counts as missing and
                 // becomes not active.
-                var currentVrValue = currentVatRates
+                var currentVatRate = currentVatRates
                                     .FirstOrDefault(x => string.Equals(x.Symbol, vr, StringComparison.InvariantCulture))
                                 ?? new VatRate(vr, NotActiveVatRate);
                 // A zero rate on E becomes the not-fiscal marker; a zero on any other symbol stays
                 // 0 and prints as "0".
-                if (currentVrValue.Value == 0m)
+                if (currentVatRate.Value == 0m)
                 {
-                    if (string.Equals(currentVrValue.Symbol, VatRateSymbol.E.ToString(), StringComparison.InvariantCulture))
+                    if (string.Equals(currentVatRate.Symbol, VatRateSymbol.E.ToString(), StringComparison.InvariantCulture))
                     {
-                        currentVrValue = new VatRate(currentVrValue.Symbol, NotFiscalVatRate);
+                        currentVatRate = new VatRate(currentVatRate.Symbol, NotFiscalVatRate);
                     }
                 }
-                vatRatesList.Add(currentVrValue);
+                vatRatesList.Add(currentVatRate);
             }
 
             return string.Join(" / ", vatRatesList.Select(x =>
