@@ -134,9 +134,9 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591
             {
                 // Only errors the device reports are sent to the point-of-sale service.
                 // Communication and parsing failures are only logged.
-                if (e is Crt591OperationFailedException e1)
+                if (e is Crt591OperationFailedException operationFailedException)
                 {
-                    _statusNotifier.SendNotification(DeviceModel, null, e1.DeviceError);
+                    _statusNotifier.SendNotification(DeviceModel, null, operationFailedException.DeviceError);
                 }
 
                 // This method does not move the card itself; RejectCard does that.

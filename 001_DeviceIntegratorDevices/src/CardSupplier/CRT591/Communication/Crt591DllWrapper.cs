@@ -88,9 +88,9 @@ namespace DeviceIntegrator.Devices.CardSupplier.CRT591.Communication
             if (reType != Crt591Constants.StatusOk)
             {
                 // The two characters form one code, e.g. 'A' '0' is "A0" (stacker empty).
-                var e1 = $"{(char)st1}{(char)st2}";
-                var e2 = GetErrorMessage(e1);
-                throw new Crt591OperationFailedException(commandName, e1, e2);
+                var errorCode = $"{(char)st1}{(char)st2}";
+                var errorMessage = GetErrorMessage(errorCode);
+                throw new Crt591OperationFailedException(commandName, errorCode, errorMessage);
             }
 
             // A null part from an unknown status byte is added as an empty string.
