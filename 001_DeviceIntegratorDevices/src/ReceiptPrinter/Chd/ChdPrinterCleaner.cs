@@ -81,25 +81,25 @@ public class ChdPrinterCleaner
     public void CompressFiles()
     {
         var files = _fileSystem.Directory.GetFiles($@"{_fileSystem.Path.Combine(ChdPrinterPath, ArchiveFile)}");
-        var dic1 = new Dictionary<DateTime, List<string>>();
-        foreach (var f1 in files)
+        var filesByDay = new Dictionary<DateTime, List<string>>();
+        foreach (var file in files)
         {
             // Existing zip files are skipped so archives are never nested.
-            if (!f1.EndsWith(".zip"))
+            if (!file.EndsWith(".zip"))
             {
-                var dt = _fileSystem.File.GetLastWriteTime(f1);
+                var dt = _fileSystem.File.GetLastWriteTime(file);
                 // Only files last written before today are grouped; today's files stay loose until
                 // a later run.
                 if (dt < DateTime.Today)
                 {
-                    if (!dic1.ContainsKey(dt.Date))
-                        dic1.Add(dt.Date, new List<string>());
-                    dic1[dt.Date].Add(f1);
+                    if (!filesByDay.ContainsKey(dt.Date))
+                        filesByDay.Add(dt.Date, new List<string>());
+                    filesByDay[dt.Date].Add(file);
                 }
             }
         }
 
-        foreach (var pair in dic1)
+        foreach (var pair in filesByDay)
         {
             if (pair.Value.Any())
             {
@@ -122,8 +122,8 @@ public class ChdPrinterCleaner
                 {
                     zip.BeginUpdate();
 
-                    foreach (var f1 in pair.Value)
-                        zip.Add(f1, _fileSystem.Path.GetFileName(f1));
+                    foreach (var file in pair.Value)
+                        zip.Add(file, _fileSystem.Path.GetFileName(file));
 
                     zip.CommitUpdate();
                     zip.Close();
@@ -131,8 +131,8 @@ public class ChdPrinterCleaner
 
                 // Source files are deleted only after CommitUpdate has written the zip; if zipping
                 // throws, they stay.
-                foreach (var f1 in pair.Value)
-                    _fileSystem.File.Delete($@"{f1}");
+                foreach (var file in pair.Value)
+                    _fileSystem.File.Delete($@"{file}");
 
                 Logger.Info("Grupa plików z dnia: " + pair.Key.ToShortDateString() + " została zarchiwizowana.");
             }
