@@ -47,18 +47,18 @@ public class ChdPrinterRunner
             psi.RedirectStandardOutput = true;
 
             Logger.Info("Start nowego procesu drukarki");
-            var process2 = Process.Start(psi);
-            if (process2 != null)
+            var newProcess = Process.Start(psi);
+            if (newProcess != null)
             {
-                Logger.Info($"Nowy proces został uruchomiony: {process2.Id}");
-                process2.OutputDataReceived += (_, args) =>
+                Logger.Info($"Nowy proces został uruchomiony: {newProcess.Id}");
+                newProcess.OutputDataReceived += (_, args) =>
                 {
                     if (args.Data != null)
                     {
                         Logger.Debug(args.Data);
                     }
                 };
-                process2.BeginOutputReadLine();
+                newProcess.BeginOutputReadLine();
             }
         }
         catch (Exception e)
