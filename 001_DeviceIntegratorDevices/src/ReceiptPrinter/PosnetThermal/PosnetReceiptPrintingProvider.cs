@@ -91,8 +91,8 @@ public class PosnetReceiptPrintingProvider : IPosnetReceiptPrintingProvider
         Logger.Debug("Checking if reciept is fiscalized.");
         ThermalCommandHelper.ReadExisting(serial);
         var textCommand = "23#s";
-        var response = ThermalCommandHelper.CreateCommand(textCommand, true);
-        serial.Write(response);
+        var command = ThermalCommandHelper.CreateCommand(textCommand, true);
+        serial.Write(command);
         var data = serial.ReadTo($"{(char)27}\\");
 
         if (data.StartsWith($"{(char)27}P2#X") || data.StartsWith("0P2#X"))
@@ -712,8 +712,8 @@ public class PosnetReceiptPrintingProvider : IPosnetReceiptPrintingProvider
         ThermalCommandHelper.ReadExisting(serial);
 
         var textCommand = "23#s"; //Stan fiskalny bieżącej transakcji
-        var response = ThermalCommandHelper.CreateCommand(textCommand, true);
-        serial.Write(response);
+        var command = ThermalCommandHelper.CreateCommand(textCommand, true);
+        serial.Write(command);
 
         data = serial.ReadTo(ESC + @"\");
         Logger.Info("Response from printer [th_scinfo] command: " + data);
@@ -786,8 +786,8 @@ public class PosnetReceiptPrintingProvider : IPosnetReceiptPrintingProvider
         ThermalCommandHelper.ReadExisting(serial);
         
         var textCommand = "28#s"; //Lista sum bieżącego dnia w podstawowych stawkach
-        var response = ThermalCommandHelper.CreateCommand(textCommand, true);
-        serial.Write(response);
+        var command = ThermalCommandHelper.CreateCommand(textCommand, true);
+        serial.Write(command);
         
         string data = serial.ReadTo(ESC + @"\");
         Logger.Info("Response from printer [th_stot] command: " + data);
