@@ -15,7 +15,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
     /// </summary>
     public class ThermalCommandHelper
     {
-        private const byte EscByte = (byte) (char) 27;
+        private const byte EscByte = 27;
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
         /// </summary>
         public static byte[] CreateCommand(string body, bool checksum = true)
         {
-            Logger.Debug("Creating Posnet thermal command for '{0}' {1} checksum", (object) body, (object) (checksum ? "with" : "without"));
+            Logger.Debug("Creating Posnet thermal command for '{0}' {1} checksum", body, checksum ? "with" : "without");
             byte[] array;
             int index;
             byte code1;
@@ -35,7 +35,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             byte[] items;
             using (MemoryStream memoryStream = new MemoryStream(100))
             {
-                memoryStream.WriteByte((byte) 27);
+                memoryStream.WriteByte(EscByte);
                 memoryStream.WriteByte((byte) 80);
                 array = new byte[body.Length];
                 for (index = 0; index < body.Length; ++index)
@@ -56,11 +56,11 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
                     }
                     // Always two uppercase hex digits, so a result of 0x0A is sent as "0A", not
                     // "A".
-                    text = num.ToString("X2", (IFormatProvider)CultureInfo.InvariantCulture);
+                    text = num.ToString("X2", CultureInfo.InvariantCulture);
                     bytes = Encoding.Default.GetBytes(text);
                     memoryStream.Write(bytes, 0, bytes.Length);
                 }
-                memoryStream.WriteByte((byte) 27);
+                memoryStream.WriteByte(EscByte);
                 memoryStream.WriteByte((byte) 92);
                 items = memoryStream.ToArray();
             }
@@ -78,7 +78,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             string str = serial.ReadExisting();
             if (string.IsNullOrWhiteSpace(str))
                 return;
-            Logger.Debug("Flushing residue ({0})... ", (object) str);
+            Logger.Debug("Flushing residue ({0})... ", str);
         }
 
         /// <summary>
@@ -175,8 +175,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
                     // ASCII encoding turns unrepresentable chars into '?', which is how non-ASCII
                     // input is detected here; a literal '?' is therefore also sent as a space.
                     var bytes = Encoding.ASCII.GetBytes(new[] {p});
-                    return ((object) Encoding.ASCII.GetChars(bytes).First())
-                           .Equals('?')
+                    return Encoding.ASCII.GetChars(bytes).First() == '?'
                                ? (byte) 32
                                : (byte) p;
             }
