@@ -93,9 +93,9 @@ public class PosnetReceiptPrintingProvider : IPosnetReceiptPrintingProvider
         var textCommand = "23#s";
         var command = ThermalCommandHelper.CreateCommand(textCommand, true);
         serial.Write(command);
-        var data = serial.ReadTo($"{(char)27}\\");
+        var data = serial.ReadTo($"{ESC}\\");
 
-        if (data.StartsWith($"{(char)27}P2#X") || data.StartsWith("0P2#X"))
+        if (data.StartsWith($"{ESC}P2#X") || data.StartsWith("0P2#X"))
         {
             string str2 = data;
             char separator = ';';
