@@ -10,7 +10,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
     /// </summary>
     public class VX520FrameBuilder
     {
-        private readonly List<byte> frame = new List<byte> { 0x02 };
+        private readonly List<byte> frame = new List<byte> { VX520Frame.STX };
 
         public VX520FrameBuilder AddString(string str)
         {
@@ -38,7 +38,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
         /// </summary>
         public List<byte> Build()
         {
-            frame.Add(0x03);
+            frame.Add(VX520Frame.ETX);
 
             var xor = frame.Skip(1).Take(frame.Count - 1).Xor();
             frame.Add(xor);

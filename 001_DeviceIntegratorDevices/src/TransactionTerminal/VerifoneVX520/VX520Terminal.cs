@@ -144,7 +144,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
 
         private void SendAcknowledgement()
         {
-            serialPort.Write(new byte[] {0x06});
+            serialPort.Write(new byte[] {VX520Frame.ACK});
         }
 
         /// <summary>
@@ -156,7 +156,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
             try
             {
                 int readByte = serialPort.ReadByte();
-                readByte.Should().Be(0x06);
+                readByte.Should().Be(VX520Frame.ACK);
             }
             finally
             {

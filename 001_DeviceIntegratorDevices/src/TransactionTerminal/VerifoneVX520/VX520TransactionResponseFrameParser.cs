@@ -33,11 +33,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.VerifoneVX520
                 // Checks run in frame order. The first failing one throws, and the catch below
                 // rewraps it.
                 frame.Count.Should().Be(FRAME_LENGTH);
-                frame[0].Should().Be(2);
+                frame[STX_POSITION].Should().Be(VX520Frame.STX);
                 frame.Skip(HEADER_POSITION).Take(HEADER_LENGTH).AsString().Should().Be(INCOMMING_MESSAGE_HEADER);
                 decimal amount = ParseAmount(frame);
                 VX520TransactionResultCode transactionResult = ByteToTransactionResultCode(frame[TRANSACTION_RESULT_POSITION]);
-                frame[ETX_POSITION].Should().Be(3);
+                frame[ETX_POSITION].Should().Be(VX520Frame.ETX);
                 // The check byte is the XOR of bytes 1 to 28. That range includes ETX and excludes
                 // STX, matching VX520FrameBuilder.Build.
                 byte xor = frame.Skip(1).Take(ETX_POSITION).Xor();
