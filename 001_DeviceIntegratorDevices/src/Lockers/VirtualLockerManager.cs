@@ -77,7 +77,7 @@ namespace DeviceIntegrator.Devices.Lockers
 	    /// </summary>
 	    private long GetUserId(string s)
 	    {
-		    var res = (long) -1;
+		    long res;
 		    long.TryParse(s, out res);
 		    return res;
 	    }
