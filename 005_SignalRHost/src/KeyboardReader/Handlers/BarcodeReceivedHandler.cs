@@ -37,7 +37,7 @@ namespace SignalRHost.KeyboardReader.Handlers
 
                 string processed = notification.Input;
                 // Kept so the unpadded scan can be sent alongside the padded one.
-                string raw = string.Copy(processed);
+                string raw = processed;
 
                 // A length of zero falls back to the Unicard length; if both are zero no padding
                 // happens.
