@@ -26,7 +26,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
             byte[] lockerBytes = GetLockerPart(3, "one");
 
             // The top bit of the third locker byte marks the locker as closed.
-            return (lockerBytes[2] & (byte)0x80) == (byte)0x80;
+            return (lockerBytes[2] & 0x80) == 0x80;
         }
 
         private int? ReadLockerOneNumber()
@@ -34,7 +34,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
             byte[] lockerBytes = GetLockerPart(3, "one");
             // The closed flag is masked off so it is not counted in the number. The third byte is
             // the high byte and the fourth the low byte, so bytes 0x01 and 0x2C give 300.
-            lockerBytes[2] = (byte)((lockerBytes[2] & (byte)0x7F));
+            lockerBytes[2] = (byte)((lockerBytes[2] & 0x7F));
             //read number
             var lockerNumber = BitConverter.ToInt32(new[] { lockerBytes[3], lockerBytes[2], (byte)0x00, (byte)0x00 }, 0);
             // Zero means no locker, which is reported as null.
@@ -45,13 +45,13 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
         {
             byte[] lockerBytes = GetLockerPart(7, "two");
 
-            return (lockerBytes[2] & (byte)0x80) == (byte)0x80;
+            return (lockerBytes[2] & 0x80) == 0x80;
         }
 
         private int? ReadLockerTwoNumber()
         {
             byte[] lockerBytes = GetLockerPart(7, "two");
-            lockerBytes[2] = (byte)((lockerBytes[2] & (byte)0x7F));
+            lockerBytes[2] = (byte)((lockerBytes[2] & 0x7F));
             //read number
             var lockerNumber = BitConverter.ToInt32(new[] { lockerBytes[3], lockerBytes[2], (byte)0x00, (byte)0x00 }, 0);
             return lockerNumber == 0 ? (int?)null : lockerNumber;
@@ -66,7 +66,7 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
             int index = Payload[0] + startIndex;
             var lockerBytes = new byte[4];
             Array.Copy(Payload, index, lockerBytes, 0, 4);
-            if (lockerBytes[0] == (byte)0x00)
+            if (lockerBytes[0] == 0x00)
             {
                 return lockerBytes;
             }
