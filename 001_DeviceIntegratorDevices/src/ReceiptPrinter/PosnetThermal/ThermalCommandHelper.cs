@@ -36,7 +36,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             using (MemoryStream memoryStream = new MemoryStream(100))
             {
                 memoryStream.WriteByte(EscByte);
-                memoryStream.WriteByte((byte) 80);
+                memoryStream.WriteByte(80);
                 array = new byte[body.Length];
                 for (index = 0; index < body.Length; ++index)
                 {
@@ -61,7 +61,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
                     memoryStream.Write(bytes, 0, bytes.Length);
                 }
                 memoryStream.WriteByte(EscByte);
-                memoryStream.WriteByte((byte) 92);
+                memoryStream.WriteByte(92);
                 items = memoryStream.ToArray();
             }
             return items;
@@ -136,41 +136,41 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.PosnetThermal
             switch (p)
             {
                 case 'ą':
-                    return (byte)134;
+                    return 134;
                 case 'Ą':
-                    return (byte)143;
+                    return 143;
                 case 'ó':
-                    return (byte)162;
+                    return 162;
                 case 'Ó':
-                    return (byte)163;
+                    return 163;
                 case 'ć':
-                    return (byte)141;
+                    return 141;
                 case 'Ć':
-                    return (byte)149;
+                    return 149;
                 case 'ź':
-                    return (byte)166;
+                    return 166;
                 case 'Ź':
-                    return (byte)160;
+                    return 160;
                 case 'ż':
-                    return (byte)167;
+                    return 167;
                 case 'Ż':
-                    return (byte)161;
+                    return 161;
                 case 'ń':
-                    return (byte)164;
+                    return 164;
                 case 'Ń':
-                    return (byte)165;
+                    return 165;
                 case 'ł':
-                    return (byte)146;
+                    return 146;
                 case 'Ł':
-                    return (byte)156;
+                    return 156;
                 case 'ę':
-                    return (byte)145;
+                    return 145;
                 case 'Ę':
-                    return (byte)144;
+                    return 144;
                 case 'ś':
-                    return (byte)158;
+                    return 158;
                 case 'Ś':
-                    return (byte)152;
+                    return 152;
                 default:
                     // ASCII encoding turns unrepresentable chars into '?', which is how non-ASCII
                     // input is detected here; a literal '?' is therefore also sent as a space.
