@@ -97,7 +97,7 @@ public class ElavonSmartlinkProTransactionHandler : IElavonSmartlinkProTransacti
                 MessageNumberIn = "01", 
                 TransactionTypeIn = ((int)TransactionTypes.Sale).ToString(),
                 EnableTokenIn = (short)User.Activated,
-                SuspectedFraudIndicatorIn = (short)0,
+                SuspectedFraudIndicatorIn = 0,
             };
 
             // Check if the ECR is set to do tokenization and if PSP/Merchant has activated the Tokenization Facility
