@@ -71,7 +71,7 @@ namespace GalmeLor.SmartCard.SecurityModule
 			}
 			
 			// apply trailer nibble
-			vbPaddedHash[vbPaddedHash.Length - 1] = (byte)(vbPaddedHash[vbPaddedHash.Length - 1] << 4 | (byte)6);
+			vbPaddedHash[vbPaddedHash.Length - 1] = (byte)(vbPaddedHash[vbPaddedHash.Length - 1] << 4 | 6);
 
 			return vbPaddedHash;
 		}
