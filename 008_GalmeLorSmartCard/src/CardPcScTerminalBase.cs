@@ -121,7 +121,7 @@ namespace GalmeLor.SmartCard
 
         private CardResponseAPDU SendGetResponseCommand(byte cla, int le)
         {
-	        CardCommandAPDU message = new CardCommandAPDU(cla, (byte)0xc0, (byte)0, (byte)0, le);
+	        CardCommandAPDU message = new CardCommandAPDU(cla, 0xc0, 0, 0, le);
 	        return this.BuildCompleteResponse(message);
         }
 
@@ -156,7 +156,7 @@ namespace GalmeLor.SmartCard
 
         private CardResponseAPDU SendPutDataCommand(byte cla, byte[] data, int startIndex, int length)
         {
-	        CardCommandAPDU message = new CardCommandAPDU(cla, (byte)0xc2, (byte)0, (byte)0);
+	        CardCommandAPDU message = new CardCommandAPDU(cla, 0xc2, 0, 0);
 	        message.SetData(data,startIndex,length);
 	        return this.BuildCompleteResponse(message);
         }
@@ -177,7 +177,7 @@ namespace GalmeLor.SmartCard
 		        dataRemain-=leCur;
 	        }
 		
-	        CardCommandAPDU message = new CardCommandAPDU(cla, (byte)0xc2, (byte)0, (byte)0);	
+	        CardCommandAPDU message = new CardCommandAPDU(cla, 0xc2, 0, 0);	
 	        rspMsg = BuildCompleteResponse(message);
 
 	        return(rspMsg);
@@ -228,7 +228,7 @@ namespace GalmeLor.SmartCard
 	        {
 		        // Must Retrieve Data
 
-                rspMessage = this.SendGetResponseCommand((byte)0, Math.Min(rspMessage.SW2, message.Le));
+                rspMessage = this.SendGetResponseCommand(0, Math.Min(rspMessage.SW2, message.Le));
 	        }
         
 
