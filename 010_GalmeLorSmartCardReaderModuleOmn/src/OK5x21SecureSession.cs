@@ -33,7 +33,7 @@ namespace GalmeLor.SmartCard.ReaderModule.Omnikey
 
             if (secureSessionParameter.sessionMode == ReaderSessionMode.Administrator)
             {
-                P2 = (byte)1; //Administrative mode.
+                P2 = 1; //Administrative mode.
             }
 
             //Random Generated RND_Rx
