@@ -50,7 +50,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Command
         /// Reads until the bytes read hold ETX (3) or the stream returns 0 bytes, and appends only
         /// the bytes read.
         /// </summary>
-        private static byte[] ReadMessage(NetworkStream networkStream)
+        internal static byte[] ReadMessage(NetworkStream networkStream)
         {
             var messageCollection = new List<byte>();
             var response = new byte[1024];

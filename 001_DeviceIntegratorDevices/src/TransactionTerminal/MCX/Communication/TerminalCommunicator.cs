@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
+using DeviceIntegrator.Devices.TransactionTerminal.MCX.Command;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using DeviceIntegrator.Infrastructure.Extension;
 using DeviceIntegrator.Infrastructure.Validation;
@@ -15,8 +16,6 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication
     public sealed class TerminalCommunicator : ITerminalCommunicator
     {
         private static readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
-
-        private const int BUFFER_LENGTH = 128;
 
         private readonly IResponseParser _parser;
         private readonly IResponseValidator _responseValidator;
@@ -42,22 +41,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication
                 Thread.Sleep(20);
             }
 
-            var dataLength = 0;
-            var data = new List<byte>();
-
-            do
-            {
-                var buffer = new byte[BUFFER_LENGTH];
-                var bytesRead = stream.Read(buffer, 0, buffer.Length);
-                if (bytesRead == 0)
-                {
-                    break;
-                }
-
-                data.AddRange(buffer.Take(bytesRead));
-                dataLength += bytesRead;
-            }
-            while (!IsFrameComplete(data));
+            var data = BaseCommand.ReadMessage(stream).ToList();
 
             // Drops any bytes before STX and anything after the checksum byte that follows the
             // first ETX.
@@ -71,21 +55,6 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Communication
                 $"TerminalCommunicator.MakeRequestAndGetResponse:: Checksum not match");
 
             return _parser.Parse(normalizedResponse);
-        }
-
-        /// <summary>
-        /// True once an ETX after the first STX and the checksum byte that follows it are in.
-        /// </summary>
-        private static bool IsFrameComplete(List<byte> data)
-        {
-            var stx = data.IndexOf((byte)Enums.ControlMarks.STX.ToInt());
-            if (stx < 0)
-            {
-                return false;
-            }
-
-            var etx = data.IndexOf((byte)Enums.ControlMarks.ETX.ToInt(), stx + 1);
-            return etx >= 0 && etx + 1 < data.Count;
         }
 
         private byte[] Normalize(List<byte> buffer)
