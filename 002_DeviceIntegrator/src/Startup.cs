@@ -1,3 +1,4 @@
+using System;
 using CommonServiceLocator;
 using SignalRHost.Hubs;
 using DeviceIntegrator.Infrastructure.Configuration.AppConfigFile;
@@ -20,9 +21,9 @@ namespace DeviceIntegrator
         public void ConfigureServices(IServiceCollection services)
         {
             services.AddCors(options =>
-                options.AddPolicy("AllowAll",
+                options.AddPolicy("PosWeb",
                     policy => policy
-                        .SetIsOriginAllowed(_ => true)
+                        .SetIsOriginAllowed(IsPosWebOrigin)
                         .AllowAnyMethod()
                         .AllowAnyHeader()
                         .AllowCredentials()));
@@ -53,7 +54,7 @@ namespace DeviceIntegrator
 
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
         {
-            app.UseCors("AllowAll");
+            app.UseCors("PosWeb");
 
             app.UseMiddleware<LoggingMiddleware>();
             app.UseMiddleware<PingMiddleware>();
@@ -72,6 +73,20 @@ namespace DeviceIntegrator
                 endpoints.MapHub<SignalRHost.KeyboardReader.MagneticCardUtilityHub>("/magneticCardUtilityHub");
                 endpoints.MapHub<SignalRHost.FingerprintScanner.FingerprintScannerHub>("/fingerprintScannerHub");
             });
+        }
+
+        /// <summary>
+        /// A browser page may call the hubs only from the station's PosWeb, the host saved by its
+        /// configuration. A new station, with no host saved yet, takes that first configuration
+        /// from any page.
+        /// </summary>
+        private static bool IsPosWebOrigin(string origin)
+        {
+            var host = ServiceLocator.Current.GetInstance<IStationContextProvider>().Get().Host;
+            return string.IsNullOrWhiteSpace(host)
+                || (Uri.TryCreate(host, UriKind.Absolute, out var hostUri)
+                    && Uri.TryCreate(origin, UriKind.Absolute, out var originUri)
+                    && Uri.Compare(hostUri, originUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR.Client;
@@ -17,6 +18,20 @@ namespace DeviceIntegrator.Tests.Host
         {
             using var client = new HttpClient();
             Assert.Equal("pong", await client.GetStringAsync(_program.ProgramUrl + "/Ping"));
+        }
+
+        [Theory]
+        [InlineData("http://127.0.0.1:1", false)]
+        [InlineData(null, true)]
+        public async Task BrowserPage_MayCallTheHubs_OnlyFromThePosWebHost(string origin, bool allowed)
+        {
+            origin ??= _program.PosWebUrl;
+            using var client = new HttpClient();
+            using var preflight = new HttpRequestMessage(HttpMethod.Options, _program.ProgramUrl + "/notificationHub/negotiate");
+            preflight.Headers.Add("Origin", origin);
+            preflight.Headers.Add("Access-Control-Request-Method", "POST");
+            using var response = await client.SendAsync(preflight);
+            Assert.Equal(allowed, response.Headers.TryGetValues("Access-Control-Allow-Origin", out var allowedOrigins) && allowedOrigins.Contains(origin));
         }
 
         [Theory]
