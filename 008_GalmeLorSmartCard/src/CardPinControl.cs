@@ -340,8 +340,8 @@ namespace GalmeLor.SmartCard
                 case PinEncodingIdentifier.Format2PinBlock:
                     result.Attributes = SCardPinAttributes.BCD;
                     result.NbCharBitOffset = result.PINBitOffset + 4;
-                    result.NbCharBitLength = 8;
-                    result.PINBitOffset += 16;
+                    result.NbCharBitLength = 4;
+                    result.PINBitOffset += 8;
                     break;
                 case PinEncodingIdentifier.Unicode:
                     result.Attributes = SCardPinAttributes.Unicode;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using GalmeLor.SmartCard;
 using Xunit;
 
@@ -78,6 +79,16 @@ namespace DeviceIntegrator.Tests.GalmeLor
 
             Assert.Equal(Hex(sExpected), aControl.BuildCardCommandAPDU(sPin).GenerateBytes());
             Assert.Equal(Hex(sTemplate), aTemplate.GenerateBytes());
+        }
+
+        [Fact]
+        public void Format2_reader_pin_block_has_the_pin_after_the_control_and_length_nibbles()
+        {
+            var aControl = new CardPinControl(new CardCommandAPDU(0x00, 0x20, 0x00, 0x81, new byte[8]), PinEncodingIdentifier.Format2PinBlock, 0);
+            var aPinBlock = (SCardPinBlock)typeof(CardPinControl).GetMethod("BuildPinBlock", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(aControl, null);
+
+            // bmFormatString: PIN at byte 1, BCD; bmPINBlockString: 4-bit length, 8-byte block; bmPINLengthFormat: length at bit 4
+            Assert.Equal(Hex("89 48 04"), new SCardPinStructure { aPinBlock = aPinBlock, vbData = new byte[0] }.BuildPinVerify()[2..5]);
         }
 
         [Fact]
