@@ -244,7 +244,7 @@ namespace GalmeLor.SmartCard
 			{
 				return false;
 			}
-			return this.ctApiDll.Contains(other.ctApiDll) && this.ctApiCtn == other.ctApiCtn && this.ctApiPort == other.ctApiPort;
+			return this.ctApiDll == other.ctApiDll && this.ctApiCtn == other.ctApiCtn && this.ctApiPort == other.ctApiPort;
 		}
 
 		public override int GetHashCode()

@@ -82,6 +82,13 @@ namespace DeviceIntegrator.Tests.GalmeLor
         }
 
         [Fact]
+        public void CtApi_configs_are_equal_only_with_the_same_dll_name()
+        {
+            Assert.False(new CardCtApiConfig("ctapi32.dll", 1).Equals(new CardCtApiConfig("api32.dll", 1)));
+            Assert.True(new CardCtApiConfig().Equals(new CardCtApiConfig()));
+        }
+
+        [Fact]
         public void Format2_reader_pin_block_has_the_pin_after_the_control_and_length_nibbles()
         {
             var aControl = new CardPinControl(new CardCommandAPDU(0x00, 0x20, 0x00, 0x81, new byte[8]), PinEncodingIdentifier.Format2PinBlock, 0);
