@@ -138,7 +138,14 @@ namespace GalmeLor.SmartCard
 					{
 						// Cancel started session
 						byte[] abtResp;
-						Control(m_nCtlAbort, null, out abtResp);
+						try
+						{
+							Control(m_nCtlAbort, null, out abtResp);
+						}
+						catch (Exception)
+						{
+							// reader or card gone, the handle is released all the same
+						}
 						m_fVerifyModifyStarted = false;
 					}
 
