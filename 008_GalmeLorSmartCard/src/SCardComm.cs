@@ -385,7 +385,7 @@ namespace GalmeLor.SmartCard
 			// card removed from the reader
 			if (nResult == PcscError.RemovedCard)
 			{
-				m_sConnectedReader = null;
+				Disconnect(SCardDisposition.LeaveCard);
 				return false;
 			}
 
