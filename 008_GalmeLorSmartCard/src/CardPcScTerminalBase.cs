@@ -172,7 +172,7 @@ namespace GalmeLor.SmartCard
 		
 		        rspMsg = this.SendPutDataCommand(cla, data,data.Length-dataRemain, leCur);
 		        if(rspMsg.SW!=(ushort)SW.NoError)
-			        break;
+			        return(rspMsg);
 		
 		        dataRemain-=leCur;
 	        }
