@@ -221,7 +221,7 @@ namespace GalmeLor.SmartCard
 		        if(rspMessage.SW1 == (byte)SW1.BadLength)
 		        {
 			        /* we have a Expect-LE len error, resend with prober Le */
-			        rspMessage = this.GetResponseData(cmdMessage,rspMessage.SW2);
+			        rspMessage = this.GetResponseData(message,rspMessage.SW2);
 		        }
 	        }
 	        else if(rspMessage.SW1 == (byte)SW1.MoreData && rspMessage.Lr == 0)
