@@ -228,7 +228,7 @@ namespace GalmeLor.SmartCard
 	        {
 		        // Must Retrieve Data
 
-                rspMessage = this.SendGetResponseCommand(0, Math.Min(rspMessage.SW2, message.Le));
+                rspMessage = this.SendGetResponseCommand(0, Math.Min(rspMessage.SW2 == 0 ? 0x100 : rspMessage.SW2, message.Le));
 	        }
         
 
