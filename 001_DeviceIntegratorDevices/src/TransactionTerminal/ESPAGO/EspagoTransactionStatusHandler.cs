@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading;
 using Quaratro.Common;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
@@ -10,10 +10,10 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
   {
     /// <summary>
     /// The dictionary is static, so statuses are shared by every handler instance and are never
-    /// removed. The Dictionary is not synchronized, so concurrent SetStatus and IsValid calls from
-    /// different threads are not guarded here.
+    /// removed. It is concurrent, because SetStatus and IsValid's wait use it from different
+    /// threads.
     /// </summary>
-    private static readonly Dictionary<string, bool> TransactionStatusesDictionary = new Dictionary<string, bool>();
+    private static readonly ConcurrentDictionary<string, bool> TransactionStatusesDictionary = new ConcurrentDictionary<string, bool>();
     private readonly ITransactionStatusHandler _transactionStatusHandler;
     private CancellationTokenSource _cancellationTokenSource;
 
@@ -42,7 +42,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
       // ignored. A null ID makes ContainsKey throw.
       if ( !TransactionStatusesDictionary.ContainsKey( transactionId ) )
       {
-        TransactionStatusesDictionary.Add( transactionId, isValid );
+        TransactionStatusesDictionary.TryAdd( transactionId, isValid );
       }
     }
 
