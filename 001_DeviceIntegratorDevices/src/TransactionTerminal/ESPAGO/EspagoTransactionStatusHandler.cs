@@ -9,9 +9,9 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
   public class EspagoTransactionStatusHandler : IEspagoTransactionStatusHandler
   {
     /// <summary>
-    /// The dictionary is static, so statuses are shared by every handler instance and are never
-    /// removed. It is concurrent, because SetStatus and IsValid's wait use it from different
-    /// threads.
+    /// The dictionary is static, so statuses are shared by every handler instance; IsValid removes
+    /// a status once its wait for it is over. It is concurrent, because SetStatus and IsValid's
+    /// wait use it from different threads.
     /// </summary>
     private static readonly ConcurrentDictionary<string, bool> TransactionStatusesDictionary = new ConcurrentDictionary<string, bool>();
     private readonly ITransactionStatusHandler _transactionStatusHandler;
@@ -29,7 +29,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
     /// <summary>
     ///   Sets the transaction state in a dictionary. The dictionary key is an eSpago transaction ID, while the value is the
     ///   transaction status.
-    ///   Note that this setter allows setting only once per a given transaction ID.
+    ///   Note that this setter allows setting only once per a given transaction ID, until IsValid has taken it.
     /// </summary>
     /// <param name="transactionId">The eSpago transaction ID.</param>
     /// <param name="isValid">
@@ -39,7 +39,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
     public void SetStatus( string transactionId, bool isValid )
     {
       // Only the first status for a transaction ID is kept; later calls for the same ID are
-      // ignored. A null ID makes ContainsKey throw.
+      // ignored until IsValid's wait takes it. A null ID makes ContainsKey throw.
       if ( !TransactionStatusesDictionary.ContainsKey( transactionId ) )
       {
         TransactionStatusesDictionary.TryAdd( transactionId, isValid );
@@ -60,7 +60,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Espago
 
       // This call blocks the calling thread until the status handler completes. The shared
       // dictionary is passed so the wait can observe statuses added by SetStatus.
-      return AsyncHelper.RunSync( () => _transactionStatusHandler.IsTransactionValid(transactionId, TransactionStatusesDictionary, _cancellationTokenSource.Token) );
+      bool isValid = AsyncHelper.RunSync( () => _transactionStatusHandler.IsTransactionValid(transactionId, TransactionStatusesDictionary, _cancellationTokenSource.Token) );
+
+      // The wait is over, so the status of this transaction is needed no more.
+      TransactionStatusesDictionary.TryRemove( transactionId, out _ );
+      return isValid;
     }
   }
 }

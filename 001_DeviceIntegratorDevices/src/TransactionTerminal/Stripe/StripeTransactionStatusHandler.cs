@@ -1,6 +1,6 @@
 using Quaratro.Common;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading;
 
 namespace DeviceIntegrator.Devices.TransactionTerminal.Stripe
@@ -11,10 +11,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Stripe
         private readonly ITransactionStatusHandler _transactionStatusHandler;
 
         /// <summary>
-        /// Static, so it is shared by every instance. The first status recorded for an id wins, and
-        /// later ones are ignored.
+        /// Static, so it is shared by every instance, and concurrent, because SetStatus and IsValid's
+        /// wait use it from different threads. The first status recorded for an id wins, and later
+        /// ones are ignored until IsValid's wait for it is over and removes it.
         /// </summary>
-        private static readonly Dictionary<string, bool> TransactionStatusesDictionary = new();
+        private static readonly ConcurrentDictionary<string, bool> TransactionStatusesDictionary = new();
         private CancellationTokenSource _cancellationTokenSource;
         
         public StripeTransactionStatusHandler(ITransactionStatusHandler transactionStatusHandler)
@@ -26,7 +27,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Stripe
         {
             if (!TransactionStatusesDictionary.ContainsKey(transactionId))
             {
-                TransactionStatusesDictionary.Add(transactionId, isValid);
+                TransactionStatusesDictionary.TryAdd(transactionId, isValid);
             }
         }
 
@@ -38,7 +39,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.Stripe
         {
             _cancellationTokenSource = new CancellationTokenSource();
             
-            return AsyncHelper.RunSync(() => _transactionStatusHandler.IsTransactionValid(transactionId, TransactionStatusesDictionary, _cancellationTokenSource.Token)); 
+            var isValid = AsyncHelper.RunSync(() => _transactionStatusHandler.IsTransactionValid(transactionId, TransactionStatusesDictionary, _cancellationTokenSource.Token)); 
+
+            // The wait is over, so the status of this transaction is needed no more.
+            TransactionStatusesDictionary.TryRemove(transactionId, out _);
+            return isValid;
         }
         
         public void CancelStatusChecker()
