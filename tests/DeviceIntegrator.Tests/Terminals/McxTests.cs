@@ -81,7 +81,7 @@ namespace DeviceIntegrator.Tests.Terminals
         [Fact]
         public void Mcx_IsConfigured_AndItsStatusCheckAsksTheTerminal()
         {
-            using var played = Terminal((int)TransactionStatus.Idle);
+            using var played = Terminal(false, (int)TransactionStatus.Idle);
             var container = TerminalHost.Start("McxTerminalIpProvider", ("CreditCardTerminalIpAddress", "127.0.0.1:" + ((IPEndPoint)played.LocalEndpoint).Port));
             var terminal = container.GetInstance<IDeviceFactory>().Create<ITransactionTerminal>("McxTerminalIpProvider");
 
@@ -93,7 +93,7 @@ namespace DeviceIntegrator.Tests.Terminals
         public void McxPurchase_PassesWaitCard_WhoseStatusReplyHasTheChecksumZero()
         {
             // "20|0|1" (WaitCard) XORs to 0x00.
-            using var played = Terminal((int)TransactionStatus.Idle, (int)TransactionStatus.WaitCard, (int)TransactionStatus.WaitTrEnd);
+            using var played = Terminal(true, (int)TransactionStatus.Idle, (int)TransactionStatus.WaitCard, (int)TransactionStatus.WaitTrEnd);
             var container = TerminalHost.Start("McxTerminalIpProvider", ("CreditCardTerminalIpAddress", "127.0.0.1:" + ((IPEndPoint)played.LocalEndpoint).Port));
             var executor = container.GetInstance<IMcxTransactionExecutor>();
             var states = new List<short>();
@@ -103,11 +103,25 @@ namespace DeviceIntegrator.Tests.Terminals
             Assert.Equal(new[] { (short)PedState.StateWaitingCard, (short)TransactionStatus.WaitTrEnd.MapToOutputState() }, states);
         }
 
+        [Fact]
+        public void McxPurchase_WhoseBeginningTheTerminalRefuses_IsNotProcessed_RatherThanAwaitingTrEndForever()
+        {
+            using var played = Terminal(false, (int)TransactionStatus.Idle);
+            var container = TerminalHost.Start("McxTerminalIpProvider", ("CreditCardTerminalIpAddress", "127.0.0.1:" + ((IPEndPoint)played.LocalEndpoint).Port));
+            var executor = container.GetInstance<IMcxTransactionExecutor>();
+
+            var purchase = Task.Run(() => executor.PerformTransaction(new TransactionDto(new[] { "Payment-M2" }, 12.5m)));
+
+            Assert.True(purchase.Wait(5000));
+            Assert.Equal(TransactionStatusOut.NotProcessed, purchase.Result.TransactionStatusOut);
+        }
+
         /// <summary>
         /// The test plays the MCX terminal on a free loopback port, each connection on its own: a status
-        /// request is answered with the next of the statuses, any other request is refused.
+        /// request is answered with the next of the statuses, a TrBegin is accepted when begins is set,
+        /// any other request is refused.
         /// </summary>
-        private static TcpListener Terminal(params int[] statuses)
+        private static TcpListener Terminal(bool begins, params int[] statuses)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -128,7 +142,7 @@ namespace DeviceIntegrator.Tests.Terminals
                             // A request ends with ETX and its checksum.
                             if (request.Count < 2 || request[^2] != 0x03) continue;
                             var function = Encoding.ASCII.GetString(request.ToArray(), 1, 2);
-                            stream.Write(Frame(function == "20" && next.TryDequeue(out var status) ? $"20|0|{status}" : function + "|1"));
+                            stream.Write(Frame(function == "20" && next.TryDequeue(out var status) ? $"20|0|{status}" : function + (begins && function == "21" ? "|0" : "|1")));
                             request.Clear();
                         }
                     });

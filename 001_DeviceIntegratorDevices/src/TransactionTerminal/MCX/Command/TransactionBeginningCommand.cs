@@ -12,7 +12,7 @@ public class TransactionBeginningCommand : BaseCommand
 {
 	private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-	public BatchResult CreateTransaction(NetworkStream networkStream, decimal amount)
+	public ResponseCode CreateTransaction(NetworkStream networkStream, decimal amount)
 	{
 		var request = new List<byte>{ 0x02, 0x32, 0x31, 0x1C, 0x31, 0x1C, 0x31, 0x1C};
 
@@ -51,14 +51,14 @@ public class TransactionBeginningCommand : BaseCommand
         Logger.Info("Received: {0}", responseText);
         
         var checkSumResponse = CalculateCheckSum(response);
-		// The returned BatchResult is always a new default instance; the response status is read
-		// but never copied into it.
-		var result = new BatchResult();
+		// The second field is the terminal's response code; a reply with a bad checksum counts as a
+		// generic error.
+		var result = ResponseCode.GenericError;
 		if (checkSumResponse == response[^1])
 		{
 			var value = ReadToNextSeparator(response, 1);
 			value = ReadToNextSeparator(response, value.NextPointer);
-			var isSuccess = value.ReturnedValue == 0;
+			result = (ResponseCode)value.ReturnedValue;
 		}
 
 		return result;

@@ -120,7 +120,8 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
 
         /// <summary>
         /// Begins the purchase, then polls the status until the terminal waits for TrEnd, and only
-        /// then closes and reads the result.
+        /// then closes and reads the result. A purchase the terminal refuses to begin returns its
+        /// response code, as the terminal would never reach TrEnd.
         /// </summary>
         private TransactionResultDto HandleTransactionRequestWhenIdle(decimal amount, Action<TerminalStatusEventArgs> statusCallback)
         {
@@ -131,7 +132,11 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Mcx
             var tcpConnector = ConnectToTerminal(_basicTerminalSettings.Address);
             try
             {
-                transactionBeginningCommand.CreateTransaction(tcpConnector.GetStream(), amount);
+                var beginningStatus = transactionBeginningCommand.CreateTransaction(tcpConnector.GetStream(), amount);
+                if (beginningStatus != ResponseCode.Success)
+                {
+                    return new TransactionResultDto { McxFunctionStatus = beginningStatus };
+                }
 
                 // Starting from Undefined makes the first polled status always get reported.
                 var previousStatus = TransactionStatus.Undefined;
