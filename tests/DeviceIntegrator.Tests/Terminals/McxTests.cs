@@ -79,6 +79,14 @@ namespace DeviceIntegrator.Tests.Terminals
         }
 
         [Fact]
+        public void StraalEndTransactionReply_OfTypeThree_IsNoPreAuthorization()
+        {
+            var reply = new ResponseParser().Parse(Frame("22|0|3|0|7|" + new string(',', 11) + "12" + new string(',', 16))).ToArray();
+
+            Assert.NotEqual(TransactionTypeId.PreAuthorization, new EndTransactionResponse(reply, new TransactionDetailsParserFactory()).CreateOutcome().TransactionTypeId);
+        }
+
+        [Fact]
         public void Mcx_IsConfigured_AndItsStatusCheckAsksTheTerminal()
         {
             using var played = Terminal(false, (int)TransactionStatus.Idle);

@@ -9,7 +9,7 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MCX.Enums
         Purchase = 1,
         CashAdvance = 2,
         Cashback = 3,
-        PreAuthorization = 3,
+        PreAuthorization = 4,
         Completion = 5,
         Refund = 6,
         BalanceCheck = 7,
