@@ -1,11 +1,16 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using DeviceIntegrator.Devices.TransactionTerminal;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication.Builders;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication.Parsers;
+using DeviceIntegrator.Devices.Utilities;
+using Quaratro.Common;
 using Xunit;
 
 namespace DeviceIntegrator.Tests.Terminals
@@ -21,6 +26,20 @@ namespace DeviceIntegrator.Tests.Terminals
 
         private static byte[] PurchaseReply(byte ackNak, string data) =>
             Frame(new byte[] { 0x02, 0x0D, 0x00, 0x00, ackNak }.Concat(Encoding.ASCII.GetBytes(data)).ToArray());
+
+        /// <summary>A client connected to a terminal the test plays on a free loopback port, for one connection.</summary>
+        private static TcpClient Terminal(Func<NetworkStream, Task> play)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                using var terminal = await listener.AcceptTcpClientAsync();
+                await play(terminal.GetStream());
+                listener.Stop();
+            });
+            return new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+        }
 
         [Theory]
         [InlineData(12.34, "001234")]
@@ -48,6 +67,25 @@ namespace DeviceIntegrator.Tests.Terminals
 
             Assert.Equal((success, expected, 12.50m, "T-77", "****1234"),
                 (result.VerifyIsSuccess(), result.TransactionStatusOut, result.CollectedAmount, result.GetPaymentNumber(), result.CreditCardInfo.Value.PublicNumber));
+        }
+
+        [Fact]
+        public void PurchaseReply_WhoseLengthHoldsAThree_IsReadWhole()
+        {
+            // 259 body bytes: the length field is 0x01 0x03.
+            var reply = PurchaseReply(0x06, "P01\u001C32A\u001C13" + new string('V', 244));
+            using var client = Terminal(async stream =>
+            {
+                await stream.ReadAsync(new byte[64]);
+                await stream.WriteAsync(reply);
+                await stream.ReadAsync(new byte[1]);
+            });
+            var communicator = new MonerisUxCommunicator(new TcpIpHelper(new ApplicationExitCancellationTokenManager()));
+
+            var response = Task.Run(() => communicator.Execute<MonerisTransactionParser>(client.GetStream(), new MonerisCommandBuilder().CreatePurchaseTransaction(1m)));
+
+            Assert.True(response.Wait(3000));
+            Assert.True(response.Result.IsSuccess);
         }
 
         [Theory]

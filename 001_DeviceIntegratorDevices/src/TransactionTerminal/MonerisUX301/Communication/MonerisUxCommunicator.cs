@@ -94,7 +94,9 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communicatio
                     buffer.Add(currentByte);
                 }
                 
-                if (currentByte == MonerisFrame.ETX)
+                // Inside a frame only the byte after the body that the length gives is its ETX; a 3
+                // in the length or the body is data.
+                if (currentByte == MonerisFrame.ETX && (!stxReceived || buffer.Count > 3 && buffer.Count == 4 + ((buffer[1] << 8) | buffer[2])))
                 {
                     // The byte after ETX is read into the frame too; clearing the flag lets a
                     // later STX start a new frame.
