@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.TransactionTerminal;
+using DeviceIntegrator.Devices.TransactionTerminal.MonerisCore.Communication;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication;
 using DeviceIntegrator.Devices.TransactionTerminal.MonerisUX301.Communication.Builders;
@@ -86,6 +87,24 @@ namespace DeviceIntegrator.Tests.Terminals
 
             Assert.True(response.Wait(3000));
             Assert.True(response.Result.IsSuccess);
+        }
+
+        [Fact]
+        public void CoreFinalMessage_ComingMoreThanFiveSecondsAfterTheLast_IsAwaited()
+        {
+            static byte[] Message(string json) => new byte[] { 0, (byte)json.Length }.Concat(Encoding.ASCII.GetBytes(json)).ToArray();
+            using var client = Terminal(async stream =>
+            {
+                await stream.ReadAsync(new byte[256]);
+                await stream.WriteAsync(Message("{\"completed\":false}"));
+                // The cardholder takes a while to present the card.
+                await Task.Delay(5500);
+                await stream.WriteAsync(Message("{\"status\":\"207\",\"completed\":true}"));
+            });
+
+            var response = new MonerisCommunicator(new ApplicationExitCancellationTokenManager()).Handle(client.GetStream(), "{}");
+
+            Assert.Contains("207", response);
         }
 
         [Theory]

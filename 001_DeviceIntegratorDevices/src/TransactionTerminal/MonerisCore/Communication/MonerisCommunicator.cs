@@ -147,9 +147,10 @@ namespace DeviceIntegrator.Devices.TransactionTerminal.MonerisCore.Communication
         
         private void EnsureStreamCanBeRead(NetworkStream stream)
         {
-            // Waits up to about 5 seconds (250 × 20 ms) for the first bytes. There is no
-            // cancellation check here.
-            for (var i = 0; i < 250; i++)
+            // Waits up to about 125 seconds (6250 × 20 ms) for the first bytes, as the UX301 waits
+            // for its purchase reply, since the next message may wait on the cardholder presenting
+            // the card. There is no cancellation check here.
+            for (var i = 0; i < 6250; i++)
             {
                 if (stream.CanRead && stream.DataAvailable)
                 {
