@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using DeviceIntegrator.Infrastructure.DependencyInjection.Attributes;
 using NLog;
@@ -178,8 +179,10 @@ namespace DeviceIntegrator.Infrastructure.TcpIp.NewTcpIp
         var networkStream = tcpClient.GetStream();
         {
           _networkStreamWriter.Write(request, networkStream);
-          // Waits in 20 ms steps until data arrives or the stream becomes unreadable.
-          while (!networkStream.DataAvailable && networkStream.CanRead)
+          // Waits in 20 ms steps until data arrives, the stream becomes unreadable or the peer
+          // closes the connection (the socket then polls readable with nothing available, and
+          // Read returns no bytes).
+          while (!networkStream.DataAvailable && networkStream.CanRead && !networkStream.Socket.Poll(0, SelectMode.SelectRead))
           {
             Thread.Sleep(20);
           }
