@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 
 namespace DeviceIntegrator.Devices.CardReader.PocketKey;
 
@@ -15,8 +16,7 @@ public class ClearFingerprintMessage : PocketKeyMessage
     {
         byte[] Buffor = new byte[Payload[0]];
         Array.Copy(Payload, 1, Buffor, 0, Payload[0]);
-        // ToInt32 needs at least 4 bytes, so a length below 4 throws; only the first 4 bytes are
-        // used.
-        return BitConverter.ToInt32(Buffor, 0).ToString();
+        // Read as one little-endian signed integer of the number's length, as in the enroll reply.
+        return new BigInteger(Buffor).ToString();
     }
 }

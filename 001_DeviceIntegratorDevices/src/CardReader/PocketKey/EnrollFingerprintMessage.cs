@@ -1,11 +1,12 @@
 using System;
+using System.Numerics;
 using DeviceIntegrator.Devices.CardReader.PocketKey;
 
 namespace DeviceIntegrator.Devices.CardReader.PocketKey;
 
 /// <summary>
-/// Payload[0] holds the card number length and the next bytes hold the number; a length below 4
-/// makes ToInt32 throw.
+/// Payload[0] holds the card number length and the next bytes hold the number, read as one
+/// little-endian signed integer of that length (four bytes give the Int32 value).
 /// </summary>
 public class EnrollFingerprintMessage:PocketKeyMessage
 {
@@ -17,6 +18,6 @@ public class EnrollFingerprintMessage:PocketKeyMessage
     {
         byte[] Buffor = new byte[Payload[0]];
         Array.Copy(Payload, 1, Buffor, 0, Payload[0]);
-        return BitConverter.ToInt32(Buffor, 0).ToString();
+        return new BigInteger(Buffor).ToString();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Numerics;
 
 namespace DeviceIntegrator.Devices.CardReader.PocketKey
 {
@@ -7,15 +8,15 @@ namespace DeviceIntegrator.Devices.CardReader.PocketKey
         public string CardNumber => ReadCardNumber();
 
         /// <summary>
-        /// The card number is read as a little-endian Int32 from the first four number bytes, so it
-        /// is decimal here, unlike the hex form in ReadTagExtendedMessage. Fewer than four bytes
-        /// makes ToInt32 throw.
+        /// The card number is read as one little-endian signed integer of its length (four bytes
+        /// give the Int32 value), so it is decimal here, unlike the hex form in
+        /// ReadTagExtendedMessage.
         /// </summary>
         private string ReadCardNumber()
         {
             var numberBytes = new byte[Payload[0]];
             Array.Copy(Payload, 1, numberBytes, 0, Payload[0]);
-            return BitConverter.ToInt32(numberBytes, 0).ToString();
+            return new BigInteger(numberBytes).ToString();
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Numerics;
 using System.Text.Json;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.Errors;
@@ -121,6 +122,34 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             Assert.Equal(Convert.FromHexString("0404A1B2C30A0B0C0D0E"), saved.GetProperty("Fingerprint").GetBytesFromBase64());
             Assert.True(cleared.GetProperty("IsSuccess").GetBoolean());
             Assert.Equal(cardNumber, cleared.GetProperty("CardNumber").GetString());
+        }
+
+        [Fact]
+        public async Task PocketKey_WithASevenByteCard_AnswersItsWholeNumber_OnSaveAndClear()
+        {
+            await using var nh = await HubClient.Open(_program);
+            try
+            {
+                // The card is put on again each second until its scan shows the station reads the reader (it may be reconnecting).
+                for (var i = 0; i < 20; i++)
+                {
+                    var scan = nh.Listen("sendCardScanResult");
+                    _program.PocketKey("card 04A1B2C3D4E5F6");
+                    if (await Task.WhenAny(scan, Task.Delay(1000)) == scan && (await scan).GetProperty("CardNumber").GetString() == "04A1B2C3D4E5F6")
+                        break;
+                }
+                _program.PocketKey("finger 0A0B");
+                var saved = await nh.Call("DoSaveFingerprintOnCard", "sendSaveFingerprintOnCardResult");
+                var cleared = await nh.Call("DoClearFingerprintOnCard", "sendClearFingerprintOnCardResult");
+
+                // The whole UID read little-endian and signed, as the four-byte UID above is read as an Int32.
+                var cardNumber = new BigInteger(Convert.FromHexString("04A1B2C3D4E5F6")).ToString();
+                Assert.Equal((cardNumber, cardNumber), (saved.GetProperty("CardNumber").GetString(), cleared.GetProperty("CardNumber").GetString()));
+            }
+            finally
+            {
+                _program.PocketKey("card 04A1B2C3");
+            }
         }
 
         [Fact]
