@@ -173,8 +173,8 @@ namespace DeviceIntegrator.Devices.Lockers.AccessServer
         }
 
         /// <summary>
-        /// The return values are inverted. A missing or blank address returns true and logs a
-        /// failure, while a configured address returns false. Callers depend on this meaning.
+        /// A missing or blank address logs a failure and returns false; a configured address
+        /// returns true.
         /// </summary>
         public override Boolean Initialize()
         {
@@ -183,12 +183,12 @@ namespace DeviceIntegrator.Devices.Lockers.AccessServer
             if (String.IsNullOrWhiteSpace(_accessServerSettings.Address))
             {
                 Logger.Error("AccessServerLockerManager.InnerInitialize:: Failed to initialize the device!");
-                return true;
+                return false;
             }
 
             Logger.Info("AccessServerLockerManager.InnerInitialize:: The device has been initialized.");
 
-            return false;
+            return true;
         }
 
         #endregion

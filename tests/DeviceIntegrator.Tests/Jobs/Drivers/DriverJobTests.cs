@@ -4,7 +4,9 @@ using System.Linq;
 using System.Numerics;
 using System.Text.Json;
 using System.Threading.Tasks;
+using DeviceIntegrator.Devices.AccessServer;
 using DeviceIntegrator.Devices.Errors;
+using DeviceIntegrator.Devices.Lockers.AccessServer;
 using DeviceIntegrator.Tests.Host;
 using DeviceIntegrator.Tests.Jobs.Receipt;
 using Microsoft.AspNetCore.SignalR;
@@ -105,6 +107,18 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             // This locker manager has no lookup by number: the job answers an error.
             Assert.False(info.GetProperty("Status").GetBoolean());
             Assert.Equal(ErrorCodes.CreateErrorCode(ErrorPrefixEnum.LockerManager, ErrorCodeEnum.Unknown), info.GetProperty("FailureReason").GetString());
+        }
+
+        private sealed record AccessServerSettings(string Address) : IAccessServerSettings
+        {
+            public string SelectedAccessServer => "";
+            public string FingerprintEnrollmentDeviceId => "";
+        }
+
+        [Fact]
+        public void AccessServerLockerManager_WithItsAddress_Initializes()
+        {
+            Assert.True(new AccessServerLockerManager(new AccessServerSettings(DriversProgram.GateUrl + "/GateService.svc")).Initialize());
         }
 
         [Fact]
