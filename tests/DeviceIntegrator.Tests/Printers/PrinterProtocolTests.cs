@@ -50,6 +50,13 @@ namespace DeviceIntegrator.Tests.Printers
         }
 
         [Fact]
+        public void FiscalWirePaymentAndEndOfReceiptLines_AreMappedToTheirCommands()
+        {
+            Assert.Equal(FiscalWireCommands.Type.Payment, FiscalWireCommands.Map(new EcrPaymentCommand(new PaymentCode(1), new Sum(10m)).Build()));
+            Assert.Equal(FiscalWireCommands.Type.EndOfReceipt, FiscalWireCommands.Map(new EcrEndOfReceiptCommand().Build()));
+        }
+
+        [Fact]
         public void RdlcPrint_LandsAsJsonWithReportNameDataAndCopies()
         {
             var report = new ReportInfo { Path = "/station/RdlcFiles/Ticket.rdlc" };

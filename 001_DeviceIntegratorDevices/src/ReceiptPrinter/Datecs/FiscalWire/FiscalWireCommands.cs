@@ -27,16 +27,16 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Datecs.FiscalWire
 
         /// <summary>
         /// Map checks these patterns in the order of dictionary enumeration and returns the first
-        /// match. The patterns are not anchored, so the bare "T,…;" EndOfReceipt pattern also
-        /// matches every Payment line, and the bare "Z,…;" pattern matches any Z line. Note that
+        /// match. Only the bare "T,…;" EndOfReceipt pattern is anchored at the line's end, so it
+        /// does not take Payment lines; the bare "Z,…;" pattern matches any Z line. Note that
         /// the S and Е patterns have five underscores where the command builders write six.
         /// </summary>
         private static readonly Dictionary<Func<string, bool>, Type> COMMANDS_NAME_MAPPERS = new()
         {
             [x => Regex.IsMatch(x, @"S,[0-9]+,_____,_,__;\w+;\w+;\w+;\w+;\w+;")] = Type.Sale,
             [x => Regex.IsMatch(x, @"Е,[0-9]+,_____,_,__;\w+;\w+;\w+;\w+;\w+;")] = Type.SaleDepartment,
-            [x => Regex.IsMatch(x, @"T,[0-9]+,______,_,__;")] = Type.EndOfReceipt,
-            [x => Regex.IsMatch(x, @"T,[0-9]+,______,_,__;\d;\w+;;;;")] = Type.Payment,
+            [x => Regex.IsMatch(x, @"T,[0-9]+,______,_,__;$")] = Type.EndOfReceipt,
+            [x => Regex.IsMatch(x, @"T,[0-9]+,______,_,__;\d;[\w.]+;;;;")] = Type.Payment,
             [x => Regex.IsMatch(x, @"C,[0-9]+,______,_,__;\d;\w+;;;;")] = Type.DiscountSurcharge,
             [x => Regex.IsMatch(x, @"P,[0-9]+,______,_,__;\w+;\w+;\w+;\w+;\w+;")] = Type.PrintText,
             [x => Regex.IsMatch(x, @"F,[0-9]+,______,_,__;")] = Type.KeyboardAllow,
