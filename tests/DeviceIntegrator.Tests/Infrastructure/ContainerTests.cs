@@ -16,17 +16,23 @@ namespace DeviceIntegrator.Tests.Infrastructure
 {
     public class ContainerTests
     {
-        [Fact]
-        public void InfrastructureRegistration_ResolvesStartServices_WithTheirLifetimesAndDefaultSettings()
+        /// <summary>The infrastructure assembly registered as the program registers it, with empty settings.</summary>
+        private static StructureMap.Container InfrastructureContainer()
         {
-            using var container = StructureMapContainerFactory.CreateContainer();
+            var container = StructureMapContainerFactory.CreateContainer();
             container.Configure(x =>
             {
                 x.For<IConfiguration>().Use(new ConfigurationBuilder().Build());
                 x.For<IApplicationExitCancellationTokenManager>().Use<ApplicationExitCancellationTokenManager>().Singleton();
             });
-
             container.RegisterDiDependenciesInAssemblies(typeof(IDbManager).Assembly);
+            return container;
+        }
+
+        [Fact]
+        public void InfrastructureRegistration_ResolvesStartServices_WithTheirLifetimesAndDefaultSettings()
+        {
+            using var container = InfrastructureContainer();
 
             Assert.Same(container.GetInstance<IInternetConnectionMonitor>(), container.GetInstance<IInternetConnectionMonitor>());
             Assert.Same(container.GetInstance<IUpdateDelayCalculator>(), container.GetInstance<IUpdateDelayCalculator>());
@@ -39,13 +45,7 @@ namespace DeviceIntegrator.Tests.Infrastructure
         [Fact]
         public void MonitoredTcpHandler_WhosePeerClosesAfterTheRequest_AnswersNoBytes()
         {
-            using var container = StructureMapContainerFactory.CreateContainer();
-            container.Configure(x =>
-            {
-                x.For<IConfiguration>().Use(new ConfigurationBuilder().Build());
-                x.For<IApplicationExitCancellationTokenManager>().Use<ApplicationExitCancellationTokenManager>().Singleton();
-            });
-            container.RegisterDiDependenciesInAssemblies(typeof(IDbManager).Assembly);
+            using var container = InfrastructureContainer();
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var handler = container.GetInstance<TcpCommunicationHandlerWithMonitor>();
