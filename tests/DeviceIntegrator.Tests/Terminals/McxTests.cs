@@ -118,9 +118,9 @@ namespace DeviceIntegrator.Tests.Terminals
             var container = TerminalHost.Start("McxTerminalIpProvider", ("CreditCardTerminalIpAddress", "127.0.0.1:" + ((IPEndPoint)played.LocalEndpoint).Port));
             var executor = container.GetInstance<IMcxTransactionExecutor>();
 
-            var purchase = Task.Run(() => executor.PerformTransaction(new TransactionDto(new[] { "Payment-M2" }, 12.5m)));
+            var purchase = Task.Factory.StartNew(() => executor.PerformTransaction(new TransactionDto(new[] { "Payment-M2" }, 12.5m)), TaskCreationOptions.LongRunning);
 
-            Assert.True(purchase.Wait(5000));
+            Assert.True(purchase.Wait(30000));
             Assert.Equal(TransactionStatusOut.NotProcessed, purchase.Result.TransactionStatusOut);
         }
 
@@ -134,12 +134,13 @@ namespace DeviceIntegrator.Tests.Terminals
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var next = new ConcurrentQueue<int>(statuses);
-            _ = Task.Run(async () =>
+            // Own threads rather than the pool's, which the tests running beside this one may hold.
+            _ = Task.Factory.StartNew(() =>
             {
                 while (true)
                 {
-                    var client = await listener.AcceptTcpClientAsync();
-                    _ = Task.Run(() =>
+                    var client = listener.AcceptTcpClient();
+                    _ = Task.Factory.StartNew(() =>
                     {
                         using var _ = client;
                         var stream = client.GetStream();
@@ -153,9 +154,9 @@ namespace DeviceIntegrator.Tests.Terminals
                             stream.Write(Frame(function == "20" && next.TryDequeue(out var status) ? $"20|0|{status}" : function + (begins && function == "21" ? "|0" : "|1")));
                             request.Clear();
                         }
-                    });
+                    }, TaskCreationOptions.LongRunning);
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
             return listener;
         }
 

@@ -83,9 +83,9 @@ namespace DeviceIntegrator.Tests.Terminals
             });
             var communicator = new MonerisUxCommunicator(new TcpIpHelper(new ApplicationExitCancellationTokenManager()));
 
-            var response = Task.Run(() => communicator.Execute<MonerisTransactionParser>(client.GetStream(), new MonerisCommandBuilder().CreatePurchaseTransaction(1m)));
+            var response = Task.Factory.StartNew(() => communicator.Execute<MonerisTransactionParser>(client.GetStream(), new MonerisCommandBuilder().CreatePurchaseTransaction(1m)), TaskCreationOptions.LongRunning);
 
-            Assert.True(response.Wait(3000));
+            Assert.True(response.Wait(30000));
             Assert.True(response.Result.IsSuccess);
         }
 
