@@ -121,6 +121,7 @@ namespace DeviceIntegrator.Devices.DocumentScanner.Combo
 
             if (!successExit)
             {
+                processInner.Kill();
                 return false;
             }
 

@@ -1,8 +1,10 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Numerics;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 using DeviceIntegrator.Devices.AccessServer;
 using DeviceIntegrator.Devices.Errors;
@@ -240,6 +242,29 @@ namespace DeviceIntegrator.Tests.Jobs.Drivers
             }
             finally
             {
+                File.Delete(DriversProgram.Document);
+            }
+        }
+
+        [Fact]
+        public async Task DocumentScan_WhoseReaderGetsNoDocumentIn15Seconds_FailsAndStopsTheReadersProgram()
+        {
+            static Process[] Scanners() => Process.GetProcesses().Where(p => p.ProcessName.StartsWith("DocumentScanner")).ToArray();
+            // A pipe that nobody writes: the reader's program waits on it as on a document never laid on it.
+            Process.Start("mkfifo", DriversProgram.Document).WaitForExit();
+            try
+            {
+                await using var nh = await HubClient.Open(_program);
+                var answer = nh.Listen("sendScanDocumentResult");
+                await nh.Connection.SendAsync("DoDocumentScan");
+
+                Assert.False((await answer.WaitAsync(TimeSpan.FromSeconds(60))).GetProperty("Success").GetBoolean());
+                Assert.True(SpinWait.SpinUntil(() => !Scanners().Any(), 5000));
+            }
+            finally
+            {
+                foreach (var scanner in Scanners())
+                    scanner.Kill();
                 File.Delete(DriversProgram.Document);
             }
         }
