@@ -98,6 +98,38 @@ namespace DeviceIntegrator.Tests.Printers
             Assert.Equal((error, code, message), (result.ErrorOccurred, result.PrinterStatus?.ErrorCode ?? 0, result.PrinterStatus?.ErrorMessage));
         }
 
+        [Fact]
+        public void ChdReports_GivenInTheSameSecond_EachGetTheirOwnResult()
+        {
+            var dir = _chdFolder;
+            Directory.CreateDirectory(Path.Combine(dir, "Archive"));
+            File.WriteAllText(Path.Combine(dir, "chd_fdrv.ini"), "ResultFileName = result.res\r\n");
+            var printer = new ChdPrinter(new ReceiptSettings(), new FileSystem(), new ChdSettings(dir, CHDProtocol.CHDLatvia), new Time());
+            using var stop = new CancellationTokenSource();
+            var device = Task.Factory.StartNew(() =>
+            {
+                while (!stop.IsCancellationRequested)
+                {
+                    foreach (var command in Directory.GetFiles(dir, "command_*.txt"))
+                    {
+                        var result = Path.Combine(dir, Path.GetFileNameWithoutExtension(command).Replace("command", "result") + ".res");
+                        if (!File.Exists(result))
+                            File.WriteAllText(result, "ResultCode = 0\nErrorCode = 0\n");
+                    }
+                    Thread.Sleep(20);
+                }
+            }, TaskCreationOptions.LongRunning);
+
+            var reports = Enumerable.Range(0, 2)
+                .Select(_ => Task.Factory.StartNew(() => printer.PrintShiftReport(new ReportDto()), TaskCreationOptions.LongRunning)).ToArray();
+            var finished = Task.WaitAll(reports, TimeSpan.FromSeconds(30));
+            stop.Cancel();
+            device.Wait();
+
+            Assert.True(finished);
+            Assert.All(reports, report => Assert.False(report.Result.ErrorOccurred));
+        }
+
         [Theory]
         [InlineData("", typeof(ContractValidationException), "Remote fiscal printer IP is empty.")]
         [InlineData("127.0.0.1", typeof(ContractValidationException), "Loopback IP is not allowed.")]

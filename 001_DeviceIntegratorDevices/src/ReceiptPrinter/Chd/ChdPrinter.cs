@@ -31,6 +31,7 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         private static readonly object SyncRoot = new object();
         private static bool _cleaned = false;
+        private static string _lastSessionName;
         public bool CanPrintCopy => false;
 
         private const int ReadResponseTries = 4;
@@ -594,6 +595,13 @@ namespace DeviceIntegrator.Devices.ReceiptPrinter.Chd
             }
             //Tryining to resolve issue when printer tries to read commands file while new session is being written.
             var sessionName = fileName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+            // A command written in the same second as the one before waits for the next second, so
+            // that it gets its own command and result files.
+            while (Interlocked.Exchange(ref _lastSessionName, sessionName) == sessionName)
+            {
+                Thread.Sleep(100);
+                sessionName = fileName + "_" + DateTime.Now.ToString("yyyyMMddHHmmss");
+            }
             Logger.Info("Save command into file: {0}", sessionName);
             using (var streamWriter = new StreamWriter(_fileSystem.Path.Combine(dir, sessionName + fileExtension)))
             {
