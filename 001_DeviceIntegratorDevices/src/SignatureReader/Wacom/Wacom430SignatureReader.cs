@@ -182,8 +182,9 @@ namespace DeviceIntegrator.Devices.SignatureReader.Wacom
             };
             signatureForm.OkButtonClick += DataReceivedEvent;
             signatureForm.ClearButtonClick += ClearSignature;
-            // The token is cancelled when OK is pressed. The background task then closes the form;
-            // it reads _signatureForm, so the field is set before it starts.
+            // The token is cancelled when OK is pressed or the form is closed. The background task
+            // then closes the form if it is still open; it reads _signatureForm, so the field is
+            // set before it starts.
             _signatureForm = signatureForm;
             _cancellationTokenSource = new CancellationTokenSource();
             Task.Run(() =>
@@ -239,6 +240,8 @@ namespace DeviceIntegrator.Devices.SignatureReader.Wacom
                 _signatureForm.ClearScreen();
                 _signatureForm.FormClose();
                 _signatureForm = null;
+                // Ends the form's watcher when the form is closed before OK is pressed.
+                _cancellationTokenSource?.Cancel();
             }
             catch (Exception e)
             {
@@ -247,8 +250,9 @@ namespace DeviceIntegrator.Devices.SignatureReader.Wacom
         }
 
         /// <summary>
-        /// A fire-and-forget watcher that waits until OK is pressed and then closes the form. If
-        /// the tablet is not connected at start, it exits and never closes the form.
+        /// A fire-and-forget watcher that waits until OK is pressed and then closes the form, or
+        /// ends when CloseForm has closed it. If the tablet is not connected at start, it exits
+        /// and never closes the form.
         /// </summary>
         private async void CloseAndDisconnect(CancellationToken token)
         {
