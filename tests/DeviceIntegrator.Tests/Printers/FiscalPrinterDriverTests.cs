@@ -68,6 +68,16 @@ namespace DeviceIntegrator.Tests.Printers
                 (processes.Started.FileName, processes.Started.Arguments, result));
         }
 
+        [Fact]
+        public void DatecsSender_WhoseWrapperDoesNotExitInTime_StopsItAndFails()
+        {
+            var processes = new Processes(0, exits: false);
+            var sender = new DatecsFP550CommandSender(new DatecsSettings(), processes);
+
+            Assert.Throws<Exception>(() => sender.SendCommand(new[] { new DatecsFP550Command(56, "") }));
+            Assert.True(processes.Process.Killed);
+        }
+
         [Theory]
         [InlineData(CHDProtocol.CHDLatvia, "[CHD_FDRV]\r\nResultCode = 0\r\nErrorCode = 0\r\n", false, 0, null)]
         [InlineData(CHDProtocol.CHDLatvia, "ResultCode = 101\nErrorCode = 201\n", true, 201, "Receipt paper end")]
@@ -161,15 +171,16 @@ namespace DeviceIntegrator.Tests.Printers
             public int BaudRate => 9600;
         }
 
-        private sealed class Processes(int exitCode) : IProcessManager
+        private sealed class Processes(int exitCode, bool exits = true) : IProcessManager
         {
             public ProcessStartInfo Started { get; private set; }
+            public Exited Process { get; private set; }
             public IProcess Create(string path, string separator = " ", params string[] args) => throw new NotSupportedException();
-            public IProcess Create(ProcessStartInfo info) { Started = info; return new Exited(exitCode); }
+            public IProcess Create(ProcessStartInfo info) { Started = info; return Process = new Exited(exitCode, exits); }
             public bool IsProcessRunning(string processName) => false;
         }
 
-        private sealed class Exited(int exitCode) : IProcess
+        private sealed class Exited(int exitCode, bool exits) : IProcess
         {
             public int BasePriority => 0;
             public int ExitCode => exitCode;
@@ -182,8 +193,9 @@ namespace DeviceIntegrator.Tests.Printers
             event EventHandler IProcess.Exited { add { } remove { } }
             public bool HasExited() => true;
             public void Close() { }
-            public bool WaitForExit(int milliseconds) => true;
-            public void Kill() { }
+            public bool Killed { get; private set; }
+            public bool WaitForExit(int milliseconds) => exits;
+            public void Kill() => Killed = true;
             public void Dispose() { }
         }
 

@@ -260,6 +260,7 @@ public class DatecsFP550CommandSender : IDatecsFP550CommandSender
             }
 
             Logger.Error("DatecsFP550: not completed within 60s!");
+            process.Kill();
             throw new Exception("DatecsFP550 process not completed within 60s");
         }
         catch (Exception e)
